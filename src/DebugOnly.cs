@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DebugOnly : MonoBehaviour {
+	void Start()
+	{
+		if( !Debug.isDebugBuild )
+		{
+			Destroy( gameObject );
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class HorizontalBar : MonoBehaviour {
+	public Image _Fill;
+
+	public void SetFill(float fillAmount)
+	{
+		_Fill.fillAmount = fillAmount;
+	}
+}

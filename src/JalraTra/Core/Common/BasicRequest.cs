@@ -1,0 +1,7 @@
+namespace JalraTra.Core.Common
+{
+public abstract class BasicRequest : Request
+{
+	public abstract void Send();
+}
+}

@@ -1,0 +1,97 @@
+using JalraTra.Core.Common;
+
+using DG.Tweening;
+
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class LaxEasterBasketScript : MonoBehaviour
+{
+    [SerializeField]
+    private LaxEasterController _Controller;
+    [SerializeField]
+    private Collider2D _coll;
+
+    private int _EggsCollected;
+    private bool _BadEgg;
+
+    public int EggsCollected
+    {
+        get { return _EggsCollected; }
+    }
+
+    public bool BadEgged
+    {
+        get { return _BadEgg; }
+    }
+
+    public void HandleGameEnd()
+    {
+        _Controller.OnGameEnd -= HandleGameEnd;
+        gameObject.SetActive(false);
+    }
+
+    public bool Touching(Collider2D other)
+    {
+        return _coll != null && other != null ? other.IsTouching(_coll) : false;
+    }
+
+    public void OnTriggerStay2D(Collider2D collision)
+    {
+        LaxEasterEggScript component = collision.GetComponent<LaxEasterEggScript>();
+        // The egg counts only when its center is inside the basket. _IsProcessing stops the
+        // repeated stay callbacks from counting it again.
+        if (component != null && _coll.OverlapPoint(collision.bounds.center) && !component._IsProcessing)
+        {
+            Vector3 storePos = transform.position;
+            Quaternion storeRot = transform.rotation;
+
+            component._IsProcessing = true;
+
+            var shakeSequence = DOTween.Sequence();
+
+            // Both shakes snap back to the stored pose when they finish, so the drift from
+            // repeated shakes does not add up.
+            var shakePos = transform.DOShakePosition(_Controller._BasketShakeDuration, 1, _Controller._BasketShakeIntensity, 90, false, true).OnComplete(() => transform.position = storePos);
+            // Rewinding keeps the shakes from running on their own, so they only play through the
+            // sequence.
+            shakePos.Rewind();
+
+            var shakeRot = transform.DOShakeRotation(_Controller._BasketShakeDuration, 90, _Controller._BasketShakeIntensity, 90, true).OnComplete(() => transform.rotation = storeRot);
+            shakeRot.Rewind();
+
+            if(_Controller._BasketRotate && _Controller._BasketShake)
+            {
+                shakeSequence.Append(shakePos);
+                shakeSequence.Join(shakeRot);
+            }
+            else if(_Controller._BasketShake)
+            {
+                shakeSequence.Append(shakePos);
+            }
+            else if(_Controller._BasketRotate)
+            {
+                shakeSequence.Append(shakeRot);
+            }
+
+            // This re-enables the collider after the shake. If neither shake flag is set, the
+            // sequence is empty and this fires almost at once.
+            shakeSequence.OnComplete(()=> _coll.enabled = true);
+            shakeSequence.Play();
+
+            component.HandleDestroy();
+
+            if(component.Type == LaxEasterEggScript.EggType.Good)
+            {
+                _Controller.OneShotAudio.PlayOneShot(_Controller.GoodEggSFX);
+                _EggsCollected++;
+            }
+            else if (component.Type == LaxEasterEggScript.EggType.Bad)
+            {
+                _Controller.OneShotAudio.PlayOneShot(_Controller.BadEggSFX);
+                // One bad egg marks the basket for good, and nothing here ever resets it.
+                _BadEgg = true;
+            }
+        }
+    }
+}

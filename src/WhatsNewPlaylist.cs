@@ -1,0 +1,10 @@
+using JalraTra.Core.Common;
+
+public class WhatsNewPlaylist : WhatsNewController {
+	public override void TakeMeThere()
+	{
+		base.TakeMeThere();
+
+		PlaylistController.Instance.Open();
+	}
+}
