@@ -106,7 +106,7 @@ public class AttachmentData {
 	/// the replacement.
 	/// </summary>
 	public void CacheTimelines(SkeletonData data, MeshAttachment attachment) {
-		foreach (Animation anim in data.Animations) {
+		foreach (Spine.Animation anim in data.Animations) {
 			foreach (Timeline t in anim.Timelines) {
 				if (t is DeformTimeline) {
 					var deformTimeline = (DeformTimeline)t;

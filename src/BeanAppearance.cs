@@ -6,7 +6,6 @@ using Spine.Unity;
 using JalraTra.Core.AssetManagement;
 using JalraTra.Core.Common;
 using System;
-using JalraTra.Metadata.Kitchen;
 
 // Handles all the state of a character in game (defaults + selections)
 public class BeanAppearance : MonoBehaviour

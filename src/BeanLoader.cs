@@ -1,7 +1,4 @@
 using JalraTra.Core.Common;
-using JalraTra.Core.Gameplay.Mouse;
-using JalraTra.Metadata.Kitchen;
-using JalraTra.Metadata.Live;
 using System.Collections.Generic;
 using UnityEngine;
 public class BeanLoader : MonoBehaviour

@@ -1,9 +1,7 @@
 using UnityEngine;
 using JalraTra.Core.Common;
 using LitJson;
-using JalraTra.Core.Persistence;
 using DG.Tweening;
-using JalraTra.Common;
 using System;
 
 public class BeanPartData
@@ -19,7 +17,15 @@ public class BeanPartData
         Neck_Accessories,
         Face_Accessories,
         Death_Animation,
-        All
+        All,
+        Hat,
+        Head,
+        Face,
+        Body,
+        Waist,
+        Legs,
+        Socks,
+        Shoes
     }
 
     /// <summary>

@@ -76,14 +76,14 @@ public class BeanState : JsonSerializable
         this.AttireIDs = new Dictionary<BeanPartData.Type, string>();
         for (int i = 0; i < attire.Count; i++)
         {
-            // The cast expects every value to be a JSON string; KeysList[i] pairs each value with
+            // The cast expects every value to be a JSON string; Keys (by position) pairs each value with
             // its property name by position.
             string attireID = (string)attire[i];
 
             if (!string.IsNullOrEmpty(attireID))
             {
                 // An unknown category name in the file makes StringToTypeEnum throw here.
-                this.AttireIDs[BeanPartData.StringToTypeEnum(attire.KeysList[i])] = attireID;
+                this.AttireIDs[BeanPartData.StringToTypeEnum(new List<string>(attire.Keys)[i])] = attireID;
             }
         }
 
@@ -97,7 +97,7 @@ public class BeanState : JsonSerializable
             if (!string.IsNullOrEmpty(colorID))
             {
                 // Add throws on a repeated key.
-                this.ColorIDs.Add(color.KeysList[i], colorID);
+                this.ColorIDs.Add(new List<string>(color.Keys)[i], colorID);
             }
         }
 

@@ -5,11 +5,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
-using Lean.Common;
 using TMPro;
 
 using JalraTra.Core.Common;
-using JalraTra.Core.Attire;
+using JalraTra.Core.SceneManagement;
 
 public class DailyChallengeController : Singleton<DailyChallengeController> {
     public static bool WonLastChallenge;

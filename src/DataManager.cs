@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using JalraTra.Core.Common;
-using JalraTra.Core.Attire;
-using JalraTraMobile.BuildABean;
 using LitJson;
 using System;
 using System.Collections.Generic;

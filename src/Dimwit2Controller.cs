@@ -41,7 +41,7 @@ public class Dimwit2Controller : MiniGame
 		_Slots = Object.FindObjectsOfType<Dimwit2Slot>();
 		for (int i = 0; i < _Slots.Length; i++)
 		{
-			if (_Slots[i].Type == Dimwit2Slot.DBoxType.Straight)
+			if (_Slots[i].Type == Dimwit2Slot.SlotType.Straight)
 			{
 				_Slots[i].Box = Object.Instantiate(StraightBoxPrefab);
 				_Slots[i].Box.transform.parent = _Slots[i].transform;

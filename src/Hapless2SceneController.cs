@@ -97,7 +97,7 @@ public class Hapless2SceneController : MiniGame, IPointerDownHandler
     /// Runs when the wake-up animation completes. It unsubscribes first so that a looping animation
     /// cannot call Fail more than once.
     /// </summary>
-    private void OnBearAwake(AnimationState state, int trackIndex, int loopCount)
+    private void OnBearAwake(Spine.AnimationState state, int trackIndex, int loopCount)
     {
         Bear.state.Complete -= OnBearAwake;
         Fail();
@@ -199,7 +199,7 @@ public class Hapless2SceneController : MiniGame, IPointerDownHandler
         });
     }
 
-    private void StepComplete(AnimationState state, int trackIndex, int loopCount)
+    private void StepComplete(Spine.AnimationState state, int trackIndex, int loopCount)
     {
         _Moving = false;
         Bean.state.Complete -= StepComplete;

@@ -5,7 +5,7 @@ using System;
 using System.IO;
 using System.Net;
 
-public class JalraTraHelpers
+public static class JalraTraHelpers
 {
     /// <summary>
     /// Returns true if the screen has been touched.
@@ -34,7 +34,7 @@ public class JalraTraHelpers
     /// Walks a slash-separated path such as "rows/2/name". Numeric segments are treated as array
     /// indices and others as object keys, so an object key that is all digits cannot be reached.
     /// </summary>
-    public static bool GetJsonData(JsonData parentData, string path, out JsonData outData)
+    public static bool GetJsonData(this JsonData parentData, string path, out JsonData outData)
     {
         string[] keys = path.Split('/');
         JsonData currentJData = parentData;
@@ -72,7 +72,7 @@ public class JalraTraHelpers
     /// <summary>
     /// Maps each header name to its column index. A duplicate header name makes Add throw.
     /// </summary>
-    public static Dictionary<string, int> GetX2JSONHeaderMap(JsonData data)
+    public static Dictionary<string, int> GetX2JSONHeaderMap(this JsonData data)
     {
         Dictionary<string, int> outMap = new Dictionary<string, int>();
 

@@ -1,5 +1,4 @@
 using System.Collections;
-using JalraTra.Core.Utility;
 using JalraTra.Core.Common;
 
 using DG.Tweening;

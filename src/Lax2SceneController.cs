@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using JalraTra.Core.Utility;
 using JalraTra.Core.Common;
 
 using DG.Tweening;

@@ -336,7 +336,7 @@ public class PlayerData : Singleton<PlayerData>
     /// At game over, level 4 is advanced straight to 5 here without setting the title flags that
     /// CheckForUnlocks sets.
     /// </summary>
-    public string GetNextUnlockMessage(bool gameOver)
+    public string GetNextUnlockMessage(bool gameOver = false)
     {
         if(gameOver == false)
         {

@@ -56,7 +56,7 @@ public class SFXController : Singleton<SFXController> {
 		Music.Play();
 	}
 
-	public void PlayOneShot (AudioClip clip, float volume, bool ignorePause = false) {
+	public void PlayOneShot (AudioClip clip, float volume = 1f, bool ignorePause = false) {
 		if (ignorePause) {
 			AudioBackup.PlayOneShot(clip, volume);
 		} else {

@@ -413,7 +413,7 @@ public class ScoreScreenController : Singleton<ScoreScreenController>
 		_Visible = true;
 		Contents.SetActive(true);
 		Background.SetActive(true);
-		if (GameSequenceController.Instance.CurrentGameType != GameType.StoryMode)
+		if (GameSequenceController.Instance.CurrentGameType != GameSequenceController.GameType.Normal)
 		{
 			CoinScore.gameObject.SetActive(false);
 			BestScoreText.gameObject.SetActive(false);
@@ -601,8 +601,8 @@ public class ScoreScreenController : Singleton<ScoreScreenController>
 	}
 
 	/// <summary>
-	/// Runs once the death animation ends on the last life. It records the high score in story
-	/// mode, and then chooses the game over panel: regular, or the new character unlock.
+	/// Runs once the death animation ends on the last life. It records the high score in a
+	/// normal run, and then chooses the game over panel: regular, or the new character unlock.
 	/// </summary>
 	private void GameOverComplete(Spine.AnimationState state, int trackIndex, int loopCount)
 	{
@@ -617,7 +617,7 @@ public class ScoreScreenController : Singleton<ScoreScreenController>
 			Lives[lifeIdx].AnimationState.Complete -= GameOverComplete;
 		}
 		bool newHighScore = false;
-		if (GameSequenceController.Instance.CurrentGameType == GameType.StoryMode)
+		if (GameSequenceController.Instance.CurrentGameType == GameSequenceController.GameType.Normal)
 		{
 			newHighScore = PlayerData.Instance.SetHighScore(GameSequenceController.Instance.Score);
         }
@@ -627,7 +627,7 @@ public class ScoreScreenController : Singleton<ScoreScreenController>
 		LevelScoreText.gameObject.SetActive(false);
 
 		GameOverText.transform.DOLocalMoveY(392, 0.4f).OnComplete(() => {
-			if (GameSequenceController.Instance.CurrentGameType != GameType.StoryMode)
+			if (GameSequenceController.Instance.CurrentGameType != GameSequenceController.GameType.Normal)
 			{
 				RegularGOContainer.SetActive(true);
 				GoalText.text = "坚持练习来提高你的技能!";
@@ -635,7 +635,7 @@ public class ScoreScreenController : Singleton<ScoreScreenController>
 			}
 			else
 			{
-				// Coins are counted only in story mode, and only after the game over title has
+				// Coins are counted only in a normal run, and only after the game over title has
 				// moved into place.
 				StartCoroutine(CountCoins(GameSequenceController.Instance.Score));
 				if (PlayerData.Instance.GetHasNewThingsOnTitle())
@@ -671,7 +671,7 @@ public class ScoreScreenController : Singleton<ScoreScreenController>
 		PledgeButton.image.DOFade(1, 0.5f);
 
 		TotalScore.transform.DOLocalMoveY(275, 0.4f);
-		if (GameSequenceController.Instance.CurrentGameType == GameType.StoryMode)
+		if (GameSequenceController.Instance.CurrentGameType == GameSequenceController.GameType.Normal)
 		{
 			if(newHighScore)
 			{

@@ -448,7 +448,7 @@ public class StoreController : Singleton<StoreController> {
 	IEnumerator UpdateProducts( bool fromStore )
 	{
 		float timeOut = 5f;
-		if( _KeyToIAP.Count == 0 && timeOut < 0f )
+		if( _KeyToIAP.Count == 0 )
 		{
 			_KeyToIAP.Add( "DWTD_IAP_COIN_DOUBLER", "com.jalratra.dwtd.coin_doubler" );
 			_KeyToIAP.Add( "DWTD_IAP_REMOVE_ADS", "com.jalratra.dwtd.remove_ads" );

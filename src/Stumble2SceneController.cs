@@ -31,7 +31,7 @@ public class Stumble2SceneController : MiniGame, IPointerClickHandler
     public SkeletonAnimation StumbleAnim;
     public GameObject DeathZone;
     public Stumble2Gate[] Gates;
-    public Animation TrainRush;
+    public UnityEngine.Animation TrainRush;
 
     public AudioSource Audio;
     [Header("SFX")]

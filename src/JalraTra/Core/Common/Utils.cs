@@ -204,6 +204,23 @@ public class Utils
 		return false;
 	}
 		
+	/// <summary>
+	/// Reads a vector written as a string "x,y" or "x,y,z", as JalraTraHelpers.ParsePosition takes it.
+	/// </summary>
+	public static bool ParseJson(JsonData parentData, string path, out Vector3 outData)
+	{
+		string text;
+
+		if (ParseJson(parentData, path, out text))
+		{
+			outData = JalraTraHelpers.ParsePosition(text);
+			return true;
+		}
+
+		outData = Vector3.zero;
+		return false;
+	}
+
 	public static bool ParseJson(JsonData parentData, string path, out long outData)
 	{
 		JsonData tempOutData = null;

@@ -55,7 +55,7 @@ namespace JalraTra.Core.Purchasing
         {
             JsonData originalJsonData = JsonMapper.ToObject(pendingValidation.FirstData);
             string purchaseToken = null;
-            if(originalJsonData.KeysList.Contains("purchaseToken"))
+            if(originalJsonData.Keys.Contains("purchaseToken"))
             {
                 purchaseToken = (string)originalJsonData["purchaseToken"];
             }

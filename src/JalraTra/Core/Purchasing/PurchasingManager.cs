@@ -137,6 +137,7 @@ namespace JalraTra.Core.Purchasing
             base.Init();
 
             nSetDelegates(HandleInitializationSucceeded, HandleInitializationFailed, HandleProductReceived, HandleProductFailed, HandleTransactionPurchased, HandleTransactionRestored, HandleTransactionFailed);
+            _JavaPurchasingManager = new AndroidJavaObject("com.jalratra.purchasing.PurchasingManager");
 
             switch (VerificationStyle)
             {
