@@ -128,7 +128,9 @@ namespace UnityEngine
                 if (concrete.IsAbstract) return null;
                 GameObject child = NewChild(name, owner, prefab);
                 if (concrete == typeof(Transform)) return child.transform;
-                return child.AddComponent(concrete);
+                Component made = child.AddComponent(concrete);
+                SceneTable.AddCompanions(made);
+                return made;
             }
             return NewAsset(type, name);
         }

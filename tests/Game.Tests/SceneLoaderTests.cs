@@ -24,6 +24,7 @@ namespace Game.Tests
             Assert.True(SceneManager.GetSceneByName(Engine.FirstSceneName).isLoaded);
             Assert.NotNull(Object.FindObjectOfType<TitleController>());
             Assert.Equal("Title", SceneLoader.Instance.CurrentScene.SceneName);
+            Assert.Equal("Title", SceneManager.GetActiveScene().name);
         }
     }
 }
