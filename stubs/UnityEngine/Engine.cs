@@ -69,6 +69,12 @@ namespace UnityEngine
             {
                 if (go.Alive && go.transform.parent == null) DestroyNow(go);
             }
+            // What an OnDestroy made during that (a singleton fetched anew) is gone too, unwoken.
+            foreach (GameObject go in Objects.Where(g => g.Alive))
+            {
+                foreach (Component c in go._Components) c._Destroyed = true;
+                go._Destroyed = true;
+            }
             Objects.Clear();
             _Behaviours.Clear();
             _Coroutines.Clear();
