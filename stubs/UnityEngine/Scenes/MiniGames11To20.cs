@@ -7,7 +7,15 @@ namespace UnityEngine
     {
         static partial void MiniGames11To20()
         {
-            Scenes.Add("Clod2Scene", S(O<Clod2Spotlight>()));
+            // The spotlight is a trigger circle; Clod, hidden in the dark, is an object of his own beside it.
+            Scenes.Add("Clod2Scene", S(O<Clod2Spotlight>(s =>
+            {
+                s.VictoryAnimation = "positive";
+                s.FailureAnimation = "negative";
+                s.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+                s.Clod.transform.parent = null;
+                s.Clod.AddComponent<BoxCollider2D>();
+            })));
             Scenes.Add("Dimwit2Scene", S(O<Dimwit2Controller>()));
             Scenes.Add("Dippy2Scene", S(O<DippySceneController>()));
             Scenes.Add("Doofus2Scene", S(O<Doofus2Controller>()));

@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Analytics;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Mini-games 11 to 20. MiniGameTest.RoundResult reads DidWin, which the run's own first
+    /// NextGame(true) has already set, so the round's result is read from the second win or fail
+    /// event that NextGame records in Analytics.
+    /// </summary>
+    public abstract class MiniGames11To20Test : MiniGameTest
+    {
+        /// <summary>Runs frames, calling eachFrame before each, until NextGame has the round's result: true won, false lost, null none.</summary>
+        protected static bool? Result(float maxSeconds = 20f, Action eachFrame = null)
+        {
+            string end = null;
+            Engine.RunUntil(() =>
+            {
+                end = Analytics.Events.Select(e => e.Key).Where(k => k == "UserWinGame" || k == "UserFailGame").Skip(1).FirstOrDefault();
+                if (end == null && eachFrame != null) eachFrame();
+                return end != null;
+            }, maxSeconds);
+            return end == null ? (bool?)null : end == "UserWinGame";
+        }
+    }
+
+    public class Clod2SceneTests : MiniGames11To20Test
+    {
+        [Fact]
+        public void HoldingThePointerOverClodLeadsTheSpotlightThereAndWins()
+        {
+            Clod2Spotlight game = Play<Clod2Spotlight>("Clod2Scene");
+            Collider2D light = game.GetComponent<Collider2D>(), clod = game.Clod.GetComponent<Collider2D>();
+            Assert.False(light.IsTouching(clod));
+
+            Engine.MouseDown(Engine.ScreenOf(game.Clod.transform.position));
+            Assert.True(Result(5f, () =>
+            {
+                if (light.IsTouching(clod)) Engine.Send(game.gameObject, "OnTriggerStay2D", clod);
+            }));
+        }
+
+        [Fact]
+        public void ClodNotFoundInTimeLoses()
+        {
+            Play<Clod2Spotlight>("Clod2Scene");
+            Assert.False(Result(12f));
+        }
+    }
+}
