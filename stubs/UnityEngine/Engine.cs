@@ -65,11 +65,15 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            foreach (GameObject go in Objects.ToList())
+            // An OnDestroy may make objects anew (a singleton fetched after its own went): they
+            // are destroyed in a next pass; what still stands after a few passes goes unwoken.
+            for (int pass = 0; pass < 4 && Objects.Any(g => g.Alive); pass++)
             {
-                if (go.Alive && go.transform.parent == null) DestroyNow(go);
+                foreach (GameObject go in Objects.ToList())
+                {
+                    if (go.Alive && (go.transform.parent == null || !go.transform.parent.gameObject.Alive)) DestroyNow(go);
+                }
             }
-            // What an OnDestroy made during that (a singleton fetched anew) is gone too, unwoken.
             foreach (GameObject go in Objects.Where(g => g.Alive))
             {
                 foreach (Component c in go._Components) c._Destroyed = true;
