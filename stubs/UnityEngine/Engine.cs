@@ -65,9 +65,10 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            foreach (GameObject go in Objects.ToList())
+            // OnDestroy may make objects anew (a singleton asked for after its own went): they go too.
+            for (List<GameObject> left; (left = Objects.Where(g => g.Alive && (g.transform.parent == null || !g.transform.parent.gameObject.Alive)).ToList()).Count > 0; )
             {
-                if (go.Alive && go.transform.parent == null) DestroyNow(go);
+                foreach (GameObject go in left) DestroyNow(go);
             }
             Objects.Clear();
             _Behaviours.Clear();
