@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Object = UnityEngine.Object;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The physics engine's part, which the stand-in leaves to the test: each frame moves the
+    /// bodies by their velocity, then sends OnTriggerEnter2D to both objects of each watched pair
+    /// of colliders that has just come to touch.
+    /// </summary>
+    public sealed class Physics
+    {
+        readonly Rigidbody2D[] _Bodies;
+        readonly List<Collider2D[]> _Pairs = new List<Collider2D[]>();
+        readonly HashSet<Collider2D[]> _Touching = new HashSet<Collider2D[]>();
+
+        internal Physics(params Rigidbody2D[] bodies) { _Bodies = bodies; }
+
+        internal Physics Watch(Collider2D a, Collider2D b)
+        {
+            _Pairs.Add(new[] { a, b });
+            return this;
+        }
+
+        internal void Frame()
+        {
+            Engine.Frame();
+            foreach (Rigidbody2D body in _Bodies) body.transform.position += (Vector3)(body.velocity * Engine.FrameStep);
+            foreach (Collider2D[] pair in _Pairs)
+            {
+                if (!pair[0].IsTouching(pair[1])) _Touching.Remove(pair);
+                else if (_Touching.Add(pair))
+                {
+                    Engine.Send(pair[0].gameObject, "OnTriggerEnter2D", pair[1]);
+                    Engine.Send(pair[1].gameObject, "OnTriggerEnter2D", pair[0]);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Mini-games 1 to 10. MiniGameTest.RoundResult reads DidWin, which the run's own first
+    /// NextGame(true) has already set; the round's result is read instead from the second win or
+    /// fail event that NextGame sends to Analytics.
+    /// </summary>
+    public abstract class MiniGames1To10Test : MiniGameTest
+    {
+        /// <summary>Runs frames, the player's input given before each, until NextGame has the round's result: true won, false lost, null none.</summary>
+        protected static bool? Result(float maxSeconds, Action input = null, Physics physics = null)
+        {
+            for (float t = 0f; ; t += Engine.FrameStep)
+            {
+                string[] ends = UnityEngine.Analytics.Analytics.Events.Select(e => e.Key).Where(k => k == "UserWinGame" || k == "UserFailGame").ToArray();
+                if (ends.Length > 1) return ends[1] == "UserWinGame";
+                if (t >= maxSeconds) return null;
+                if (input != null) input();
+                if (physics != null) physics.Frame(); else Engine.Frame();
+            }
+        }
+    }
+
+    public class AirplaneTests : MiniGames1To10Test
+    {
+        static readonly Vector2 Screen = new Vector2(480f, 320f);
+
+        Physics Flight(AirplaneSceneController game)
+        {
+            Collider2D plane = game.Airplane.GetComponent<Collider2D>();
+            return new Physics(game.Airplane.GetComponent<Rigidbody2D>())
+                .Watch(plane, GameObject.Find("Ground").GetComponent<Collider2D>())
+                .Watch(plane, Object.FindObjectOfType<AirplaneClouds>().GetComponent<Collider2D>());
+        }
+
+        [Fact]
+        public void TappingWheneverThePlaneSinksKeepsItUpUntilTheTimerRunsOut()
+        {
+            AirplaneSceneController game = Play<AirplaneSceneController>("AirplaneScene");
+            float height = game.Airplane.transform.position.y;
+
+            Assert.Equal(true, Result(5f, () =>
+            {
+                if (game.Airplane.transform.position.y < height) Engine.PointerDown(game.gameObject, Screen);
+            }, Flight(game)));
+        }
+
+        [Fact]
+        public void UntappedThePlaneFallsToTheGroundAndCrashes()
+        {
+            AirplaneSceneController game = Play<AirplaneSceneController>("AirplaneScene");
+
+            Assert.Equal(false, Result(5f, null, Flight(game)));
+            Assert.True(game.Airplane.Dead);
+        }
+
+        [Fact]
+        public void AfterFlyingIntoTheCloudTapsNoLongerLiftThePlane()
+        {
+            AirplaneSceneController game = Play<AirplaneSceneController>("AirplaneScene");
+
+            Assert.Equal(false, Result(8f, () => Engine.PointerDown(game.gameObject, Screen), Flight(game)));
+            Assert.True(game.Airplane.Cloud.gameObject.activeSelf);
+        }
+    }
+}
