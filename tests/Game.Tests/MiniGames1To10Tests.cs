@@ -105,4 +105,38 @@ namespace Game.Tests
             Assert.True(game.Airplane.Cloud.gameObject.activeSelf);
         }
     }
+
+    public class BaconTests : MiniGames1To10Test
+    {
+        Physics Rolling(BaconController game)
+        {
+            Physics physics = new Physics(game.Butter.GetComponent<Rigidbody2D>());
+            foreach (PukeCheck segment in game.PukeSegments) physics.Watch(game.Butter.GetComponent<Collider2D>(), segment.GetComponent<Collider2D>());
+            return physics;
+        }
+
+        [Fact]
+        public void TiltingRollsTheButterOverEverySegmentAndWins()
+        {
+            BaconController game = Play<BaconController>("BaconScene");
+            Physics physics = Rolling(game);
+            Assert.Null(Result(0.5f, null, physics));
+
+            // Tilted to the right after the flat start, which the butter took as its rest.
+            Engine.Tilt(new Vector3(0.5f, 0f, -0.87f));
+
+            Assert.Equal(true, Result(8f, null, physics));
+            Assert.All(game.PukeSegments, s => Assert.True(s.IsCovered));
+        }
+
+        [Fact]
+        public void ATiltHeldFromTheStartCountsAsRestAndTheTimerRunsOut()
+        {
+            Engine.Tilt(new Vector3(0.5f, 0f, -0.87f));
+            BaconController game = Play<BaconController>("BaconScene");
+
+            Assert.Equal(false, Result(12f, null, Rolling(game)));
+            Assert.DoesNotContain(game.PukeSegments, s => s.IsCovered);
+        }
+    }
 }

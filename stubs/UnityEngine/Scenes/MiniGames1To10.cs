@@ -1,5 +1,6 @@
 // Part of the scene table stand-in (SceneTable.cs): the scenes of mini-games 1 to 10 of GameSequenceController.Scenes.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -12,7 +13,17 @@ namespace UnityEngine
                 O<AirplaneBehavior>(p => p.transform.position = new Vector3(-2f, 1f, 0f)),
                 Named("Ground", O<BoxCollider2D>(g => { g.gameObject.tag = "Goal"; g.transform.position = new Vector3(0f, -3.5f, 0f); g.size = new Vector2(20f, 1f); })),
                 O<AirplaneClouds>(c => { c.gameObject.tag = "Cloud"; c.transform.position = new Vector3(-1f, 3.5f, 0f); c.GetComponent<BoxCollider2D>().size = new Vector2(4f, 1f); })));
-            Scenes.Add("BaconScene", S(O<BaconController>()));
+            // The butter, tagged Goal, with the turning visual as its first child, rolls over three segments of the spill.
+            Scenes.Add("BaconScene", S(O<BaconController>(c => { Cutscenes(c); c.PukeSegments = InScene<PukeCheck>(c); }),
+                O<ButterHandler>(b =>
+                {
+                    b.gameObject.tag = "Goal";
+                    b.transform.position = new Vector3(-2f, 0f, 0f);
+                    new GameObject("Butter", b.gameObject.scene.Data).transform.SetParent(b.transform);
+                }),
+                O<PukeCheck>(p => p.transform.position = new Vector3(0f, 0f, 0f)),
+                O<PukeCheck>(p => p.transform.position = new Vector3(1.5f, 0f, 0f)),
+                O<PukeCheck>(p => p.transform.position = new Vector3(3f, 0f, 0f))));
             Scenes.Add("BalloonScene", S(O<BalloonSceneController>()));
             Scenes.Add("BearScene", S(O<BearSceneController>()));
             Scenes.Add("Boomgates2Scene", S(O<Boomgates2SceneController>()));
@@ -21,6 +32,19 @@ namespace UnityEngine
             Scenes.Add("Bungle2Scene", S(O<Bungle2Controller>()));
             Scenes.Add("ButtonScene", S(O<ButtonSceneController>()));
             Scenes.Add("Calamity2Scene", S(O<Calamity2SceneController>()));
+        }
+
+        /// <summary>The cutscene animations that the scene names for the base game's win and loss.</summary>
+        static void Cutscenes(MiniGame game)
+        {
+            game.VictoryAnimation = "positive";
+            game.FailureAnimation = "negative";
+        }
+
+        /// <summary>The components of that type in the scene being built, in the order listed.</summary>
+        static T[] InScene<T>(Component c) where T : Component
+        {
+            return Engine.FindComponents(typeof(T), true).Where(x => x.gameObject.scene.Data == c.gameObject.scene.Data).Cast<T>().ToArray();
         }
 
         static Entry Named(string name, Entry entry)
