@@ -139,4 +139,40 @@ namespace Game.Tests
             Assert.DoesNotContain(game.PukeSegments, s => s.IsCovered);
         }
     }
+
+    public class BalloonTests : MiniGames1To10Test
+    {
+        static void DragToTheHand(BalloonSceneController game, BalloonBehavior balloon, Vector3 offset)
+        {
+            Engine.Drag(balloon.gameObject, Engine.ScreenOf(balloon.transform.position), Engine.ScreenOf(game.HandCollider.transform.position + offset));
+        }
+
+        [Fact]
+        public void DraggingEachBalloonsStringToTheHandWins()
+        {
+            BalloonSceneController game = Play<BalloonSceneController>("BalloonScene");
+            Engine.Seconds(0.1f);
+            BalloonBehavior[] balloons = Object.FindObjectsOfType<BalloonBehavior>();
+            Assert.Equal(2, balloons.Length);
+
+            foreach (BalloonBehavior balloon in balloons) DragToTheHand(game, balloon, Vector3.zero);
+
+            Assert.Equal(true, Result(3f));
+        }
+
+        [Fact]
+        public void AStringLetGoShortOfTheHandCatchesNothingAndTheTimerRunsOut()
+        {
+            BalloonSceneController game = Play<BalloonSceneController>("BalloonScene");
+            Engine.Seconds(0.1f);
+            BalloonBehavior[] balloons = Object.FindObjectsOfType<BalloonBehavior>();
+
+            DragToTheHand(game, balloons[0], Vector3.zero);
+            DragToTheHand(game, balloons[1], new Vector3(2f, 0f, 0f));
+
+            Assert.Equal(false, Result(10f));
+            Assert.False(balloons[1].Caught);
+            Assert.Equal("negative2", game.FailureAnimation);
+        }
+    }
 }

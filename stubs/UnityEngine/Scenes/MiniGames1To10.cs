@@ -1,6 +1,7 @@
 // Part of the scene table stand-in (SceneTable.cs): the scenes of mini-games 1 to 10 of GameSequenceController.Scenes.
 using System;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -24,7 +25,13 @@ namespace UnityEngine
                 O<PukeCheck>(p => p.transform.position = new Vector3(0f, 0f, 0f)),
                 O<PukeCheck>(p => p.transform.position = new Vector3(1.5f, 0f, 0f)),
                 O<PukeCheck>(p => p.transform.position = new Vector3(3f, 0f, 0f))));
-            Scenes.Add("BalloonScene", S(O<BalloonSceneController>()));
+            // The hand sits at the left; the balloon prefab holds the balloon's script.
+            Scenes.Add("BalloonScene", S(O<BalloonSceneController>(c =>
+            {
+                Cutscenes(c);
+                c.HandCollider.transform.position = new Vector3(-3.5f, -1f, 0f);
+                OnPrefab<BalloonBehavior>(c.BalloonPrefab);
+            })));
             Scenes.Add("BearScene", S(O<BearSceneController>()));
             Scenes.Add("Boomgates2Scene", S(O<Boomgates2SceneController>()));
             Scenes.Add("BoomgatesScene", S(O<BoomgatesSceneController>()));
@@ -45,6 +52,22 @@ namespace UnityEngine
         static T[] InScene<T>(Component c) where T : Component
         {
             return Engine.FindComponents(typeof(T), true).Where(x => x.gameObject.scene.Data == c.gameObject.scene.Data).Cast<T>().ToArray();
+        }
+
+        /// <summary>
+        /// Puts the script, with its companions, on a prefab. A prefab points at no game of a
+        /// scene (the game hands each copy its controller), so the blank made for such a field goes.
+        /// </summary>
+        static T OnPrefab<T>(GameObject prefab) where T : Component
+        {
+            T script = prefab.AddComponent<T>();
+            AddCompanions(script);
+            foreach (FieldInfo f in Placeholders.SerializedFields(typeof(T)).Where(f => typeof(MiniGame).IsAssignableFrom(f.FieldType)))
+            {
+                Object.DestroyImmediate(((Component)f.GetValue(script)).gameObject);
+                f.SetValue(script, null);
+            }
+            return script;
         }
 
         static Entry Named(string name, Entry entry)
