@@ -175,4 +175,48 @@ namespace Game.Tests
             Assert.Equal("negative2", game.FailureAnimation);
         }
     }
+
+    public class BearTests : MiniGames1To10Test
+    {
+        /// <summary>Where the bar's marker is in its loop, 0 to 1, as the player sees it.</summary>
+        static float Marker(BearSceneController game)
+        {
+            Spine.TrackEntry bar = game.HUDBar.state.GetCurrent(0);
+            return bar.time % bar.endTime / bar.endTime;
+        }
+
+        [Fact]
+        public void TappingWhileTheMarkerIsInASafeZoneDodgesThreeTimesAndWins()
+        {
+            BearSceneController game = Play<BearSceneController>("BearScene");
+
+            // Before the 8 s timer, whose running out would win as well.
+            Assert.Equal(true, Result(7f, () =>
+            {
+                float m = Marker(game);
+                if ((m > 0.22f && m < 0.3f) || (m > 0.7f && m < 0.78f)) Engine.PointerDown(game.gameObject, Vector2.zero);
+            }));
+        }
+
+        [Fact]
+        public void ATapOutsideTheSafeZonesFails()
+        {
+            BearSceneController game = Play<BearSceneController>("BearScene");
+            Engine.Seconds(0.1f);
+
+            Engine.PointerDown(game.gameObject, Vector2.zero);
+
+            Assert.True(game.GameOver);
+            Assert.Equal(false, Result(3f));
+        }
+
+        [Fact]
+        public void LettingTheMarkerPassASafeZoneUntappedFails()
+        {
+            BearSceneController game = Play<BearSceneController>("BearScene");
+
+            Assert.Equal(false, Result(6f));
+            Assert.True(Marker(game) > 0.32f);
+        }
+    }
 }

@@ -32,7 +32,13 @@ namespace UnityEngine
                 c.HandCollider.transform.position = new Vector3(-3.5f, -1f, 0f);
                 OnPrefab<BalloonBehavior>(c.BalloonPrefab);
             })));
-            Scenes.Add("BearScene", S(O<BearSceneController>()));
+            // The bar's marker loops on track 0 from the start; a loop of the bar lasts 3 s.
+            Scenes.Add("BearScene", S(O<BearSceneController>(c =>
+            {
+                c.HUDBar.skeletonDataAsset = new Spine.Unity.SkeletonDataAsset(new Spine.SkeletonData(3f));
+                c.HUDBar.loop = true;
+                Set(c.HUDBar, "_animationName", "animation");
+            })));
             Scenes.Add("Boomgates2Scene", S(O<Boomgates2SceneController>()));
             Scenes.Add("BoomgatesScene", S(O<BoomgatesSceneController>()));
             Scenes.Add("Botch2Scene", S(O<Botch2Controller>()));
