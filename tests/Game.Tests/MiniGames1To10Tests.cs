@@ -219,4 +219,35 @@ namespace Game.Tests
             Assert.True(Marker(game) > 0.32f);
         }
     }
+
+    public class Boomgates2Tests : MiniGames1To10Test
+    {
+        static Physics Road(Boomgates2SceneController game)
+        {
+            return new Physics().Watch(game.Player.GetComponent<Collider2D>(), Object.FindObjectOfType<BoneheadGate>().GetComponent<Collider2D>());
+        }
+
+        [Fact]
+        public void ATapCallsTheTrainSoTheGateIsUpWhenTheCarReachesItAndItDrivesThrough()
+        {
+            Boomgates2SceneController game = Play<Boomgates2SceneController>("Boomgates2Scene");
+            Engine.Seconds(1.5f);
+            Engine.MouseDown(new Vector2(480f, 320f));
+            Engine.Frame();
+            Assert.Equal(BoneheadGate.GateState.Train, Object.FindObjectOfType<BoneheadGate>().State);
+            Assert.Equal(BoneheadCar.PlayerState.Idle, game.Player.State);
+            Engine.MouseUp();
+
+            Assert.Equal(true, Result(35f, null, Road(game)));
+        }
+
+        [Fact]
+        public void UntappedTheCarDrivesIntoTheLoweredGate()
+        {
+            Boomgates2SceneController game = Play<Boomgates2SceneController>("Boomgates2Scene");
+
+            Assert.Equal(false, Result(10f, null, Road(game)));
+            Assert.Equal(BoneheadCar.PlayerState.Fail, game.Player.State);
+        }
+    }
 }

@@ -39,7 +39,21 @@ namespace UnityEngine
                 c.HUDBar.loop = true;
                 Set(c.HUDBar, "_animationName", "animation");
             })));
-            Scenes.Add("Boomgates2Scene", S(O<Boomgates2SceneController>()));
+            // The car waits at the left; its environment scrolls a Goal-tagged gate towards it. The road
+            // lines of difficulty 0 wait hidden until the game shows them.
+            Scenes.Add("Boomgates2Scene", S(O<Boomgates2SceneController>(),
+                O<BoneheadCar>(p => p.transform.position = new Vector3(-3f, 0f, 0f)),
+                O<BoneheadGate>(g =>
+                {
+                    g.gameObject.tag = "Goal";
+                    g.transform.SetParent(g.Player.Environment);
+                    g.transform.position = new Vector3(3f, 0f, 0f);
+                }),
+                O<BoneheadLine>(l =>
+                {
+                    l.Controller.Lines[0] = l.gameObject;
+                    l.gameObject.SetActive(false);
+                })));
             Scenes.Add("BoomgatesScene", S(O<BoomgatesSceneController>()));
             Scenes.Add("Botch2Scene", S(O<Botch2Controller>()));
             Scenes.Add("Bungle2Scene", S(O<Bungle2Controller>()));
