@@ -250,4 +250,38 @@ namespace Game.Tests
             Assert.Equal(BoneheadCar.PlayerState.Fail, game.Player.State);
         }
     }
+
+    public class BoomgatesTests : MiniGames1To10Test
+    {
+        /// <summary>The letter buttons in the order that the word PATIENCE spells them.</summary>
+        static BoomgatesLetterButton[] Letters()
+        {
+            Engine.Seconds(0.1f);
+            return Object.FindObjectsOfType<BoomgatesLetterButton>().OrderBy(b => b.Index).ToArray();
+        }
+
+        [Fact]
+        public void TappingTheLettersInTheWordsOrderWins()
+        {
+            Play<BoomgatesSceneController>("BoomgatesScene");
+            BoomgatesLetterButton[] letters = Letters();
+            Assert.Equal(2, letters.Length);
+
+            foreach (BoomgatesLetterButton letter in letters) Engine.Send(letter.gameObject, "OnMouseDown");
+
+            Assert.Equal(true, Result(3f));
+        }
+
+        [Fact]
+        public void ALetterOutOfOrderIsMarkedWrongAndTheTimerRunsOut()
+        {
+            Play<BoomgatesSceneController>("BoomgatesScene");
+            BoomgatesLetterButton[] letters = Letters();
+
+            Engine.Send(letters[1].gameObject, "OnMouseDown");
+
+            Assert.Same(letters[1].IncorrectSprite, letters[1].GetComponent<UnityEngine.UI.Image>().sprite);
+            Assert.Equal(false, Result(10f));
+        }
+    }
 }

@@ -54,7 +54,13 @@ namespace UnityEngine
                     l.Controller.Lines[0] = l.gameObject;
                     l.gameObject.SetActive(false);
                 })));
-            Scenes.Add("BoomgatesScene", S(O<BoomgatesSceneController>()));
+            // The letter row is a UI row with its layout group; the button prefab holds the letter's script.
+            Scenes.Add("BoomgatesScene", S(O<BoomgatesSceneController>(c =>
+            {
+                Cutscenes(c);
+                c.LetterRow = c.LetterRow.gameObject.AddComponent<UI.HorizontalLayoutGroup>().transform;
+                OnPrefab<BoomgatesLetterButton>(c.LetterButtonPrefab);
+            })));
             Scenes.Add("Botch2Scene", S(O<Botch2Controller>()));
             Scenes.Add("Bungle2Scene", S(O<Bungle2Controller>()));
             Scenes.Add("ButtonScene", S(O<ButtonSceneController>()));
