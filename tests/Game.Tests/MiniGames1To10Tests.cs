@@ -284,4 +284,35 @@ namespace Game.Tests
             Assert.Equal(false, Result(10f));
         }
     }
+
+    public class Botch2Tests : MiniGames1To10Test
+    {
+        static Physics Track(Botch2Controller game, Botch2Scroller obstacle)
+        {
+            return new Physics().Watch(game.Player.GetComponent<Collider2D>(), obstacle.GetComponent<Collider2D>());
+        }
+
+        [Fact]
+        public void TappingAsEachObstacleComesNearJumpsItUntilEnoughArePassed()
+        {
+            Botch2Controller game = Play<Botch2Controller>("Botch2Scene");
+            Botch2Scroller obstacle = Object.FindObjectOfType<Botch2Scroller>();
+
+            Assert.Equal(true, Result(8f, () =>
+            {
+                float gap = obstacle.transform.position.x - game.Player.transform.position.x;
+                if (gap > 0f && gap < 4f) Engine.MouseDown(new Vector2(480f, 320f)); else Engine.MouseUp();
+            }, Track(game, obstacle)));
+        }
+
+        [Fact]
+        public void UntappedTheMooseRunsIntoTheObstacleAndStops()
+        {
+            Botch2Controller game = Play<Botch2Controller>("Botch2Scene");
+            Botch2Scroller obstacle = Object.FindObjectOfType<Botch2Scroller>();
+
+            Assert.Equal(false, Result(5f, null, Track(game, obstacle)));
+            Assert.Equal(0f, obstacle.Speed);
+        }
+    }
 }

@@ -61,7 +61,23 @@ namespace UnityEngine
                 c.LetterRow = c.LetterRow.gameObject.AddComponent<UI.HorizontalLayoutGroup>().transform;
                 OnPrefab<BoomgatesLetterButton>(c.LetterButtonPrefab);
             })));
-            Scenes.Add("Botch2Scene", S(O<Botch2Controller>()));
+            // The moose (tagged Player) runs at the left and jumps by its curve; one obstacle scrolls at
+            // it in world space, 12 units a second at speed 1, as the time limit reckons.
+            Scenes.Add("Botch2Scene", S(O<Botch2Controller>(c =>
+            {
+                Cutscenes(c);
+                c.Player.gameObject.tag = "Player";
+                c.Player.gameObject.AddComponent<BoxCollider2D>();
+                c.Player.transform.position = new Vector3(-4f, 0f, 0f);
+                c.JumpCurve._Keys.AddRange(new[] { new Vector2(0f, 0f), new Vector2(0.5f, 1f), new Vector2(1f, 0f) });
+            }),
+                O<Botch2Moose>(),
+                O<Botch2Scroller>(o =>
+                {
+                    o.WorldSpace = true;
+                    o.Speed = 12f;
+                    o.transform.position = new Vector3(8.2f, 0f, 0f);
+                })));
             Scenes.Add("Bungle2Scene", S(O<Bungle2Controller>()));
             Scenes.Add("ButtonScene", S(O<ButtonSceneController>()));
             Scenes.Add("Calamity2Scene", S(O<Calamity2SceneController>()));
