@@ -315,4 +315,37 @@ namespace Game.Tests
             Assert.Equal(0f, obstacle.Speed);
         }
     }
+
+    public class Bungle2Tests : MiniGames1To10Test
+    {
+        /// <summary>Grabs the knob right of its centre and drags round to where that point would sit with the knob turned to the angle.</summary>
+        static void Turn(Bungle2Knob knob, float angle)
+        {
+            Vector3 centre = knob.transform.position, right = knob.transform.right;
+            float to = angle - Mathf.Atan2(right.y, right.x) * Mathf.Rad2Deg;
+            Engine.Drag(knob.gameObject, Engine.ScreenOf(centre + Vector3.right), Engine.ScreenOf(centre + Quaternion.Euler(0f, 0f, to) * Vector3.right));
+        }
+
+        [Fact]
+        public void TurningTheKnobToItsMarkWins()
+        {
+            Bungle2Controller game = Play<Bungle2Controller>("Bungle2Scene");
+            Assert.Equal(new[] { true, false, false }, game.Knobs.Select(k => k.gameObject.activeSelf));
+
+            Turn(game.Knobs[0], 5f);
+
+            Assert.True(game.Knobs[0].transform.rotation == Quaternion.identity);
+            Assert.Equal(true, Result(4f));
+        }
+
+        [Fact]
+        public void AKnobLeftOffItsMarkLetsTheTimerRunOut()
+        {
+            Bungle2Controller game = Play<Bungle2Controller>("Bungle2Scene");
+
+            Turn(game.Knobs[0], 90f);
+
+            Assert.Equal(false, Result(12f));
+        }
+    }
 }

@@ -78,9 +78,24 @@ namespace UnityEngine
                     o.Speed = 12f;
                     o.transform.position = new Vector3(8.2f, 0f, 0f);
                 })));
-            Scenes.Add("Bungle2Scene", S(O<Bungle2Controller>()));
+            // Three knobs in a row; the dryer holds its intro animation until the game starts it.
+            Scenes.Add("Bungle2Scene", S(O<Bungle2Controller>(c =>
+            {
+                Cutscenes(c);
+                c.Knobs = InScene<Bungle2Knob>(c);
+                c.DryerAnim.timeScale = 0f;
+                Set(c.DryerAnim, "_animationName", "intro");
+            }),
+                O<Bungle2Knob>(k => Knob(k, -2f)), O<Bungle2Knob>(k => Knob(k, 0f)), O<Bungle2Knob>(k => Knob(k, 2f))));
             Scenes.Add("ButtonScene", S(O<ButtonSceneController>()));
             Scenes.Add("Calamity2Scene", S(O<Calamity2SceneController>()));
+        }
+
+        /// <summary>A dryer knob, linked to none until the game links them.</summary>
+        static void Knob(Bungle2Knob knob, float x)
+        {
+            knob.transform.position = new Vector3(x, 0f, 0f);
+            knob.LinkedKnob = null;
         }
 
         /// <summary>The cutscene animations that the scene names for the base game's win and loss.</summary>
