@@ -348,4 +348,57 @@ namespace Game.Tests
             Assert.Equal(false, Result(12f));
         }
     }
+
+    public class ButtonTests : MiniGames1To10Test
+    {
+        [Fact]
+        public void LeavingTheButtonAloneUntilTheTimerRunsOutWins()
+        {
+            Play<ButtonSceneController>("ButtonScene");
+
+            Assert.Equal(true, Result(8f));
+        }
+
+        [Fact]
+        public void PressingTheButtonFails()
+        {
+            ButtonSceneController game = Play<ButtonSceneController>("ButtonScene");
+            Engine.Seconds(1f);
+
+            Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
+
+            Assert.Equal("push", game.Button.AnimationName);
+            Assert.Equal(false, Result(3f));
+        }
+    }
+
+    public class Calamity2Tests : MiniGames1To10Test
+    {
+        static void Strokes(Calamity2SceneController game, float fromX, float toX)
+        {
+            for (int i = 0; i < 5; i++) Engine.Drag(game.gameObject, new Vector2(fromX, 320f), new Vector2(toX, 320f), 10);
+        }
+
+        [Fact]
+        public void StrokesToTheRightScrewTheCapDownAndWin()
+        {
+            Calamity2SceneController game = Play<Calamity2SceneController>("Calamity2Scene");
+
+            Strokes(game, 100f, 900f);
+
+            Assert.Equal(6f, game.GlueCap.transform.localPosition.y);
+            Assert.Equal(true, Result(3f));
+        }
+
+        [Fact]
+        public void StrokesToTheLeftLeaveTheCapUpAndTheTimerRunsOut()
+        {
+            Calamity2SceneController game = Play<Calamity2SceneController>("Calamity2Scene");
+
+            Strokes(game, 900f, 100f);
+
+            Assert.Equal(7.31f, game.GlueCap.transform.localPosition.y);
+            Assert.Equal(false, Result(8f));
+        }
+    }
 }

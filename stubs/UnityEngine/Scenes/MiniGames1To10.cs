@@ -87,8 +87,13 @@ namespace UnityEngine
                 Set(c.DryerAnim, "_animationName", "intro");
             }),
                 O<Bungle2Knob>(k => Knob(k, -2f)), O<Bungle2Knob>(k => Knob(k, 0f)), O<Bungle2Knob>(k => Knob(k, 2f))));
-            Scenes.Add("ButtonScene", S(O<ButtonSceneController>()));
-            Scenes.Add("Calamity2Scene", S(O<Calamity2SceneController>()));
+            Scenes.Add("ButtonScene", S(O<ButtonSceneController>(Cutscenes)));
+            // The glue cap starts at the top of its travel.
+            Scenes.Add("Calamity2Scene", S(O<Calamity2SceneController>(c =>
+            {
+                Cutscenes(c);
+                c.GlueCap.transform.localPosition = new Vector3(0f, 7.31f, 0f);
+            })));
         }
 
         /// <summary>A dryer knob, linked to none until the game links them.</summary>
