@@ -224,21 +224,25 @@ namespace Game.Tests
     {
         static Physics Road(Boomgates2SceneController game)
         {
-            return new Physics().Watch(game.Player.GetComponent<Collider2D>(), Object.FindObjectOfType<BoneheadGate>().GetComponent<Collider2D>());
+            Physics physics = new Physics();
+            foreach (BoneheadGate gate in Object.FindObjectsOfType<BoneheadGate>()) physics.Watch(game.Player.GetComponent<Collider2D>(), gate.GetComponent<Collider2D>());
+            return physics;
         }
 
         [Fact]
-        public void ATapCallsTheTrainSoTheGateIsUpWhenTheCarReachesItAndItDrivesThrough()
+        public void TappingWhileLoweredGatesAreOnScreenCallsTheirTrainsSoTheCarDrivesThrough()
         {
             Boomgates2SceneController game = Play<Boomgates2SceneController>("Boomgates2Scene");
-            Engine.Seconds(1.5f);
-            Engine.MouseDown(new Vector2(480f, 320f));
-            Engine.Frame();
-            Assert.Equal(BoneheadGate.GateState.Train, Object.FindObjectOfType<BoneheadGate>().State);
-            Assert.Equal(BoneheadCar.PlayerState.Idle, game.Player.State);
-            Engine.MouseUp();
+            BoneheadGate[] gates = Object.FindObjectsOfType<BoneheadGate>();
+            bool pressed = false;
 
-            Assert.Equal(true, Result(35f, null, Road(game)));
+            Assert.Equal(true, Result(35f, () =>
+            {
+                bool lowered = gates.Any(g => g.State == BoneheadGate.GateState.Down && Camera.main.WorldToViewportPoint(g.transform.position).x < 1.2f);
+                if (pressed) Engine.MouseUp(); else if (lowered) Engine.MouseDown(new Vector2(480f, 320f));
+                pressed = !pressed && lowered;
+            }, Road(game)));
+            Assert.Equal(BoneheadCar.PlayerState.Win, game.Player.State);
         }
 
         [Fact]

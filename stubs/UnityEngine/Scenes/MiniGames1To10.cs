@@ -39,16 +39,12 @@ namespace UnityEngine
                 c.HUDBar.loop = true;
                 Set(c.HUDBar, "_animationName", "animation");
             })));
-            // The car waits at the left; its environment scrolls a Goal-tagged gate towards it. The road
+            // The car waits at the left; its environment scrolls three crossings in a row towards it, as
+            // many as the hardest level has to pass. The road
             // lines of difficulty 0 wait hidden until the game shows them.
             Scenes.Add("Boomgates2Scene", S(O<Boomgates2SceneController>(),
                 O<BoneheadCar>(p => p.transform.position = new Vector3(-3f, 0f, 0f)),
-                O<BoneheadGate>(g =>
-                {
-                    g.gameObject.tag = "Goal";
-                    g.transform.SetParent(g.Player.Environment);
-                    g.transform.position = new Vector3(3f, 0f, 0f);
-                }),
+                O<BoneheadGate>(g => Gate(g, 3f)), O<BoneheadGate>(g => Gate(g, 6f)), O<BoneheadGate>(g => Gate(g, 9f)),
                 O<BoneheadLine>(l =>
                 {
                     l.Controller.Lines[0] = l.gameObject;
@@ -94,6 +90,14 @@ namespace UnityEngine
                 Cutscenes(c);
                 c.GlueCap.transform.localPosition = new Vector3(0f, 7.31f, 0f);
             })));
+        }
+
+        /// <summary>A Goal-tagged level crossing in the car's scrolling environment.</summary>
+        static void Gate(BoneheadGate gate, float x)
+        {
+            gate.gameObject.tag = "Goal";
+            gate.transform.SetParent(gate.Player.Environment);
+            gate.transform.position = new Vector3(x, 0f, 0f);
         }
 
         /// <summary>A dryer knob, linked to none until the game links them.</summary>
