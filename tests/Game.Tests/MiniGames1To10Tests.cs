@@ -8,47 +8,47 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The physics engine's part, which the stand-in leaves to the test: each frame moves the
-    /// bodies by their velocity, then sends OnTriggerEnter2D to both objects of each watched pair
-    /// of colliders that has just come to touch.
-    /// </summary>
-    public sealed class Physics
-    {
-        readonly Rigidbody2D[] _Bodies;
-        readonly List<Collider2D[]> _Pairs = new List<Collider2D[]>();
-        readonly HashSet<Collider2D[]> _Touching = new HashSet<Collider2D[]>();
-
-        internal Physics(params Rigidbody2D[] bodies) { _Bodies = bodies; }
-
-        internal Physics Watch(Collider2D a, Collider2D b)
-        {
-            _Pairs.Add(new[] { a, b });
-            return this;
-        }
-
-        internal void Frame()
-        {
-            Engine.Frame();
-            foreach (Rigidbody2D body in _Bodies) body.transform.position += (Vector3)(body.velocity * Engine.FrameStep);
-            foreach (Collider2D[] pair in _Pairs)
-            {
-                if (!pair[0].IsTouching(pair[1])) _Touching.Remove(pair);
-                else if (_Touching.Add(pair))
-                {
-                    Engine.Send(pair[0].gameObject, "OnTriggerEnter2D", pair[1]);
-                    Engine.Send(pair[1].gameObject, "OnTriggerEnter2D", pair[0]);
-                }
-            }
-        }
-    }
-
-    /// <summary>
     /// Mini-games 1 to 10. MiniGameTest.RoundResult reads DidWin, which the run's own first
     /// NextGame(true) has already set; the round's result is read instead from the second win or
     /// fail event that NextGame sends to Analytics.
     /// </summary>
     public abstract class MiniGames1To10Test : MiniGameTest
     {
+        /// <summary>
+        /// The physics engine's part, which the stand-in leaves to the test: each frame moves the
+        /// bodies by their velocity, then sends OnTriggerEnter2D to both objects of each watched pair
+        /// of colliders that has just come to touch.
+        /// </summary>
+        protected sealed class Physics
+        {
+            readonly Rigidbody2D[] _Bodies;
+            readonly List<Collider2D[]> _Pairs = new List<Collider2D[]>();
+            readonly HashSet<Collider2D[]> _Touching = new HashSet<Collider2D[]>();
+
+            internal Physics(params Rigidbody2D[] bodies) { _Bodies = bodies; }
+
+            internal Physics Watch(Collider2D a, Collider2D b)
+            {
+                _Pairs.Add(new[] { a, b });
+                return this;
+            }
+
+            internal void Frame()
+            {
+                Engine.Frame();
+                foreach (Rigidbody2D body in _Bodies) body.transform.position += (Vector3)(body.velocity * Engine.FrameStep);
+                foreach (Collider2D[] pair in _Pairs)
+                {
+                    if (!pair[0].IsTouching(pair[1])) _Touching.Remove(pair);
+                    else if (_Touching.Add(pair))
+                    {
+                        Engine.Send(pair[0].gameObject, "OnTriggerEnter2D", pair[1]);
+                        Engine.Send(pair[1].gameObject, "OnTriggerEnter2D", pair[0]);
+                    }
+                }
+            }
+        }
+
         /// <summary>Runs frames, the player's input given before each, until NextGame has the round's result: true won, false lost, null none.</summary>
         protected static bool? Result(float maxSeconds, Action input = null, Physics physics = null)
         {

@@ -40,8 +40,8 @@ namespace UnityEngine
                 Set(c.HUDBar, "_animationName", "animation");
             })));
             // The car waits at the left; its environment scrolls three crossings in a row towards it, as
-            // many as the hardest level has to pass. The road
-            // lines of difficulty 0 wait hidden until the game shows them.
+            // many as the hardest level has to pass. The road lines of difficulty 0 wait hidden until the
+            // game shows them.
             Scenes.Add("Boomgates2Scene", S(O<Boomgates2SceneController>(),
                 O<BoneheadCar>(p => p.transform.position = new Vector3(-3f, 0f, 0f)),
                 O<BoneheadGate>(g => Gate(g, 3f)), O<BoneheadGate>(g => Gate(g, 6f)), O<BoneheadGate>(g => Gate(g, 9f)),
