@@ -1,18 +1,28 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using JalraTra.Core.SceneManagement;
 using UnityEngine;
+using UnityEngine.Analytics;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>
     /// Plays one mini-game as a run loads it: the game boots to Main, a run of just that scene is
-    /// started through GameSequenceController (a playlist of one, at the difficulty asked), and the
-    /// round is played until GameSequenceController.NextGame receives its result.
+    /// started through GameSequenceController (a playlist of one, at the difficulty asked), Play
+    /// returns once the game's Start has begun the timer, and the round is played until
+    /// GameSequenceController.NextGame receives its result.
     /// </summary>
     public abstract class MiniGameTest : World
     {
+        int _ResultsBefore;
+
+        static int Results()
+        {
+            return Analytics.Events.Count(e => e.Key == "UserWinGame" || e.Key == "UserFailGame");
+        }
+
         protected T Play<T>(string scene, int difficulty = 0) where T : MiniGame
         {
             SceneLoader.Instance.LoadScene("Main");
@@ -20,19 +30,21 @@ namespace Game.Tests
             GameSaveManager.Instance.AvailableScenes = new List<string> { scene };
             GameSequenceController.Instance.Initialize(GameSequenceController.GameType.Playlist, null, difficulty);
             T game = null;
-            Assert.True(Engine.RunUntil(() => (game = UnityEngine.Object.FindObjectOfType<T>()) != null && !game.Paused, 10f),
+            Assert.True(Engine.RunUntil(() => (game = UnityEngine.Object.FindObjectOfType<T>()) != null && game._Started && !game.Paused, 10f),
                 scene + " did not start");
             Assert.Equal(scene, GameSequenceController.Instance.CurrentGame);
+            _ResultsBefore = Results();
             return game;
         }
 
-        /// <summary>Runs frames until NextGame has the round's result: true for a win, false for a loss, null if none came.</summary>
-        protected static bool? RoundResult(float maxSeconds = 20f)
+        /// <summary>
+        /// Runs frames until NextGame has the round's result (as it reports it to Analytics): true
+        /// for a win, false for a loss, null if none came.
+        /// </summary>
+        protected bool? RoundResult(float maxSeconds = 20f)
         {
-            GameSequenceController run = GameSequenceController.Instance;
-            bool ended = Engine.RunUntil(() => run.DidWin || run.LivesLeft < GameSequenceController.BASE_LIVES, maxSeconds);
-            if (!ended) return null;
-            return run.DidWin;
+            if (!Engine.RunUntil(() => Results() > _ResultsBefore, maxSeconds)) return null;
+            return GameSequenceController.Instance.DidWin;
         }
     }
 }
