@@ -5,7 +5,8 @@
 //   name says Prefab gets an asset object instead, outside every scene, for Instantiate to copy;
 // - a Camera: the scene's main camera;
 // - one of the project's own components: the live instance of that type, same scene first, else a
-//   new child object with it;
+//   new child object with it (none where a component of that type is being filled: a prefab's
+//   reference back to the scene's controller);
 // - an asset (AudioClip, Sprite, Material, TextAsset, SkeletonDataAsset …): a blank asset;
 // - an array or list of those: BlankCount blanks;
 // - a [Serializable] plain class: a new instance, filled the same way; strings get "" and arrays
@@ -64,8 +65,13 @@ namespace UnityEngine
         {
             if (!(c is MonoBehaviour) || !IsProjectType(c.GetType())) return;
             if (Deferred != null) { Deferred.Add(c); return; }
-            FillFields(c, c.gameObject, 0);
+            Filling.Add(c.GetType());
+            try { FillFields(c, c.gameObject, 0); }
+            finally { Filling.RemoveAt(Filling.Count - 1); }
         }
+
+        /// <summary>The types of the components being filled, outermost first.</summary>
+        static readonly List<Type> Filling = new List<Type>();
 
         internal static void FillFields(object target, GameObject owner, int depth)
         {
@@ -122,6 +128,10 @@ namespace UnityEngine
                 {
                     Component live = Live(type, owner);
                     if (live != null) return live;
+                    // An asset's reference back to a type whose blank is being filled (a prefab
+                    // pointing at the scene's controller) stays empty: a prefab cannot point into a
+                    // scene, and a new blank would fill itself without end.
+                    if (Filling.Contains(type)) return null;
                 }
                 Type concrete = type;
                 if (Concrete.ContainsKey(type)) concrete = Concrete[type];
