@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Analytics;
+using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Game.Tests
@@ -47,6 +48,35 @@ namespace Game.Tests
         public void ClodNotFoundInTimeLoses()
         {
             Play<Clod2Spotlight>("Clod2Scene");
+            Assert.False(Result(12f));
+        }
+    }
+
+    public class Dimwit2SceneTests : MiniGames11To20Test
+    {
+        [Fact]
+        public void TurningEachTileUntilItsWireJoinsWins()
+        {
+            Play<Dimwit2Controller>("Dimwit2Scene");
+            Dimwit2Slot[] slots = Object.FindObjectsOfType<Dimwit2Slot>();
+            Assert.Equal(2, slots.Length);
+            Assert.DoesNotContain(slots, s => s.Complete);
+            foreach (Dimwit2Slot slot in slots)
+            {
+                for (int turns = 0; !slot.Complete; turns++)
+                {
+                    Assert.True(turns < 4);
+                    Engine.Click(slot.Box.gameObject, Engine.ScreenOf(slot.transform.position));
+                    Engine.Seconds(0.2f);
+                }
+            }
+            Assert.True(Result(3f));
+        }
+
+        [Fact]
+        public void WiresLeftOpenWhenTheTimeRunsOutLose()
+        {
+            Play<Dimwit2Controller>("Dimwit2Scene");
             Assert.False(Result(12f));
         }
     }

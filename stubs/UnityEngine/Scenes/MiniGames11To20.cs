@@ -10,13 +10,32 @@ namespace UnityEngine
             // The spotlight is a trigger circle; Clod, hidden in the dark, is an object of his own beside it.
             Scenes.Add("Clod2Scene", S(O<Clod2Spotlight>(s =>
             {
-                s.VictoryAnimation = "positive";
-                s.FailureAnimation = "negative";
+                Cutscenes(s);
                 s.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
                 s.Clod.transform.parent = null;
                 s.Clod.AddComponent<BoxCollider2D>();
             })));
-            Scenes.Add("Dimwit2Scene", S(O<Dimwit2Controller>()));
+            // Each difficulty's container (inactive until its round) holds a straight and a corner slot
+            // and, tagged Goal, the four terminals that their wires join; a box prefab's first two
+            // junction points are its wire's ends.
+            Scenes.Add("Dimwit2Scene", S(O<Dimwit2Controller>(c =>
+            {
+                Cutscenes(c);
+                Place(c.StraightBoxPrefab.JunctionPoints, new Vector3(-0.5f, 0f), new Vector3(0.5f, 0f));
+                Place(c.CornerBoxPrefab.JunctionPoints, new Vector3(-0.5f, 0f), new Vector3(0f, 0.5f));
+                foreach (GameObject container in c.DifficultyContainers)
+                {
+                    container.SetActive(false);
+                    Child(container, "Straight", new Vector3(-1f, 0f)).AddComponent<Dimwit2Slot>().Type = Dimwit2Slot.SlotType.Straight;
+                    Child(container, "Corner", new Vector3(1f, 0f)).AddComponent<Dimwit2Slot>().Type = Dimwit2Slot.SlotType.Corner;
+                    foreach (Vector3 p in new[] { new Vector3(-1.5f, 0f), new Vector3(-0.5f, 0f), new Vector3(0.5f, 0f), new Vector3(1f, 0.5f) })
+                    {
+                        GameObject goal = Child(container, "Goal", p);
+                        goal.tag = "Goal";
+                        goal.AddComponent<CircleCollider2D>().radius = 0.1f;
+                    }
+                }
+            })));
             Scenes.Add("Dippy2Scene", S(O<DippySceneController>()));
             Scenes.Add("Doofus2Scene", S(O<Doofus2Controller>()));
             Scenes.Add("Doomed2Scene", S(O<Doomed2Controller>()));
@@ -25,6 +44,28 @@ namespace UnityEngine
             Scenes.Add("FireScene", S(O<FireSceneController>()));
             Scenes.Add("GlueScene", S(O<GlueSceneController>()));
             Scenes.Add("Hapless2Scene", S(O<Hapless2SceneController>()));
+
+            // The cutscene's win and loss animations, as the base MiniGame plays them.
+            void Cutscenes(MiniGame game)
+            {
+                game.VictoryAnimation = "positive";
+                game.FailureAnimation = "negative";
+            }
+
+            // A new object of the parent's scene under it, at a local position.
+            GameObject Child(GameObject parent, string name, Vector3 localPosition)
+            {
+                GameObject go = new GameObject(name, parent.scene.Data);
+                go.transform.SetParent(parent.transform, false);
+                go.transform.localPosition = localPosition;
+                return go;
+            }
+
+            // Sets the local positions of the first objects of a list.
+            void Place(GameObject[] objects, params Vector3[] localPositions)
+            {
+                for (int i = 0; i < localPositions.Length; i++) objects[i].transform.localPosition = localPositions[i];
+            }
         }
     }
 }
