@@ -80,4 +80,30 @@ namespace Game.Tests
             Assert.False(Result(12f));
         }
     }
+
+    public class Dippy2SceneTests : MiniGames11To20Test
+    {
+        [Fact]
+        public void RowingStrokesCarryDippyAcrossTheLakeAndWin()
+        {
+            DippySceneController game = Play<DippySceneController>("Dippy2Scene");
+            Transform water = game.Dippy.WaterGroup;
+            for (int stroke = 0; stroke < 10 && water.position.x > -15f; stroke++)
+            {
+                Engine.Drag(game.Dippy.gameObject, new Vector2(200f, 300f), new Vector2(776f, 300f));
+                Engine.Seconds(0.3f);
+            }
+            Assert.True(water.position.x <= -15f);
+            Assert.True(Result(5f));
+        }
+
+        [Fact]
+        public void LeftDragsDoNotRowAndTheLeakySinkingBoatLoses()
+        {
+            DippySceneController game = Play<DippySceneController>("Dippy2Scene");
+            Engine.Drag(game.Dippy.gameObject, new Vector2(776f, 300f), new Vector2(200f, 300f));
+            Assert.Equal(0f, game.Dippy.WaterGroup.position.x);
+            Assert.False(Result(12f));
+        }
+    }
 }

@@ -36,7 +36,12 @@ namespace UnityEngine
                     }
                 }
             })));
-            Scenes.Add("Dippy2Scene", S(O<DippySceneController>()));
+            // Dippy rows in place: the water, with the hill on its far shore, slides under him.
+            Scenes.Add("Dippy2Scene", S(O<DippySceneController>(), O<DippyBehaviour>(d =>
+            {
+                d.WaterGroup.parent = null;
+                d.Hill.parent = d.WaterGroup;
+            })));
             Scenes.Add("Doofus2Scene", S(O<Doofus2Controller>()));
             Scenes.Add("Doomed2Scene", S(O<Doomed2Controller>()));
             Scenes.Add("DrugScene", S(O<DrugSceneController>()));
