@@ -106,4 +106,34 @@ namespace Game.Tests
             Assert.False(Result(12f));
         }
     }
+
+    public class Doofus2SceneTests : MiniGames11To20Test
+    {
+        /// <summary>The round from a level hold, the physics engine's part played each frame: the nest's trigger stays on Doofus while they touch.</summary>
+        static bool? Round(Doofus2Bean bean, Action tilt)
+        {
+            Collider2D nest = bean.Nest.GetComponent<Collider2D>(), doofus = bean.GetComponent<Collider2D>();
+            return Result(12f, () =>
+            {
+                tilt();
+                if (nest.IsTouching(doofus)) Engine.Send(nest.gameObject, "OnTriggerStay2D", doofus);
+            });
+        }
+
+        [Fact]
+        public void TiltingDoofusUnderTheFallingNestCatchesItAndOutlastsTheTimer()
+        {
+            Engine.Tilt(new Vector3(0f, 0f, -1f));
+            Doofus2Bean bean = Play<Doofus2Controller>("Doofus2Scene").Bean.GetComponent<Doofus2Bean>();
+            Assert.True(Round(bean, () => Engine.Tilt(new Vector3(Mathf.Clamp(bean.Nest.transform.position.x - bean.transform.position.x, -0.5f, 0.5f), 0f, -1f))));
+        }
+
+        [Fact]
+        public void ANestLeftToFallIsDroppedAndLoses()
+        {
+            Engine.Tilt(new Vector3(0f, 0f, -1f));
+            Doofus2Bean bean = Play<Doofus2Controller>("Doofus2Scene").Bean.GetComponent<Doofus2Bean>();
+            Assert.False(Round(bean, () => { }));
+        }
+    }
 }

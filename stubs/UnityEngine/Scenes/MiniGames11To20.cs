@@ -42,7 +42,26 @@ namespace UnityEngine
                 d.WaterGroup.parent = null;
                 d.Hill.parent = d.WaterGroup;
             })));
-            Scenes.Add("Doofus2Scene", S(O<Doofus2Controller>()));
+            // Doofus stands on the ground and throws the nest (a trigger circle) from his hands; it
+            // bounces in its own animation when it lands.
+            Scenes.Add("Doofus2Scene", S(O<Doofus2Controller>(Cutscenes),
+                O<Doofus2Bean>(b =>
+                {
+                    b.transform.position = new Vector3(0f, -2.2f, 0f);
+                    Set(b.GetComponent<Spine.Unity.SkeletonAnimation>(), "_animationName", "Doofus_Throw");
+                    b.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2.4f);
+                    Object.DestroyImmediate(b.Controller.Bean.gameObject);
+                    b.Controller.Bean = b.transform;
+                }),
+                O<Doofus2Nest>(n =>
+                {
+                    n.transform.position = new Vector3(0f, -1f, 0f);
+                    n.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+                    Set(n.NestAnim.AddComponent<Spine.Unity.SkeletonAnimation>(), "_animationName", "Nest_Bounce");
+                    n.NestAnim.SetActive(false);
+                    Object.DestroyImmediate(n.Controller.Nest.gameObject);
+                    n.Controller.Nest = n.transform;
+                })));
             Scenes.Add("Doomed2Scene", S(O<Doomed2Controller>()));
             Scenes.Add("DrugScene", S(O<DrugSceneController>()));
             Scenes.Add("DryerScene", S(O<DryerSceneController>()));
