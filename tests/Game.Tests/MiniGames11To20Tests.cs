@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Analytics;
@@ -134,6 +135,54 @@ namespace Game.Tests
             Engine.Tilt(new Vector3(0f, 0f, -1f));
             Doofus2Bean bean = Play<Doofus2Controller>("Doofus2Scene").Bean.GetComponent<Doofus2Bean>();
             Assert.False(Round(bean, () => { }));
+        }
+    }
+
+    public class Doomed2SceneTests : MiniGames11To20Test
+    {
+        /// <summary>
+        /// Plays the round with a swipe whenever a pylon comes within 1.5 units, away from its lane
+        /// (dodge) or into it; the physics engine's part: a pylon that reaches Doomed's depth less
+        /// than a unit to his side enters his trigger.
+        /// </summary>
+        static bool? Run(Doomed2Controller game, bool dodge)
+        {
+            Transform doomed = game.Doomed.transform;
+            Dictionary<Doomed2Pylon, float> lastZ = game.Pylons.ToDictionary(p => p, p => p.transform.position.z);
+            return Result(12f, () =>
+            {
+                foreach (Doomed2Pylon p in game.Pylons)
+                {
+                    Vector3 at = p.transform.position;
+                    if (lastZ[p] < doomed.position.z && at.z >= doomed.position.z && Mathf.Abs(at.x - doomed.position.x) < 1f)
+                    {
+                        Engine.Send(doomed.gameObject, "OnTriggerEnter", p.GetComponent<Collider>());
+                    }
+                    lastZ[p] = at.z;
+                    float ahead = doomed.position.z - at.z;
+                    if (ahead > 0f && ahead < 1.5f && ((at.x > 0f ? 1 : 0) == game.Doomed.CurrentLane) == dodge)
+                    {
+                        float side = game.Doomed.CurrentLane == 0 ? 300f : -300f;
+                        Engine.Drag(game.gameObject, new Vector2(480f, 320f), new Vector2(480f + side, 320f), 2);
+                        return;
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void SwipingAwayFromEachPylonOutlastsTheTimer()
+        {
+            Doomed2Controller game = Play<Doomed2Controller>("Doomed2Scene");
+            Assert.True(Run(game, true));
+        }
+
+        [Fact]
+        public void SwipingIntoAPylonsLaneCrashesAndLoses()
+        {
+            Doomed2Controller game = Play<Doomed2Controller>("Doomed2Scene");
+            Assert.False(Run(game, false));
+            Assert.True(game.Doomed.Dead);
         }
     }
 }

@@ -62,7 +62,29 @@ namespace UnityEngine
                     Object.DestroyImmediate(n.Controller.Nest.gameObject);
                     n.Controller.Nest = n.transform;
                 })));
-            Scenes.Add("Doomed2Scene", S(O<Doomed2Controller>()));
+            // The road runs along z toward the camera: two lane markers on the horizon (z 0), Doomed
+            // in lane 0 nearer (z 4), and the controller's eight pylons (3D triggers tagged
+            // Obstacle) waiting out of sight behind the horizon; the car's cutscene is a skeleton.
+            Entry[] doomed = new Entry[9];
+            for (int i = 0; i < 8; i++)
+            {
+                int n = i;
+                doomed[i] = O<Doomed2Pylon>(p =>
+                {
+                    p.Controller.Pylons[n] = p;
+                    p.transform.position = new Vector3(0f, 0f, -100f);
+                    p.gameObject.tag = "Obstacle";
+                    p.gameObject.AddComponent<Collider>();
+                });
+            }
+            doomed[8] = O<Doomed2Controller>(c =>
+            {
+                Cutscenes(c);
+                Place(c.LaneMarkers, new Vector3(-1f, 0f, 0f), new Vector3(1f, 0f, 0f));
+                c.Doomed.transform.position = new Vector3(0f, 0f, 4f);
+                c.CutsceneCar.gameObject.AddComponent<Spine.Unity.SkeletonAnimation>();
+            });
+            Scenes.Add("Doomed2Scene", doomed);
             Scenes.Add("DrugScene", S(O<DrugSceneController>()));
             Scenes.Add("DryerScene", S(O<DryerSceneController>()));
             Scenes.Add("FireScene", S(O<FireSceneController>()));
