@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Analytics;
 using Object = UnityEngine.Object;
@@ -183,6 +184,33 @@ namespace Game.Tests
             Doomed2Controller game = Play<Doomed2Controller>("Doomed2Scene");
             Assert.False(Run(game, false));
             Assert.True(game.Doomed.Dead);
+        }
+    }
+
+    public class DrugSceneTests : MiniGames11To20Test
+    {
+        [Fact]
+        public void SwipingAwayFromEachBatBeforeItSwingsOutlastsTheTimer()
+        {
+            DrugSceneController game = Play<DrugSceneController>("DrugScene");
+            // The first bat comes in on the player's side.
+            int side = game.Bats[0].gameObject.activeSelf ? -1 : 1;
+            float dodged = 0f;
+            Assert.True(Result(12f, () =>
+            {
+                SkeletonAnimation bat = game.Bats[side == -1 ? 0 : 1];
+                if (Time.time < dodged + 1f || !bat.gameObject.activeInHierarchy || bat.AnimationName == "swing") return;
+                Engine.Drag(game.gameObject, new Vector2(480f, 320f), new Vector2(480f - side * 100f, 320f), 3);
+                side = -side;
+                dodged = Time.time;
+            }));
+        }
+
+        [Fact]
+        public void StayingBesideTheBatWhenItSwingsLoses()
+        {
+            Play<DrugSceneController>("DrugScene");
+            Assert.False(Result(5f));
         }
     }
 }
