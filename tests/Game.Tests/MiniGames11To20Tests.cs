@@ -213,4 +213,35 @@ namespace Game.Tests
             Assert.False(Result(5f));
         }
     }
+
+    public class DryerSceneTests : MiniGames11To20Test
+    {
+        /// <summary>Once the drum spins, holds the pointer down and traces from quadrant to quadrant, with the spin or against it.</summary>
+        bool? Trace(bool withTheSpin)
+        {
+            DryerSceneController game = Play<DryerSceneController>("DryerScene");
+            Transform drum = game.DryerAnim.transform;
+            Assert.True(Engine.RunUntil(() => drum.rotation.z != 0f, 3f));
+            int dir = (drum.rotation.z > 0f) == withTheSpin ? 1 : -1, quadrant = 0;
+            Engine.MouseDown(Engine.ScreenOf(game.Quadrants[0].transform.position));
+            return Result(8f, () =>
+            {
+                if (Engine.FrameCount % 3 != 0) return;
+                quadrant = (quadrant + dir + 4) % 4;
+                Engine.MouseMove(Engine.ScreenOf(game.Quadrants[quadrant].transform.position));
+            });
+        }
+
+        [Fact]
+        public void TracingRoundTheDrumTheWayItSpinsBrakesItAndWins()
+        {
+            Assert.True(Trace(true));
+        }
+
+        [Fact]
+        public void TracingAgainstTheSpinDoesNotBrakeAndLoses()
+        {
+            Assert.False(Trace(false));
+        }
+    }
 }

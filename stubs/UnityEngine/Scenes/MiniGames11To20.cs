@@ -1,5 +1,6 @@
 // Part of the scene table stand-in (SceneTable.cs): the scenes of mini-games 11 to 20 of GameSequenceController.Scenes.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -86,7 +87,18 @@ namespace UnityEngine
             });
             Scenes.Add("Doomed2Scene", doomed);
             Scenes.Add("DrugScene", S(O<DrugSceneController>()));
-            Scenes.Add("DryerScene", S(O<DryerSceneController>()));
+            // The drum (held still until the round starts) plays its start animation, then spins;
+            // four square quadrants lie around its centre in counter-clockwise order, from top right.
+            Scenes.Add("DryerScene", S(O<DryerSceneController>(c =>
+            {
+                Cutscenes(c);
+                c.DryerAnim.timeScale = 0f;
+                Set(c.DryerAnim, "_animationName", "start");
+                foreach (Collider2D extra in c.Quadrants.Skip(4)) Object.DestroyImmediate(extra.gameObject);
+                c.Quadrants = c.Quadrants.Take(4).ToArray();
+                Place(c.Quadrants.Select(q => q.gameObject).ToArray(), new Vector3(1f, 1f), new Vector3(-1f, 1f), new Vector3(-1f, -1f), new Vector3(1f, -1f));
+                foreach (Collider2D q in c.Quadrants) ((BoxCollider2D)q).size = new Vector2(2f, 2f);
+            })));
             Scenes.Add("FireScene", S(O<FireSceneController>()));
             Scenes.Add("GlueScene", S(O<GlueSceneController>()));
             Scenes.Add("Hapless2Scene", S(O<Hapless2SceneController>()));
