@@ -244,4 +244,24 @@ namespace Game.Tests
             Assert.False(Trace(false));
         }
     }
+
+    public class FireSceneTests : MiniGames11To20Test
+    {
+        [Fact]
+        public void QuickTapsStompThroughTheFireAndWin()
+        {
+            FireSceneController game = Play<FireSceneController>("FireScene");
+            Assert.True(Result(8f, () =>
+            {
+                if (Engine.FrameCount % 3 == 0) Engine.PointerDown(game.gameObject, new Vector2(600f, 200f));
+            }));
+        }
+
+        [Fact]
+        public void NoTapsLeaveThePlayerInTheFireAndLose()
+        {
+            Play<FireSceneController>("FireScene");
+            Assert.False(Result(10f));
+        }
+    }
 }
