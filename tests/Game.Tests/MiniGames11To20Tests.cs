@@ -264,4 +264,37 @@ namespace Game.Tests
             Assert.False(Result(10f));
         }
     }
+
+    public class GlueSceneTests : MiniGames11To20Test
+    {
+        /// <summary>
+        /// Plays the round from a level hold, tilting each frame by how Calamity leans (0.5 of
+        /// lean shows as 30 degrees) and how fast: the sideways share of gravity that the tilt gives.
+        /// </summary>
+        bool? Balance(Func<float, float, float> sideways)
+        {
+            Engine.Tilt(new Vector3(0f, 0f, -1f));
+            Transform calamity = Play<GlueSceneController>("GlueScene").Calamity.transform;
+            Func<float> lean = () => (calamity.eulerAngles.z > 180f ? calamity.eulerAngles.z - 360f : calamity.eulerAngles.z) / 60f;
+            float last = lean();
+            return Result(8f, () =>
+            {
+                float now = lean(), x = Mathf.Clamp(sideways(now, (now - last) / Engine.FrameStep), -0.9f, 0.9f);
+                last = now;
+                Engine.Tilt(new Vector3(x / Mathf.Sqrt(1f - x * x), 0f, -1f));
+            });
+        }
+
+        [Fact]
+        public void TiltingAgainstTheLeanKeepsCalamityUpUntilTheTimerRunsOut()
+        {
+            Assert.True(Balance((lean, speed) => lean + 5f * speed));
+        }
+
+        [Fact]
+        public void TiltingWithTheLeanTipsCalamityOverAndLoses()
+        {
+            Assert.False(Balance((lean, speed) => -Mathf.Sign(lean) * 0.5f));
+        }
+    }
 }

@@ -100,7 +100,7 @@ namespace UnityEngine
                 foreach (Collider2D q in c.Quadrants) ((BoxCollider2D)q).size = new Vector2(2f, 2f);
             })));
             Scenes.Add("FireScene", S(O<FireSceneController>()));
-            Scenes.Add("GlueScene", S(O<GlueSceneController>()));
+            Scenes.Add("GlueScene", S(O<GlueSceneController>(Cutscenes)));
             Scenes.Add("Hapless2Scene", S(O<Hapless2SceneController>()));
 
             // The cutscene's win and loss animations, as the base MiniGame plays them.
