@@ -297,4 +297,33 @@ namespace Game.Tests
             Assert.False(Balance((lean, speed) => -Mathf.Sign(lean) * 0.5f));
         }
     }
+
+    public class Hapless2SceneTests : MiniGames11To20Test
+    {
+        [Fact]
+        public void ATapForEachStepOnceTheLastHasEndedReachesTheGoalAndWins()
+        {
+            Hapless2SceneController game = Play<Hapless2SceneController>("Hapless2Scene");
+            int taps = 0;
+            Assert.True(Result(10f, () =>
+            {
+                if (Engine.FrameCount % 70 == 0 && !game.GameOver)
+                {
+                    taps++;
+                    Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
+                }
+            }));
+            Assert.Equal(4, taps);
+        }
+
+        [Fact]
+        public void ATapWhileAStepIsUnderWayWakesTheBearAndLoses()
+        {
+            Hapless2SceneController game = Play<Hapless2SceneController>("Hapless2Scene");
+            Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
+            Engine.Seconds(0.5f);
+            Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
+            Assert.False(Result(5f));
+        }
+    }
 }

@@ -101,7 +101,14 @@ namespace UnityEngine
             })));
             Scenes.Add("FireScene", S(O<FireSceneController>()));
             Scenes.Add("GlueScene", S(O<GlueSceneController>(Cutscenes)));
-            Scenes.Add("Hapless2Scene", S(O<Hapless2SceneController>()));
+            // Hapless tiptoes from the left toward the goal past the sleeping bear, a unit a step.
+            Scenes.Add("Hapless2Scene", S(O<Hapless2SceneController>(c =>
+            {
+                Cutscenes(c);
+                c.MoveSpeed = 1f;
+                c.Bean.transform.position = new Vector3(-3f, -1f, 0f);
+                c.Goal.transform.position = new Vector3(0.5f, -1f, 0f);
+            })));
 
             // The cutscene's win and loss animations, as the base MiniGame plays them.
             void Cutscenes(MiniGame game)
