@@ -4,8 +4,8 @@ using System.Linq;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Analytics;
-using Object = UnityEngine.Object;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {

@@ -65,7 +65,8 @@ namespace UnityEngine
                 })));
             // The road runs along z toward the camera: two lane markers on the horizon (z 0), Doomed
             // in lane 0 nearer (z 4), and the controller's eight pylons (3D triggers tagged
-            // Obstacle) waiting out of sight behind the horizon; the car's cutscene is a skeleton.
+            // Obstacle) waiting out of sight behind the horizon, listed first so that each has
+            // started before the controller places one; the car's cutscene is a skeleton.
             Entry[] doomed = new Entry[9];
             for (int i = 0; i < 8; i++)
             {
