@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Analytics;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
@@ -48,6 +51,279 @@ namespace Game.Tests
         {
             Play<Clod2Spotlight>("Clod2Scene");
             Assert.False(Result(12f));
+        }
+    }
+
+    public class Dimwit2SceneTests : MiniGames11To20Test
+    {
+        [Fact]
+        public void TurningEachTileUntilItsWireJoinsWins()
+        {
+            Play<Dimwit2Controller>("Dimwit2Scene");
+            Dimwit2Slot[] slots = Object.FindObjectsOfType<Dimwit2Slot>();
+            Assert.Equal(2, slots.Length);
+            Assert.DoesNotContain(slots, s => s.Complete);
+            foreach (Dimwit2Slot slot in slots)
+            {
+                for (int turns = 0; !slot.Complete; turns++)
+                {
+                    Assert.True(turns < 4);
+                    Engine.Click(slot.Box.gameObject, Engine.ScreenOf(slot.transform.position));
+                    Engine.Seconds(0.2f);
+                }
+            }
+            Assert.True(Result(3f));
+        }
+
+        [Fact]
+        public void WiresLeftOpenWhenTheTimeRunsOutLose()
+        {
+            Play<Dimwit2Controller>("Dimwit2Scene");
+            Assert.False(Result(12f));
+        }
+    }
+
+    public class Dippy2SceneTests : MiniGames11To20Test
+    {
+        [Fact]
+        public void RowingStrokesCarryDippyAcrossTheLakeAndWin()
+        {
+            DippySceneController game = Play<DippySceneController>("Dippy2Scene");
+            Transform water = game.Dippy.WaterGroup;
+            for (int stroke = 0; stroke < 10 && water.position.x > -15f; stroke++)
+            {
+                Engine.Drag(game.Dippy.gameObject, new Vector2(200f, 300f), new Vector2(776f, 300f));
+                Engine.Seconds(0.3f);
+            }
+            Assert.True(water.position.x <= -15f);
+            Assert.True(Result(5f));
+        }
+
+        [Fact]
+        public void LeftDragsDoNotRowAndTheLeakySinkingBoatLoses()
+        {
+            DippySceneController game = Play<DippySceneController>("Dippy2Scene");
+            Engine.Drag(game.Dippy.gameObject, new Vector2(776f, 300f), new Vector2(200f, 300f));
+            Assert.Equal(0f, game.Dippy.WaterGroup.position.x);
+            Assert.False(Result(12f));
+        }
+    }
+
+    public class Doofus2SceneTests : MiniGames11To20Test
+    {
+        /// <summary>The round from a level hold, the physics engine's part played each frame: the nest's trigger stays on Doofus while they touch.</summary>
+        static bool? Round(Doofus2Bean bean, Action tilt)
+        {
+            Collider2D nest = bean.Nest.GetComponent<Collider2D>(), doofus = bean.GetComponent<Collider2D>();
+            return Result(12f, () =>
+            {
+                tilt();
+                if (nest.IsTouching(doofus)) Engine.Send(nest.gameObject, "OnTriggerStay2D", doofus);
+            });
+        }
+
+        [Fact]
+        public void TiltingDoofusUnderTheFallingNestCatchesItAndOutlastsTheTimer()
+        {
+            Engine.Tilt(new Vector3(0f, 0f, -1f));
+            Doofus2Bean bean = Play<Doofus2Controller>("Doofus2Scene").Bean.GetComponent<Doofus2Bean>();
+            Assert.True(Round(bean, () => Engine.Tilt(new Vector3(Mathf.Clamp(bean.Nest.transform.position.x - bean.transform.position.x, -0.5f, 0.5f), 0f, -1f))));
+        }
+
+        [Fact]
+        public void ANestLeftToFallIsDroppedAndLoses()
+        {
+            Engine.Tilt(new Vector3(0f, 0f, -1f));
+            Doofus2Bean bean = Play<Doofus2Controller>("Doofus2Scene").Bean.GetComponent<Doofus2Bean>();
+            Assert.False(Round(bean, () => { }));
+        }
+    }
+
+    public class Doomed2SceneTests : MiniGames11To20Test
+    {
+        /// <summary>
+        /// Plays the round with a swipe whenever a pylon comes within 1.5 units, away from its lane
+        /// (dodge) or into it; the physics engine's part: a pylon that reaches Doomed's depth less
+        /// than a unit to his side enters his trigger.
+        /// </summary>
+        static bool? Run(Doomed2Controller game, bool dodge)
+        {
+            Transform doomed = game.Doomed.transform;
+            Dictionary<Doomed2Pylon, float> lastZ = game.Pylons.ToDictionary(p => p, p => p.transform.position.z);
+            return Result(12f, () =>
+            {
+                foreach (Doomed2Pylon p in game.Pylons)
+                {
+                    Vector3 at = p.transform.position;
+                    if (lastZ[p] < doomed.position.z && at.z >= doomed.position.z && Mathf.Abs(at.x - doomed.position.x) < 1f)
+                    {
+                        Engine.Send(doomed.gameObject, "OnTriggerEnter", p.GetComponent<Collider>());
+                    }
+                    lastZ[p] = at.z;
+                    float ahead = doomed.position.z - at.z;
+                    if (ahead > 0f && ahead < 1.5f && ((at.x > 0f ? 1 : 0) == game.Doomed.CurrentLane) == dodge)
+                    {
+                        float side = game.Doomed.CurrentLane == 0 ? 300f : -300f;
+                        Engine.Drag(game.gameObject, new Vector2(480f, 320f), new Vector2(480f + side, 320f), 2);
+                        return;
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void SwipingAwayFromEachPylonOutlastsTheTimer()
+        {
+            Doomed2Controller game = Play<Doomed2Controller>("Doomed2Scene");
+            Assert.True(Run(game, true));
+        }
+
+        [Fact]
+        public void SwipingIntoAPylonsLaneCrashesAndLoses()
+        {
+            Doomed2Controller game = Play<Doomed2Controller>("Doomed2Scene");
+            Assert.False(Run(game, false));
+            Assert.True(game.Doomed.Dead);
+        }
+    }
+
+    public class DrugSceneTests : MiniGames11To20Test
+    {
+        [Fact]
+        public void SwipingAwayFromEachBatBeforeItSwingsOutlastsTheTimer()
+        {
+            DrugSceneController game = Play<DrugSceneController>("DrugScene");
+            // The first bat comes in on the player's side.
+            int side = game.Bats[0].gameObject.activeSelf ? -1 : 1;
+            float dodged = 0f;
+            Assert.True(Result(12f, () =>
+            {
+                SkeletonAnimation bat = game.Bats[side == -1 ? 0 : 1];
+                if (Time.time < dodged + 1f || !bat.gameObject.activeInHierarchy || bat.AnimationName == "swing") return;
+                Engine.Drag(game.gameObject, new Vector2(480f, 320f), new Vector2(480f - side * 100f, 320f), 3);
+                side = -side;
+                dodged = Time.time;
+            }));
+        }
+
+        [Fact]
+        public void StayingBesideTheBatWhenItSwingsLoses()
+        {
+            Play<DrugSceneController>("DrugScene");
+            Assert.False(Result(5f));
+        }
+    }
+
+    public class DryerSceneTests : MiniGames11To20Test
+    {
+        /// <summary>Once the drum spins, holds the pointer down and traces from quadrant to quadrant, with the spin or against it.</summary>
+        bool? Trace(bool withTheSpin)
+        {
+            DryerSceneController game = Play<DryerSceneController>("DryerScene");
+            Transform drum = game.DryerAnim.transform;
+            Assert.True(Engine.RunUntil(() => drum.rotation.z != 0f, 3f));
+            int dir = (drum.rotation.z > 0f) == withTheSpin ? 1 : -1, quadrant = 0;
+            Engine.MouseDown(Engine.ScreenOf(game.Quadrants[0].transform.position));
+            return Result(8f, () =>
+            {
+                if (Engine.FrameCount % 3 != 0) return;
+                quadrant = (quadrant + dir + 4) % 4;
+                Engine.MouseMove(Engine.ScreenOf(game.Quadrants[quadrant].transform.position));
+            });
+        }
+
+        [Fact]
+        public void TracingRoundTheDrumTheWayItSpinsBrakesItAndWins()
+        {
+            Assert.True(Trace(true));
+        }
+
+        [Fact]
+        public void TracingAgainstTheSpinDoesNotBrakeAndLoses()
+        {
+            Assert.False(Trace(false));
+        }
+    }
+
+    public class FireSceneTests : MiniGames11To20Test
+    {
+        [Fact]
+        public void QuickTapsStompThroughTheFireAndWin()
+        {
+            FireSceneController game = Play<FireSceneController>("FireScene");
+            Assert.True(Result(8f, () =>
+            {
+                if (Engine.FrameCount % 3 == 0) Engine.PointerDown(game.gameObject, new Vector2(600f, 200f));
+            }));
+        }
+
+        [Fact]
+        public void NoTapsLeaveThePlayerInTheFireAndLose()
+        {
+            Play<FireSceneController>("FireScene");
+            Assert.False(Result(10f));
+        }
+    }
+
+    public class GlueSceneTests : MiniGames11To20Test
+    {
+        /// <summary>
+        /// Plays the round from a level hold, tilting each frame by how Calamity leans (0.5 of
+        /// lean shows as 30 degrees) and how fast: the sideways share of gravity that the tilt gives.
+        /// </summary>
+        bool? Balance(Func<float, float, float> sideways)
+        {
+            Engine.Tilt(new Vector3(0f, 0f, -1f));
+            Transform calamity = Play<GlueSceneController>("GlueScene").Calamity.transform;
+            Func<float> lean = () => (calamity.eulerAngles.z > 180f ? calamity.eulerAngles.z - 360f : calamity.eulerAngles.z) / 60f;
+            float last = lean();
+            return Result(8f, () =>
+            {
+                float now = lean(), x = Mathf.Clamp(sideways(now, (now - last) / Engine.FrameStep), -0.9f, 0.9f);
+                last = now;
+                Engine.Tilt(new Vector3(x / Mathf.Sqrt(1f - x * x), 0f, -1f));
+            });
+        }
+
+        [Fact]
+        public void TiltingAgainstTheLeanKeepsCalamityUpUntilTheTimerRunsOut()
+        {
+            Assert.True(Balance((lean, speed) => lean + 5f * speed));
+        }
+
+        [Fact]
+        public void TiltingWithTheLeanTipsCalamityOverAndLoses()
+        {
+            Assert.False(Balance((lean, speed) => -Mathf.Sign(lean) * 0.5f));
+        }
+    }
+
+    public class Hapless2SceneTests : MiniGames11To20Test
+    {
+        [Fact]
+        public void ATapForEachStepOnceTheLastHasEndedReachesTheGoalAndWins()
+        {
+            Hapless2SceneController game = Play<Hapless2SceneController>("Hapless2Scene");
+            int taps = 0;
+            Assert.True(Result(10f, () =>
+            {
+                if (Engine.FrameCount % 70 == 0 && !game.GameOver)
+                {
+                    taps++;
+                    Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
+                }
+            }));
+            Assert.Equal(4, taps);
+        }
+
+        [Fact]
+        public void ATapWhileAStepIsUnderWayWakesTheBearAndLoses()
+        {
+            Hapless2SceneController game = Play<Hapless2SceneController>("Hapless2Scene");
+            Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
+            Engine.Seconds(0.5f);
+            Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
+            Assert.False(Result(5f));
         }
     }
 }
