@@ -97,6 +97,14 @@ namespace UnityEngine
             QuitRequested = true;
         }
 
+        /// <summary>Every URL the game asked the device to open, in order; the stand-in opens none.</summary>
+        internal static readonly List<string> OpenedURLs = new List<string>();
+
+        public static void OpenURL(string url)
+        {
+            OpenedURLs.Add(url);
+        }
+
         static Application()
         {
             Clear();
@@ -108,6 +116,7 @@ namespace UnityEngine
             systemLanguage = SystemLanguage.English;
             internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             QuitRequested = false;
+            OpenedURLs.Clear();
         }
     }
 
