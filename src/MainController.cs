@@ -255,7 +255,7 @@ public class MainController : MonoBehaviour
     {
         if (GameSaveManager.Instance.ShowWhatsNew) 
         {
-            WhatsNew.gameObject.SetActive(false);
+            WhatsNew.gameObject.SetActive(true);
         }
     }
 
