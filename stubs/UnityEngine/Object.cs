@@ -17,10 +17,11 @@ namespace UnityEngine
         internal bool _Destroyed;
         string _Name;
 
+        /// <summary>A component's name is its object's, as in the engine.</summary>
         public string name
         {
-            get { return _Name ?? string.Empty; }
-            set { _Name = value; }
+            get { Component c = this as Component; return c != null && c._GameObject != null ? c._GameObject.name : _Name ?? string.Empty; }
+            set { Component c = this as Component; if (c != null && c._GameObject != null) c._GameObject.name = value; else _Name = value; }
         }
 
         internal bool Alive { get { return !_Destroyed; } }
