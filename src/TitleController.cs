@@ -22,6 +22,10 @@ public class TitleController : MonoBehaviour
         // Single touch only on the title screen.
         Input.multiTouchEnabled = false;
         Singleton<TimerBarController>.Instance.Hide();
+        if (Singleton<RatePopup>.Instance.ShouldShowPopup())
+        {
+            Singleton<RatePopup>.Instance.OpenPopup();
+        }
         // The start panel begins off-screen and slides up to 0 once the fade completes.
         StartContainer.anchoredPosition = new Vector2(0, -555);
 

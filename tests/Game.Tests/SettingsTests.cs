@@ -1,4 +1,5 @@
 using System.Linq;
+using JalraTra.Core.SceneManagement;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -93,6 +94,44 @@ namespace Game.Tests
             Assert.False(settings.DebugStageSelect.gameObject.activeSelf);
             Engine.Frame();
             Assert.Empty(settings.DebugStageSelect.SpawnRoot.gameObject.GetComponentsInChildren<DebugStageSelectToggle>());
+        }
+    }
+
+    /// <summary>The rate prompt: asked at the tenth launch, once per version unless asked to ask later.</summary>
+    public class RatePromptTests : HubWorld
+    {
+        static bool LaunchAsks(int launchesBefore)
+        {
+            PlayerPrefs.SetInt("PlayerLaunchCount", launchesBefore);
+            PlayerPrefs.Save(); // as the engine writes them out when the app quits
+            Relaunch();
+            SceneLoader.Instance.LoadScene("Title");
+            Loaded("Title");
+            return RatePopup.Instance.Popup.IsOpen;
+        }
+
+        [Fact]
+        public void TheTenthLaunchAsksForARating_RatingOpensTheStorePage()
+        {
+            Assert.False(LaunchAsks(8));
+            Assert.True(LaunchAsks(PlayerPrefs.GetInt("PlayerLaunchCount")));
+            RatePopup.Instance.HandleRateClick();
+            Assert.Equal(new[] { "market://details?id=com.jalratra.dumbways" }, Application.OpenedURLs);
+            Assert.False(RatePopup.Instance.Popup.IsOpen);
+            Assert.Equal(0, PlayerPrefs.GetInt("PlayerLaunchCount"));
+        }
+
+        [Fact]
+        public void AskLaterAsksAgainTenLaunchesOn_ARatingHoldsUntilANewVersion()
+        {
+            Assert.True(LaunchAsks(9));
+            RatePopup.Instance.HandleAskLaterClick();
+            Assert.False(LaunchAsks(PlayerPrefs.GetInt("PlayerLaunchCount")));
+            Assert.True(LaunchAsks(9));
+            RatePopup.Instance.HandleRateClick();
+            Assert.False(LaunchAsks(9));
+            PlayerPrefs.SetInt("RatedVersion", 0); // rated in an older version
+            Assert.True(LaunchAsks(9));
         }
     }
 }
