@@ -185,4 +185,57 @@ namespace Game.Tests
             }
         }
     }
+
+    /// <summary>The score screen's pledge and share popup.</summary>
+    public class ShareAndPledgeTests : HubWorld
+    {
+        static ScoreScreenController ScoreScreen()
+        {
+            SceneLoader.Instance.LoadScene("ScoreScreen");
+            Loaded("ScoreScreen");
+            return ScoreScreenController.Instance;
+        }
+
+        [Fact]
+        public void APromisedPledgeIsKept_ThenOnlyItsBubbleShows_ACancelledOneIsNot()
+        {
+            ScoreScreenController score = ScoreScreen();
+            score.ShowPledge();
+            Assert.Equal("blink", score.PledgeAnim.AnimationState.GetCurrent(0).Animation.Name);
+            score.CancelPledge();
+            Assert.True(Engine.RunUntil(() => !score.PledgeContainer.gameObject.activeSelf, 2f));
+            Assert.False(PlayerData.Instance.HasPledged());
+
+            score.ShowPledge();
+            score.PromisePledge();
+            Assert.False(score.PledgeYesButton.interactable);
+            Assert.True(Engine.RunUntil(() => PlayerData.Instance.HasPledged(), 2f));
+            Assert.True(score.PledgeBubble.gameObject.activeSelf);
+            Assert.True(Engine.RunUntil(() => !score.PledgeBubble.gameObject.activeSelf, 4f));
+
+            Relaunch();
+            score = ScoreScreen();
+            score.ShowPledge();
+            Assert.Null(score.PledgeAnim.AnimationState.GetCurrent(0)); // not asked again
+            Assert.True(score.PledgeBubble.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void SharePopupRecordsFramesWhileTheDeathAnimationPlays_ThenDropsTheFirst()
+        {
+            ScoreScreenController score = ScoreScreen();
+            score.ShowSharePopup();
+            Assert.True(score.SharePopup.activeSelf);
+            Assert.False(score.Contents.activeSelf);
+            Assert.Equal("Death01", score.CustomShareAnim.Animation.AnimationName);
+            Engine.Seconds(0.5f);
+            int recorded = score.CaptureCamera.Frames.Count;
+            Assert.InRange(recorded, 4, 13);
+            Assert.True(Engine.RunUntil(() => Engine.Logs.Contains("[FB] Attempting to authenticate..."), 1f));
+            recorded = score.CaptureCamera.Frames.Count;
+            Engine.Seconds(0.5f);
+            Assert.Equal(recorded, score.CaptureCamera.Frames.Count);
+            Assert.Equal(412, score.CaptureCamera.Frames[0]._Height);
+        }
+    }
 }

@@ -43,7 +43,6 @@ namespace UnityEngine
             main.CoinDoublerProduct = Product(main, "Coin Doubler", "DWTD_IAP_COIN_DOUBLER");
             main.RemoveAdsProduct.Consumable = main.CoinDoublerProduct.Consumable = false;
             Hidden(main.AwardPanel, main.NotNetworkPanel);
-            main.BuildABeanDancer.gameObject.AddComponent<Spine.Unity.SkeletonAnimation>();
             main.BuildABeanDancer.CurrentIdleName = "Idle";
             main.PlayButton.onClick.AddListener(main.StartSequence);
             main.BuildAButton.onClick.AddListener(main.ShowBuildABean);
