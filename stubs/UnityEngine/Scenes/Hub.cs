@@ -1,9 +1,7 @@
 // Part of the scene table stand-in (SceneTable.cs): what the Main scene and the store of the
 // Persistent scene hold beyond their blanks: one dancer and train seat per character, the hub's own
 // speech bubbles and title products, the settings' panels, and the overlays that start hidden.
-using System;
 using System.Linq;
-using JalraTra.Core.Common;
 
 namespace UnityEngine
 {
@@ -81,7 +79,7 @@ namespace UnityEngine
         /// <summary>The store's stickers, bought with coins, each with a key of its own.</summary>
         static void StoreStickers(StoreController store)
         {
-            UnityEngine.Object.DestroyImmediate(store.VirtualProducts[0].gameObject);
+            Object.DestroyImmediate(store.VirtualProducts[0].gameObject);
             store.VirtualProducts = Enumerable.Range(1, 4).Select(i => Child<VirtualProductItem>(store.StoreContainer.transform, "Sticker " + i)).ToArray();
             for (int i = 0; i < store.VirtualProducts.Length; i++)
             {
