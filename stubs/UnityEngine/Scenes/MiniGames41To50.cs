@@ -7,7 +7,8 @@ namespace UnityEngine
     {
         static partial void MiniGames41To50()
         {
-            Scenes.Add("WireScene", S(O<WireSceneController>()));
+            Scenes.Add("WireScene", S(O<WireSceneController>(c => { Cutscene(c); c.WireTops = new GameObject[4]; c.WireBottoms = new GameObject[4]; }),
+                WireTop(0), WireTop(1), WireTop(2), WireTop(3), WireBottom(0), WireBottom(1), WireBottom(2), WireBottom(3)));
             Scenes.Add("Putz2Scene", S(O<Putz2Controller>()));
             Scenes.Add("Dunce2Scene", S(O<Dunce2Controller>()));
             Scenes.Add("PirateClodScene", S(O<PirateClodSceneController>()));
@@ -17,6 +18,39 @@ namespace UnityEngine
             Scenes.Add("DimwitHalloweenScene", S(O<DimwitHalloweenController>()));
             Scenes.Add("HaplessHalloweenScene", S(O<HaplessHalloweenController>()));
             Scenes.Add("DoofusHoliday2017Scene", S(O<DoofusHolidayController>()));
+        }
+
+        /// <summary>The names of the cutscene's win and loss animations, as the scene file holds them.</summary>
+        static void Cutscene(MiniGame game)
+        {
+            game.VictoryAnimation = "win";
+            game.FailureAnimation = "fail";
+        }
+
+        /// <summary>The top end of a wire in its slot (0 to 3 from the left), hidden until the round picks it.</summary>
+        static Entry WireTop(int slot)
+        {
+            return O<WireBehaviour>(w =>
+            {
+                w.Location = (WireBehaviour.WireLocation)slot;
+                w.Controller.WireTops[slot] = WireSlot(w.gameObject, slot, 3f);
+            });
+        }
+
+        static Entry WireBottom(int slot)
+        {
+            return O<WireBottomBehaviour>(w =>
+            {
+                w.Location = (WireBehaviour.WireLocation)slot;
+                w.Controller.WireBottoms[slot] = WireSlot(w.gameObject, slot, -3f);
+            });
+        }
+
+        static GameObject WireSlot(GameObject end, int slot, float y)
+        {
+            end.transform.position = new Vector3(-3f + 2f * slot, y, 0f);
+            end.SetActive(false);
+            return end;
         }
     }
 }
