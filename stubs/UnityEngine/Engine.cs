@@ -65,9 +65,13 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            foreach (GameObject go in Objects.ToList())
+            // An OnDestroy may make objects (a script asking a singleton for its instance): they go too.
+            while (Objects.Any(go => go.Alive && go.transform.parent == null))
             {
-                if (go.Alive && go.transform.parent == null) DestroyNow(go);
+                foreach (GameObject go in Objects.ToList())
+                {
+                    if (go.Alive && go.transform.parent == null) DestroyNow(go);
+                }
             }
             Objects.Clear();
             _Behaviours.Clear();
