@@ -1,7 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Analytics;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
@@ -12,13 +15,31 @@ namespace Game.Tests
     /// </summary>
     public abstract class RoundTest : MiniGameTest
     {
-        protected static bool? Result(float maxSeconds = 20f)
+        readonly HashSet<(Collider2D, Collider2D)> _Touching = new HashSet<(Collider2D, Collider2D)>();
+
+        /// <summary>Runs frames (doing eachFrame before each) until NextGame records the round's result.</summary>
+        protected static bool? Result(float maxSeconds = 20f, Action eachFrame = null)
         {
             string[] results = null;
-            bool ended = Engine.RunUntil(() => (results = Analytics.Events.Select(e => e.Key)
-                .Where(k => k == "UserWinGame" || k == "UserFailGame").ToArray()).Length > 1, maxSeconds);
+            bool ended = Engine.RunUntil(() =>
+            {
+                if (eachFrame != null) eachFrame();
+                return (results = Analytics.Events.Select(e => e.Key).Where(k => k == "UserWinGame" || k == "UserFailGame").ToArray()).Length > 1;
+            }, maxSeconds);
             if (!ended) return null;
             return results[1] == "UserWinGame";
+        }
+
+        /// <summary>Sends OnTriggerEnter2D to both objects, as the physics engine does, when their colliders come to touch.</summary>
+        protected void Meet(Component a, Component b)
+        {
+            Collider2D ca = a.GetComponent<Collider2D>(), cb = b.GetComponent<Collider2D>();
+            if (!ca.IsTouching(cb)) _Touching.Remove((ca, cb));
+            else if (_Touching.Add((ca, cb)))
+            {
+                Engine.Send(ca.gameObject, "OnTriggerEnter2D", cb);
+                Engine.Send(cb.gameObject, "OnTriggerEnter2D", ca);
+            }
         }
     }
 
@@ -52,6 +73,46 @@ namespace Game.Tests
             WireBottomBehaviour other = Object.FindObjectsOfType<WireBottomBehaviour>().Single(b => b.gameObject != top.Bottom);
             DragTo(top.gameObject, other.transform.position);
             Assert.False(Result(3f)); // before the 5.5 s timer
+        }
+    }
+
+    public class Putz2Tests : RoundTest
+    {
+        Putz2Player _Player;
+
+        /// <summary>Holds the screen for the first seconds of the round, lets go after, and lets the gull fly.</summary>
+        bool? Fly(float holdSeconds)
+        {
+            Play<Putz2Controller>("Putz2Scene");
+            _Player = Object.FindObjectOfType<Putz2Player>();
+            Putz2Bird gull = Object.FindObjectOfType<Putz2Bird>();
+            float end = Time.time + holdSeconds;
+            return Result(12f, () =>
+            {
+                if (Time.time < end) Engine.MouseDown(new Vector2(480f, 320f)); else Engine.MouseUp();
+                Meet(gull, _Player);
+            });
+        }
+
+        [Fact]
+        public void HoldingAloftOverTheGullLastsTheTimeAndWins()
+        {
+            Assert.True(Fly(12f));
+            Assert.Equal(2.7f, _Player.transform.position.y, 1);
+        }
+
+        [Fact]
+        public void TheGullHittingPutzLoses()
+        {
+            Assert.False(Fly(0f));
+            Assert.Equal("Putz_Hit", _Player.GetComponent<Spine.Unity.SkeletonAnimation>().AnimationName);
+        }
+
+        [Fact]
+        public void FallingPastTheBottomLoses()
+        {
+            Assert.False(Fly(2f));
+            Assert.True(_Player.transform.position.y < -4.4f);
         }
     }
 }

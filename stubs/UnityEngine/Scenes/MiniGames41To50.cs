@@ -9,7 +9,10 @@ namespace UnityEngine
         {
             Scenes.Add("WireScene", S(O<WireSceneController>(c => { Cutscene(c); c.WireTops = new GameObject[4]; c.WireBottoms = new GameObject[4]; }),
                 WireTop(0), WireTop(1), WireTop(2), WireTop(3), WireBottom(0), WireBottom(1), WireBottom(2), WireBottom(3)));
-            Scenes.Add("Putz2Scene", S(O<Putz2Controller>()));
+            Scenes.Add("Putz2Scene", S(O<Putz2Controller>(Cutscene),
+                O<Putz2Player>(p => { p.gameObject.tag = "Player"; p.transform.position = new Vector3(-3f, 0f, 0f); }),
+                O<Putz2Bird>(b => { b.GetComponent<BoxCollider2D>().isTrigger = true; b.transform.position = new Vector3(-1f, -1.2f, 0f); }),
+                O<Putz2Cloud>(c => c.transform.position = new Vector3(4f, 4f, 0f))));
             Scenes.Add("Dunce2Scene", S(O<Dunce2Controller>()));
             Scenes.Add("PirateClodScene", S(O<PirateClodSceneController>()));
             Scenes.Add("PirateDippyScene", S(O<PirateDippySceneController>()));
