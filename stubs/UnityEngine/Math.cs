@@ -166,22 +166,24 @@ namespace UnityEngine
         {
             get
             {
-                // Rotation matrix entries for the z-x-y order.
-                float sinX = 2f * (w * x - y * z);
-                float ex, ey, ez;
-                if (Math.Abs(sinX) >= 0.99999f)
+                // Rotation matrix entries for the z-x-y order, in double so that whole angles come back whole.
+                double x = this.x, y = this.y, z = this.z, w = this.w;
+                double sinX = 2.0 * (w * x - y * z);
+                double ex, ey, ez;
+                if (Math.Abs(sinX) >= 0.99999)
                 {
-                    ex = (float)(Math.PI / 2 * Math.Sign(sinX));
-                    ey = (float)Math.Atan2(2f * (w * y - x * z), 1f - 2f * (y * y + z * z));
-                    ez = 0f;
+                    ex = Math.PI / 2 * Math.Sign(sinX);
+                    ey = Math.Atan2(2.0 * (w * y - x * z), 1.0 - 2.0 * (y * y + z * z));
+                    ez = 0.0;
                 }
                 else
                 {
-                    ex = (float)Math.Asin(sinX);
-                    ey = (float)Math.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y));
-                    ez = (float)Math.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
+                    ex = Math.Asin(sinX);
+                    ey = Math.Atan2(2.0 * (x * z + w * y), 1.0 - 2.0 * (x * x + y * y));
+                    ez = Math.Atan2(2.0 * (x * y + w * z), 1.0 - 2.0 * (x * x + z * z));
                 }
-                return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
+                const double deg = 180.0 / Math.PI;
+                return new Vector3(Wrap((float)(ex * deg)), Wrap((float)(ey * deg)), Wrap((float)(ez * deg)));
             }
             set { this = Euler(value); }
         }
