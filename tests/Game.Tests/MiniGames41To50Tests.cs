@@ -115,4 +115,30 @@ namespace Game.Tests
             Assert.True(_Player.transform.position.y < -4.4f);
         }
     }
+
+    public class Dunce2Tests : RoundTest
+    {
+        [Fact]
+        public void EachOrganTurnedAndDroppedInItsPlaceWins()
+        {
+            Play<Dunce2Controller>("Dunce2Scene");
+            Dunce2Goal[] goals = Object.FindObjectsOfType<Dunce2Goal>();
+            for (int placed = 0; placed < 4; placed++)
+            {
+                Dunce2Organ organ = Object.FindObjectsOfType<Dunce2Organ>().Single(o => o.transform.position.y < -2f);
+                Dunce2Goal goal = goals.Single(g => g.Type == organ.Type);
+                Engine.Drag(organ.gameObject, Engine.ScreenOf(organ.transform.position), Engine.ScreenOf(goal.transform.position));
+                Assert.True(organ.GetComponent<Collider2D>().IsTouching(goal.GetComponent<Collider2D>()));
+                // Resting in the goal it snaps (hiding its shadow) only once a tap has turned it right.
+                for (int turn = 0; organ.Shadow.activeSelf; turn++)
+                {
+                    Assert.True(turn < 4);
+                    Engine.Send(goal.gameObject, "OnTriggerStay2D", organ.GetComponent<Collider2D>());
+                    Engine.Click(organ.gameObject);
+                    Engine.Seconds(0.2f);
+                }
+            }
+            Assert.True(Result());
+        }
+    }
 }

@@ -13,7 +13,8 @@ namespace UnityEngine
                 O<Putz2Player>(p => { p.gameObject.tag = "Player"; p.transform.position = new Vector3(-3f, 0f, 0f); }),
                 O<Putz2Bird>(b => { b.GetComponent<BoxCollider2D>().isTrigger = true; b.transform.position = new Vector3(-1f, -1.2f, 0f); }),
                 O<Putz2Cloud>(c => c.transform.position = new Vector3(4f, 4f, 0f))));
-            Scenes.Add("Dunce2Scene", S(O<Dunce2Controller>()));
+            Scenes.Add("Dunce2Scene", S(O<Dunce2Controller>(Dunce2Organs), Dunce2Goal(Dunce2Organ.OrganType.Heart, -3f, 0),
+                Dunce2Goal(Dunce2Organ.OrganType.Lungs, -1f, 90), Dunce2Goal(Dunce2Organ.OrganType.KidneyL, 1f, 180), Dunce2Goal(Dunce2Organ.OrganType.KidneyR, 3f, 270)));
             Scenes.Add("PirateClodScene", S(O<PirateClodSceneController>()));
             Scenes.Add("PirateDippyScene", S(O<PirateDippySceneController>()));
             Scenes.Add("PirateStupeScene", S(O<PirateStupeSceneController>()));
@@ -28,6 +29,34 @@ namespace UnityEngine
         {
             game.VictoryAnimation = "win";
             game.FailureAnimation = "fail";
+        }
+
+        /// <summary>The organ prefabs, one of each type, spawned at the bottom.</summary>
+        static void Dunce2Organs(Dunce2Controller c)
+        {
+            Cutscene(c);
+            c.SpawnPoint.position = new Vector3(0f, -3f, 0f);
+            foreach (Dunce2Organ.OrganType type in Enum.GetValues(typeof(Dunce2Organ.OrganType)))
+            {
+                Dunce2Organ organ = new GameObject(type + "Prefab", null).AddComponent<Dunce2Organ>();
+                organ.gameObject.AddComponent<BoxCollider2D>();
+                organ.Type = type;
+                organ.Sprite.AddComponent<SpriteRenderer>();
+                organ.Shadow.AddComponent<SpriteRenderer>();
+                c.OrganPrefabs.Add(organ.gameObject);
+            }
+        }
+
+        /// <summary>The trigger where an organ of the type snaps in, turned as it must be.</summary>
+        static Entry Dunce2Goal(Dunce2Organ.OrganType type, float x, int rotation)
+        {
+            return O<Dunce2Goal>(g =>
+            {
+                g.Type = type;
+                g.Rotation = rotation;
+                g.GetComponent<BoxCollider2D>().isTrigger = true;
+                g.transform.position = new Vector3(x, 2f, 0f);
+            });
         }
 
         /// <summary>The top end of a wire in its slot (0 to 3 from the left), hidden until the round picks it.</summary>
