@@ -1,12 +1,13 @@
 // Stand-in for spine-unity's SkeletonRenderer: the component holding a Skeleton made from its
 // skeletonDataAsset. Nothing is drawn. It initializes in Awake, or on first use where that comes
 // earlier, so one made by AddComponent with no fields set works: with no skeletonDataAsset it
-// takes a blank one. The skeleton is run-time state ([NonSerialized]): Instantiate's copy makes
-// its own.
+// takes a blank one. As in spine-unity, a MeshRenderer sits beside it. The skeleton is run-time
+// state ([NonSerialized]): Instantiate's copy makes its own.
 using System;
 using UnityEngine;
 
 namespace Spine.Unity {
+	[RequireComponent(typeof(MeshRenderer))]
 	public class SkeletonRenderer : MonoBehaviour {
 		public SkeletonDataAsset skeletonDataAsset;
 		[NonSerialized] public Skeleton skeleton;
