@@ -141,4 +141,37 @@ namespace Game.Tests
             Assert.True(Result());
         }
     }
+
+    public class PirateClodTests : RoundTest
+    {
+        PirateClodChest[] _Chests;
+
+        /// <summary>Plays until the shuffle is over (a tap during it does nothing) and returns the chest with the gold.</summary>
+        PirateClodChest Shuffled()
+        {
+            PirateClodSceneController game = Play<PirateClodSceneController>("PirateClodScene", 5);
+            _Chests = Object.FindObjectsOfType<PirateClodChest>();
+            Engine.Seconds(3f);
+            PirateClodChest gold = _Chests.Single(c => c.IsSafe);
+            Engine.Send(_Chests.First(c => c != gold).gameObject, "OnMouseDown");
+            Assert.True(Engine.RunUntil(() => game.Choosing, 5f));
+            Assert.False(game.Tapped);
+            return gold;
+        }
+
+        [Fact]
+        public void TappingTheChestWithTheGoldAfterTheShuffleWins()
+        {
+            Engine.Send(Shuffled().gameObject, "OnMouseDown");
+            Assert.True(Result());
+        }
+
+        [Fact]
+        public void TappingAnotherChestLoses()
+        {
+            PirateClodChest gold = Shuffled();
+            Engine.Send(_Chests.First(c => c != gold).gameObject, "OnMouseDown");
+            Assert.False(Result(2f));
+        }
+    }
 }

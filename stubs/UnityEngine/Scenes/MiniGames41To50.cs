@@ -15,7 +15,7 @@ namespace UnityEngine
                 O<Putz2Cloud>(c => c.transform.position = new Vector3(4f, 4f, 0f))));
             Scenes.Add("Dunce2Scene", S(O<Dunce2Controller>(Dunce2Organs), Dunce2Goal(Dunce2Organ.OrganType.Heart, -3f, 0),
                 Dunce2Goal(Dunce2Organ.OrganType.Lungs, -1f, 90), Dunce2Goal(Dunce2Organ.OrganType.KidneyL, 1f, 180), Dunce2Goal(Dunce2Organ.OrganType.KidneyR, 3f, 270)));
-            Scenes.Add("PirateClodScene", S(O<PirateClodSceneController>()));
+            Scenes.Add("PirateClodScene", S(O<PirateClodSceneController>(PirateClodAnchors), PirateClodChest(0), PirateClodChest(1), PirateClodChest(2)));
             Scenes.Add("PirateDippyScene", S(O<PirateDippySceneController>()));
             Scenes.Add("PirateStupeScene", S(O<PirateStupeSceneController>()));
             Scenes.Add("NinnyHalloweenScene", S(O<NinnyHalloweenController>()));
@@ -57,6 +57,22 @@ namespace UnityEngine
                 g.GetComponent<BoxCollider2D>().isTrigger = true;
                 g.transform.position = new Vector3(x, 2f, 0f);
             });
+        }
+
+        /// <summary>The three places the chests stand in, left to right.</summary>
+        static void PirateClodAnchors(PirateClodSceneController c)
+        {
+            Cutscene(c);
+            for (int i = 0; i < 3; i++)
+            {
+                c.Anchors[i] = new GameObject("Anchor" + i, c.gameObject.scene.Data);
+                c.Anchors[i].transform.position = new Vector3(-3f + 3f * i, 0f, 0f);
+            }
+        }
+
+        static Entry PirateClodChest(int i)
+        {
+            return O<PirateClodChest>(chest => chest.Controller.Chests[i] = chest);
         }
 
         /// <summary>The top end of a wire in its slot (0 to 3 from the left), hidden until the round picks it.</summary>
