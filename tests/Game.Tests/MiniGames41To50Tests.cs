@@ -174,4 +174,43 @@ namespace Game.Tests
             Assert.False(Result(2f));
         }
     }
+
+    public class PirateDippyTests : RoundTest
+    {
+        /// <summary>
+        /// Plays the round; a balancing player watches Dippy's lean and how fast it changes, and
+        /// tips the phone against them.
+        /// </summary>
+        bool? Sway(int difficulty, bool balance, float maxSeconds)
+        {
+            PirateDippySceneController game = Play<PirateDippySceneController>("PirateDippyScene", difficulty);
+            float last = float.NaN;
+            return Result(maxSeconds, () =>
+            {
+                float z = game.Dippy.transform.rotation.eulerAngles.z, lean = (z > 180f ? z - 360f : z) / 60f;
+                float swing = float.IsNaN(last) ? 0f : (lean - last) * 600f;
+                last = lean;
+                if (balance) Engine.Tilt(new Vector3(0.05f * (swing + 5f * lean), 0f, -1f));
+            });
+        }
+
+        [Fact]
+        public void KeptUprightDippyLastsTheTimeAndWins()
+        {
+            Assert.True(Sway(5, true, 10f));
+            Assert.True(TimerBarController.Instance.CurrentTime >= 8f);
+        }
+
+        [Fact]
+        public void KeptUprightAtEaseDippyReachesTheShoreBeforeTheTime()
+        {
+            Assert.True(Sway(0, true, 3.5f));
+        }
+
+        [Fact]
+        public void LeftToLeanDippyFallsAndLoses()
+        {
+            Assert.False(Sway(5, false, 10f));
+        }
+    }
 }

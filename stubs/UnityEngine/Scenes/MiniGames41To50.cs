@@ -16,7 +16,7 @@ namespace UnityEngine
             Scenes.Add("Dunce2Scene", S(O<Dunce2Controller>(Dunce2Organs), Dunce2Goal(Dunce2Organ.OrganType.Heart, -3f, 0),
                 Dunce2Goal(Dunce2Organ.OrganType.Lungs, -1f, 90), Dunce2Goal(Dunce2Organ.OrganType.KidneyL, 1f, 180), Dunce2Goal(Dunce2Organ.OrganType.KidneyR, 3f, 270)));
             Scenes.Add("PirateClodScene", S(O<PirateClodSceneController>(PirateClodAnchors), PirateClodChest(0), PirateClodChest(1), PirateClodChest(2)));
-            Scenes.Add("PirateDippyScene", S(O<PirateDippySceneController>()));
+            Scenes.Add("PirateDippyScene", S(O<PirateDippySceneController>(Cutscene)));
             Scenes.Add("PirateStupeScene", S(O<PirateStupeSceneController>()));
             Scenes.Add("NinnyHalloweenScene", S(O<NinnyHalloweenController>()));
             Scenes.Add("DimwitHalloweenScene", S(O<DimwitHalloweenController>()));
