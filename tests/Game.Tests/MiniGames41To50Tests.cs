@@ -213,4 +213,29 @@ namespace Game.Tests
             Assert.False(Sway(5, false, 10f));
         }
     }
+
+    public class PirateStupeTests : RoundTest
+    {
+        /// <summary>Watches the aiming dots until the arc they draw ends as asked, then taps to fire, and lets Stupe fly.</summary>
+        bool? Fire(Func<Vector3, Collider2D, bool> arcEnd)
+        {
+            PirateStupeSceneController game = Play<PirateStupeSceneController>("PirateStupeScene");
+            Transform dots = game.DotParent;
+            Assert.True(Engine.RunUntil(() => arcEnd(dots.GetChild(dots.childCount - 1).position, game.BoatCollider), 6f));
+            Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
+            return Result(4f, () => Meet(game.StupeParent, game.BoatCollider));
+        }
+
+        [Fact]
+        public void FiringWhenTheArcEndsOnTheBoatWins()
+        {
+            Assert.True(Fire((end, boat) => boat.OverlapPoint(end)));
+        }
+
+        [Fact]
+        public void FiringShortOfTheBoatDropsStupeInTheSeaAndLoses()
+        {
+            Assert.False(Fire((end, boat) => end.x < 1f));
+        }
+    }
 }

@@ -17,7 +17,13 @@ namespace UnityEngine
                 Dunce2Goal(Dunce2Organ.OrganType.Lungs, -1f, 90), Dunce2Goal(Dunce2Organ.OrganType.KidneyL, 1f, 180), Dunce2Goal(Dunce2Organ.OrganType.KidneyR, 3f, 270)));
             Scenes.Add("PirateClodScene", S(O<PirateClodSceneController>(PirateClodAnchors), PirateClodChest(0), PirateClodChest(1), PirateClodChest(2)));
             Scenes.Add("PirateDippyScene", S(O<PirateDippySceneController>(Cutscene)));
-            Scenes.Add("PirateStupeScene", S(O<PirateStupeSceneController>()));
+            Scenes.Add("PirateStupeScene", S(O<PirateStupeSceneController>(PirateStupeBoat), O<PirateStupe>(s =>
+            {
+                s.Controller.StupeParent = s.transform;
+                s.Controller.StupeCollider = s.GetComponent<BoxCollider2D>();
+                s.GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
+                s.gameObject.SetActive(false);
+            })));
             Scenes.Add("NinnyHalloweenScene", S(O<NinnyHalloweenController>()));
             Scenes.Add("DimwitHalloweenScene", S(O<DimwitHalloweenController>()));
             Scenes.Add("HaplessHalloweenScene", S(O<HaplessHalloweenController>()));
@@ -73,6 +79,17 @@ namespace UnityEngine
         static Entry PirateClodChest(int i)
         {
             return O<PirateClodChest>(chest => chest.Controller.Chests[i] = chest);
+        }
+
+        /// <summary>The cannon and its dots at the origin, the boat (the goal) at the height it fires from.</summary>
+        static void PirateStupeBoat(PirateStupeSceneController c)
+        {
+            Cutscene(c);
+            BoxCollider2D boat = (BoxCollider2D)c.BoatCollider;
+            boat.gameObject.tag = "Goal";
+            boat.isTrigger = true;
+            boat.size = new Vector2(0.4f, 0.3f);
+            boat.transform.position = new Vector3(1.8f, 0f, 0f);
         }
 
         /// <summary>The top end of a wire in its slot (0 to 3 from the left), hidden until the round picks it.</summary>
