@@ -30,6 +30,17 @@ namespace Game.Tests
             return results[1] == "UserWinGame";
         }
 
+        /// <summary>Moves the bodies that are not kinematic one frame under gravity and their forces, as the physics engine would.</summary>
+        protected static void Fall(IEnumerable<Rigidbody2D> bodies)
+        {
+            foreach (Rigidbody2D body in bodies.Where(b => !b.isKinematic))
+            {
+                body.velocity += (Physics2D.gravity + body._Force) * Engine.FrameStep;
+                body._Force = Vector2.zero;
+                body.transform.position += (Vector3)(body.velocity * Engine.FrameStep);
+            }
+        }
+
         /// <summary>Sends OnTriggerEnter2D to both objects, as the physics engine does, when their colliders come to touch.</summary>
         protected void Meet(Component a, Component b)
         {
@@ -236,6 +247,40 @@ namespace Game.Tests
         public void FiringShortOfTheBoatDropsStupeInTheSeaAndLoses()
         {
             Assert.False(Fire((end, boat) => end.x < 1f));
+        }
+    }
+
+    public class NinnyHalloweenTests : RoundTest
+    {
+        /// <summary>Reads the potions off the clipboard, then knocks over the ones picked from that order, each once the last has fallen.</summary>
+        bool? Knock(Func<int[], IEnumerable<int>> pick)
+        {
+            NinnyHalloweenController game = Play<NinnyHalloweenController>("NinnyHalloweenScene", 5);
+            Assert.True(Engine.RunUntil(() => game.GameplayContainer.activeInHierarchy, 5f));
+            int[] order = game.ClipSlots.Where(s => s.gameObject.activeSelf).Select(s => Array.IndexOf(game.ClipSymbols, s.sprite)).ToArray();
+            Assert.Equal(5, order.Length);
+            NinnyHalloweenButton[] potions = Object.FindObjectsOfType<NinnyHalloweenButton>();
+            Rigidbody2D[] bodies = potions.Select(p => p.GetComponent<Rigidbody2D>()).ToArray();
+            foreach (int index in pick(order))
+            {
+                Transform potion = potions.Single(p => p.Index == index).transform;
+                Engine.Click(potion.gameObject);
+                Assert.True(Engine.RunUntil(() => { Fall(bodies); return potion.position.y < -2.6f; }, 2f));
+                Engine.Frame();
+            }
+            return Result();
+        }
+
+        [Fact]
+        public void KnockingThePotionsOverInTheClipboardsOrderWins()
+        {
+            Assert.True(Knock(order => order));
+        }
+
+        [Fact]
+        public void KnockingAPotionOutOfOrderLoses()
+        {
+            Assert.False(Knock(order => new[] { order[1] }));
         }
     }
 }

@@ -1,5 +1,6 @@
 // Part of the scene table stand-in (SceneTable.cs): the scenes of mini-games 41 to 50 of GameSequenceController.Scenes.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -24,7 +25,12 @@ namespace UnityEngine
                 s.GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
                 s.gameObject.SetActive(false);
             })));
-            Scenes.Add("NinnyHalloweenScene", S(O<NinnyHalloweenController>()));
+            Scenes.Add("NinnyHalloweenScene", S(O<NinnyHalloweenController>(c =>
+            {
+                Cutscene(c);
+                c.ClipSlots = c.ClipSlots.Take(5).ToArray();
+                c.GameplayContainer.SetActive(false);
+            }), NinnyPotion(0), NinnyPotion(1), NinnyPotion(2), NinnyPotion(3), NinnyPotion(4)));
             Scenes.Add("DimwitHalloweenScene", S(O<DimwitHalloweenController>()));
             Scenes.Add("HaplessHalloweenScene", S(O<HaplessHalloweenController>()));
             Scenes.Add("DoofusHoliday2017Scene", S(O<DoofusHolidayController>()));
@@ -90,6 +96,19 @@ namespace UnityEngine
             boat.isTrigger = true;
             boat.size = new Vector2(0.4f, 0.3f);
             boat.transform.position = new Vector3(1.8f, 0f, 0f);
+        }
+
+        /// <summary>A potion standing on the shelf (a body held still until knocked), shown with the gameplay.</summary>
+        static Entry NinnyPotion(int index)
+        {
+            return O<NinnyHalloweenButton>(b =>
+            {
+                b.Index = index;
+                b.FallDirection = index % 2 == 0 ? 1 : -1;
+                b.GetComponent<Rigidbody2D>().isKinematic = true;
+                b.transform.SetParent(b.Controller.GameplayContainer.transform, false);
+                b.transform.position = new Vector3(-4f + 2f * index, -1f, 0f);
+            });
         }
 
         /// <summary>The top end of a wire in its slot (0 to 3 from the left), hidden until the round picks it.</summary>
