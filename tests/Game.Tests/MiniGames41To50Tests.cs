@@ -283,4 +283,21 @@ namespace Game.Tests
             Assert.False(Knock(order => new[] { order[1] }));
         }
     }
+
+    public class DimwitHalloweenTests : RoundTest
+    {
+        [Fact]
+        public void HammeringEveryNailOnTheBoardsInWins()
+        {
+            Play<DimwitHalloweenController>("DimwitHalloweenScene", 2);
+            DimwitHalloweenNail[] nails = Object.FindObjectsOfType<DimwitHalloweenNail>();
+            Assert.Equal(4, nails.Length);
+            for (int tap = 0; tap < 3; tap++)
+            {
+                Assert.Null(Result(0.1f));
+                foreach (DimwitHalloweenNail nail in nails) Engine.Click(nail.gameObject);
+            }
+            Assert.True(Result());
+        }
+    }
 }

@@ -31,7 +31,12 @@ namespace UnityEngine
                 c.ClipSlots = c.ClipSlots.Take(5).ToArray();
                 c.GameplayContainer.SetActive(false);
             }), NinnyPotion(0), NinnyPotion(1), NinnyPotion(2), NinnyPotion(3), NinnyPotion(4)));
-            Scenes.Add("DimwitHalloweenScene", S(O<DimwitHalloweenController>()));
+            Scenes.Add("DimwitHalloweenScene", S(O<DimwitHalloweenController>(c =>
+            {
+                Cutscene(c);
+                c.Boards = c.Boards.Take(3).ToArray();
+                foreach (GameObject board in c.Boards) board.SetActive(false);
+            }), DimwitNail(0), DimwitNail(1), DimwitNail(2), DimwitNail(3), DimwitNail(4), DimwitNail(5)));
             Scenes.Add("HaplessHalloweenScene", S(O<HaplessHalloweenController>()));
             Scenes.Add("DoofusHoliday2017Scene", S(O<DoofusHolidayController>()));
         }
@@ -108,6 +113,21 @@ namespace UnityEngine
                 b.GetComponent<Rigidbody2D>().isKinematic = true;
                 b.transform.SetParent(b.Controller.GameplayContainer.transform, false);
                 b.transform.position = new Vector3(-4f + 2f * index, -1f, 0f);
+            });
+        }
+
+        /// <summary>A nail with its four stages, two to a board.</summary>
+        static Entry DimwitNail(int i)
+        {
+            return O<DimwitHalloweenNail>(n =>
+            {
+                for (int k = 0; k < n.Nails.Length; k++)
+                {
+                    n.Nails[k] = new GameObject("Stage" + k, n.gameObject.scene.Data);
+                    n.Nails[k].transform.SetParent(n.transform, false);
+                }
+                n.transform.SetParent(n.Controller.Boards[i / 2].transform, false);
+                n.transform.localPosition = new Vector3(i % 2 - 0.5f, 0f, 0f);
             });
         }
 
