@@ -144,7 +144,8 @@ namespace UnityEngine
                 if (!go.Alive) continue;
                 SceneData s = go.scene.Data;
                 bool inScene = s != null && s == scene;
-                if (!inScene && !go.activeInHierarchy) continue;
+                // An asset (a prefab a scene's setup makes) also takes an instance of a scene still being built.
+                if (!inScene && !go.activeInHierarchy && (scene != null || s == null)) continue;
                 Component c = go.GetComponent(type);
                 if (c == null) continue;
                 if (inScene && same == null) same = c;
