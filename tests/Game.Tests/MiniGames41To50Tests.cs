@@ -15,8 +15,6 @@ namespace Game.Tests
     /// </summary>
     public abstract class RoundTest : MiniGameTest
     {
-        readonly HashSet<(Collider2D, Collider2D)> _Touching = new HashSet<(Collider2D, Collider2D)>();
-
         /// <summary>Runs frames (doing eachFrame before each) until NextGame records the round's result.</summary>
         protected static bool? Result(float maxSeconds = 20f, Action eachFrame = null)
         {
@@ -30,27 +28,42 @@ namespace Game.Tests
             return results[1] == "UserWinGame";
         }
 
-        /// <summary>Moves the bodies that are not kinematic one frame under gravity and their forces, as the physics engine would.</summary>
-        protected static void Fall(IEnumerable<Rigidbody2D> bodies)
+        /// <summary>From the next frame on, a PhysicsPlayer plays the physics engine's part.</summary>
+        protected static void PhysicsRuns()
         {
-            foreach (Rigidbody2D body in bodies.Where(b => !b.isKinematic))
-            {
-                body.velocity += (Physics2D.gravity + body._Force) * Engine.FrameStep;
-                body._Force = Vector2.zero;
-                body.transform.position += (Vector3)(body.velocity * Engine.FrameStep);
-            }
+            new GameObject("Physics").AddComponent<PhysicsPlayer>();
         }
+    }
 
-        /// <summary>Sends OnTriggerEnter2D to both objects, as the physics engine does, when their colliders come to touch.</summary>
-        protected void Meet(Component a, Component b)
+    /// <summary>
+    /// Plays the physics engine's part, which the stand-in leaves to tests: each fixed step, bodies
+    /// that are not kinematic fall under gravity and their forces, and two colliders, one of them
+    /// a trigger, that come to touch get OnTriggerEnter2D on both objects.
+    /// </summary>
+    public sealed class PhysicsPlayer : MonoBehaviour
+    {
+        readonly HashSet<(Collider2D, Collider2D)> _Touching = new HashSet<(Collider2D, Collider2D)>();
+
+        void FixedUpdate()
         {
-            Collider2D ca = a.GetComponent<Collider2D>(), cb = b.GetComponent<Collider2D>();
-            if (!ca.IsTouching(cb)) _Touching.Remove((ca, cb));
-            else if (_Touching.Add((ca, cb)))
+            foreach (Rigidbody2D body in FindObjectsOfType<Rigidbody2D>().Where(b => !b.isKinematic))
             {
-                Engine.Send(ca.gameObject, "OnTriggerEnter2D", cb);
-                Engine.Send(cb.gameObject, "OnTriggerEnter2D", ca);
+                body.velocity += (Physics2D.gravity + body._Force) * Time.fixedDeltaTime;
+                body._Force = Vector2.zero;
+                body.transform.position += (Vector3)(body.velocity * Time.fixedDeltaTime);
             }
+            Collider2D[] all = Physics2D.All().ToArray();
+            for (int i = 0; i < all.Length; i++)
+                for (int j = i + 1; j < all.Length; j++)
+                {
+                    Collider2D a = all[i], b = all[j];
+                    if (!(a.isTrigger || b.isTrigger) || !a.IsTouching(b)) _Touching.Remove((a, b));
+                    else if (_Touching.Add((a, b)))
+                    {
+                        Engine.Send(a.gameObject, "OnTriggerEnter2D", b);
+                        Engine.Send(b.gameObject, "OnTriggerEnter2D", a);
+                    }
+                }
         }
     }
 
@@ -96,12 +109,11 @@ namespace Game.Tests
         {
             Play<Putz2Controller>("Putz2Scene");
             _Player = Object.FindObjectOfType<Putz2Player>();
-            Putz2Bird gull = Object.FindObjectOfType<Putz2Bird>();
+            PhysicsRuns();
             float end = Time.time + holdSeconds;
             return Result(12f, () =>
             {
                 if (Time.time < end) Engine.MouseDown(new Vector2(480f, 320f)); else Engine.MouseUp();
-                Meet(gull, _Player);
             });
         }
 
@@ -233,8 +245,9 @@ namespace Game.Tests
             PirateStupeSceneController game = Play<PirateStupeSceneController>("PirateStupeScene");
             Transform dots = game.DotParent;
             Assert.True(Engine.RunUntil(() => arcEnd(dots.GetChild(dots.childCount - 1).position, game.BoatCollider), 6f));
+            PhysicsRuns();
             Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
-            return Result(4f, () => Meet(game.StupeParent, game.BoatCollider));
+            return Result(4f);
         }
 
         [Fact]
@@ -260,12 +273,12 @@ namespace Game.Tests
             int[] order = game.ClipSlots.Where(s => s.gameObject.activeSelf).Select(s => Array.IndexOf(game.ClipSymbols, s.sprite)).ToArray();
             Assert.Equal(5, order.Length);
             NinnyHalloweenButton[] potions = Object.FindObjectsOfType<NinnyHalloweenButton>();
-            Rigidbody2D[] bodies = potions.Select(p => p.GetComponent<Rigidbody2D>()).ToArray();
+            PhysicsRuns();
             foreach (int index in pick(order))
             {
                 Transform potion = potions.Single(p => p.Index == index).transform;
                 Engine.Click(potion.gameObject);
-                Assert.True(Engine.RunUntil(() => { Fall(bodies); return potion.position.y < -2.6f; }, 2f));
+                Assert.True(Engine.RunUntil(() => potion.position.y < -2.6f, 2f));
                 Engine.Frame();
             }
             return Result();
@@ -298,6 +311,32 @@ namespace Game.Tests
                 foreach (DimwitHalloweenNail nail in nails) Engine.Click(nail.gameObject);
             }
             Assert.True(Result());
+        }
+    }
+
+    public class HaplessHalloweenTests : RoundTest
+    {
+        [Fact]
+        public void SlidingThePumpkinUnderEveryCandyLastsTheTimeAndWins()
+        {
+            Play<HaplessHalloweenController>("HaplessHalloweenScene");
+            PhysicsRuns();
+            Transform pumpkin = Object.FindObjectOfType<HaplessHalloweenPumpkin>().transform;
+            // The player slides the pumpkin under the lowest candy.
+            Assert.True(Result(10f, () =>
+            {
+                HaplessHalloweenCandy next = Object.FindObjectsOfType<HaplessHalloweenCandy>().OrderBy(c => c.transform.position.y).FirstOrDefault();
+                if (next == null || Mathf.Abs(next.transform.position.x - pumpkin.position.x) < 0.1f) return;
+                Engine.Drag(pumpkin.gameObject, Engine.ScreenOf(pumpkin.position), Engine.ScreenOf(new Vector3(next.transform.position.x, pumpkin.position.y)), 3);
+            }));
+        }
+
+        [Fact]
+        public void ACandyFallingPastThePumpkinLoses()
+        {
+            Play<HaplessHalloweenController>("HaplessHalloweenScene");
+            PhysicsRuns();
+            Assert.False(Result(6f));
         }
     }
 }

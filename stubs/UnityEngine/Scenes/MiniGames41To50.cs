@@ -37,7 +37,20 @@ namespace UnityEngine
                 c.Boards = c.Boards.Take(3).ToArray();
                 foreach (GameObject board in c.Boards) board.SetActive(false);
             }), DimwitNail(0), DimwitNail(1), DimwitNail(2), DimwitNail(3), DimwitNail(4), DimwitNail(5)));
-            Scenes.Add("HaplessHalloweenScene", S(O<HaplessHalloweenController>()));
+            Scenes.Add("HaplessHalloweenScene", S(O<HaplessHalloweenController>(c =>
+            {
+                Cutscene(c);
+                c.Anchors = c.Anchors.Take(4).ToArray();
+                for (int i = 0; i < 4; i++) c.Anchors[i].position = new Vector3(new[] { -4f, -2f, 2f, 4f }[i], 4f, 0f);
+                c.CandyPrefab.AddComponent<SpriteRenderer>();
+                AddCompanions(c.CandyPrefab.AddComponent<HaplessHalloweenCandy>());
+            }), O<HaplessHalloweenPumpkin>(p =>
+            {
+                p.gameObject.tag = "Goal";
+                p.GetComponent<BoxCollider2D>().isTrigger = true;
+                p.GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 1f);
+                p.transform.position = new Vector3(0f, -3f, 0f);
+            })));
             Scenes.Add("DoofusHoliday2017Scene", S(O<DoofusHolidayController>()));
         }
 
