@@ -28,36 +28,38 @@ namespace Game.Tests
             return results[1] == "UserWinGame";
         }
 
-        /// <summary>From the next frame on, a PhysicsPlayer plays the physics engine's part.</summary>
-        protected static void PhysicsRuns()
+        /// <summary>From the next frame on, a PhysicsPlayer plays the physics engine's part (in a top view, without gravity).</summary>
+        protected static void PhysicsRuns(bool gravity = true)
         {
-            new GameObject("Physics").AddComponent<PhysicsPlayer>();
+            new GameObject("Physics").AddComponent<PhysicsPlayer>().Gravity = gravity ? Physics2D.gravity : Vector2.zero;
         }
     }
 
     /// <summary>
     /// Plays the physics engine's part, which the stand-in leaves to tests: each fixed step, bodies
     /// that are not kinematic fall under gravity and their forces, and two colliders, one of them
-    /// a trigger, that come to touch get OnTriggerEnter2D on both objects.
+    /// a trigger and one on a body, that come to touch get OnTriggerEnter2D on both objects.
     /// </summary>
     public sealed class PhysicsPlayer : MonoBehaviour
     {
         readonly HashSet<(Collider2D, Collider2D)> _Touching = new HashSet<(Collider2D, Collider2D)>();
+        internal Vector2 Gravity;
 
         void FixedUpdate()
         {
             foreach (Rigidbody2D body in FindObjectsOfType<Rigidbody2D>().Where(b => !b.isKinematic))
             {
-                body.velocity += (Physics2D.gravity + body._Force) * Time.fixedDeltaTime;
+                body.velocity += (Gravity + body._Force) * Time.fixedDeltaTime;
                 body._Force = Vector2.zero;
                 body.transform.position += (Vector3)(body.velocity * Time.fixedDeltaTime);
             }
             Collider2D[] all = Physics2D.All().ToArray();
+            bool[] onBody = all.Select(c => c.GetComponent<Rigidbody2D>() != null).ToArray();
             for (int i = 0; i < all.Length; i++)
                 for (int j = i + 1; j < all.Length; j++)
                 {
                     Collider2D a = all[i], b = all[j];
-                    if (!(a.isTrigger || b.isTrigger) || !a.IsTouching(b)) _Touching.Remove((a, b));
+                    if (!(onBody[i] || onBody[j]) || !(a.isTrigger || b.isTrigger) || !a.IsTouching(b)) _Touching.Remove((a, b));
                     else if (_Touching.Add((a, b)))
                     {
                         Engine.Send(a.gameObject, "OnTriggerEnter2D", b);
@@ -337,6 +339,22 @@ namespace Game.Tests
             Play<HaplessHalloweenController>("HaplessHalloweenScene");
             PhysicsRuns();
             Assert.False(Result(6f));
+        }
+    }
+
+    public class DoofusHolidayTests : RoundTest
+    {
+        [Fact]
+        public void TiltingTheBallAlongTheTrailGrowsItToTheGoalAndWins()
+        {
+            DoofusHolidayController game = Play<DoofusHolidayController>("DoofusHoliday2017Scene", 5);
+            Assert.Equal(2, game.Rocks.Count(r => r.activeSelf));
+            PhysicsRuns(false);
+            // Held flat while the ball takes the resting pose, then tipped to the right.
+            Engine.Seconds(0.2f);
+            Engine.Tilt(new Vector3(0.3f, 0f, -1f));
+            Assert.True(Result());
+            Assert.True(Object.FindObjectOfType<DoofusHolidayBall>().transform.localScale.x >= 1.279f);
         }
     }
 }

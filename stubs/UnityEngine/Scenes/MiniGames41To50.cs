@@ -11,7 +11,12 @@ namespace UnityEngine
             Scenes.Add("WireScene", S(O<WireSceneController>(c => { Cutscene(c); c.WireTops = new GameObject[4]; c.WireBottoms = new GameObject[4]; }),
                 WireTop(0), WireTop(1), WireTop(2), WireTop(3), WireBottom(0), WireBottom(1), WireBottom(2), WireBottom(3)));
             Scenes.Add("Putz2Scene", S(O<Putz2Controller>(Cutscene),
-                O<Putz2Player>(p => { p.gameObject.tag = "Player"; p.transform.position = new Vector3(-3f, 0f, 0f); }),
+                O<Putz2Player>(p =>
+                {
+                    p.gameObject.tag = "Player";
+                    p.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+                    p.transform.position = new Vector3(-3f, 0f, 0f);
+                }),
                 O<Putz2Bird>(b => { b.GetComponent<BoxCollider2D>().isTrigger = true; b.transform.position = new Vector3(-1f, -1.2f, 0f); }),
                 O<Putz2Cloud>(c => c.transform.position = new Vector3(4f, 4f, 0f))));
             Scenes.Add("Dunce2Scene", S(O<Dunce2Controller>(Dunce2Organs), Dunce2Goal(Dunce2Organ.OrganType.Heart, -3f, 0),
@@ -23,6 +28,7 @@ namespace UnityEngine
                 s.Controller.StupeParent = s.transform;
                 s.Controller.StupeCollider = s.GetComponent<BoxCollider2D>();
                 s.GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 0.4f);
+                s.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
                 s.gameObject.SetActive(false);
             })));
             Scenes.Add("NinnyHalloweenScene", S(O<NinnyHalloweenController>(c =>
@@ -51,7 +57,14 @@ namespace UnityEngine
                 p.GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 1f);
                 p.transform.position = new Vector3(0f, -3f, 0f);
             })));
-            Scenes.Add("DoofusHoliday2017Scene", S(O<DoofusHolidayController>()));
+            Scenes.Add("DoofusHoliday2017Scene", S(O<DoofusHolidayController>(c =>
+            {
+                Cutscene(c);
+                c.Rocks = c.Rocks.Take(2).ToArray();
+                foreach (GameObject rock in c.Rocks) rock.SetActive(false);
+            }), O<DoofusHolidayBall>(b => b.transform.position = new Vector3(-6.5f, 0f, 0f)),
+                PukePatch(0), PukePatch(1), PukePatch(2), PukePatch(3), PukePatch(4), PukePatch(5),
+                PukePatch(6), PukePatch(7), PukePatch(8), PukePatch(9), PukePatch(10), PukePatch(11)));
         }
 
         /// <summary>The names of the cutscene's win and loss animations, as the scene file holds them.</summary>
@@ -141,6 +154,17 @@ namespace UnityEngine
                 }
                 n.transform.SetParent(n.Controller.Boards[i / 2].transform, false);
                 n.transform.localPosition = new Vector3(i % 2 - 0.5f, 0f, 0f);
+            });
+        }
+
+        /// <summary>A patch of the trail that the ball rolls over, left to right.</summary>
+        static Entry PukePatch(int i)
+        {
+            return O<PukeCheck>(p =>
+            {
+                p.GetComponent<BoxCollider2D>().isTrigger = true;
+                p.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+                p.transform.position = new Vector3(-5.5f + i, 0f, 0f);
             });
         }
 
