@@ -8,9 +8,9 @@ namespace UnityEngine
     {
         static partial void MiniGames41To50()
         {
-            Scenes.Add("WireScene", S(O<WireSceneController>(c => { Cutscene(c); c.WireTops = new GameObject[4]; c.WireBottoms = new GameObject[4]; }),
+            Scenes.Add("WireScene", S(O<WireSceneController>(c => { Cutscene41To50(c); c.WireTops = new GameObject[4]; c.WireBottoms = new GameObject[4]; }),
                 WireTop(0), WireTop(1), WireTop(2), WireTop(3), WireBottom(0), WireBottom(1), WireBottom(2), WireBottom(3)));
-            Scenes.Add("Putz2Scene", S(O<Putz2Controller>(Cutscene),
+            Scenes.Add("Putz2Scene", S(O<Putz2Controller>(Cutscene41To50),
                 O<Putz2Player>(p =>
                 {
                     p.gameObject.tag = "Player";
@@ -19,10 +19,10 @@ namespace UnityEngine
                 }),
                 O<Putz2Bird>(b => { b.GetComponent<BoxCollider2D>().isTrigger = true; b.transform.position = new Vector3(-1f, -1.2f, 0f); }),
                 O<Putz2Cloud>(c => c.transform.position = new Vector3(4f, 4f, 0f))));
-            Scenes.Add("Dunce2Scene", S(O<Dunce2Controller>(Dunce2Organs), Dunce2Goal(Dunce2Organ.OrganType.Heart, -3f, 0),
-                Dunce2Goal(Dunce2Organ.OrganType.Lungs, -1f, 90), Dunce2Goal(Dunce2Organ.OrganType.KidneyL, 1f, 180), Dunce2Goal(Dunce2Organ.OrganType.KidneyR, 3f, 270)));
-            Scenes.Add("PirateClodScene", S(O<PirateClodSceneController>(PirateClodAnchors), PirateClodChest(0), PirateClodChest(1), PirateClodChest(2)));
-            Scenes.Add("PirateDippyScene", S(O<PirateDippySceneController>(Cutscene)));
+            Scenes.Add("Dunce2Scene", S(O<Dunce2Controller>(Dunce2Organs), Dunce2GoalAt(Dunce2Organ.OrganType.Heart, -3f, 0),
+                Dunce2GoalAt(Dunce2Organ.OrganType.Lungs, -1f, 90), Dunce2GoalAt(Dunce2Organ.OrganType.KidneyL, 1f, 180), Dunce2GoalAt(Dunce2Organ.OrganType.KidneyR, 3f, 270)));
+            Scenes.Add("PirateClodScene", S(O<PirateClodSceneController>(PirateClodAnchors), PirateClodChestAt(0), PirateClodChestAt(1), PirateClodChestAt(2)));
+            Scenes.Add("PirateDippyScene", S(O<PirateDippySceneController>(Cutscene41To50)));
             Scenes.Add("PirateStupeScene", S(O<PirateStupeSceneController>(PirateStupeBoat), O<PirateStupe>(s =>
             {
                 s.Controller.StupeParent = s.transform;
@@ -33,21 +33,21 @@ namespace UnityEngine
             })));
             Scenes.Add("NinnyHalloweenScene", S(O<NinnyHalloweenController>(c =>
             {
-                Cutscene(c);
+                Cutscene41To50(c);
                 c.ClipSlots = c.ClipSlots.Take(5).ToArray();
                 c.GameplayContainer.SetActive(false);
             }), NinnyPotion(0), NinnyPotion(1), NinnyPotion(2), NinnyPotion(3), NinnyPotion(4)));
             Scenes.Add("DimwitHalloweenScene", S(O<DimwitHalloweenController>(c =>
             {
-                Cutscene(c);
+                Cutscene41To50(c);
                 c.Boards = c.Boards.Take(3).ToArray();
                 foreach (GameObject board in c.Boards) board.SetActive(false);
             }), DimwitNail(0), DimwitNail(1), DimwitNail(2), DimwitNail(3), DimwitNail(4), DimwitNail(5)));
             Scenes.Add("HaplessHalloweenScene", S(O<HaplessHalloweenController>(c =>
             {
-                Cutscene(c);
+                Cutscene41To50(c);
                 c.Anchors = c.Anchors.Take(4).ToArray();
-                for (int i = 0; i < 4; i++) c.Anchors[i].position = new Vector3(new[] { -4f, -2f, 2f, 4f }[i], 4f, 0f);
+                for (int i = 0; i < 4; i++) c.Anchors[i].position = new Vector3(new[] { -4f, -2f, 2f, 4f }[i], 4.61f, 0f);
                 c.CandyPrefab.AddComponent<SpriteRenderer>();
                 AddCompanions(c.CandyPrefab.AddComponent<HaplessHalloweenCandy>());
             }), O<HaplessHalloweenPumpkin>(p =>
@@ -59,7 +59,7 @@ namespace UnityEngine
             })));
             Scenes.Add("DoofusHoliday2017Scene", S(O<DoofusHolidayController>(c =>
             {
-                Cutscene(c);
+                Cutscene41To50(c);
                 c.Rocks = c.Rocks.Take(2).ToArray();
                 foreach (GameObject rock in c.Rocks) rock.SetActive(false);
             }), O<DoofusHolidayBall>(b => b.transform.position = new Vector3(-6.5f, 0f, 0f)),
@@ -68,16 +68,42 @@ namespace UnityEngine
         }
 
         /// <summary>The names of the cutscene's win and loss animations, as the scene file holds them.</summary>
-        static void Cutscene(MiniGame game)
+        static void Cutscene41To50(MiniGame game)
         {
             game.VictoryAnimation = "win";
             game.FailureAnimation = "fail";
         }
 
+        /// <summary>The top end of a wire in its slot (0 to 3 from the left), hidden until the round picks it.</summary>
+        static Entry WireTop(int slot)
+        {
+            return O<WireBehaviour>(w =>
+            {
+                w.Location = (WireBehaviour.WireLocation)slot;
+                w.Controller.WireTops[slot] = WireSlot(w.gameObject, slot, 3f);
+            });
+        }
+
+        static Entry WireBottom(int slot)
+        {
+            return O<WireBottomBehaviour>(w =>
+            {
+                w.Location = (WireBehaviour.WireLocation)slot;
+                w.Controller.WireBottoms[slot] = WireSlot(w.gameObject, slot, -3f);
+            });
+        }
+
+        static GameObject WireSlot(GameObject end, int slot, float y)
+        {
+            end.transform.position = new Vector3(-3f + 2f * slot, y, 0f);
+            end.SetActive(false);
+            return end;
+        }
+
         /// <summary>The organ prefabs, one of each type, spawned at the bottom.</summary>
         static void Dunce2Organs(Dunce2Controller c)
         {
-            Cutscene(c);
+            Cutscene41To50(c);
             c.SpawnPoint.position = new Vector3(0f, -3f, 0f);
             foreach (Dunce2Organ.OrganType type in Enum.GetValues(typeof(Dunce2Organ.OrganType)))
             {
@@ -91,7 +117,7 @@ namespace UnityEngine
         }
 
         /// <summary>The trigger where an organ of the type snaps in, turned as it must be.</summary>
-        static Entry Dunce2Goal(Dunce2Organ.OrganType type, float x, int rotation)
+        static Entry Dunce2GoalAt(Dunce2Organ.OrganType type, float x, int rotation)
         {
             return O<Dunce2Goal>(g =>
             {
@@ -105,7 +131,7 @@ namespace UnityEngine
         /// <summary>The three places the chests stand in, left to right.</summary>
         static void PirateClodAnchors(PirateClodSceneController c)
         {
-            Cutscene(c);
+            Cutscene41To50(c);
             for (int i = 0; i < 3; i++)
             {
                 c.Anchors[i] = new GameObject("Anchor" + i, c.gameObject.scene.Data);
@@ -113,7 +139,7 @@ namespace UnityEngine
             }
         }
 
-        static Entry PirateClodChest(int i)
+        static Entry PirateClodChestAt(int i)
         {
             return O<PirateClodChest>(chest => chest.Controller.Chests[i] = chest);
         }
@@ -121,7 +147,7 @@ namespace UnityEngine
         /// <summary>The cannon and its dots at the origin, the boat (the goal) at the height it fires from.</summary>
         static void PirateStupeBoat(PirateStupeSceneController c)
         {
-            Cutscene(c);
+            Cutscene41To50(c);
             BoxCollider2D boat = (BoxCollider2D)c.BoatCollider;
             boat.gameObject.tag = "Goal";
             boat.isTrigger = true;
@@ -166,32 +192,6 @@ namespace UnityEngine
                 p.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
                 p.transform.position = new Vector3(-5.5f + i, 0f, 0f);
             });
-        }
-
-        /// <summary>The top end of a wire in its slot (0 to 3 from the left), hidden until the round picks it.</summary>
-        static Entry WireTop(int slot)
-        {
-            return O<WireBehaviour>(w =>
-            {
-                w.Location = (WireBehaviour.WireLocation)slot;
-                w.Controller.WireTops[slot] = WireSlot(w.gameObject, slot, 3f);
-            });
-        }
-
-        static Entry WireBottom(int slot)
-        {
-            return O<WireBottomBehaviour>(w =>
-            {
-                w.Location = (WireBehaviour.WireLocation)slot;
-                w.Controller.WireBottoms[slot] = WireSlot(w.gameObject, slot, -3f);
-            });
-        }
-
-        static GameObject WireSlot(GameObject end, int slot, float y)
-        {
-            end.transform.position = new Vector3(-3f + 2f * slot, y, 0f);
-            end.SetActive(false);
-            return end;
         }
     }
 }
