@@ -1,0 +1,360 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Analytics;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// MiniGameTest.RoundResult reads DidWin, which the run's start has already set (Initialize
+    /// starts the first game through NextGame(true)), so it answers true before the round ends.
+    /// The round's own result is the next win or fail that NextGame records.
+    /// </summary>
+    public abstract class RoundTest : MiniGameTest
+    {
+        /// <summary>Runs frames (doing eachFrame before each) until NextGame records the round's result.</summary>
+        protected static bool? Result(float maxSeconds = 20f, Action eachFrame = null)
+        {
+            string[] results = null;
+            bool ended = Engine.RunUntil(() =>
+            {
+                if (eachFrame != null) eachFrame();
+                return (results = Analytics.Events.Select(e => e.Key).Where(k => k == "UserWinGame" || k == "UserFailGame").ToArray()).Length > 1;
+            }, maxSeconds);
+            if (!ended) return null;
+            return results[1] == "UserWinGame";
+        }
+
+        /// <summary>From the next frame on, a PhysicsPlayer plays the physics engine's part (in a top view, without gravity).</summary>
+        protected static void PhysicsRuns(bool gravity = true)
+        {
+            new GameObject("Physics").AddComponent<PhysicsPlayer>().Gravity = gravity ? Physics2D.gravity : Vector2.zero;
+        }
+    }
+
+    /// <summary>
+    /// Plays the physics engine's part, which the stand-in leaves to tests: each fixed step, bodies
+    /// that are not kinematic fall under gravity and their forces, and two colliders, one of them
+    /// a trigger and one on a body, that come to touch get OnTriggerEnter2D on both objects.
+    /// </summary>
+    public sealed class PhysicsPlayer : MonoBehaviour
+    {
+        readonly HashSet<(Collider2D, Collider2D)> _Touching = new HashSet<(Collider2D, Collider2D)>();
+        internal Vector2 Gravity;
+
+        void FixedUpdate()
+        {
+            foreach (Rigidbody2D body in FindObjectsOfType<Rigidbody2D>().Where(b => !b.isKinematic))
+            {
+                body.velocity += (Gravity + body._Force) * Time.fixedDeltaTime;
+                body._Force = Vector2.zero;
+                body.transform.position += (Vector3)(body.velocity * Time.fixedDeltaTime);
+            }
+            Collider2D[] all = Physics2D.All().ToArray();
+            bool[] onBody = all.Select(c => c.GetComponent<Rigidbody2D>() != null).ToArray();
+            for (int i = 0; i < all.Length; i++)
+                for (int j = i + 1; j < all.Length; j++)
+                {
+                    Collider2D a = all[i], b = all[j];
+                    if (!(onBody[i] || onBody[j]) || !(a.isTrigger || b.isTrigger) || !a.IsTouching(b)) _Touching.Remove((a, b));
+                    else if (_Touching.Add((a, b)))
+                    {
+                        Engine.Send(a.gameObject, "OnTriggerEnter2D", b);
+                        Engine.Send(b.gameObject, "OnTriggerEnter2D", a);
+                    }
+                }
+        }
+    }
+
+    public class WireSceneTests : RoundTest
+    {
+        static void DragTo(GameObject end, Vector3 target)
+        {
+            Engine.Drag(end, Engine.ScreenOf(end.transform.position), Engine.ScreenOf(target));
+        }
+
+        [Fact]
+        public void JoiningEveryPairFromEitherEndWins()
+        {
+            Play<WireSceneController>("WireScene", 5);
+            WireBehaviour[] tops = Object.FindObjectsOfType<WireBehaviour>();
+            Assert.Equal(4, tops.Length);
+            Assert.Equal(4, Object.FindObjectsOfType<WireBottomBehaviour>().Length);
+            DragTo(tops[0].gameObject, tops[0].Bottom.transform.position);
+            DragTo(tops[1].gameObject, tops[1].Bottom.transform.position);
+            DragTo(tops[2].Bottom, tops[2].transform.position);
+            Assert.Null(Result(1f));
+            DragTo(tops[3].Bottom, tops[3].transform.position);
+            Assert.True(Result());
+        }
+
+        [Fact]
+        public void ATopDraggedOntoAnotherWiresBottomLoses()
+        {
+            Play<WireSceneController>("WireScene", 0);
+            WireBehaviour top = Object.FindObjectsOfType<WireBehaviour>()[0];
+            WireBottomBehaviour other = Object.FindObjectsOfType<WireBottomBehaviour>().Single(b => b.gameObject != top.Bottom);
+            DragTo(top.gameObject, other.transform.position);
+            Assert.False(Result(3f)); // before the 5.5 s timer
+        }
+    }
+
+    public class Putz2Tests : RoundTest
+    {
+        Putz2Player _Player;
+
+        /// <summary>Holds the screen for the first seconds of the round, lets go after, and lets the gull fly.</summary>
+        bool? Fly(float holdSeconds)
+        {
+            Play<Putz2Controller>("Putz2Scene");
+            _Player = Object.FindObjectOfType<Putz2Player>();
+            PhysicsRuns();
+            float end = Time.time + holdSeconds;
+            return Result(12f, () =>
+            {
+                if (Time.time < end) Engine.MouseDown(new Vector2(480f, 320f)); else Engine.MouseUp();
+            });
+        }
+
+        [Fact]
+        public void HoldingAloftOverTheGullLastsTheTimeAndWins()
+        {
+            Assert.True(Fly(12f));
+            Assert.Equal(2.7f, _Player.transform.position.y, 1);
+        }
+
+        [Fact]
+        public void TheGullHittingPutzLoses()
+        {
+            Assert.False(Fly(0f));
+            Assert.Equal("Putz_Hit", _Player.GetComponent<Spine.Unity.SkeletonAnimation>().AnimationName);
+        }
+
+        [Fact]
+        public void FallingPastTheBottomLoses()
+        {
+            Assert.False(Fly(2f));
+            Assert.True(_Player.transform.position.y < -4.4f);
+        }
+    }
+
+    public class Dunce2Tests : RoundTest
+    {
+        [Fact]
+        public void EachOrganTurnedAndDroppedInItsPlaceWins()
+        {
+            Play<Dunce2Controller>("Dunce2Scene");
+            Dunce2Goal[] goals = Object.FindObjectsOfType<Dunce2Goal>();
+            for (int placed = 0; placed < 4; placed++)
+            {
+                Dunce2Organ organ = Object.FindObjectsOfType<Dunce2Organ>().Single(o => o.transform.position.y < -2f);
+                Dunce2Goal goal = goals.Single(g => g.Type == organ.Type);
+                Engine.Drag(organ.gameObject, Engine.ScreenOf(organ.transform.position), Engine.ScreenOf(goal.transform.position));
+                Assert.True(organ.GetComponent<Collider2D>().IsTouching(goal.GetComponent<Collider2D>()));
+                // Resting in the goal it snaps (hiding its shadow) only once a tap has turned it right.
+                for (int turn = 0; organ.Shadow.activeSelf; turn++)
+                {
+                    Assert.True(turn < 4);
+                    Engine.Send(goal.gameObject, "OnTriggerStay2D", organ.GetComponent<Collider2D>());
+                    Engine.Click(organ.gameObject);
+                    Engine.Seconds(0.2f);
+                }
+            }
+            Assert.True(Result());
+        }
+    }
+
+    public class PirateClodTests : RoundTest
+    {
+        PirateClodChest[] _Chests;
+
+        /// <summary>Plays until the shuffle is over (a tap during it does nothing) and returns the chest with the gold.</summary>
+        PirateClodChest Shuffled()
+        {
+            PirateClodSceneController game = Play<PirateClodSceneController>("PirateClodScene", 5);
+            _Chests = Object.FindObjectsOfType<PirateClodChest>();
+            Engine.Seconds(3f);
+            PirateClodChest gold = _Chests.Single(c => c.IsSafe);
+            Engine.Send(_Chests.First(c => c != gold).gameObject, "OnMouseDown");
+            Assert.True(Engine.RunUntil(() => game.Choosing, 5f));
+            Assert.False(game.Tapped);
+            return gold;
+        }
+
+        [Fact]
+        public void TappingTheChestWithTheGoldAfterTheShuffleWins()
+        {
+            Engine.Send(Shuffled().gameObject, "OnMouseDown");
+            Assert.True(Result());
+        }
+
+        [Fact]
+        public void TappingAnotherChestLoses()
+        {
+            PirateClodChest gold = Shuffled();
+            Engine.Send(_Chests.First(c => c != gold).gameObject, "OnMouseDown");
+            Assert.False(Result(2f));
+        }
+    }
+
+    public class PirateDippyTests : RoundTest
+    {
+        /// <summary>
+        /// Plays the round; a balancing player watches Dippy's lean and how fast it changes, and
+        /// tips the phone against them.
+        /// </summary>
+        bool? Sway(int difficulty, bool balance, float maxSeconds)
+        {
+            PirateDippySceneController game = Play<PirateDippySceneController>("PirateDippyScene", difficulty);
+            float last = float.NaN;
+            return Result(maxSeconds, () =>
+            {
+                float z = game.Dippy.transform.rotation.eulerAngles.z, lean = (z > 180f ? z - 360f : z) / 60f;
+                float swing = float.IsNaN(last) ? 0f : (lean - last) * 600f;
+                last = lean;
+                if (balance) Engine.Tilt(new Vector3(0.05f * (swing + 5f * lean), 0f, -1f));
+            });
+        }
+
+        [Fact]
+        public void KeptUprightDippyLastsTheTimeAndWins()
+        {
+            Assert.True(Sway(5, true, 10f));
+            Assert.True(TimerBarController.Instance.CurrentTime >= 8f);
+        }
+
+        [Fact]
+        public void KeptUprightAtEaseDippyReachesTheShoreBeforeTheTime()
+        {
+            Assert.True(Sway(0, true, 3.5f));
+        }
+
+        [Fact]
+        public void LeftToLeanDippyFallsAndLoses()
+        {
+            Assert.False(Sway(5, false, 10f));
+        }
+    }
+
+    public class PirateStupeTests : RoundTest
+    {
+        /// <summary>Watches the aiming dots until the arc they draw ends as asked, then taps to fire, and lets Stupe fly.</summary>
+        bool? Fire(Func<Vector3, Collider2D, bool> arcEnd)
+        {
+            PirateStupeSceneController game = Play<PirateStupeSceneController>("PirateStupeScene");
+            Transform dots = game.DotParent;
+            Assert.True(Engine.RunUntil(() => arcEnd(dots.GetChild(dots.childCount - 1).position, game.BoatCollider), 6f));
+            PhysicsRuns();
+            Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
+            return Result(4f);
+        }
+
+        [Fact]
+        public void FiringWhenTheArcEndsOnTheBoatWins()
+        {
+            Assert.True(Fire((end, boat) => boat.OverlapPoint(end)));
+        }
+
+        [Fact]
+        public void FiringShortOfTheBoatDropsStupeInTheSeaAndLoses()
+        {
+            Assert.False(Fire((end, boat) => end.x < 1f));
+        }
+    }
+
+    public class NinnyHalloweenTests : RoundTest
+    {
+        /// <summary>Reads the potions off the clipboard, then knocks over the ones picked from that order, each once the last has fallen.</summary>
+        bool? Knock(Func<int[], IEnumerable<int>> pick)
+        {
+            NinnyHalloweenController game = Play<NinnyHalloweenController>("NinnyHalloweenScene", 5);
+            Assert.True(Engine.RunUntil(() => game.GameplayContainer.activeInHierarchy, 5f));
+            int[] order = game.ClipSlots.Where(s => s.gameObject.activeSelf).Select(s => Array.IndexOf(game.ClipSymbols, s.sprite)).ToArray();
+            Assert.Equal(5, order.Length);
+            NinnyHalloweenButton[] potions = Object.FindObjectsOfType<NinnyHalloweenButton>();
+            PhysicsRuns();
+            foreach (int index in pick(order))
+            {
+                Transform potion = potions.Single(p => p.Index == index).transform;
+                Engine.Click(potion.gameObject);
+                Assert.True(Engine.RunUntil(() => potion.position.y < -2.6f, 2f));
+                Engine.Frame();
+            }
+            return Result();
+        }
+
+        [Fact]
+        public void KnockingThePotionsOverInTheClipboardsOrderWins()
+        {
+            Assert.True(Knock(order => order));
+        }
+
+        [Fact]
+        public void KnockingAPotionOutOfOrderLoses()
+        {
+            Assert.False(Knock(order => new[] { order[1] }));
+        }
+    }
+
+    public class DimwitHalloweenTests : RoundTest
+    {
+        [Fact]
+        public void HammeringEveryNailOnTheBoardsInWins()
+        {
+            Play<DimwitHalloweenController>("DimwitHalloweenScene", 2);
+            DimwitHalloweenNail[] nails = Object.FindObjectsOfType<DimwitHalloweenNail>();
+            Assert.Equal(4, nails.Length);
+            for (int tap = 0; tap < 3; tap++)
+            {
+                Assert.Null(Result(0.1f));
+                foreach (DimwitHalloweenNail nail in nails) Engine.Click(nail.gameObject);
+            }
+            Assert.True(Result());
+        }
+    }
+
+    public class HaplessHalloweenTests : RoundTest
+    {
+        [Fact]
+        public void SlidingThePumpkinUnderEveryCandyLastsTheTimeAndWins()
+        {
+            Play<HaplessHalloweenController>("HaplessHalloweenScene");
+            PhysicsRuns();
+            Transform pumpkin = Object.FindObjectOfType<HaplessHalloweenPumpkin>().transform;
+            // The player slides the pumpkin under the lowest candy.
+            Assert.True(Result(10f, () =>
+            {
+                HaplessHalloweenCandy next = Object.FindObjectsOfType<HaplessHalloweenCandy>().OrderBy(c => c.transform.position.y).FirstOrDefault();
+                if (next == null || Mathf.Abs(next.transform.position.x - pumpkin.position.x) < 0.1f) return;
+                Engine.Drag(pumpkin.gameObject, Engine.ScreenOf(pumpkin.position), Engine.ScreenOf(new Vector3(next.transform.position.x, pumpkin.position.y)), 3);
+            }));
+        }
+
+        [Fact]
+        public void ACandyFallingPastThePumpkinLoses()
+        {
+            Play<HaplessHalloweenController>("HaplessHalloweenScene");
+            PhysicsRuns();
+            Assert.False(Result(6f));
+        }
+    }
+
+    public class DoofusHolidayTests : RoundTest
+    {
+        [Fact]
+        public void TiltingTheBallAlongTheTrailGrowsItToTheGoalAndWins()
+        {
+            DoofusHolidayController game = Play<DoofusHolidayController>("DoofusHoliday2017Scene", 5);
+            Assert.Equal(2, game.Rocks.Count(r => r.activeSelf));
+            PhysicsRuns(false);
+            // Held flat while the ball takes the resting pose, then tipped to the right.
+            Engine.Seconds(0.2f);
+            Engine.Tilt(new Vector3(0.3f, 0f, -1f));
+            Assert.True(Result());
+            Assert.True(Object.FindObjectOfType<DoofusHolidayBall>().transform.localScale.x >= 1.279f);
+        }
+    }
+}
