@@ -413,7 +413,7 @@ namespace UnityEngine
     {
         static System.Random _Rng = new System.Random();
 
-        /// <summary>Reseeded by Engine.Reset, so a test can make a run repeatable.</summary>
+        /// <summary>Reseeded by Engine.Seed, so a test can make a run repeatable.</summary>
         internal static void Seed(int seed) { _Rng = new System.Random(seed); }
 
         public static float value { get { return (float)_Rng.NextDouble(); } }

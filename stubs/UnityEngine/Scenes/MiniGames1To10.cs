@@ -130,7 +130,6 @@ namespace UnityEngine
             AddCompanions(script);
             foreach (FieldInfo f in Placeholders.SerializedFields(typeof(T)).Where(f => typeof(MiniGame).IsAssignableFrom(f.FieldType)))
             {
-                Object.DestroyImmediate(((Component)f.GetValue(script)).gameObject);
                 f.SetValue(script, null);
             }
             return script;
