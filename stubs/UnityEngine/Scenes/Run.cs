@@ -1,5 +1,5 @@
 // Part of the scene table stand-in (SceneTable.cs): what a run's screens hold beyond their blanks:
-// the score screen's game-over panels (UI rects), and the pause menu and the extra-life offer in the
+// the score screen's game-over panels (UI rects), the looping music, and the pause menu and the extra-life offer in the
 // Persistent scene (closed), their buttons wired to their handlers as the scene's buttons are.
 namespace UnityEngine
 {
@@ -10,6 +10,12 @@ namespace UnityEngine
         {
             score.RegularGOContainer.AddComponent<RectTransform>();
             score.CharacterGOContainer.AddComponent<RectTransform>();
+        }
+
+        /// <summary>The music's source loops its clip.</summary>
+        static void MusicLoops(SFXController sfx)
+        {
+            sfx.Music.loop = true;
         }
 
         /// <summary>The pause button and the pause menu's continue and quit buttons.</summary>
