@@ -26,6 +26,11 @@ namespace Game.Tests
             // A new launch: GameSaveManager keeps Singleton's "initialized" flag past its OnDestroy.
             typeof(Singleton<GameSaveManager>).GetField("_Initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             ProductItem.isCanAwardDoubleGold = false;
+            Pool(games);
+        }
+
+        protected static void Pool(params string[] games)
+        {
             GameSequenceController.Scenes = Sixty.Select((s, i) => games[i % games.Length]).ToArray();
         }
 
@@ -172,6 +177,37 @@ namespace Game.Tests
             Assert.Equal(0, Run.Score);
             Assert.True(old == null);
             Assert.False(ScoreScreenController.Instance.IsVisible);
+        }
+    }
+
+    public class TimeoutTests : RunWorld
+    {
+        public TimeoutTests() : base("Numpty2Scene") { }
+
+        /// <summary>Lets the game's timer run out; whether the game won.</summary>
+        static bool TimeOut(MiniGame game)
+        {
+            Engine.Seconds(game.TimeLimit - 0.2f);
+            Assert.False(game.GameOver);
+            Assert.True(Engine.RunUntil(() => game.GameOver, 0.5f));
+            Assert.True(Engine.RunUntil(() => ScoreScreenController.Instance.IsVisible, 5f));
+            Next(game);
+            return Run.DidWin;
+        }
+
+        [Fact]
+        public void WhenTheTimerRunsOutTheGameLoses()
+        {
+            Assert.False(TimeOut(StartRun()));
+            Assert.Equal(2, Run.LivesLeft);
+        }
+
+        [Fact]
+        public void AGameThatIsWonByLastingWinsWhenTheTimerRunsOut()
+        {
+            Pool("Toast2Scene");
+            Assert.True(TimeOut(StartRun()));
+            Assert.Equal(3, Run.LivesLeft);
         }
     }
 }
