@@ -48,12 +48,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GoingToTheBackgroundPausesAGameInPlay_NotTheScoreScreen()
+        public void GoingToTheBackgroundPausesAGameInPlay_NotTheScoreScreen_TheBackKeyTogglesIt()
         {
             MiniGame game = StartRun();
             Engine.SendToAll("OnApplicationPause", true);
             Assert.True(Pause.Visible && game.Paused);
             Assert.Equal(0f, Time.timeScale);
+            Engine.KeyDown(KeyCode.Escape);
+            Engine.Frame();
+            Assert.False(Pause.Visible || game.Paused);
+            Engine.KeyUp(KeyCode.Escape);
+            Engine.Frame();
+            Engine.KeyDown(KeyCode.Escape);
+            Engine.Frame();
+            Assert.True(Pause.Visible && game.Paused);
             Engine.Click(Pause.ContinueButton.gameObject);
 
             game.Win();

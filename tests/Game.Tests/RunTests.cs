@@ -128,13 +128,14 @@ namespace Game.Tests
                 levels.Add(Run.Difficulty);
                 game.Win();
                 bool faster = false;
-                game = Next(game, () => faster |= Run.FasterShowing);
+                game = Next(game, () => faster |= Run.FasterShowing && Run.Fasters[(Run.Difficulty - 1) % 4].gameObject.activeSelf);
                 if (faster) cued.Add(Run.Difficulty);
             }
             // The sequence holds 8 games: the 9th starts it again and counts from its start.
             Assert.Equal(new[] { 0, 0, 0, 1, 1, 1, 2, 2, 3, 3, 3, 4, 4, 4, 5, 5 }, levels);
             Assert.Equal(new[] { 1, 2, 3, 4 }, cued);
             Assert.Same(Run.GameLoopMUS[3], SFXController.Instance.Music.clip);
+            Assert.DoesNotContain(Run.Fasters, f => f.gameObject.activeSelf);
         }
 
         [Fact]

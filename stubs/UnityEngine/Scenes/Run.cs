@@ -1,6 +1,7 @@
 // Part of the scene table stand-in (SceneTable.cs): what a run's screens hold beyond their blanks:
-// the score screen's game-over panels (UI rects), the looping music, and the pause menu and the extra-life offer in the
-// Persistent scene (closed), their buttons wired to their handlers as the scene's buttons are.
+// the score screen's game-over panels (UI rects); in the Persistent scene the hidden "faster" cues,
+// the looping music, and the pause menu and the extra-life offer (closed) with their buttons wired
+// to their handlers as the scene's buttons are.
 namespace UnityEngine
 {
     internal static partial class SceneTable
@@ -10,6 +11,12 @@ namespace UnityEngine
         {
             score.RegularGOContainer.AddComponent<RectTransform>();
             score.CharacterGOContainer.AddComponent<RectTransform>();
+        }
+
+        /// <summary>The "faster" cues wait hidden until a run shows one.</summary>
+        static void FastersHidden(GameSequenceController run)
+        {
+            foreach (Animation faster in run.Fasters) faster.gameObject.SetActive(false);
         }
 
         /// <summary>The music's source loops its clip.</summary>
