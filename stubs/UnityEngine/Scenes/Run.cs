@@ -25,7 +25,7 @@ namespace UnityEngine
             sfx.Music.loop = true;
         }
 
-        /// <summary>The pause button and the pause menu's continue and quit buttons.</summary>
+        /// <summary>The pause menu, closed; the pause button and the menu's continue and quit buttons.</summary>
         static void PauseButtons(PauseController pause)
         {
             pause.PauseContainer.SetActive(false);
