@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         static partial void MiniGames51To61()
         {
-            Scenes.Add("SantaHoliday2017Scene", S(O<SantaHoliday2017Controller>()));
+            Scenes.Add("SantaHoliday2017Scene", S(O<SantaHoliday2017Controller>(Cutscenes)));
             Scenes.Add("BoneheadValentinesScene", S(O<BoneheadValentineController>()));
             Scenes.Add("CalamityValentinesScene", S(O<CalamityValentinesController>()));
             Scenes.Add("MishapValentinesScene", S(O<MishapValentinesController>()));
@@ -18,6 +18,13 @@ namespace UnityEngine
             Scenes.Add("LaxEasterScene", S(O<LaxEasterController>()));
             Scenes.Add("NumptyEaster2018Scene", S(O<NumptyEaster2018Controller>()));
             Scenes.Add("DunceHoliday2017Scene", S(O<DunceHoliday2017Controller>()));
+        }
+
+        /// <summary>The cutscene animations that the scene names for the round's end.</summary>
+        static void Cutscenes(MiniGame game)
+        {
+            game.VictoryAnimation = "positive_scene";
+            game.FailureAnimation = "negative_scene";
         }
     }
 }
