@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Analytics;
@@ -21,22 +22,37 @@ namespace Game.Tests
 			return result() == "UserWinGame";
 		}
 
+		readonly HashSet<(Collider2D, Collider2D)> _Met = new HashSet<(Collider2D, Collider2D)>();
+
 		/// <summary>
-		/// Moves the body by its velocity each frame, as the physics engine would, sending
-		/// OnTriggerEnter2D to it for each trigger its collider comes to touch, until the condition holds.
+		/// As the physics engine does each step: OnTriggerEnter2D to both objects of each pair of
+		/// colliders, one of them a trigger, that have come to touch.
 		/// </summary>
-		protected static bool Move(Rigidbody2D body, Func<bool> until, float maxSeconds = 10f)
+		protected void Contacts()
 		{
-			Collider2D own = body.GetComponent<Collider2D>();
-			var touching = new System.Collections.Generic.HashSet<Collider2D>();
+			Collider2D[] all = UnityEngine.Object.FindObjectsOfType<Collider2D>();
+			for (int i = 0; i < all.Length; i++)
+			{
+				for (int j = i + 1; j < all.Length; j++)
+				{
+					Collider2D a = all[i], b = all[j];
+					if ((a.isTrigger || b.isTrigger) && a.IsTouching(b) && _Met.Add((a, b)) && !_Met.Contains((b, a)))
+					{
+						Engine.Send(a.gameObject, "OnTriggerEnter2D", b);
+						Engine.Send(b.gameObject, "OnTriggerEnter2D", a);
+					}
+				}
+			}
+		}
+
+		/// <summary>Moves the body by its velocity each frame, as the physics engine would, until the condition holds.</summary>
+		protected bool Move(Rigidbody2D body, Func<bool> until, float maxSeconds = 10f)
+		{
 			return Engine.RunUntil(() =>
 			{
 				if (until()) return true;
 				body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
-				foreach (Collider2D c in UnityEngine.Object.FindObjectsOfType<Collider2D>())
-				{
-					if (c != own && c.isTrigger && own.IsTouching(c) && touching.Add(c)) Engine.Send(body.gameObject, "OnTriggerEnter2D", c);
-				}
+				Contacts();
 				return false;
 			}, maxSeconds);
 		}
@@ -85,6 +101,24 @@ namespace Game.Tests
 			Engine.MouseDown(new Vector2(480, 320));
 			Assert.True(Move(car, () => game.GameOver));
 			Assert.False(Result());
+		}
+	}
+
+	public class CalamityValentinesTests : MiniGames51To61Test
+	{
+		[Fact]
+		public void PaintingEverySegmentOfTheHeartWins()
+		{
+			CalamityValentinesController game = Play<CalamityValentinesController>("CalamityValentinesScene", 5);
+			foreach (HeartLineSegment line in game.LineSegments)
+			{
+				// A blob comes each half second of dragging, where the finger is then.
+				Vector3 at = line.transform.position;
+				Engine.Drag(game.gameObject, Engine.ScreenOf(at - Vector3.right * 0.5f), Engine.ScreenOf(at + Vector3.right * 0.5f), 40);
+				Contacts();
+			}
+			Assert.Equal(4, game.PaintHolder.childCount);
+			Assert.True(Result());
 		}
 	}
 }

@@ -1,5 +1,6 @@
 // Part of the scene table stand-in (SceneTable.cs): the scenes of mini-games 51 to 60 of GameSequenceController.Scenes, and DunceHoliday2017Scene.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -12,7 +13,19 @@ namespace UnityEngine
                 O<BoneheadValentineController>(g => { Cutscenes(g); Trigger(g.StopSign.gameObject, "Obstacle", new Vector2(1, 10)); }),
                 O<BoneheadValentinePlayer>(),
                 Placed<BoxCollider2D>("Goal", new Vector3(30, 0, 0), c => Trigger(c.gameObject, "Goal", new Vector2(1, 10)))));
-            Scenes.Add("CalamityValentinesScene", S(O<CalamityValentinesController>()));
+            Scenes.Add("CalamityValentinesScene", S(
+                O<CalamityValentinesController>(g =>
+                {
+                    Cutscenes(g);
+                    g.LineSegments = InScene<HeartLineSegment>(g);
+                    g.CutsceneMid.SetActive(false);
+                    Set(g.CutsceneMid.AddComponent<Spine.Unity.SkeletonAnimation>(), "_animationName", "cutscene_mid");
+                    Trigger(g.PaintBlobPrefab, "Goal", new Vector2(0.5f, 0.5f));
+                }),
+                Placed<HeartLineSegment>("Heart Line 0", new Vector3(-2, 1, 0)),
+                Placed<HeartLineSegment>("Heart Line 1", new Vector3(2, 1, 0)),
+                Placed<HeartLineSegment>("Heart Line 2", new Vector3(-1, -1, 0)),
+                Placed<HeartLineSegment>("Heart Line 3", new Vector3(1, -1, 0))));
             Scenes.Add("MishapValentinesScene", S(O<MishapValentinesController>()));
             Scenes.Add("StumbleAustralianSummer2018", S(O<StumbleAustralianSummerController>()));
             Scenes.Add("DummkopfAustralianSummer2018", S(O<DummkopfAustralianSummerController>()));
@@ -29,6 +42,13 @@ namespace UnityEngine
             Entry e = O<T>(c => { c.transform.position = position; if (setup != null) setup(c); });
             e.Name = name;
             return e;
+        }
+
+        /// <summary>The components of the type placed in the same scene as the component.</summary>
+        static T[] InScene<T>(Component near) where T : Component
+        {
+            return Engine.Objects.Where(o => o.Alive && o.scene.Data == near.gameObject.scene.Data)
+                .Select(o => o.GetComponent<T>()).Where(c => c != null).ToArray();
         }
 
         /// <summary>A tagged trigger box on the object.</summary>
