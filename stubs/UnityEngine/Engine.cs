@@ -65,9 +65,11 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            foreach (GameObject go in Objects.ToList())
+            // An object made while the world is torn down (a singleton that an OnDestroy fetches) goes too.
+            List<GameObject> roots;
+            while ((roots = Objects.Where(go => go.Alive && go.transform.parent == null).ToList()).Count > 0)
             {
-                if (go.Alive && go.transform.parent == null) DestroyNow(go);
+                foreach (GameObject go in roots) DestroyNow(go);
             }
             Objects.Clear();
             _Behaviours.Clear();
