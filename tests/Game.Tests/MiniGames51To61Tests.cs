@@ -13,6 +13,15 @@ namespace Game.Tests
 	/// </summary>
 	public abstract class MiniGames51To61Test : MiniGameTest
 	{
+		/// <summary>Play, then the frames until the round's pause button shows and one more, the first the player sees: Play returns as soon as the controller exists, before its Start.</summary>
+		protected T Begin<T>(string scene, int difficulty = 0) where T : MiniGame
+		{
+			T game = Play<T>(scene, difficulty);
+			Assert.True(Engine.RunUntil(() => PauseController.Instance.PauseButton.activeSelf, 10f));
+			Engine.Frame();
+			return game;
+		}
+
 		protected static bool? Result(float maxSeconds = 20f)
 		{
 			string scene = GameSequenceController.Instance.CurrentGame;
@@ -25,34 +34,55 @@ namespace Game.Tests
 		readonly HashSet<(Collider2D, Collider2D)> _Met = new HashSet<(Collider2D, Collider2D)>();
 
 		/// <summary>
-		/// As the physics engine does each step: OnTriggerEnter2D to both objects of each pair of
-		/// colliders, one of them a trigger, that have come to touch.
+		/// As the physics engine does each step, to both objects of each pair of colliders, one of
+		/// them a trigger: OnTriggerEnter2D when they come to touch, OnTriggerStay2D while they
+		/// touch, OnTriggerExit2D when they part.
 		/// </summary>
 		protected void Contacts()
 		{
 			Collider2D[] all = UnityEngine.Object.FindObjectsOfType<Collider2D>();
+			foreach ((Collider2D, Collider2D) gone in _Met.Where(p => !p.Item1.IsTouching(p.Item2)).ToList())
+			{
+				_Met.Remove(gone);
+				Touch(gone.Item1, gone.Item2, "OnTriggerExit2D");
+			}
 			for (int i = 0; i < all.Length; i++)
 			{
 				for (int j = i + 1; j < all.Length; j++)
 				{
 					Collider2D a = all[i], b = all[j];
-					if ((a.isTrigger || b.isTrigger) && a.IsTouching(b) && _Met.Add((a, b)) && !_Met.Contains((b, a)))
-					{
-						Engine.Send(a.gameObject, "OnTriggerEnter2D", b);
-						Engine.Send(b.gameObject, "OnTriggerEnter2D", a);
-					}
+					if (!(a.isTrigger || b.isTrigger) || !a.IsTouching(b)) continue;
+					bool stay = _Met.Contains((a, b)) || _Met.Contains((b, a));
+					_Met.Add((a, b));
+					Touch(a, b, stay ? "OnTriggerStay2D" : "OnTriggerEnter2D");
 				}
 			}
+		}
+
+		static void Touch(Collider2D a, Collider2D b, string message)
+		{
+			if (a != null) Engine.Send(a.gameObject, message, b);
+			if (b != null && a != null) Engine.Send(b.gameObject, message, a);
+		}
+
+		/// <summary>Runs frames, with the contacts of each step, until the condition holds.</summary>
+		protected bool Run(Func<bool> until, float maxSeconds = 10f)
+		{
+			return Engine.RunUntil(() =>
+			{
+				if (until()) return true;
+				Contacts();
+				return false;
+			}, maxSeconds);
 		}
 
 		/// <summary>Moves the body by its velocity each frame, as the physics engine would, until the condition holds.</summary>
 		protected bool Move(Rigidbody2D body, Func<bool> until, float maxSeconds = 10f)
 		{
-			return Engine.RunUntil(() =>
+			return Run(() =>
 			{
 				if (until()) return true;
 				body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
-				Contacts();
 				return false;
 			}, maxSeconds);
 		}
@@ -63,7 +93,7 @@ namespace Game.Tests
 		[Fact]
 		public void ATapWhileSantaShinesWins()
 		{
-			SantaHoliday2017Controller game = Play<SantaHoliday2017Controller>("SantaHoliday2017Scene", 5);
+			SantaHoliday2017Controller game = Begin<SantaHoliday2017Controller>("SantaHoliday2017Scene", 5);
 			Assert.True(Engine.RunUntil(() => game.SantaMat.GetFloatInternal("_TextureFade") > 0f, 5f));
 			Engine.PointerDown(game.gameObject, new Vector2(480, 320));
 			Assert.True(Result());
@@ -72,7 +102,7 @@ namespace Game.Tests
 		[Fact]
 		public void ATapBeforeTheShineLoses()
 		{
-			SantaHoliday2017Controller game = Play<SantaHoliday2017Controller>("SantaHoliday2017Scene");
+			SantaHoliday2017Controller game = Begin<SantaHoliday2017Controller>("SantaHoliday2017Scene");
 			Engine.PointerDown(game.gameObject, new Vector2(480, 320));
 			Assert.False(Result());
 		}
@@ -83,7 +113,7 @@ namespace Game.Tests
 		[Fact]
 		public void HoldingTheBrakePastTheStopSignStopsTheCarAndWins()
 		{
-			BoneheadValentineController game = Play<BoneheadValentineController>("BoneheadValentinesScene", 5);
+			BoneheadValentineController game = Begin<BoneheadValentineController>("BoneheadValentinesScene", 5);
 			Rigidbody2D car = game.Player.GetComponent<Rigidbody2D>();
 			Assert.True(Move(car, () => car.transform.position.x > game.StopSign.position.x));
 			Engine.MouseDown(new Vector2(480, 320));
@@ -95,7 +125,7 @@ namespace Game.Tests
 		[Fact]
 		public void ABrakeBeforeTheSignDoesNotHoldAndTheCarGoesOverTheEdge()
 		{
-			BoneheadValentineController game = Play<BoneheadValentineController>("BoneheadValentinesScene");
+			BoneheadValentineController game = Begin<BoneheadValentineController>("BoneheadValentinesScene");
 			Rigidbody2D car = game.Player.GetComponent<Rigidbody2D>();
 			Assert.True(Move(car, () => car.velocity.x > 0f));
 			Engine.MouseDown(new Vector2(480, 320));
@@ -109,7 +139,7 @@ namespace Game.Tests
 		[Fact]
 		public void PaintingEverySegmentOfTheHeartWins()
 		{
-			CalamityValentinesController game = Play<CalamityValentinesController>("CalamityValentinesScene", 5);
+			CalamityValentinesController game = Begin<CalamityValentinesController>("CalamityValentinesScene", 5);
 			foreach (HeartLineSegment line in game.LineSegments)
 			{
 				// A blob comes each half second of dragging, where the finger is then.
@@ -119,6 +149,53 @@ namespace Game.Tests
 			}
 			Assert.Equal(4, game.PaintHolder.childCount);
 			Assert.True(Result());
+		}
+	}
+
+	public class MishapValentinesTests : MiniGames51To61Test
+	{
+		static MishapValentinesHolder HolderOf(MishapValentinesController game, MishapValentinesChocolate chocolate, bool match)
+		{
+			return game.Holders.Select(h => h.GetComponent<MishapValentinesHolder>()).First(h => (h.Category == chocolate.Category) == match);
+		}
+
+		bool Carry(MishapValentinesChocolate chocolate, MishapValentinesHolder holder)
+		{
+			Vector2 from = Engine.ScreenOf(chocolate.transform.position), to = Engine.ScreenOf(holder.transform.position);
+			Engine.MouseDown(from);
+			Engine.PointerDown(chocolate.gameObject, from);
+			Engine.MouseMove(to);
+			bool there = Run(() => chocolate == null || Vector2.Distance(chocolate.transform.position, holder.transform.position) < 0.2f, 2f);
+			Engine.MouseUp();
+			if (chocolate != null) Engine.PointerUp(chocolate.gameObject, to);
+			return there;
+		}
+
+		[Fact]
+		public void DraggingEachChocolateIntoItsHolderWins()
+		{
+			MishapValentinesController game = Begin<MishapValentinesController>("MishapValentinesScene", 5);
+			MishapValentinesChocolate[] chocolates = UnityEngine.Object.FindObjectsOfType<MishapValentinesChocolate>();
+			Assert.Equal(6, chocolates.Length);
+			foreach (MishapValentinesChocolate chocolate in chocolates)
+			{
+				MishapValentinesHolder holder = HolderOf(game, chocolate, true);
+				Assert.True(Carry(chocolate, holder));
+				Assert.True(holder.IsActive);
+			}
+			Assert.True(Result());
+		}
+
+		[Fact]
+		public void AChocolateDroppedOnTheWrongHolderGoesBackAndTheTimeRunsOut()
+		{
+			MishapValentinesController game = Begin<MishapValentinesController>("MishapValentinesScene");
+			MishapValentinesChocolate chocolate = UnityEngine.Object.FindObjectOfType<MishapValentinesChocolate>();
+			Vector3 start = chocolate.transform.position;
+			Assert.True(Carry(chocolate, HolderOf(game, chocolate, false)));
+			Assert.True(Run(() => chocolate.transform.position == start, 2f));
+			Assert.Equal(0, game.Score);
+			Assert.False(Result());
 		}
 	}
 }

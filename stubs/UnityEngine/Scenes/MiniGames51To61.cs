@@ -26,7 +26,10 @@ namespace UnityEngine
                 Placed<HeartLineSegment>("Heart Line 1", new Vector3(2, 1, 0)),
                 Placed<HeartLineSegment>("Heart Line 2", new Vector3(-1, -1, 0)),
                 Placed<HeartLineSegment>("Heart Line 3", new Vector3(1, -1, 0))));
-            Scenes.Add("MishapValentinesScene", S(O<MishapValentinesController>()));
+            Scenes.Add("MishapValentinesScene", S(
+                O<MishapValentinesController>(MishapValentines),
+                O<MishapValentinesBehaviour>(b => b.MishapChocolates.Clear()),
+                Placed<Transform>("Chocolates", Vector3.zero)));
             Scenes.Add("StumbleAustralianSummer2018", S(O<StumbleAustralianSummerController>()));
             Scenes.Add("DummkopfAustralianSummer2018", S(O<DummkopfAustralianSummerController>()));
             Scenes.Add("DoomedAustralianSummer2018", S(O<DoomedAustralianSummer2018Controller>()));
@@ -42,6 +45,48 @@ namespace UnityEngine
             Entry e = O<T>(c => { c.transform.position = position; if (setup != null) setup(c); });
             e.Name = name;
             return e;
+        }
+
+        /// <summary>Six holders in a row at the top, one per category, six spawn points in a row at the bottom.</summary>
+        static void MishapValentines(MishapValentinesController g)
+        {
+            Cutscenes(g);
+            g.SnakeVictoryAnimation = "snake_positive";
+            g.SnakeFailureAnimation = "snake_negative";
+            g.Holders = First(g.Holders, 6);
+            g.SpawnLoc = First(g.SpawnLoc, 6);
+            for (int i = 0; i < 6; i++)
+            {
+                g.Holders[i].transform.position = new Vector3(-3.75f + i * 1.5f, 2, 0);
+                g.SpawnLoc[i].position = new Vector3(-3.75f + i * 1.5f, -2.5f, 0);
+                MishapValentinesHolder holder = g.Holders[i].AddComponent<MishapValentinesHolder>();
+                holder._Category = (MishapValentinesTypes.ChocolateCategory)i;
+                Trigger(holder.gameObject, "Untagged", Vector2.one);
+                Art(holder.gameObject);
+            }
+            MishapValentinesChocolate chocolate = g.ChocolatePrefab.AddComponent<MishapValentinesChocolate>();
+            Object.DestroyImmediate(chocolate.Controller.gameObject);
+            chocolate.Controller = null;
+            g.ChocolatePrefab.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+            Art(g.ChocolatePrefab);
+        }
+
+        /// <summary>The "Sprite" and "Mask" children of a chocolate or holder.</summary>
+        static void Art(GameObject go)
+        {
+            foreach (string name in new[] { "Sprite", "Mask" })
+            {
+                GameObject child = new GameObject(name, go.scene.Data);
+                child.transform.SetParent(go.transform, false);
+                child.AddComponent<SpriteRenderer>();
+            }
+        }
+
+        /// <summary>The first blanks of an array, the others removed.</summary>
+        static T[] First<T>(T[] blanks, int count) where T : Object
+        {
+            foreach (T extra in blanks.Skip(count)) Object.DestroyImmediate(extra is Component ? ((Component)(object)extra).gameObject : extra);
+            return blanks.Take(count).ToArray();
         }
 
         /// <summary>The components of the type placed in the same scene as the component.</summary>
