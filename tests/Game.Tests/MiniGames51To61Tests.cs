@@ -198,4 +198,43 @@ namespace Game.Tests
 			Assert.False(Result());
 		}
 	}
+
+	public class StumbleAustralianSummerTests : MiniGames51To61Test
+	{
+		/// <summary>The lean the player sees, from -30 to 30 degrees.</summary>
+		static float Lean(StumbleAustralianSummerController game)
+		{
+			float z = game.transform.Find("Stumble").eulerAngles.z;
+			return z > 180f ? z - 360f : z;
+		}
+
+		[Fact]
+		public void TiltingAgainstTheLeanKeepsHimUpUntilTheTimeRunsOut()
+		{
+			Engine.Tilt(new Vector3(0, 0, -1));
+			StumbleAustralianSummerController game = Begin<StumbleAustralianSummerController>("StumbleAustralianSummer2018", 5);
+			float last = Lean(game);
+			Assert.True(Engine.RunUntil(() =>
+			{
+				float lean = Lean(game), turning = (lean - last) / Time.deltaTime;
+				last = lean;
+				Engine.Tilt(new Vector3(0.0005f * lean + 0.002f * turning, 0, -1));
+				return game.GameOver;
+			}, 8f));
+			Assert.True(Math.Abs(Lean(game)) < 30f);
+			Assert.True(Result());
+		}
+
+		[Fact]
+		public void TiltingWithTheLeanTipsHimIntoTheWater()
+		{
+			Engine.Tilt(new Vector3(0, 0, -1));
+			StumbleAustralianSummerController game = Begin<StumbleAustralianSummerController>("StumbleAustralianSummer2018");
+			Engine.Tilt(new Vector3(-Math.Sign(Lean(game)) * 0.5f, 0, -1));
+			Assert.True(Engine.RunUntil(() => game.GameOver, 3f));
+			Assert.False(Result());
+			Engine.Seconds(3f);
+			Assert.Equal(1, Analytics.Events.Count(e => e.Key == "UserFailGame"));
+		}
+	}
 }

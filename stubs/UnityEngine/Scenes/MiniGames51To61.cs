@@ -30,7 +30,11 @@ namespace UnityEngine
                 O<MishapValentinesController>(MishapValentines),
                 O<MishapValentinesBehaviour>(b => b.MishapChocolates.Clear()),
                 Placed<Transform>("Chocolates", Vector3.zero)));
-            Scenes.Add("StumbleAustralianSummer2018", S(O<StumbleAustralianSummerController>()));
+            Scenes.Add("StumbleAustralianSummer2018", S(O<StumbleAustralianSummerController>(g =>
+            {
+                Cutscenes(g);
+                Set(g, "failurePartTwoAnimation", "negative_scene_2");
+            })));
             Scenes.Add("DummkopfAustralianSummer2018", S(O<DummkopfAustralianSummerController>()));
             Scenes.Add("DoomedAustralianSummer2018", S(O<DoomedAustralianSummer2018Controller>()));
             Scenes.Add("BotchEasterScene", S(O<BotchEasterController>()));
