@@ -237,4 +237,41 @@ namespace Game.Tests
 			Assert.Equal(1, Analytics.Events.Count(e => e.Key == "UserFailGame"));
 		}
 	}
+
+	public class DummkopfAustralianSummerTests : MiniGames51To61Test
+	{
+		/// <summary>The smoke the player sees rises from 2 to 10 as the burger cooks towards burning.</summary>
+		static float Smoke(DummkopfAustralianSummerBurger burger)
+		{
+			return burger.transform.Find("smokeParticleSystem").GetComponent<ParticleSystem>().emission.rateOverTime.constantMax;
+		}
+
+		[Fact]
+		public void FlippingEachBurgerWhenItSmokesHardKeepsThemUntilTheTimeRunsOut()
+		{
+			DummkopfAustralianSummerController game = Begin<DummkopfAustralianSummerController>("DummkopfAustralianSummer2018", 5);
+			DummkopfAustralianSummerBurger[] burgers = UnityEngine.Object.FindObjectsOfType<DummkopfAustralianSummerBurger>();
+			Assert.Equal(3, burgers.Length);
+			int flips = 0;
+			Assert.True(Engine.RunUntil(() =>
+			{
+				foreach (DummkopfAustralianSummerBurger burger in burgers.Where(b => Smoke(b) > 7f))
+				{
+					Engine.PointerDown(burger.gameObject, Engine.ScreenOf(burger.transform.position));
+					flips++;
+				}
+				return game.GameOver;
+			}, 8f));
+			Assert.True(flips >= 3);
+			Assert.True(Result());
+		}
+
+		[Fact]
+		public void AnUnflippedBurgerBurnsAndLoses()
+		{
+			DummkopfAustralianSummerController game = Begin<DummkopfAustralianSummerController>("DummkopfAustralianSummer2018");
+			Assert.True(Engine.RunUntil(() => game.GameOver, 5f));
+			Assert.False(Result());
+		}
+	}
 }

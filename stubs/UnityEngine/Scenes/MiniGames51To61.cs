@@ -1,6 +1,9 @@
 // Part of the scene table stand-in (SceneTable.cs): the scenes of mini-games 51 to 60 of GameSequenceController.Scenes, and DunceHoliday2017Scene.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -35,7 +38,11 @@ namespace UnityEngine
                 Cutscenes(g);
                 Set(g, "failurePartTwoAnimation", "negative_scene_2");
             })));
-            Scenes.Add("DummkopfAustralianSummer2018", S(O<DummkopfAustralianSummerController>()));
+            Scenes.Add("DummkopfAustralianSummer2018", S(
+                O<DummkopfAustralianSummerController>(DummkopfAustralianSummer),
+                Placed<DummkopfAustralianSummerBurger>("Burger 0", new Vector3(-2, 0, 0)),
+                Placed<DummkopfAustralianSummerBurger>("Burger 1", new Vector3(0, 0, 0)),
+                Placed<DummkopfAustralianSummerBurger>("Burger 2", new Vector3(2, 0, 0))));
             Scenes.Add("DoomedAustralianSummer2018", S(O<DoomedAustralianSummer2018Controller>()));
             Scenes.Add("BotchEasterScene", S(O<BotchEasterController>()));
             Scenes.Add("LaxEasterScene", S(O<LaxEasterController>()));
@@ -73,6 +80,31 @@ namespace UnityEngine
             chocolate.Controller = null;
             g.ChocolatePrefab.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
             Art(g.ChocolatePrefab);
+        }
+
+        /// <summary>The three burgers on the grill, each difficulty's burn lengths, one per burger; the cutscenes' animations.</summary>
+        static void DummkopfAustralianSummer(DummkopfAustralianSummerController g)
+        {
+            Set(g, "burgers", InScene<DummkopfAustralianSummerBurger>(g).ToList());
+            Type difficulty = typeof(DummkopfAustralianSummerController).GetNestedType("DummkopfSummerGameDifficulty", BindingFlags.NonPublic);
+            IList difficulties = (IList)Get(g, "miniGameDifficulties");
+            for (int level = 0; level < 6; level++)
+            {
+                object lengths = Activator.CreateInstance(difficulty, true);
+                float longest = 4f - level * 0.4f;
+                Set(lengths, "burnLengths", new List<float> { longest - 1f, longest - 0.5f, longest });
+                difficulties.Add(lengths);
+            }
+            foreach (string cutscene in new[] { "victoryCutscene", "failureCutscene" })
+            {
+                Set(Get(g, cutscene), "_animationName", cutscene);
+            }
+        }
+
+        /// <summary>A private serialized field's value.</summary>
+        static object Get(object target, string field)
+        {
+            return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }
 
         /// <summary>The "Sprite" and "Mask" children of a chocolate or holder.</summary>
