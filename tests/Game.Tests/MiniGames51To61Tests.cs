@@ -66,25 +66,25 @@ namespace Game.Tests
 		}
 
 		/// <summary>Runs frames, with the contacts of each step, until the condition holds.</summary>
-		protected bool Run(Func<bool> until, float maxSeconds = 10f)
+		protected bool Run(Func<bool> until, float maxSeconds = 10f, bool gravity = false)
 		{
 			return Engine.RunUntil(() =>
 			{
 				if (until()) return true;
+				Fly(gravity);
 				Contacts();
 				return false;
 			}, maxSeconds);
 		}
 
-		/// <summary>Moves the body by its velocity each frame, as the physics engine would, until the condition holds.</summary>
-		protected bool Move(Rigidbody2D body, Func<bool> until, float maxSeconds = 10f)
+		/// <summary>Moves each body that is not kinematic by its velocity, falling where gravity is asked, as the physics engine would.</summary>
+		static void Fly(bool gravity)
 		{
-			return Run(() =>
+			foreach (Rigidbody2D body in UnityEngine.Object.FindObjectsOfType<Rigidbody2D>().Where(b => !b.isKinematic))
 			{
-				if (until()) return true;
+				if (gravity) body.velocity += Physics2D.gravity * Time.deltaTime;
 				body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
-				return false;
-			}, maxSeconds);
+			}
 		}
 	}
 
@@ -115,9 +115,9 @@ namespace Game.Tests
 		{
 			BoneheadValentineController game = Begin<BoneheadValentineController>("BoneheadValentinesScene", 5);
 			Rigidbody2D car = game.Player.GetComponent<Rigidbody2D>();
-			Assert.True(Move(car, () => car.transform.position.x > game.StopSign.position.x));
+			Assert.True(Run(() => car.transform.position.x > game.StopSign.position.x));
 			Engine.MouseDown(new Vector2(480, 320));
-			Assert.True(Move(car, () => game.GameOver));
+			Assert.True(Run(() => game.GameOver));
 			Assert.True(car.transform.position.x < 30f - 0.5f);
 			Assert.True(Result());
 		}
@@ -127,9 +127,9 @@ namespace Game.Tests
 		{
 			BoneheadValentineController game = Begin<BoneheadValentineController>("BoneheadValentinesScene");
 			Rigidbody2D car = game.Player.GetComponent<Rigidbody2D>();
-			Assert.True(Move(car, () => car.velocity.x > 0f));
+			Assert.True(Run(() => car.velocity.x > 0f));
 			Engine.MouseDown(new Vector2(480, 320));
-			Assert.True(Move(car, () => game.GameOver));
+			Assert.True(Run(() => game.GameOver));
 			Assert.False(Result());
 		}
 	}
@@ -271,6 +271,42 @@ namespace Game.Tests
 		{
 			DummkopfAustralianSummerController game = Begin<DummkopfAustralianSummerController>("DummkopfAustralianSummer2018");
 			Assert.True(Engine.RunUntil(() => game.GameOver, 5f));
+			Assert.False(Result());
+		}
+	}
+
+	public class DoomedAustralianSummer2018Tests : MiniGames51To61Test
+	{
+		DoomedAustralianSummer2018Ball NextBall()
+		{
+			DoomedAustralianSummer2018Ball ball = null;
+			Assert.True(Run(() => (ball = UnityEngine.Object.FindObjectOfType<DoomedAustralianSummer2018Ball>()) != null, 3f, true));
+			return ball;
+		}
+
+		[Fact]
+		public void RunningUnderEachBallKeepsThemAllUp()
+		{
+			DoomedAustralianSummer2018Controller game = Begin<DoomedAustralianSummer2018Controller>("DoomedAustralianSummer2018", 5);
+			for (int i = 0; i < 3; i++)
+			{
+				DoomedAustralianSummer2018Ball ball = NextBall();
+				Vector2 under = Engine.ScreenOf(new Vector3(ball.transform.position.x, -1.8f, 0));
+				Engine.PointerDown(game.gameObject, under);
+				// Headed, the ball flies off past the far side.
+				Assert.True(Run(() => ball == null || game.GameOver, 4f, true));
+				Engine.PointerUp(game.gameObject, under);
+			}
+			Assert.True(Result());
+		}
+
+		[Fact]
+		public void ABallThatLandsLoses()
+		{
+			DoomedAustralianSummer2018Controller game = Begin<DoomedAustralianSummer2018Controller>("DoomedAustralianSummer2018", 5);
+			DoomedAustralianSummer2018Ball ball = NextBall();
+			Engine.PointerDown(game.gameObject, Engine.ScreenOf(new Vector3(ball.transform.position.x > 0 ? -5 : 5, -1.8f, 0)));
+			Assert.True(Run(() => game.GameOver, 4f, true));
 			Assert.False(Result());
 		}
 	}

@@ -43,7 +43,13 @@ namespace UnityEngine
                 Placed<DummkopfAustralianSummerBurger>("Burger 0", new Vector3(-2, 0, 0)),
                 Placed<DummkopfAustralianSummerBurger>("Burger 1", new Vector3(0, 0, 0)),
                 Placed<DummkopfAustralianSummerBurger>("Burger 2", new Vector3(2, 0, 0))));
-            Scenes.Add("DoomedAustralianSummer2018", S(O<DoomedAustralianSummer2018Controller>()));
+            Scenes.Add("DoomedAustralianSummer2018", S(
+                O<DoomedAustralianSummer2018Controller>(DoomedAustralianSummer),
+                Placed<DoomedAustralianSummer2018Behaviour>("Doomed", new Vector3(0, -1.8f, 0), d =>
+                {
+                    Trigger(d.gameObject, "Player", new Vector2(1.5f, 1));
+                    Set(d, "doomedSpeed", 10f);
+                })));
             Scenes.Add("BotchEasterScene", S(O<BotchEasterController>()));
             Scenes.Add("LaxEasterScene", S(O<LaxEasterController>()));
             Scenes.Add("NumptyEaster2018Scene", S(O<NumptyEaster2018Controller>()));
@@ -99,6 +105,36 @@ namespace UnityEngine
             {
                 Set(Get(g, cutscene), "_animationName", cutscene);
             }
+        }
+
+        /// <summary>
+        /// The beach: the ground trigger below Doomed, his run between the extents, balls dropping
+        /// from the top over the spawn range, and the bounce targets off each side.
+        /// </summary>
+        static void DoomedAustralianSummer(DoomedAustralianSummer2018Controller g)
+        {
+            Cutscenes(g);
+            Set(g, "minX", -5f);
+            Set(g, "maxX", 5f);
+            ((Transform)Get(g, "leftExtent")).position = new Vector3(-6, -1.8f, 0);
+            ((Transform)Get(g, "rightExtent")).position = new Vector3(6, -1.8f, 0);
+            ((Transform)Get(g, "successHitBallTarget")).position = new Vector3(7, 2, 0);
+            ((Transform)Get(g, "failedHitBallTarget")).position = new Vector3(-7, 2, 0);
+            BoxCollider2D ground = (BoxCollider2D)Get(g, "groundCollider");
+            ground.transform.position = new Vector3(0, -3, 0);
+            Trigger(ground.gameObject, "Obstacle", new Vector2(20, 1));
+            DoomedAustralianSummer2018BallController prefab = (DoomedAustralianSummer2018BallController)Get(g, "ballPrefab");
+            DoomedAustralianSummer2018Ball ball = (DoomedAustralianSummer2018Ball)Get(prefab, "ball");
+            ball.transform.localPosition = new Vector3(0, 5, 0);
+            Object.DestroyImmediate(((Component)Get(ball, "volleyball")).gameObject);
+            Object.DestroyImmediate(((Component)Get(ball, "ballRigidBody")).gameObject);
+            CircleCollider2D volleyball = ball.gameObject.AddComponent<CircleCollider2D>();
+            volleyball.isTrigger = true;
+            Set(ball, "volleyball", volleyball);
+            Set(ball, "ballRigidBody", ball.gameObject.AddComponent<Rigidbody2D>());
+            AnimationCurve fall = (AnimationCurve)Get(prefab, "ballFallCurve");
+            fall._Keys.Add(new Vector2(0, 0));
+            fall._Keys.Add(new Vector2(1, 1));
         }
 
         /// <summary>A private serialized field's value.</summary>
