@@ -93,7 +93,7 @@ namespace Game.Tests
 		[Fact]
 		public void ATapWhileSantaShinesWins()
 		{
-			SantaHoliday2017Controller game = Begin<SantaHoliday2017Controller>("SantaHoliday2017Scene", 5);
+			SantaHoliday2017Controller game = Begin<SantaHoliday2017Controller>("SantaHoliday2017Scene");
 			Assert.True(Engine.RunUntil(() => game.SantaMat.GetFloatInternal("_TextureFade") > 0f, 5f));
 			Engine.PointerDown(game.gameObject, new Vector2(480, 320));
 			Assert.True(Result());
