@@ -310,4 +310,40 @@ namespace Game.Tests
 			Assert.False(Result());
 		}
 	}
+
+	public class BotchEasterTests : MiniGames51To61Test
+	{
+		/// <summary>The obscurities slide in; the title animation's event at its end is the last ready call.</summary>
+		static BotchEasterObscurityScript[] Ready(BotchEasterController game)
+		{
+			Assert.True(Engine.RunUntil(() => !game.TitleAnim.isPlaying, 3f));
+			game.GameStart();
+			Assert.True(Engine.RunUntil(() => game.CanPlay, 3f));
+			return UnityEngine.Object.FindObjectsOfType<BotchEasterObscurityScript>();
+		}
+
+		[Fact]
+		public void DraggingEverythingOffTheBunnyWins()
+		{
+			BotchEasterController game = Play<BotchEasterController>("BotchEasterScene", 5);
+			BotchEasterObscurityScript[] obscurities = Ready(game);
+			Assert.Equal(3, obscurities.Length);
+			Assert.All(obscurities, o => Assert.True(game.Bunny.TouchingObscurity(o.GetComponent<Collider2D>())));
+			foreach (BotchEasterObscurityScript obscurity in obscurities)
+			{
+				Vector3 at = obscurity.transform.position;
+				Engine.Drag(obscurity.gameObject, Engine.ScreenOf(at), Engine.ScreenOf(at + (at - game.Bunny.transform.position).normalized * 3f));
+			}
+			Assert.True(Result());
+		}
+
+		[Fact]
+		public void TheBunnyStillCoveredWhenTheTimeRunsOutLoses()
+		{
+			BotchEasterController game = Play<BotchEasterController>("BotchEasterScene");
+			BotchEasterObscurityScript obscurity = Ready(game)[0];
+			Engine.Drag(obscurity.gameObject, Engine.ScreenOf(obscurity.transform.position), Engine.ScreenOf(new Vector3(4, 3, 0)));
+			Assert.False(Result());
+		}
+	}
 }

@@ -50,7 +50,7 @@ namespace UnityEngine
                     Trigger(d.gameObject, "Player", new Vector2(1.5f, 1));
                     Set(d, "doomedSpeed", 10f);
                 })));
-            Scenes.Add("BotchEasterScene", S(O<BotchEasterController>()));
+            Scenes.Add("BotchEasterScene", S(O<BotchEasterController>(BotchEaster), O<BotchEasterBunnyScript>()));
             Scenes.Add("LaxEasterScene", S(O<LaxEasterController>()));
             Scenes.Add("NumptyEaster2018Scene", S(O<NumptyEaster2018Controller>()));
             Scenes.Add("DunceHoliday2017Scene", S(O<DunceHoliday2017Controller>()));
@@ -137,6 +137,36 @@ namespace UnityEngine
             fall._Keys.Add(new Vector2(1, 1));
         }
 
+        /// <summary>
+        /// The map reference holds one hidden map per difficulty, each of three obscurities laid
+        /// over the bunny at the centre.
+        /// </summary>
+        static void BotchEaster(BotchEasterController g)
+        {
+            Cutscenes(g);
+            GameObject maps = (GameObject)Get(g, "_MapReference");
+            for (int level = 0; level < 6; level++)
+            {
+                GameObject map = Child(maps, "Map " + level, Vector3.zero);
+                map.SetActive(false);
+                for (int i = 0; i < 3; i++)
+                {
+                    GameObject obscurity = Child(map, "Obscurity " + i, new Vector3(0.3f * (i - 1), 0.2f * (i % 2), 0));
+                    obscurity.AddComponent<SpriteRenderer>();
+                    obscurity.AddComponent<BotchEasterObscurityScript>();
+                }
+            }
+        }
+
+        /// <summary>A child object placed in its parent.</summary>
+        static GameObject Child(GameObject parent, string name, Vector3 localPosition)
+        {
+            GameObject child = new GameObject(name, parent.scene.Data);
+            child.transform.SetParent(parent.transform, false);
+            child.transform.localPosition = localPosition;
+            return child;
+        }
+
         /// <summary>A private serialized field's value.</summary>
         static object Get(object target, string field)
         {
@@ -146,12 +176,7 @@ namespace UnityEngine
         /// <summary>The "Sprite" and "Mask" children of a chocolate or holder.</summary>
         static void Art(GameObject go)
         {
-            foreach (string name in new[] { "Sprite", "Mask" })
-            {
-                GameObject child = new GameObject(name, go.scene.Data);
-                child.transform.SetParent(go.transform, false);
-                child.AddComponent<SpriteRenderer>();
-            }
+            foreach (string name in new[] { "Sprite", "Mask" }) Child(go, name, Vector3.zero).AddComponent<SpriteRenderer>();
         }
 
         /// <summary>The first blanks of an array, the others removed.</summary>
