@@ -346,4 +346,39 @@ namespace Game.Tests
 			Assert.False(Result());
 		}
 	}
+
+	public class LaxEasterTests : MiniGames51To61Test
+	{
+		void Carry(LaxEasterEggScript egg, LaxEasterBasketScript basket)
+		{
+			Vector2 from = Engine.ScreenOf(egg.transform.position), to = Engine.ScreenOf(basket.transform.position);
+			Engine.MouseDown(from);
+			Engine.PointerDown(egg.gameObject, from);
+			Engine.MouseMove(to);
+			Assert.True(Run(() => !egg.IsAlive, 1f));
+			Engine.MouseUp();
+			Engine.PointerUp(egg.gameObject, to);
+		}
+
+		[Fact]
+		public void DraggingEveryGoodEggIntoTheBasketWins()
+		{
+			LaxEasterController game = Begin<LaxEasterController>("LaxEasterScene", 5);
+			LaxEasterEggScript[] eggs = UnityEngine.Object.FindObjectsOfType<LaxEasterEggScript>();
+			Assert.Equal(9, eggs.Length);
+			foreach (LaxEasterEggScript egg in eggs.Where(e => e.Type == LaxEasterEggScript.EggType.Good)) Carry(egg, game.Basket);
+			Assert.Equal(5, game.Basket.EggsCollected);
+			Assert.True(Result());
+		}
+
+		[Fact]
+		public void ABadEggInTheBasketLoses()
+		{
+			LaxEasterController game = Begin<LaxEasterController>("LaxEasterScene");
+			Carry(UnityEngine.Object.FindObjectsOfType<LaxEasterEggScript>().First(e => e.Type == LaxEasterEggScript.EggType.Bad), game.Basket);
+			Assert.True(game.Basket.BadEgged);
+			Assert.True(Engine.RunUntil(() => game.GameOver, 1f));
+			Assert.False(Result());
+		}
+	}
 }

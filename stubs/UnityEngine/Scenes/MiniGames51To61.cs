@@ -51,7 +51,15 @@ namespace UnityEngine
                     Set(d, "doomedSpeed", 10f);
                 })));
             Scenes.Add("BotchEasterScene", S(O<BotchEasterController>(BotchEaster), O<BotchEasterBunnyScript>()));
-            Scenes.Add("LaxEasterScene", S(O<LaxEasterController>()));
+            Scenes.Add("LaxEasterScene", S(
+                O<LaxEasterController>(LaxEaster),
+                Placed<LaxEasterBasketScript>("Basket", new Vector3(0, -3, 0), b =>
+                {
+                    Object.DestroyImmediate(((Component)Get(b, "_coll")).gameObject);
+                    BoxCollider2D box = b.gameObject.AddComponent<BoxCollider2D>();
+                    box.size = new Vector2(2, 2);
+                    Set(b, "_coll", box);
+                })));
             Scenes.Add("NumptyEaster2018Scene", S(O<NumptyEaster2018Controller>()));
             Scenes.Add("DunceHoliday2017Scene", S(O<DunceHoliday2017Controller>()));
         }
@@ -155,6 +163,20 @@ namespace UnityEngine
                     obscurity.AddComponent<SpriteRenderer>();
                     obscurity.AddComponent<BotchEasterObscurityScript>();
                 }
+            }
+        }
+
+        /// <summary>The egg map: nine hidden eggs in a row at the top, enough for the most of any difficulty.</summary>
+        static void LaxEaster(LaxEasterController g)
+        {
+            Cutscenes(g);
+            g.EggDragRestrainingOrder = 0.5f;
+            GameObject map = (GameObject)Get(g, "_EggMap");
+            for (int i = 0; i < 9; i++)
+            {
+                GameObject egg = Child(map, "Egg " + i, new Vector3(-4 + i, 2, 0));
+                egg.AddComponent<LaxEasterEggScript>();
+                egg.SetActive(false);
             }
         }
 
