@@ -66,11 +66,12 @@ namespace Game.Tests
 		}
 
 		/// <summary>Runs frames, with the contacts of each step, until the condition holds.</summary>
-		protected bool Run(Func<bool> until, float maxSeconds = 10f, bool gravity = false)
+		protected bool Run(Func<bool> until, float maxSeconds = 10f, bool gravity = false, Action step = null)
 		{
 			return Engine.RunUntil(() =>
 			{
 				if (until()) return true;
+				if (step != null) step();
 				Fly(gravity);
 				Contacts();
 				return false;
@@ -378,6 +379,47 @@ namespace Game.Tests
 			Carry(UnityEngine.Object.FindObjectsOfType<LaxEasterEggScript>().First(e => e.Type == LaxEasterEggScript.EggType.Bad), game.Basket);
 			Assert.True(game.Basket.BadEgged);
 			Assert.True(Engine.RunUntil(() => game.GameOver, 1f));
+			Assert.False(Result());
+		}
+	}
+
+	public class NumptyEaster2018Tests : MiniGames51To61Test
+	{
+		/// <summary>The egg falls, as physics would have it, while nothing holds it up.</summary>
+		static Action Gravity(NumptyEaster2018Controller game)
+		{
+			Rigidbody2D egg = game.Egg.GetComponent<Rigidbody2D>();
+			Collider2D spoon = game.Spoon.GetComponent<Collider2D>();
+			return () =>
+			{
+				if (!spoon.IsTouching(egg.GetComponent<Collider2D>())) egg.velocity += Physics2D.gravity * Time.deltaTime;
+			};
+		}
+
+		[Fact]
+		public void TiltingToKeepTheSpoonUnderTheEggLastsTheRace()
+		{
+			Engine.Tilt(new Vector3(0, 0, -1));
+			NumptyEaster2018Controller game = Begin<NumptyEaster2018Controller>("NumptyEaster2018Scene", 5);
+			Rigidbody2D spoon = game.Spoon.GetComponent<Rigidbody2D>();
+			Action fall = Gravity(game);
+			Assert.True(Run(() => game.GameOver, 8f, false, () =>
+			{
+				fall();
+				float off = game.Egg.transform.position.x - spoon.transform.position.x;
+				Engine.Tilt(new Vector3(0.09f * off - 0.09f * spoon.velocity.x, 0, -1));
+			}));
+			Assert.True(game.Egg.transform.position.y > -1f);
+			Assert.True(Result());
+		}
+
+		[Fact]
+		public void TiltingTheSpoonFromUnderTheEggDropsItAndLoses()
+		{
+			Engine.Tilt(new Vector3(0, 0, -1));
+			NumptyEaster2018Controller game = Begin<NumptyEaster2018Controller>("NumptyEaster2018Scene");
+			Engine.Tilt(new Vector3(0.5f, 0, -1));
+			Assert.True(Run(() => game.GameOver, 3f, false, Gravity(game)));
 			Assert.False(Result());
 		}
 	}

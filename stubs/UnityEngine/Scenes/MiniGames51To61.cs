@@ -60,7 +60,10 @@ namespace UnityEngine
                     box.size = new Vector2(2, 2);
                     Set(b, "_coll", box);
                 })));
-            Scenes.Add("NumptyEaster2018Scene", S(O<NumptyEaster2018Controller>()));
+            Scenes.Add("NumptyEaster2018Scene", S(
+                O<NumptyEaster2018Controller>(NumptyEaster2018),
+                Placed<NumptyEaster2018Egg>("Spoon", new Vector3(0, -1, 0), s => s.GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 0.3f)),
+                Placed<CircleCollider2D>("Egg", new Vector3(0, -0.6f, 0), c => { c.radius = 0.3f; c.gameObject.AddComponent<Rigidbody2D>(); })));
             Scenes.Add("DunceHoliday2017Scene", S(O<DunceHoliday2017Controller>()));
         }
 
@@ -178,6 +181,21 @@ namespace UnityEngine
                 egg.AddComponent<LaxEasterEggScript>();
                 egg.SetActive(false);
             }
+        }
+
+        /// <summary>The egg resting on the spoon; the camera that walks the race.</summary>
+        static void NumptyEaster2018(NumptyEaster2018Controller g)
+        {
+            Cutscenes(g);
+            NumptyEaster2018Egg spoon = InScene<NumptyEaster2018Egg>(g)[0];
+            GameObject egg = InScene<CircleCollider2D>(g)[0].gameObject;
+            Object.DestroyImmediate(g.Spoon);
+            Object.DestroyImmediate(g.Egg);
+            Object.DestroyImmediate(spoon.Egg.gameObject);
+            g.Spoon = spoon.gameObject;
+            g.Egg = egg;
+            spoon.Egg = egg.transform;
+            g.MainCamera.gameObject.AddComponent<NumptyEaster2018Camera>();
         }
 
         /// <summary>A child object placed in its parent.</summary>
