@@ -423,4 +423,44 @@ namespace Game.Tests
 			Assert.False(Result());
 		}
 	}
+
+	public class DunceHoliday2017Tests : MiniGames51To61Test
+	{
+		/// <summary>The ladder's lean the player sees, in degrees.</summary>
+		static float Lean(DunceHoliday2017Controller game)
+		{
+			float z = game.Ladder.transform.eulerAngles.z;
+			return z > 180f ? z - 360f : z;
+		}
+
+		[Fact]
+		public void TiltingBackAgainstTheLeanHoldsTheLadderUntilTheTimeRunsOut()
+		{
+			Engine.Tilt(new Vector3(0, 0, -1));
+			DunceHoliday2017Controller game = Begin<DunceHoliday2017Controller>("DunceHoliday2017Scene", 5);
+			float last = 0f, most = 0f;
+			int frame = 0;
+			Assert.True(Engine.RunUntil(() =>
+			{
+				float lean = Lean(game), turning = (lean - last) / Time.deltaTime;
+				last = lean;
+				most = Math.Max(most, Math.Abs(lean));
+				// A nudge one way first, then the lean is steered back.
+				Engine.Tilt(new Vector3(frame++ < 60 ? -0.2f : 0.25f * lean + 0.17f * turning, 0, -1));
+				return game.GameOver;
+			}, 8f));
+			Assert.True(most > 1f);
+			Assert.True(Result());
+		}
+
+		[Fact]
+		public void TiltingTooFarTipsTheLadderOver()
+		{
+			Engine.Tilt(new Vector3(0, 0, -1));
+			DunceHoliday2017Controller game = Begin<DunceHoliday2017Controller>("DunceHoliday2017Scene");
+			Engine.Tilt(new Vector3(0.3f, 0, -1));
+			Assert.True(Engine.RunUntil(() => game.GameOver, 3f));
+			Assert.False(Result());
+		}
+	}
 }

@@ -64,7 +64,7 @@ namespace UnityEngine
                 O<NumptyEaster2018Controller>(NumptyEaster2018),
                 Placed<NumptyEaster2018Egg>("Spoon", new Vector3(0, -1, 0), s => s.GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 0.3f)),
                 Placed<CircleCollider2D>("Egg", new Vector3(0, -0.6f, 0), c => { c.radius = 0.3f; c.gameObject.AddComponent<Rigidbody2D>(); })));
-            Scenes.Add("DunceHoliday2017Scene", S(O<DunceHoliday2017Controller>()));
+            Scenes.Add("DunceHoliday2017Scene", S(O<DunceHoliday2017Controller>(Cutscenes)));
         }
 
         /// <summary>An entry named and placed as the scene file has it.</summary>
