@@ -7,13 +7,13 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>
-	/// RoundResult reads DidWin, which the run's own first NextGame(true) has already set; this
-	/// waits for the result NextGame records for the round of the scene itself.
-	/// </summary>
+	/// <summary>Playing mini-games 51 to 61: the round's start and result, and the physics engine's part.</summary>
 	public abstract class MiniGames51To61Test : MiniGameTest
 	{
-		/// <summary>Play, then the frames until the round's pause button shows and one more, the first the player sees: Play returns as soon as the controller exists, before its Start.</summary>
+		/// <summary>
+		/// Play, then the frames until the round's pause button shows and one more, the first the
+		/// player sees: Play returns as soon as the controller exists, before its Start has run.
+		/// </summary>
 		protected T Begin<T>(string scene, int difficulty = 0) where T : MiniGame
 		{
 			T game = Play<T>(scene, difficulty);
@@ -22,6 +22,10 @@ namespace Game.Tests
 			return game;
 		}
 
+		/// <summary>
+		/// The round's result as NextGame records it for the scene (true won, false lost, null
+		/// none): RoundResult reads DidWin, which the run's own first NextGame(true) has set already.
+		/// </summary>
 		protected static bool? Result(float maxSeconds = 20f)
 		{
 			string scene = GameSequenceController.Instance.CurrentGame;
@@ -61,8 +65,9 @@ namespace Game.Tests
 
 		static void Touch(Collider2D a, Collider2D b, string message)
 		{
-			if (a != null) Engine.Send(a.gameObject, message, b);
-			if (b != null && a != null) Engine.Send(b.gameObject, message, a);
+			if (a == null || b == null) return;
+			Engine.Send(a.gameObject, message, b);
+			Engine.Send(b.gameObject, message, a);
 		}
 
 		/// <summary>Runs frames, with the contacts of each step, until the condition holds.</summary>
@@ -317,6 +322,7 @@ namespace Game.Tests
 		/// <summary>The obscurities slide in; the title animation's event at its end is the last ready call.</summary>
 		static BotchEasterObscurityScript[] Ready(BotchEasterController game)
 		{
+			Assert.True(game.TitleAnim.isPlaying);
 			Assert.True(Engine.RunUntil(() => !game.TitleAnim.isPlaying, 3f));
 			game.GameStart();
 			Assert.True(Engine.RunUntil(() => game.CanPlay, 3f));
@@ -326,7 +332,7 @@ namespace Game.Tests
 		[Fact]
 		public void DraggingEverythingOffTheBunnyWins()
 		{
-			BotchEasterController game = Play<BotchEasterController>("BotchEasterScene", 5);
+			BotchEasterController game = Begin<BotchEasterController>("BotchEasterScene", 5);
 			BotchEasterObscurityScript[] obscurities = Ready(game);
 			Assert.Equal(3, obscurities.Length);
 			Assert.All(obscurities, o => Assert.True(game.Bunny.TouchingObscurity(o.GetComponent<Collider2D>())));
@@ -341,7 +347,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheBunnyStillCoveredWhenTheTimeRunsOutLoses()
 		{
-			BotchEasterController game = Play<BotchEasterController>("BotchEasterScene");
+			BotchEasterController game = Begin<BotchEasterController>("BotchEasterScene");
 			BotchEasterObscurityScript obscurity = Ready(game)[0];
 			Engine.Drag(obscurity.gameObject, Engine.ScreenOf(obscurity.transform.position), Engine.ScreenOf(new Vector3(4, 3, 0)));
 			Assert.False(Result());
