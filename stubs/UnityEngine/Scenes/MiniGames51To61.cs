@@ -101,7 +101,6 @@ namespace UnityEngine
                     Art(holder.gameObject);
                 }
                 MishapValentinesChocolate chocolate = g.ChocolatePrefab.AddComponent<MishapValentinesChocolate>();
-                Object.DestroyImmediate(chocolate.Controller.gameObject);
                 chocolate.Controller = null;
                 g.ChocolatePrefab.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
                 Art(g.ChocolatePrefab);
