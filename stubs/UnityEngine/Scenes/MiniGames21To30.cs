@@ -1,5 +1,6 @@
 // Part of the scene table stand-in (SceneTable.cs): the scenes of mini-games 21 to 30 of GameSequenceController.Scenes.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -7,7 +8,16 @@ namespace UnityEngine
     {
         static partial void MiniGames21To30()
         {
-            Scenes.Add("HotdogScene", S(O<HotdogSceneController>()));
+            Scenes.Add("HotdogScene", S(O<HotdogSceneController>(h =>
+            {
+                Outcomes(h);
+                // The mustard line: four trigger pieces along y = 0; a paint blob is a Goal-tagged trigger.
+                Object.DestroyImmediate(h.LineSegments[0].gameObject);
+                h.LineSegments = new[] { -2.25f, -0.75f, 0.75f, 2.25f }.Select(x => Place<HotdogLineSegment>(h, x, 0f)).ToArray();
+                foreach (HotdogLineSegment s in h.LineSegments) s.GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 0.5f);
+                h.PaintBlobPrefab.tag = "Goal";
+                h.PaintBlobPrefab.AddComponent<CircleCollider2D>().isTrigger = true;
+            })));
             Scenes.Add("KidneyScene", S(O<KidneySceneController>()));
             Scenes.Add("Lax2Scene", S(O<Lax2SceneController>()));
             Scenes.Add("MooseScene", S(O<MooseSceneController>()));
@@ -17,6 +27,24 @@ namespace UnityEngine
             Scenes.Add("PillScene", S(O<PillSceneController>()));
             Scenes.Add("Pillock2Scene", S(O<Pillock2SceneController>()));
             Scenes.Add("PiranhaScene", S(O<PiranhaSceneController>()));
+        }
+
+        /// <summary>The cutscene animations that the scene names for a won and a lost round.</summary>
+        static void Outcomes(MiniGame game)
+        {
+            game.VictoryAnimation = "Victory";
+            game.FailureAnimation = "Failure";
+        }
+
+        /// <summary>A child object of the owner with the component (and its companions), placed at a world point.</summary>
+        static T Place<T>(Component owner, float x, float y) where T : Component
+        {
+            GameObject go = new GameObject(typeof(T).Name, owner.gameObject.scene.Data);
+            go.transform.SetParent(owner.transform);
+            go.transform.position = new Vector3(x, y, 0f);
+            T c = go.AddComponent<T>();
+            AddCompanions(c);
+            return c;
         }
     }
 }

@@ -1,0 +1,58 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// A round of one of mini-games 21 to 30. The run begins with NextGame(true), so DidWin holds
+    /// before any round ends: the result is read once NextGame has shown the score screen.
+    /// </summary>
+    public abstract class Round : MiniGameTest
+    {
+        protected static bool? Result(float maxSeconds = 20f)
+        {
+            if (!Engine.RunUntil(() => ScoreScreenController.Instance.IsVisible, maxSeconds)) return null;
+            return RoundResult(0f);
+        }
+    }
+
+    /// <summary>Helpers of the mini-games 21 to 30 tests.</summary>
+    static class Meeting
+    {
+        /// <summary>As the physics engine does when a collider meets others: OnTriggerEnter2D to both sides of each pair that overlaps.</summary>
+        internal static void Enter(Collider2D mover)
+        {
+            foreach (Collider2D other in Object.FindObjectsOfType<Collider2D>().Where(c => c != mover && c.IsTouching(mover)))
+            {
+                Engine.Send(other.gameObject, "OnTriggerEnter2D", mover);
+                Engine.Send(mover.gameObject, "OnTriggerEnter2D", other);
+            }
+        }
+
+        internal static Vector2 Screen(float x, float y) { return Engine.ScreenOf(new Vector3(x, y, 0f)); }
+    }
+
+    public class HotdogTests : Round
+    {
+        bool? PaintFromLeftTo(float x)
+        {
+            HotdogSceneController game = Play<HotdogSceneController>("HotdogScene");
+            Engine.Drag(game.gameObject, Meeting.Screen(-3.5f, 0f), Meeting.Screen(x, 0f), 240);
+            foreach (Transform blob in game.PaintHolder) Meeting.Enter(blob.GetComponent<Collider2D>());
+            return Result();
+        }
+
+        [Fact]
+        public void PaintingTheWholeLineWins()
+        {
+            Assert.True(PaintFromLeftTo(3.5f));
+        }
+
+        [Fact]
+        public void HalfTheLineLosesAtTheTimeout()
+        {
+            Assert.False(PaintFromLeftTo(-1f));
+        }
+    }
+}
