@@ -55,4 +55,30 @@ namespace Game.Tests
             Assert.False(PaintFromLeftTo(-1f));
         }
     }
+
+    public class KidneyTests : Round
+    {
+        static void Stitch(KidneySceneController game, int from, int to)
+        {
+            Transform a = game.Dots[from].transform, b = game.Dots[to].transform;
+            Engine.Drag(a.gameObject, Meeting.Screen(a.position.x, a.position.y), Meeting.Screen(b.position.x, b.position.y));
+        }
+
+        [Fact]
+        public void StitchingEveryDotInTurnWins()
+        {
+            KidneySceneController game = Play<KidneySceneController>("KidneyScene");
+            for (int i = 1; i < game.Dots.Length; i++) Stitch(game, i - 1, i);
+            Assert.True(Result());
+        }
+
+        [Fact]
+        public void StitchesThatSkipADotDoNotCountAndTheTimeRunsOut()
+        {
+            KidneySceneController game = Play<KidneySceneController>("KidneyScene");
+            Stitch(game, 0, 2);
+            for (int i = 3; i < game.Dots.Length; i++) Stitch(game, i - 1, i);
+            Assert.False(Result());
+        }
+    }
 }

@@ -18,7 +18,17 @@ namespace UnityEngine
                 h.PaintBlobPrefab.tag = "Goal";
                 h.PaintBlobPrefab.AddComponent<CircleCollider2D>().isTrigger = true;
             })));
-            Scenes.Add("KidneyScene", S(O<KidneySceneController>()));
+            Scenes.Add("KidneyScene", S(O<KidneySceneController>(k =>
+            {
+                Outcomes(k);
+                // The stitch dots zigzag across the wound, each with its thread and the drag forwarder.
+                for (int i = 0; i < k.Dots.Length; i++)
+                {
+                    k.Dots[i].transform.position = new Vector3(-3.5f + i, i % 2 == 0 ? 1f : -1f, 0f);
+                    k.Dots[i].gameObject.AddComponent<KidneyDot>();
+                    k.Dots[i].gameObject.AddComponent<LineRenderer>().enabled = false;
+                }
+            })));
             Scenes.Add("Lax2Scene", S(O<Lax2SceneController>()));
             Scenes.Add("MooseScene", S(O<MooseSceneController>()));
             Scenes.Add("Ninny2Scene", S(O<Ninny2Controller>()));
