@@ -81,4 +81,29 @@ namespace Game.Tests
             Assert.False(Result());
         }
     }
+
+    public class Lax2Tests : Round
+    {
+        bool? TapWhenTheHandIsOverFood(bool rotten)
+        {
+            Lax2SceneController game = Play<Lax2SceneController>("Lax2Scene");
+            Lax2FoodItem[] food = game.FoodSlots[0].Slots.Select(s => s.GetComponent<Lax2FoodItem>()).ToArray();
+            Assert.Contains(food, f => f.Rotten);
+            Assert.True(Engine.RunUntil(() => food.Any(f => f.Rotten == rotten && Mathf.Abs(game.Hand.position.x - f.transform.position.x) < 0.4f), 5f));
+            Engine.PointerDown(game.gameObject, Vector2.zero);
+            return Result();
+        }
+
+        [Fact]
+        public void TakingGoodFoodWins()
+        {
+            Assert.True(TapWhenTheHandIsOverFood(false));
+        }
+
+        [Fact]
+        public void TakingRottenFoodLoses()
+        {
+            Assert.False(TapWhenTheHandIsOverFood(true));
+        }
+    }
 }

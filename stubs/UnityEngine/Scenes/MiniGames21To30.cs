@@ -29,7 +29,15 @@ namespace UnityEngine
                     k.Dots[i].gameObject.AddComponent<LineRenderer>().enabled = false;
                 }
             })));
-            Scenes.Add("Lax2Scene", S(O<Lax2SceneController>()));
+            Scenes.Add("Lax2Scene", S(O<Lax2SceneController>(l =>
+            {
+                Outcomes(l);
+                // One row of six food slots under the hand's sweep, the layout of every difficulty.
+                Lax2SceneController.FoodSlot row = new Lax2SceneController.FoodSlot();
+                row.Slots = Enumerable.Range(0, 6).Select(i => Place<Transform>(l, -3.75f + i * 1.5f, 0f)).ToList();
+                l.FoodSlots = Enumerable.Repeat(row, 6).ToList();
+                l.Hand.position = new Vector3(0f, 1.5f, 0f);
+            })));
             Scenes.Add("MooseScene", S(O<MooseSceneController>()));
             Scenes.Add("Ninny2Scene", S(O<Ninny2Controller>()));
             Scenes.Add("Numskull2Scene", S(O<Numskull2Controller>()));
