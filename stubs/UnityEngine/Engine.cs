@@ -65,9 +65,13 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            foreach (GameObject go in Objects.ToList())
+            // An OnDestroy may make an object (a singleton asked for again): it goes in a later pass.
+            for (int pass = 0; pass < 4 && Objects.Any(g => g.Alive); pass++)
             {
-                if (go.Alive && go.transform.parent == null) DestroyNow(go);
+                foreach (GameObject go in Objects.ToList())
+                {
+                    if (go.Alive && go.transform.parent == null) DestroyNow(go);
+                }
             }
             Objects.Clear();
             _Behaviours.Clear();
