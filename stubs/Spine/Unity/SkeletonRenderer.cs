@@ -2,11 +2,12 @@
 // skeletonDataAsset. Nothing is drawn. It initializes in Awake, or on first use where that comes
 // earlier, so one made by AddComponent with no fields set works: with no skeletonDataAsset it
 // takes a blank one. The skeleton is run-time state ([NonSerialized]): Instantiate's copy makes
-// its own.
+// its own. As in spine-unity, a MeshRenderer sits beside it.
 using System;
 using UnityEngine;
 
 namespace Spine.Unity {
+	[RequireComponent(typeof(MeshRenderer))]
 	public class SkeletonRenderer : MonoBehaviour {
 		public SkeletonDataAsset skeletonDataAsset;
 		[NonSerialized] public Skeleton skeleton;
