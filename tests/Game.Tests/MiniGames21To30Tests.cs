@@ -106,4 +106,32 @@ namespace Game.Tests
             Assert.False(TapWhenTheHandIsOverFood(true));
         }
     }
+
+    public class MooseTests : Round
+    {
+        [Fact]
+        public void ATouchOnTheHoleCoversItAndWins()
+        {
+            Play<MooseSceneController>("MooseScene");
+            MooseHoleBehaviour hole = null;
+            Assert.True(Engine.RunUntil(() => (hole = Object.FindObjectOfType<MooseHoleBehaviour>()) != null, 2f));
+            Engine.MouseDown(Engine.ScreenOf(hole.transform.position));
+            Assert.True(Result());
+        }
+
+        [Fact]
+        public void EveryHoleMustBeHeldCoveredAtOnce()
+        {
+            MooseSceneController game = Play<MooseSceneController>("MooseScene", 1);
+            MooseHoleBehaviour[] holes = null;
+            Assert.True(Engine.RunUntil(() => (holes = Object.FindObjectsOfType<MooseHoleBehaviour>()).Length == 3, 3f));
+            Engine.Frame();
+            foreach (MooseHoleBehaviour hole in holes) Engine.PointerDown(hole.gameObject, Engine.ScreenOf(hole.transform.position));
+            Engine.PointerUp(holes[0].gameObject, Engine.ScreenOf(holes[0].transform.position));
+            Engine.Frames(10);
+            Assert.False(game.GameOver);
+            Engine.PointerDown(holes[0].gameObject, Engine.ScreenOf(holes[0].transform.position));
+            Assert.True(Result());
+        }
+    }
 }

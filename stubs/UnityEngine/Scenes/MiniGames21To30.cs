@@ -38,7 +38,13 @@ namespace UnityEngine
                 l.FoodSlots = Enumerable.Repeat(row, 6).ToList();
                 l.Hand.position = new Vector3(0f, 1.5f, 0f);
             })));
-            Scenes.Add("MooseScene", S(O<MooseSceneController>()));
+            Scenes.Add("MooseScene", S(O<MooseSceneController>(m =>
+            {
+                Outcomes(m);
+                // A bullet hole: its cover behaviour and collider, and a spray of blood drops.
+                m.HolePrefab.AddComponent<CircleCollider2D>().radius = 0.75f;
+                m.HolePrefab.AddComponent<MooseHoleBehaviour>().Spawner.Prefab.AddComponent<MooseBloodBehaviour>();
+            })));
             Scenes.Add("Ninny2Scene", S(O<Ninny2Controller>()));
             Scenes.Add("Numskull2Scene", S(O<Numskull2Controller>()));
             Scenes.Add("Numpty2Scene", S(O<Numpty2SceneController>()));
