@@ -134,4 +134,29 @@ namespace Game.Tests
             Assert.True(Result());
         }
     }
+
+    public class Ninny2Tests : Round
+    {
+        bool? PressAButton(bool correct)
+        {
+            Ninny2Controller game = Play<Ninny2Controller>("Ninny2Scene");
+            Assert.True(Engine.RunUntil(() => game.GameplayContainer.activeInHierarchy, 5f));
+            Engine.Frame();
+            Ninny2Button button = Object.FindObjectsOfType<Ninny2Button>().First(b => game.IsCorrectButton(b.Index) == correct);
+            Engine.Click(button.gameObject);
+            return Result();
+        }
+
+        [Fact]
+        public void PressingTheButtonOnTheClipboardWins()
+        {
+            Assert.True(PressAButton(true));
+        }
+
+        [Fact]
+        public void PressingAnotherButtonLoses()
+        {
+            Assert.False(PressAButton(false));
+        }
+    }
 }

@@ -45,7 +45,23 @@ namespace UnityEngine
                 m.HolePrefab.AddComponent<CircleCollider2D>().radius = 0.75f;
                 m.HolePrefab.AddComponent<MooseHoleBehaviour>().Spawner.Prefab.AddComponent<MooseBloodBehaviour>();
             })));
-            Scenes.Add("Ninny2Scene", S(O<Ninny2Controller>()));
+            Scenes.Add("Ninny2Scene", S(O<Ninny2Controller>(n =>
+            {
+                Outcomes(n);
+                // Six symbol slots on the clipboard; six buttons, one per symbol, shown after the clipboard.
+                foreach (SpriteRenderer extra in n.ClipSlots.Skip(6)) Object.DestroyImmediate(extra.gameObject);
+                n.ClipSlots = n.ClipSlots.Take(6).ToArray();
+                for (int i = 0; i < 6; i++)
+                {
+                    Ninny2Button b = Place<Ninny2Button>(n.GameplayContainer.transform, -2.5f + i, 0f);
+                    b.Index = i;
+                    b.TransitionAnim = "Press";
+                    b.DownAnim = "Down";
+                }
+                n.GameplayContainer.SetActive(false);
+                n.NinnyHeadScratch.SetActive(false);
+                n.NinnyClipboard.SetActive(false);
+            })));
             Scenes.Add("Numskull2Scene", S(O<Numskull2Controller>()));
             Scenes.Add("Numpty2Scene", S(O<Numpty2SceneController>()));
             Scenes.Add("PillScene", S(O<PillSceneController>()));
