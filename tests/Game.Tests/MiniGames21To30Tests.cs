@@ -159,4 +159,35 @@ namespace Game.Tests
             Assert.False(PressAButton(false));
         }
     }
+
+    public class Numskull2Tests : Round
+    {
+        [Fact]
+        public void PoppingEveryAsteroidUntilTheTimeRunsOutWins()
+        {
+            Play<Numskull2Controller>("Numskull2Scene");
+            int popped = 0;
+            Assert.True(Engine.RunUntil(() =>
+            {
+                foreach (Numskull2Asteroid a in Object.FindObjectsOfType<Numskull2Asteroid>().Where(a => a.GetComponent<Collider2D>().enabled))
+                {
+                    Engine.PointerDown(a.gameObject, Engine.ScreenOf(a.transform.position));
+                    popped++;
+                }
+                return ScoreScreenController.Instance.IsVisible;
+            }, 8f));
+            Assert.InRange(popped, 4, 100);
+            Assert.True(Result(0f));
+        }
+
+        [Fact]
+        public void AnAsteroidThatReachesNumskullLoses()
+        {
+            Numskull2Controller game = Play<Numskull2Controller>("Numskull2Scene");
+            Numskull2Asteroid asteroid = Object.FindObjectOfType<Numskull2Asteroid>();
+            asteroid.transform.position = game.Numskull.position + Vector3.right * 0.5f;
+            Meeting.Enter(asteroid.GetComponent<Collider2D>());
+            Assert.False(Result());
+        }
+    }
 }

@@ -62,7 +62,29 @@ namespace UnityEngine
                 n.NinnyHeadScratch.SetActive(false);
                 n.NinnyClipboard.SetActive(false);
             })));
-            Scenes.Add("Numskull2Scene", S(O<Numskull2Controller>()));
+            Scenes.Add("Numskull2Scene", S(O<Numskull2Controller>(n =>
+            {
+                Outcomes(n);
+                // Numskull is what the asteroids hit; the prefabs are a small, a medium and a large asteroid.
+                n.Numskull.gameObject.tag = "Player";
+                n.Numskull.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+                foreach (GameObject extra in n.AsteroidPrefabs.Skip(3)) Object.DestroyImmediate(extra);
+                n.AsteroidPrefabs = n.AsteroidPrefabs.Take(3).ToArray();
+                for (int i = 0; i < 3; i++)
+                {
+                    GameObject a = n.AsteroidPrefabs[i];
+                    a.AddComponent<CircleCollider2D>().radius = 0.3f + 0.25f * i;
+                    a.AddComponent<Rigidbody2D>();
+                    a.AddComponent<SpriteRenderer>();
+                    Numskull2Asteroid asteroid = a.AddComponent<Numskull2Asteroid>();
+                    asteroid.Type = (Numskull2Asteroid.AsteroidType)i;
+                    // A prefab points at no scene object: each copy is handed the controller when made.
+                    Object.DestroyImmediate(asteroid.Controller.gameObject);
+                    asteroid.Controller = null;
+                    Set(asteroid.PoofAnim, "_animationName", "Poof");
+                    asteroid.PoofAnim.gameObject.SetActive(false);
+                }
+            })));
             Scenes.Add("Numpty2Scene", S(O<Numpty2SceneController>()));
             Scenes.Add("PillScene", S(O<PillSceneController>()));
             Scenes.Add("Pillock2Scene", S(O<Pillock2SceneController>()));
