@@ -544,7 +544,7 @@ namespace UnityEngine
         public static void MouseDown(Vector2 screenPosition) { Input.SetMouse(screenPosition, true); }
 
         /// <summary>Moves the mouse (and a held touch) for the next frame.</summary>
-        public static void MouseMove(Vector2 screenPosition) { Input.SetMouse(screenPosition, Input.GetMouseButton(0)); }
+        public static void MouseMove(Vector2 screenPosition) { Input.MoveMouse(screenPosition); }
 
         /// <summary>Lifts the mouse (and the touch) for the next frame.</summary>
         public static void MouseUp() { Input.SetMouse(Input.mousePosition, false); }

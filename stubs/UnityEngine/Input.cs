@@ -47,6 +47,9 @@ namespace UnityEngine
 
         internal static void SetMouse(Vector2 position, bool held) { _PendingMouse = position; _PendingHeld = held; }
 
+        /// <summary>Moves the mouse for the next frame, held or not as it will be then.</summary>
+        internal static void MoveMouse(Vector2 position) { _PendingMouse = position; }
+
         internal static void SetKey(KeyCode key, bool held)
         {
             if (held) _PendingKeys.Add(key); else _PendingKeys.Remove(key);
