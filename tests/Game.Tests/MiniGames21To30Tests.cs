@@ -190,4 +190,51 @@ namespace Game.Tests
             Assert.False(Result());
         }
     }
+
+    public class Numpty2Tests : Round
+    {
+        /// <summary>
+        /// Moves Numpty along its thrown arc, as gravity would (the stand-in has no dynamics), until
+        /// it comes down on something, while the player's finger drags the trampoline under it or
+        /// away from it; then the trigger message of that meeting.
+        /// </summary>
+        static void Flight(Numpty2SceneController game, bool follow)
+        {
+            Numpty2Behavior numpty = Object.FindObjectOfType<Numpty2Behavior>();
+            Rigidbody2D body = numpty.GetComponent<Rigidbody2D>();
+            Collider2D col = numpty.GetComponent<Collider2D>();
+            Assert.True(Engine.RunUntil(() => body.velocity.y > 0f, 3f));
+            Vector2 press = Engine.ScreenOf(game.Trampoline.position);
+            float start = game.Trampoline.position.x;
+            Engine.MouseDown(press);
+            Assert.True(Engine.RunUntil(() =>
+            {
+                body.velocity += Physics2D.gravity * Time.deltaTime;
+                numpty.transform.position += (Vector3)(body.velocity * Time.deltaTime);
+                float x = follow ? numpty.transform.position.x : (body.velocity.x > 0f ? -4f : 4f);
+                Engine.MouseMove(press + new Vector2(Meeting.Screen(x, 0f).x - Meeting.Screen(start, 0f).x, 0f));
+                return body.velocity.y < 0f && Object.FindObjectsOfType<Collider2D>().Any(c => c != col && c.IsTouching(col));
+            }, 5f));
+            Engine.MouseUp();
+            Meeting.Enter(col);
+        }
+
+        [Fact]
+        public void KeepingTheTrampolineUnderNumptyWins()
+        {
+            Numpty2SceneController game = Play<Numpty2SceneController>("Numpty2Scene");
+            Flight(game, true);
+            Flight(game, true);
+            Assert.True(Result());
+        }
+
+        [Fact]
+        public void NumptyHittingTheGroundLoses()
+        {
+            Numpty2SceneController game = Play<Numpty2SceneController>("Numpty2Scene");
+            Flight(game, true);
+            Flight(game, false);
+            Assert.False(Result());
+        }
+    }
 }

@@ -85,7 +85,25 @@ namespace UnityEngine
                     asteroid.PoofAnim.gameObject.SetActive(false);
                 }
             })));
-            Scenes.Add("Numpty2Scene", S(O<Numpty2SceneController>()));
+            Scenes.Add("Numpty2Scene", S(O<Numpty2SceneController>(n =>
+            {
+                Outcomes(n);
+                // The trampoline is the Goal Numpty bounces on; the ground below is the Obstacle.
+                n.Trampoline.gameObject.tag = "Goal";
+                n.Trampoline.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.3f);
+                n.Trampoline.gameObject.AddComponent<Spine.Unity.SkeletonAnimation>();
+                n.Trampoline.position = new Vector3(0f, -2.62f, -3f);
+                BoxCollider2D ground = Place<BoxCollider2D>(n, 0f, -3.6f);
+                ground.size = new Vector2(16f, 0.5f);
+                ground.gameObject.tag = "Obstacle";
+            }), O<Numpty2Behavior>(b =>
+            {
+                // Numpty's skeleton is its first child; the two targets mark the span it is thrown across.
+                foreach (Transform t in b.Target) Object.DestroyImmediate(t.gameObject);
+                Object.DestroyImmediate(b.Controller.NumptyAnim.gameObject);
+                b.Controller.NumptyAnim = Place<Spine.Unity.SkeletonAnimation>(b, 0f, 0f);
+                b.Target = new[] { Place<Transform>(b.Controller, -4f, -2f), Place<Transform>(b.Controller, 4f, -2f) };
+            })));
             Scenes.Add("PillScene", S(O<PillSceneController>()));
             Scenes.Add("Pillock2Scene", S(O<Pillock2SceneController>()));
             Scenes.Add("PiranhaScene", S(O<PiranhaSceneController>()));
