@@ -237,4 +237,28 @@ namespace Game.Tests
             Assert.False(Result());
         }
     }
+
+    public class PillTests : Round
+    {
+        bool? TakeABottle(bool inDate)
+        {
+            PillSceneController game = Play<PillSceneController>("PillScene");
+            int year = int.Parse(game.CalendarText.text);
+            PillBottle bottle = Object.FindObjectsOfType<PillBottle>().First(b => int.Parse(b.Text.text) > year == inDate);
+            Engine.Send(bottle.gameObject, "OnMouseDown");
+            return Result();
+        }
+
+        [Fact]
+        public void TakingTheBottleInDateWins()
+        {
+            Assert.True(TakeABottle(true));
+        }
+
+        [Fact]
+        public void TakingAnExpiredBottleLoses()
+        {
+            Assert.False(TakeABottle(false));
+        }
+    }
 }

@@ -104,7 +104,17 @@ namespace UnityEngine
                 b.Controller.NumptyAnim = Place<Spine.Unity.SkeletonAnimation>(b, 0f, 0f);
                 b.Target = new[] { Place<Transform>(b.Controller, -4f, -2f), Place<Transform>(b.Controller, 4f, -2f) };
             })));
-            Scenes.Add("PillScene", S(O<PillSceneController>()));
+            Scenes.Add("PillScene", S(O<PillSceneController>(p =>
+            {
+                Outcomes(p);
+                // Six dated bottles on the shelf and six pills in the cutscene, which waits paused until a pick.
+                Object.DestroyImmediate(p.PillSlots[0].gameObject);
+                p.PillSlots = Enumerable.Range(0, 6).Select(i => Place<PillBottle>(p, -3.75f + i * 1.5f, 0f)).ToArray();
+                foreach (GameObject extra in p.CustcenePills.Skip(6)) Object.DestroyImmediate(extra);
+                p.CustcenePills = p.CustcenePills.Take(6).ToArray();
+                Set(p.Animation, "_animationName", "Take_Pill");
+                p.Animation.timeScale = 0f;
+            })));
             Scenes.Add("Pillock2Scene", S(O<Pillock2SceneController>()));
             Scenes.Add("PiranhaScene", S(O<PiranhaSceneController>()));
         }
