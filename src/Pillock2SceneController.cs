@@ -34,7 +34,7 @@ public class Pillock2SceneController : MiniGame
     //When the difficulty rises, these values will need adjusting
     //Since the cup zoom is changing
     static float[] YDistances = new float[] {
-        0.02f, 0.26f, 0.26f, 0.67f, 0.67f
+        0.02f, 0.26f, 0.26f, 0.67f, 0.67f, 0.67f
     };
 
     static float[] GoalPercentages = new float[] {

@@ -261,4 +261,40 @@ namespace Game.Tests
             Assert.False(TakeABottle(false));
         }
     }
+
+    public class Pillock2Tests : Round
+    {
+        static void DragCup(Pillock2Cup cup, float x)
+        {
+            Engine.Drag(cup.gameObject, Meeting.Screen(cup.transform.position.x, 0f), Meeting.Screen(x, 0f), 30);
+        }
+
+        /// <summary>Holds the cup under the pour until it is filled to the share given, or until the round ends.</summary>
+        Pillock2SceneController Fill(float share)
+        {
+            Pillock2SceneController game = Play<Pillock2SceneController>("Pillock2Scene", 5);
+            Pillock2Cup cup = Object.FindObjectOfType<Pillock2Cup>();
+            Assert.True(Engine.RunUntil(() => game.BottleAnim.AnimationName == "Pour_Loop", 3f));
+            DragCup(cup, 0f);
+            Engine.RunUntil(() => game.FillPercentage >= share || game.GameOver, 5f);
+            if (!game.GameOver) DragCup(cup, 3f);
+            return game;
+        }
+
+        [Fact]
+        public void FillingTheCupToTheLineWinsWhenTheTimeRunsOut()
+        {
+            Pillock2SceneController game = Fill(0.7f);
+            Assert.False(game.GameOver);
+            Assert.True(Result());
+        }
+
+        [Fact]
+        public void OverfillingTheCupLosesAtOnce()
+        {
+            Pillock2SceneController game = Fill(1f);
+            Assert.InRange(game.FillPercentage, 0.84f, 0.9f);
+            Assert.False(Result(2f));
+        }
+    }
 }

@@ -115,7 +115,18 @@ namespace UnityEngine
                 Set(p.Animation, "_animationName", "Take_Pill");
                 p.Animation.timeScale = 0f;
             })));
-            Scenes.Add("Pillock2Scene", S(O<Pillock2SceneController>()));
+            Scenes.Add("Pillock2Scene", S(O<Pillock2SceneController>(p =>
+            {
+                Outcomes(p);
+                // The pour falls at x = 0; the cup, dragged along y = 0, starts to the side of it.
+                p.LiquidCollider.transform.position = new Vector3(0f, 1.5f, 0f);
+                p.LiquidCollider.size = new Vector2(0.3f, 2f);
+                p.LiquidCollider.isTrigger = true;
+                Pillock2Cup cup = Place<Pillock2Cup>(p, 3f, 0f);
+                p.CupCollider.transform.SetParent(cup.transform, false);
+                p.CupCollider.size = new Vector2(1.2f, 1.5f);
+                p.CupAnim.transform.SetParent(cup.transform, false);
+            })));
             Scenes.Add("PiranhaScene", S(O<PiranhaSceneController>()));
         }
 
