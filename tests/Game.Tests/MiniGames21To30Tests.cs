@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -295,6 +296,36 @@ namespace Game.Tests
             Pillock2SceneController game = Fill(1f);
             Assert.InRange(game.FillPercentage, 0.84f, 0.9f);
             Assert.False(Result(2f));
+        }
+    }
+
+    public class PiranhaTests : Round
+    {
+        [Fact]
+        public void FlickingEachPiranhaAsItRearsUpWins()
+        {
+            Play<PiranhaSceneController>("PiranhaScene");
+            List<PiranhaBehaviour> flicked = new List<PiranhaBehaviour>();
+            Assert.True(Engine.RunUntil(() =>
+            {
+                PiranhaBehaviour fish = Object.FindObjectsOfType<PiranhaBehaviour>().FirstOrDefault(f => f.Animation.AnimationName == "piranha_lunging" && !flicked.Contains(f));
+                if (fish == null) Engine.MouseUp();
+                else
+                {
+                    Engine.MouseDown(Engine.ScreenOf(fish.transform.position));
+                    flicked.Add(fish);
+                }
+                return ScoreScreenController.Instance.IsVisible;
+            }, 14f));
+            Assert.Equal(3, flicked.Count);
+            Assert.True(Result(0f));
+        }
+
+        [Fact]
+        public void APiranhaLeftAloneBitesAndLoses()
+        {
+            Play<PiranhaSceneController>("PiranhaScene");
+            Assert.False(Result(8f));
         }
     }
 }

@@ -127,7 +127,16 @@ namespace UnityEngine
                 p.CupCollider.size = new Vector2(1.2f, 1.5f);
                 p.CupAnim.transform.SetParent(cup.transform, false);
             })));
-            Scenes.Add("PiranhaScene", S(O<PiranhaSceneController>()));
+            Scenes.Add("PiranhaScene", S(O<PiranhaSceneController>(p =>
+            {
+                Outcomes(p);
+                p.Privates.position = new Vector3(0f, -1f, 0f);
+                p.PiranhaPrefab.AddComponent<CircleCollider2D>().radius = 0.6f;
+                PiranhaBehaviour fish = p.PiranhaPrefab.AddComponent<PiranhaBehaviour>();
+                // A prefab points at no scene object: each copy is handed the controller when made.
+                Object.DestroyImmediate(fish.Controller.gameObject);
+                fish.Controller = null;
+            })));
         }
 
         /// <summary>The cutscene animations that the scene names for a won and a lost round.</summary>
