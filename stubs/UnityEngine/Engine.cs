@@ -550,10 +550,10 @@ namespace UnityEngine
         public static void MouseDown(Vector2 screenPosition) { Input.SetMouse(screenPosition, true); }
 
         /// <summary>Moves the mouse (and a held touch) for the next frame.</summary>
-        public static void MouseMove(Vector2 screenPosition) { Input.SetMouse(screenPosition, Input.GetMouseButton(0)); }
+        public static void MouseMove(Vector2 screenPosition) { Input.MoveMouse(screenPosition); }
 
         /// <summary>Lifts the mouse (and the touch) for the next frame.</summary>
-        public static void MouseUp() { Input.SetMouse(Input.mousePosition, false); }
+        public static void MouseUp() { Input.ReleaseMouse(); }
 
         /// <summary>Holds a key from the next frame until KeyUp.</summary>
         public static void KeyDown(KeyCode key) { Input.SetKey(key, true); }
