@@ -14,20 +14,6 @@ namespace Game.Tests
     /// <summary>A world where the game launches anew: the game's own statics that outlive its objects start over too.</summary>
     public abstract class HubWorld : World
     {
-        protected HubWorld()
-        {
-            Relaunch();
-        }
-
-        /// <summary>Closes the game and starts it again, with what it saved.</summary>
-        protected static void Relaunch()
-        {
-            Engine.Reset();
-            // GameSaveManager keeps Singleton's "initialized" flag past OnDestroy; a new launch loads the save again.
-            typeof(Singleton<GameSaveManager>).GetField("_Initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            ProductItem.isCanAwardDoubleGold = false;
-        }
-
         /// <summary>Boots to the title (the managers' scene loads with it), sets what the player's past left, opens the hub.</summary>
         protected static MainController Hub(float seconds, Action before = null)
         {

@@ -23,9 +23,6 @@ namespace Game.Tests
 
         protected RunWorld(params string[] games)
         {
-            // A new launch: GameSaveManager keeps Singleton's "initialized" flag past its OnDestroy.
-            typeof(Singleton<GameSaveManager>).GetField("_Initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            ProductItem.isCanAwardDoubleGold = false;
             Pool(games);
         }
 
