@@ -1,5 +1,6 @@
 // Part of the scene table stand-in (SceneTable.cs): the scenes of mini-games 31 to 40 of GameSequenceController.Scenes.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -7,7 +8,12 @@ namespace UnityEngine
     {
         static partial void MiniGames31To40()
         {
-            Scenes.Add("PlatformScene", S(O<PlatformSceneController>()));
+            // Four beans in a row above their goals (Start hides one); the train cutscene waits off.
+            Scenes.Add("PlatformScene", S(O<PlatformSceneController>(c =>
+            {
+                c.Beans = InScene<PlatformBeanBehaviour>(c);
+                Cutscene(c, "animation");
+            }), Bean(-3f), Bean(-1f), Bean(1f), Bean(3f)));
             Scenes.Add("PsychoScene", S(O<PsychoSceneController>()));
             Scenes.Add("PukeScene", S(O<PukeSceneController>()));
             Scenes.Add("SpaceScene", S(O<SpaceSceneController>()));
@@ -17,6 +23,30 @@ namespace UnityEngine
             Scenes.Add("ToastScene", S(O<ToastSceneController>()));
             Scenes.Add("TrainJumpScene", S(O<TrainJumpSceneController>()));
             Scenes.Add("WaspScene", S(O<WaspSceneController>()));
+        }
+
+        /// <summary>The components of that type in the scene being built, in the order of its entries.</summary>
+        static T[] InScene<T>(Component c) where T : Component
+        {
+            return Engine.Objects.Where(g => g.Alive && g.scene.Data == c.gameObject.scene.Data)
+                .Select(g => g.GetComponent<T>()).Where(x => x != null).ToArray();
+        }
+
+        /// <summary>The game's cutscene: off until the round ends, playing its animation once shown.</summary>
+        static void Cutscene(MiniGame game, string animation)
+        {
+            game.CutsceneAnimation.gameObject.SetActive(false);
+            Set(game.CutsceneAnimation, "_animationName", animation);
+        }
+
+        static Entry Bean(float x)
+        {
+            return O<PlatformBeanBehaviour>(b =>
+            {
+                b.transform.position = new Vector3(x, 2f, -1f);
+                b.Goal.SetParent(null);
+                b.Goal.position = new Vector3(x, -2f, 0f);
+            });
         }
     }
 }

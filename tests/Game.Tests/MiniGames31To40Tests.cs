@@ -1,0 +1,82 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Analytics;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Input for the mini-games 31 to 40 as the engine delivers it.</summary>
+    public abstract class MiniGames31To40Test : MiniGameTest
+    {
+        int _Events;
+
+        /// <summary>MiniGameTest.Play, noting the analytics events so far.</summary>
+        protected new T Play<T>(string scene, int difficulty = 0) where T : MiniGame
+        {
+            T game = base.Play<T>(scene, difficulty);
+            _Events = Analytics.Events.Count;
+            return game;
+        }
+
+        /// <summary>
+        /// The round's result as NextGame records it (MiniGameTest.RoundResult reads DidWin, which
+        /// the run's start already set true, so it cannot tell a win from no result yet).
+        /// </summary>
+        protected bool? Result(float maxSeconds = 20f)
+        {
+            string ended = null;
+            Engine.RunUntil(() => (ended = Analytics.Events.Skip(_Events).Select(e => e.Key)
+                .FirstOrDefault(k => k == "UserWinGame" || k == "UserFailGame")) != null, maxSeconds);
+            if (ended == null) return null;
+            return ended == "UserWinGame";
+        }
+
+        /// <summary>
+        /// A press on the object's collider, moved to a world point in steps and let go: the engine
+        /// sends OnMouseDown, OnMouseDrag each held frame and OnMouseUp to the collider pressed.
+        /// </summary>
+        protected static void MouseDrag(GameObject go, Vector3 to, int steps = 5)
+        {
+            Vector3 from = go.transform.position;
+            Assert.Contains(go.GetComponent<Collider2D>(), Physics2D.OverlapPointAll(from));
+            Engine.MouseDown(Engine.ScreenOf(from));
+            Engine.Frame();
+            Engine.Send(go, "OnMouseDown");
+            for (int i = 1; i <= steps; i++)
+            {
+                Engine.MouseMove(Engine.ScreenOf(Vector3.Lerp(from, to, (float)i / steps)));
+                Engine.Frame();
+                Engine.Send(go, "OnMouseDrag");
+            }
+            Engine.MouseUp();
+            Engine.Frame();
+            Engine.Send(go, "OnMouseUp");
+        }
+    }
+
+    public class PlatformSceneTests : MiniGames31To40Test
+    {
+        [Fact]
+        public void DraggingEachShownBeanDownOntoItsGoalWins()
+        {
+            PlatformSceneController game = Play<PlatformSceneController>("PlatformScene");
+            PlatformBeanBehaviour[] shown = game.Beans.Where(b => b.gameObject.activeSelf).ToArray();
+            Assert.Equal(3, shown.Length);
+            foreach (PlatformBeanBehaviour bean in shown) MouseDrag(bean.gameObject, bean.Goal.position - Vector3.up);
+            Assert.All(shown, b => Assert.True(b.IsGoal));
+            Assert.True(Result());
+        }
+
+        [Fact]
+        public void ABeanLetGoShortOfItsGoalGoesBackAndTheTimeOutFails()
+        {
+            PlatformSceneController game = Play<PlatformSceneController>("PlatformScene", 5);
+            PlatformBeanBehaviour bean = game.Beans.First(b => b.gameObject.activeSelf);
+            MouseDrag(bean.gameObject, bean.transform.position + Vector3.down);
+            Assert.False(bean.IsGoal);
+            Assert.Equal(2f, bean.transform.position.y);
+            Assert.False(Result());
+            Assert.False(bean);
+        }
+    }
+}
