@@ -65,9 +65,11 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            foreach (GameObject go in Objects.ToList())
+            // An OnDestroy may make an object (a singleton looked up again): destroy until none is left.
+            List<GameObject> live;
+            while ((live = Objects.Where(go => go.Alive && go.transform.parent == null).ToList()).Count > 0)
             {
-                if (go.Alive && go.transform.parent == null) DestroyNow(go);
+                foreach (GameObject go in live) DestroyNow(go);
             }
             Objects.Clear();
             _Behaviours.Clear();
