@@ -52,6 +52,30 @@ namespace Game.Tests
             Engine.Frame();
             Engine.Send(go, "OnMouseUp");
         }
+
+
+        protected static void Tap(GameObject go) { MouseDrag(go, go.transform.position, 0); }
+    }
+
+    public class PsychoSceneTests : MiniGames31To40Test
+    {
+        [Fact]
+        public void TappingTheSafeDoorWins()
+        {
+            PsychoSceneController game = Play<PsychoSceneController>("PsychoScene");
+            Tap(game.Doors.Single(d => d.IsSafe).gameObject);
+            Assert.True(game.Tapped);
+            Assert.True(Result());
+        }
+
+        [Fact]
+        public void OnlyTheFirstDoorTappedCountsAndAPsychoDoorFails()
+        {
+            PsychoSceneController game = Play<PsychoSceneController>("PsychoScene", 5);
+            Tap(game.Doors.First(d => !d.IsSafe).gameObject);
+            Tap(game.Doors.Single(d => d.IsSafe).gameObject);
+            Assert.False(Result());
+        }
     }
 
     public class PlatformSceneTests : MiniGames31To40Test

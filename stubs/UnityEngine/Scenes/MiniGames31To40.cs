@@ -14,7 +14,12 @@ namespace UnityEngine
                 c.Beans = InScene<PlatformBeanBehaviour>(c);
                 Cutscene(c, "animation");
             }), Bean(-3f), Bean(-1f), Bean(1f), Bean(3f)));
-            Scenes.Add("PsychoScene", S(O<PsychoSceneController>()));
+            // Three doors in a row, one of them safe.
+            Scenes.Add("PsychoScene", S(O<PsychoSceneController>(c =>
+            {
+                c.Doors = InScene<PsychoDoor>(c);
+                Cutscene(c);
+            }), Door(-3f), Door(0f), Door(3f)));
             Scenes.Add("PukeScene", S(O<PukeSceneController>()));
             Scenes.Add("SpaceScene", S(O<SpaceSceneController>()));
             Scenes.Add("Stumble2Scene", S(O<Stumble2SceneController>()));
@@ -32,11 +37,25 @@ namespace UnityEngine
                 .Select(g => g.GetComponent<T>()).Where(x => x != null).ToArray();
         }
 
-        /// <summary>The game's cutscene: off until the round ends, playing its animation once shown.</summary>
-        static void Cutscene(MiniGame game, string animation)
+        /// <summary>
+        /// The game's cutscene, off until the round ends: the animation it plays once shown, or
+        /// else the victory and failure animations that MiniGame plays on it.
+        /// </summary>
+        static void Cutscene(MiniGame game, string animation = null)
         {
             game.CutsceneAnimation.gameObject.SetActive(false);
-            Set(game.CutsceneAnimation, "_animationName", animation);
+            if (animation != null)
+            {
+                Set(game.CutsceneAnimation, "_animationName", animation);
+                return;
+            }
+            game.VictoryAnimation = "win";
+            game.FailureAnimation = "lose";
+        }
+
+        static Entry Door(float x)
+        {
+            return O<PsychoDoor>(d => d.transform.position = new Vector3(x, 0f, 0f));
         }
 
         static Entry Bean(float x)
