@@ -57,6 +57,39 @@ namespace Game.Tests
         protected static void Tap(GameObject go) { MouseDrag(go, go.transform.position, 0); }
     }
 
+    public class PukeSceneTests : MiniGames31To40Test
+    {
+        /// <summary>Drags the puke across the floor, then sends each segment the blobs that landed on it.</summary>
+        static void Puke(PukeSceneController game, float toX)
+        {
+            Engine.Drag(game.gameObject, Engine.ScreenOf(new Vector3(-4.75f, -3f)), Engine.ScreenOf(new Vector3(toX, -3f)), 150);
+            Collider2D[] blobs = game.PaintHolder.gameObject.GetComponentsInChildren<Collider2D>();
+            Assert.NotEmpty(blobs);
+            foreach (PukeCheck segment in game.PukeSegments)
+            {
+                foreach (Collider2D blob in blobs.Where(b => b.IsTouching(segment.Collider))) Engine.Send(segment.gameObject, "OnTriggerEnter2D", blob);
+            }
+        }
+
+        [Fact]
+        public void PukeDraggedOverTheWholeFloorWins()
+        {
+            PukeSceneController game = Play<PukeSceneController>("PukeScene");
+            Puke(game, 4.75f);
+            Assert.True(game.Puke.activeSelf);
+            Assert.True(Result());
+        }
+
+        [Fact]
+        public void HalfTheFloorCoveredFailsAtTheTimeOut()
+        {
+            PukeSceneController game = Play<PukeSceneController>("PukeScene");
+            Puke(game, 0f);
+            Assert.False(Result());
+            Assert.InRange(game.PukeSegments.Count(s => s.IsCovered), 10, 18);
+        }
+    }
+
     public class PsychoSceneTests : MiniGames31To40Test
     {
         [Fact]

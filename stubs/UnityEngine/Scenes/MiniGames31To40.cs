@@ -20,7 +20,22 @@ namespace UnityEngine
                 c.Doors = InScene<PsychoDoor>(c);
                 Cutscene(c);
             }), Door(-3f), Door(0f), Door(3f)));
-            Scenes.Add("PukeScene", S(O<PukeSceneController>()));
+            // The puke guy retches (the scene's first animation), then paint blobs (Goal-tagged
+            // triggers) cover the twenty segments of the floor.
+            Scenes.Add("PukeScene", S(new[] { O<PukeSceneController>(c =>
+            {
+                Set(c.PukeGuy, "_animationName", "puke");
+                c.PaintBlobPrefab.tag = "Goal";
+                c.PaintBlobPrefab.AddComponent<CircleCollider2D>().isTrigger = true;
+                c.PukeSegments = InScene<PukeCheck>(c);
+                Cutscene(c);
+            }) }.Concat(Enumerable.Range(0, 20).Select(i => O<PukeCheck>(p =>
+            {
+                p.transform.position = new Vector3(-4.75f + 0.5f * i, -3f, 0f);
+                Object.DestroyImmediate(p.Collider.gameObject);
+                p.Collider = p.GetComponent<BoxCollider2D>();
+                ((BoxCollider2D)p.Collider).size = new Vector2(0.5f, 0.5f);
+            }))).ToArray()));
             Scenes.Add("SpaceScene", S(O<SpaceSceneController>()));
             Scenes.Add("Stumble2Scene", S(O<Stumble2SceneController>()));
             Scenes.Add("Stupe2Scene", S(O<Stupe2SceneController>()));
