@@ -90,6 +90,46 @@ namespace Game.Tests
         }
     }
 
+    public class SpaceSceneTests : MiniGames31To40Test
+    {
+        /// <summary>
+        /// Holds the phone flat while the game calibrates, then tilts it toward the helmet each
+        /// frame; the test moves the spaceman by his velocity and reports the collision with the
+        /// helmet, as the physics engine would.
+        /// </summary>
+        static void FlyToTheHelmet(SpaceSceneController game, float seconds)
+        {
+            Engine.Frames(6);
+            Transform player = game.Player.transform;
+            Collider2D helmet = game.Helmet.GetComponent<Collider2D>();
+            for (int i = 0; i < seconds * 60f && !game.GameOver; i++)
+            {
+                Vector3 toward = (game.Helmet.transform.position - player.position).normalized;
+                Engine.Tilt(new Vector3(toward.x, toward.y, -1f));
+                Engine.Frame();
+                player.position += (Vector3)game.Player.GetComponent<Rigidbody2D>().velocity * Time.deltaTime;
+                if (game.Player.GetComponent<Collider2D>().IsTouching(helmet)) Engine.Send(game.Player, "OnCollisionEnter2D", new Collision2D(helmet));
+            }
+        }
+
+        [Fact]
+        public void TiltingTheSpacemanOntoHisHelmetWins()
+        {
+            SpaceSceneController game = Play<SpaceSceneController>("SpaceScene");
+            Assert.True(Vector3.Distance(game.Player.transform.position, game.Helmet.transform.position) >= SpaceSceneController.MinDistance);
+            FlyToTheHelmet(game, 5f);
+            Assert.True(Result());
+        }
+
+        [Fact]
+        public void LyingStillAmongTheAsteroidsFailsAtTheTimeOut()
+        {
+            SpaceSceneController game = Play<SpaceSceneController>("SpaceScene", 5);
+            Assert.Equal(4, game.GameScene.GetComponentsInChildren<SpaceAsteroid>().Length);
+            Assert.False(Result());
+        }
+    }
+
     public class PsychoSceneTests : MiniGames31To40Test
     {
         [Fact]

@@ -36,7 +36,16 @@ namespace UnityEngine
                 p.Collider = p.GetComponent<BoxCollider2D>();
                 ((BoxCollider2D)p.Collider).size = new Vector2(0.5f, 0.5f);
             }))).ToArray()));
-            Scenes.Add("SpaceScene", S(O<SpaceSceneController>()));
+            // The spaceman, his helmet (the goal) and the drifting asteroids; the edge collider
+            // around the screen has its five points.
+            Scenes.Add("SpaceScene", S(O<SpaceSceneController>(c =>
+            {
+                c.Player = InScene<SpacePlayer>(c)[0].gameObject;
+                c.Helmet = InScene<SpaceHelmet>(c)[0].gameObject;
+                AddCompanions(c.AsteroidPrefab.AddComponent<SpaceAsteroid>());
+                c.WorldCollider.points = new Vector2[5];
+                Cutscene(c);
+            }), O<SpacePlayer>(), O<SpaceHelmet>(h => h.gameObject.tag = "Goal")));
             Scenes.Add("Stumble2Scene", S(O<Stumble2SceneController>()));
             Scenes.Add("Stupe2Scene", S(O<Stupe2SceneController>()));
             Scenes.Add("Toast2Scene", S(O<Toast2SceneController>()));
