@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Analytics;
@@ -20,15 +21,38 @@ namespace Game.Tests
 
         /// <summary>
         /// The round's result as NextGame records it (MiniGameTest.RoundResult reads DidWin, which
-        /// the run's start already set true, so it cannot tell a win from no result yet).
+        /// the run's start already set true, so it cannot tell a win from no result yet); the
+        /// action, where given, runs after each frame.
         /// </summary>
-        protected bool? Result(float maxSeconds = 20f)
+        protected bool? Result(float maxSeconds = 20f, System.Action eachFrame = null)
         {
-            string ended = null;
-            Engine.RunUntil(() => (ended = Analytics.Events.Skip(_Events).Select(e => e.Key)
-                .FirstOrDefault(k => k == "UserWinGame" || k == "UserFailGame")) != null, maxSeconds);
-            if (ended == null) return null;
-            return ended == "UserWinGame";
+            for (int i = 0; i <= maxSeconds * 60f; i++)
+            {
+                string ended = Analytics.Events.Skip(_Events).Select(e => e.Key).FirstOrDefault(k => k == "UserWinGame" || k == "UserFailGame");
+                if (ended != null) return ended == "UserWinGame";
+                Engine.Frame();
+                if (eachFrame != null) eachFrame();
+            }
+            return null;
+        }
+
+        readonly HashSet<Collider2D> _Touching = new HashSet<Collider2D>();
+
+        /// <summary>
+        /// The physics engine's step for a moving collider: OnTriggerEnter2D and OnTriggerExit2D
+        /// to both objects as it comes to touch or leaves each of the triggers.
+        /// </summary>
+        protected void Triggers(Collider2D mover, IEnumerable<Collider2D> triggers)
+        {
+            foreach (Collider2D t in triggers)
+            {
+                bool now = mover.IsTouching(t);
+                if (now == _Touching.Contains(t)) continue;
+                string message = now ? "OnTriggerEnter2D" : "OnTriggerExit2D";
+                if (now) _Touching.Add(t); else _Touching.Remove(t);
+                Engine.Send(t.gameObject, message, mover);
+                Engine.Send(mover.gameObject, message, t);
+            }
         }
 
         /// <summary>
@@ -127,6 +151,48 @@ namespace Game.Tests
             SpaceSceneController game = Play<SpaceSceneController>("SpaceScene", 5);
             Assert.Equal(4, game.GameScene.GetComponentsInChildren<SpaceAsteroid>().Length);
             Assert.False(Result());
+        }
+    }
+
+    public class Stumble2SceneTests : MiniGames31To40Test
+    {
+        /// <summary>Plays the round, tapping once the condition holds; the walker meets the scene's triggers on the way.</summary>
+        bool? Walk(Stumble2SceneController game, System.Func<bool> tapWhen)
+        {
+            Collider2D walker = game.StumbleAnim.GetComponent<Collider2D>();
+            Collider2D[] triggers = Object.FindObjectsOfType<Collider2D>().Where(c => c != walker).ToArray();
+            bool tapped = false;
+            return Result(20f, () =>
+            {
+                Triggers(walker, triggers);
+                if (!tapped && tapWhen()) Engine.Click(game.gameObject, new Vector2(480f, 320f));
+                tapped |= tapWhen();
+            });
+        }
+
+        [Fact]
+        public void TappingAtTheOpenCrossingLetsTheWalkerCrossToTheGoal()
+        {
+            Stumble2SceneController game = Play<Stumble2SceneController>("Stumble2Scene");
+            Stumble2Gate gate = game.Gates.Single(g => g.gameObject.activeSelf);
+            Assert.True(Walk(game, () => gate.InSafeZone));
+            Assert.True(game.WalkingAway);
+        }
+
+        [Fact]
+        public void TappingAwayFromTheCrossingGetsTheWalkerHitByTheTrain()
+        {
+            Stumble2SceneController game = Play<Stumble2SceneController>("Stumble2Scene", 5);
+            Assert.False(Walk(game, () => true));
+            Assert.True(game.MainCamera.transform.position.x < 1f);
+        }
+
+        [Fact]
+        public void NoTapCarriesTheWalkerIntoTheDeathZone()
+        {
+            Stumble2SceneController game = Play<Stumble2SceneController>("Stumble2Scene");
+            Assert.False(Walk(game, () => false));
+            Assert.True(game.MainCamera.transform.position.x >= 12f);
         }
     }
 

@@ -19,7 +19,7 @@ namespace UnityEngine
             {
                 c.Doors = InScene<PsychoDoor>(c);
                 Cutscene(c);
-            }), Door(-3f), Door(0f), Door(3f)));
+            }), At<PsychoDoor>(-3f, 0f), At<PsychoDoor>(0f, 0f), At<PsychoDoor>(3f, 0f)));
             // The puke guy retches (the scene's first animation), then paint blobs (Goal-tagged
             // triggers) cover the twenty segments of the floor.
             Scenes.Add("PukeScene", S(new[] { O<PukeSceneController>(c =>
@@ -46,7 +46,24 @@ namespace UnityEngine
                 c.WorldCollider.points = new Vector2[5];
                 Cutscene(c);
             }), O<SpacePlayer>(), O<SpaceHelmet>(h => h.gameObject.tag = "Goal")));
-            Scenes.Add("Stumble2Scene", S(O<Stumble2SceneController>()));
+            // The camera carries the walker (a Goal-tagged collider) along the road past three
+            // crossing gates to the death zone; the goal lies beyond the gates.
+            Scenes.Add("Stumble2Scene", S(O<Stumble2SceneController>(c =>
+            {
+                c.TravelVector = new Vector2(1f, 0f);
+                c.AwayVector = new Vector2(0f, 1f);
+                c.StumbleAnim.transform.SetParent(c.MainCamera.transform);
+                c.StumbleAnim.gameObject.tag = "Goal";
+                c.StumbleAnim.gameObject.AddComponent<BoxCollider2D>();
+                c.Gates = InScene<Stumble2Gate>(c);
+                c.DeathZone = InScene<Stumble2DeathZone>(c)[0].gameObject;
+                Cutscene(c);
+            }), At<Stumble2Gate>(4f, 0f), At<Stumble2Gate>(7f, 0f), At<Stumble2Gate>(10f, 0f),
+                At<Stumble2DeathZone>(14f, 0f), O<Stumble2Goal>(g =>
+            {
+                g.transform.position = new Vector3(7f, 5f, 0f);
+                g.GetComponent<BoxCollider2D>().size = new Vector2(20f, 2f);
+            })));
             Scenes.Add("Stupe2Scene", S(O<Stupe2SceneController>()));
             Scenes.Add("Toast2Scene", S(O<Toast2SceneController>()));
             Scenes.Add("ToastScene", S(O<ToastSceneController>()));
@@ -77,9 +94,9 @@ namespace UnityEngine
             game.FailureAnimation = "lose";
         }
 
-        static Entry Door(float x)
+        static Entry At<T>(float x, float y) where T : Component
         {
-            return O<PsychoDoor>(d => d.transform.position = new Vector3(x, 0f, 0f));
+            return O<T>(c => c.transform.position = new Vector3(x, y, 0f));
         }
 
         static Entry Bean(float x)
