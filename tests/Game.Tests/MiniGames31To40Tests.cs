@@ -196,6 +196,56 @@ namespace Game.Tests
         }
     }
 
+    public class Stupe2SceneTests : MiniGames31To40Test
+    {
+        /// <summary>
+        /// Flies the round: each frame the plane meets the cacti it touches; when a cactus comes
+        /// near, the player swipes one lane toward a lane free of cacti (dodge) or toward the
+        /// cactus (not).
+        /// </summary>
+        bool? Fly(Stupe2SceneController game, bool dodge)
+        {
+            Collider2D plane = game.Airplane.GetComponent<Collider2D>();
+            Vector2 right = new Vector2(Mathf.Cos((game.ForwardAngle - 55f) * Mathf.Deg2Rad), Mathf.Sin((game.ForwardAngle - 55f) * Mathf.Deg2Rad));
+            Vector2 middle = game.LaneMarkers[1].transform.position;
+            return Result(20f, () =>
+            {
+                Stupe2Cactus[] cacti = game.Cacti.Where(c => c.gameObject.activeInHierarchy).ToArray();
+                Triggers(plane, cacti.Select(c => c.GetComponent<Collider2D>()));
+                if (game.GameOver || game.Airplane.Dead) return;
+                // The lanes with a cactus less than three units ahead or not yet passed: its place
+                // on the ground in steps along the track (F) and across the lanes (R, 55° off it).
+                Vector2 f = game.ForwardDirection;
+                float det = f.x * right.y - f.y * right.x;
+                int[] near = cacti.Select(c => (Vector2)c.transform.position - middle)
+                    .Where(d => (d.x * right.y - d.y * right.x) / det > -1.3f && (d.x * right.y - d.y * right.x) / det < 3f)
+                    .Select(d => (int)System.Math.Round((f.x * d.y - f.y * d.x) / det / game.LaneDistance) + 1).ToArray();
+                int lane = game.Airplane.CurrentLane, target = lane;
+                if (dodge && near.Contains(lane)) target = new[] { 0, 1, 2 }.Where(l => !near.Contains(l)).OrderBy(l => Mathf.Abs(l - lane)).First();
+                if (!dodge && near.Length > 0) target = near[0];
+                if (target == lane) return;
+                Vector2 from = new Vector2(480f, 320f);
+                Engine.Drag(game.gameObject, from, from + right * Mathf.Sign(target - lane) * 250f, 2);
+            });
+        }
+
+        [Fact]
+        public void SwipingAroundTheCactiSurvivesToTheTimeOutAndWins()
+        {
+            Stupe2SceneController game = Play<Stupe2SceneController>("Stupe2Scene");
+            Assert.True(Fly(game, true));
+            Assert.True(game.DistanceTravelled >= 19f);
+        }
+
+        [Fact]
+        public void SwipingIntoACactusCrashes()
+        {
+            Stupe2SceneController game = Play<Stupe2SceneController>("Stupe2Scene", 5);
+            Assert.False(Fly(game, false));
+            Assert.True(game.Airplane.Dead);
+        }
+    }
+
     public class PsychoSceneTests : MiniGames31To40Test
     {
         [Fact]

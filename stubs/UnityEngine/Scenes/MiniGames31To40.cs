@@ -64,7 +64,22 @@ namespace UnityEngine
                 g.transform.position = new Vector3(7f, 5f, 0f);
                 g.GetComponent<BoxCollider2D>().size = new Vector2(20f, 2f);
             })));
-            Scenes.Add("Stupe2Scene", S(O<Stupe2SceneController>()));
+            // The plane on the middle of three lanes; eight cacti (Obstacle-tagged triggers) ride
+            // the ground, hidden until placed; a barrier runs along the top.
+            Scenes.Add("Stupe2Scene", S(new[] { O<Stupe2SceneController>(c =>
+            {
+                c.ForwardAngle = 36.5f;
+                c.BarrierLength = 1f;
+                c.LaneMarkers = First(c.LaneMarkers, 3);
+                c.Cacti = InScene<Stupe2Cactus>(c);
+                Cutscene(c);
+            }), O<Stupe2Behavior>(), O<Stupe2Barrier>(b => b.transform.SetParent(b.Controller.TopBarrier.transform)) }
+                .Concat(Enumerable.Range(0, 8).Select(i => O<Stupe2Cactus>(x =>
+            {
+                x.gameObject.tag = "Obstacle";
+                x.transform.SetParent(x.Controller.Ground.transform);
+                x.gameObject.SetActive(false);
+            }))).ToArray()));
             Scenes.Add("Toast2Scene", S(O<Toast2SceneController>()));
             Scenes.Add("ToastScene", S(O<ToastSceneController>()));
             Scenes.Add("TrainJumpScene", S(O<TrainJumpSceneController>()));
@@ -76,6 +91,13 @@ namespace UnityEngine
         {
             return Engine.Objects.Where(g => g.Alive && g.scene.Data == c.gameObject.scene.Data)
                 .Select(g => g.GetComponent<T>()).Where(x => x != null).ToArray();
+        }
+
+        /// <summary>The first n of the blank objects, the others gone.</summary>
+        static GameObject[] First(GameObject[] blanks, int n)
+        {
+            foreach (GameObject extra in blanks.Skip(n)) Object.DestroyImmediate(extra);
+            return blanks.Take(n).ToArray();
         }
 
         /// <summary>
