@@ -78,6 +78,16 @@ namespace Game.Tests
         }
 
 
+        /// <summary>The physics engine's step for the bodies: gravity on the dynamic ones, then each moves by its velocity.</summary>
+        protected static void Move(IEnumerable<Rigidbody2D> bodies)
+        {
+            foreach (Rigidbody2D body in bodies)
+            {
+                if (!body.isKinematic) body.velocity += Physics2D.gravity * Time.deltaTime;
+                body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
+            }
+        }
+
         protected static void Tap(GameObject go) { MouseDrag(go, go.transform.position, 0); }
     }
 
@@ -243,6 +253,47 @@ namespace Game.Tests
             Stupe2SceneController game = Play<Stupe2SceneController>("Stupe2Scene", 5);
             Assert.False(Fly(game, false));
             Assert.True(game.Airplane.Dead);
+        }
+    }
+
+    public class Toast2SceneTests : MiniGames31To40Test
+    {
+        /// <summary>
+        /// Plays the round: the items slide by their velocity, an item in the water splashes; the
+        /// player, where he keeps them, drags each item nearing its shelf's end back
+        /// to the middle.
+        /// </summary>
+        bool? Keep(Toast2SceneController game, bool keep)
+        {
+            FallingItem[] items = Object.FindObjectsOfType<FallingItem>();
+            Collider2D[] water = Object.FindObjectsOfType<BoxCollider2D>().Where(c => c.CompareTag("Goal")).ToArray();
+            return Result(20f, () =>
+            {
+                FallingItem[] live = items.Where(i => i).ToArray();
+                Move(live.Select(i => i.GetComponent<Rigidbody2D>()));
+                foreach (FallingItem item in live)
+                {
+                    foreach (Collider2D sink in water.Where(item.GetComponent<Collider2D>().IsTouching)) Engine.Send(item.gameObject, "OnTriggerEnter2D", sink);
+                    Vector3 at = item.transform.position;
+                    if (keep && !game.GameOver && Mathf.Abs(at.x) > 1.5f) Engine.Drag(item.gameObject, Engine.ScreenOf(at), Engine.ScreenOf(new Vector3(0f, at.y)), 3);
+                }
+            });
+        }
+
+        [Fact]
+        public void DraggingTheItemsBackOnTheirShelvesToTheTimeOutWins()
+        {
+            Toast2SceneController game = Play<Toast2SceneController>("Toast2Scene", 5);
+            Assert.Equal(4, game.DifficultyContainers[5].GetComponentsInChildren<FallingItem>().Length);
+            Assert.True(Keep(game, true));
+        }
+
+        [Fact]
+        public void AnItemSlidingOffItsShelfIntoTheSinkFails()
+        {
+            Toast2SceneController game = Play<Toast2SceneController>("Toast2Scene");
+            Assert.False(Keep(game, false));
+            Assert.Single(Object.FindObjectsOfType<FallingItem>());
         }
     }
 

@@ -80,7 +80,25 @@ namespace UnityEngine
                 x.transform.SetParent(x.Controller.Ground.transform);
                 x.gameObject.SetActive(false);
             }))).ToArray()));
-            Scenes.Add("Toast2Scene", S(O<Toast2SceneController>()));
+            // A container of sliding items for each difficulty (2, 2, 3, 3, 4, 4), item i on shelf i;
+            // the sink's water (Goal triggers) beside the shelves' ends.
+            int[] itemCounts = { 2, 2, 3, 3, 4, 4 };
+            float[] shelves = { 4f, 1.5f, -1f, -3.5f };
+            Scenes.Add("Toast2Scene", S(new[] { O<Toast2SceneController>(c =>
+            {
+                c.DifficultyContainers = First(c.DifficultyContainers, 6);
+                foreach (GameObject container in c.DifficultyContainers) container.SetActive(false);
+            }), Water(-5.5f), Water(5.5f) }.Concat(shelves.Select(y => O<BoxCollider2D>(b =>
+            {
+                b.transform.position = new Vector3(0f, y - 0.1f, 0f);
+                b.size = new Vector2(6f, 0.2f);
+            }))).Concat(Enumerable.Range(0, 6).SelectMany(d => Enumerable.Range(0, itemCounts[d]).Select(i => O<FallingItem>(f =>
+            {
+                f.Index = i;
+                f.transform.position = new Vector3(0f, shelves[i], 0f);
+                f.transform.SetParent(f.Controller.DifficultyContainers[d].transform);
+                f.GetComponent<BoxCollider2D>().offset = new Vector2(0f, 0.6f);
+            })))).ToArray()));
             Scenes.Add("ToastScene", S(O<ToastSceneController>()));
             Scenes.Add("TrainJumpScene", S(O<TrainJumpSceneController>()));
             Scenes.Add("WaspScene", S(O<WaspSceneController>()));
@@ -119,6 +137,17 @@ namespace UnityEngine
         static Entry At<T>(float x, float y) where T : Component
         {
             return O<T>(c => c.transform.position = new Vector3(x, y, 0f));
+        }
+
+        static Entry Water(float x)
+        {
+            return O<BoxCollider2D>(g =>
+            {
+                g.gameObject.tag = "Goal";
+                g.isTrigger = true;
+                g.transform.position = new Vector3(x, 0f, 0f);
+                g.size = new Vector2(5f, 10f);
+            });
         }
 
         static Entry Bean(float x)
