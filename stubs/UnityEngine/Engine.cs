@@ -646,9 +646,12 @@ namespace UnityEngine
                 Execute<IDragHandler>(target, h => h.OnDrag(d));
                 Frame();
             }
-            if (dropOn != null) Execute<IDropHandler>(dropOn, h => h.OnDrop(Pointer(to, target)));
-            Execute<IEndDragHandler>(target, h => h.OnEndDrag(Pointer(to, target)));
-            PointerUp(target, to);
+            // The gesture's last events still carry the press position, as every event of it does.
+            PointerEventData end = Pointer(to, target);
+            end.pressPosition = from;
+            if (dropOn != null) Execute<IDropHandler>(dropOn, h => h.OnDrop(end));
+            Execute<IEndDragHandler>(target, h => h.OnEndDrag(end));
+            Execute<IPointerUpHandler>(target, h => h.OnPointerUp(end));
         }
     }
 }
