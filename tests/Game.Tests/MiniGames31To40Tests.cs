@@ -297,6 +297,42 @@ namespace Game.Tests
         }
     }
 
+    public class ToastSceneTests : MiniGames31To40Test
+    {
+        /// <summary>A swipe on the fork, the fork meeting the toaster's sides on the way as the physics engine reports it.</summary>
+        void Swipe(ForkBehaviour fork, Vector3 by, int steps)
+        {
+            Collider2D[] sides = Object.FindObjectsOfType<BoxCollider2D>().Where(b => b.isTrigger).ToArray();
+            Vector3 from = fork.transform.position + Vector3.down * 4f;
+            Engine.Drag(fork.gameObject, Engine.ScreenOf(from), Engine.ScreenOf(from + by), steps);
+            Triggers(fork.GetComponent<Collider2D>(), sides);
+        }
+
+        [Fact]
+        public void SwipingTheForkStraightUpOutOfTheToasterWins()
+        {
+            ToastSceneController game = Play<ToastSceneController>("ToastScene");
+            ForkBehaviour fork = Object.FindObjectOfType<ForkBehaviour>();
+            Swipe(fork, new Vector3(0f, 8f), 16);
+            Assert.True(fork.transform.position.y >= 6.25f);
+            Assert.True(Result());
+        }
+
+        [Fact]
+        public void ALowSwipeLetsTheForkFallBackAndASidewaysOneTouchesTheToaster()
+        {
+            ToastSceneController game = Play<ToastSceneController>("ToastScene");
+            ForkBehaviour fork = Object.FindObjectOfType<ForkBehaviour>();
+            Swipe(fork, new Vector3(0f, 2f), 4);
+            Assert.True(fork.transform.position.y > 1f);
+            Engine.Seconds(3f);
+            Assert.Equal(0f, fork.transform.position.y);
+            Assert.False(game.GameOver);
+            Swipe(fork, new Vector3(4f, 0f), 4);
+            Assert.False(Result());
+        }
+    }
+
     public class PsychoSceneTests : MiniGames31To40Test
     {
         [Fact]

@@ -99,7 +99,9 @@ namespace UnityEngine
                 f.transform.SetParent(f.Controller.DifficultyContainers[d].transform);
                 f.GetComponent<BoxCollider2D>().offset = new Vector2(0f, 0.6f);
             })))).ToArray()));
-            Scenes.Add("ToastScene", S(O<ToastSceneController>()));
+            // The fork stands in the toaster's slot, between its two sides (triggers).
+            Scenes.Add("ToastScene", S(O<ToastSceneController>(c => Cutscene(c)), O<ForkBehaviour>(f =>
+                f.GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 3f)), Side(-0.75f), Side(0.75f)));
             Scenes.Add("TrainJumpScene", S(O<TrainJumpSceneController>()));
             Scenes.Add("WaspScene", S(O<WaspSceneController>()));
         }
@@ -137,6 +139,16 @@ namespace UnityEngine
         static Entry At<T>(float x, float y) where T : Component
         {
             return O<T>(c => c.transform.position = new Vector3(x, y, 0f));
+        }
+
+        static Entry Side(float x)
+        {
+            return O<BoxCollider2D>(b =>
+            {
+                b.isTrigger = true;
+                b.transform.position = new Vector3(x, 0f, 0f);
+                b.size = new Vector2(0.5f, 4f);
+            });
         }
 
         static Entry Water(float x)
