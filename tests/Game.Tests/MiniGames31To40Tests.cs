@@ -333,6 +333,30 @@ namespace Game.Tests
         }
     }
 
+    public class TrainJumpSceneTests : MiniGames31To40Test
+    {
+        [Fact]
+        public void TappingAsEachBeanReachesTheGapJumpsAllThreeAcross()
+        {
+            TrainJumpSceneController game = Play<TrainJumpSceneController>("TrainJumpScene", 3);
+            Assert.True(Result(20f, () =>
+            {
+                if (game.Beans.Any(b => b.CurrentState == TrainBeanBeahviour.State.Walking && b.transform.position.x >= 2.1f && b.transform.position.x < 2.25f))
+                    Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
+            }));
+            Assert.All(game.Beans, b => Assert.Equal(TrainBeanBeahviour.State.Safe, b.CurrentState));
+        }
+
+        [Fact]
+        public void ABeanWalkingIntoTheGapFallsOutOfSightAndFails()
+        {
+            TrainJumpSceneController game = Play<TrainJumpSceneController>("TrainJumpScene");
+            Assert.False(Result());
+            Assert.Equal(TrainBeanBeahviour.State.Dead, game.Beans[0].CurrentState);
+            Assert.Equal(TrainBeanBeahviour.State.Failure, game.Beans[1].CurrentState);
+        }
+    }
+
     public class PsychoSceneTests : MiniGames31To40Test
     {
         [Fact]

@@ -102,7 +102,12 @@ namespace UnityEngine
             // The fork stands in the toaster's slot, between its two sides (triggers).
             Scenes.Add("ToastScene", S(O<ToastSceneController>(c => Cutscene(c)), O<ForkBehaviour>(f =>
                 f.GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 3f)), Side(-0.75f), Side(0.75f)));
-            Scenes.Add("TrainJumpScene", S(O<TrainJumpSceneController>()));
+            // Three beans walking to the platform's gap (Start spreads them out to the left).
+            Scenes.Add("TrainJumpScene", S(O<TrainJumpSceneController>(c =>
+            {
+                c.Beans = InScene<TrainBeanBeahviour>(c);
+                Cutscene(c, "animation");
+            }), TrainBean(), TrainBean(), TrainBean()));
             Scenes.Add("WaspScene", S(O<WaspSceneController>()));
         }
 
@@ -139,6 +144,15 @@ namespace UnityEngine
         static Entry At<T>(float x, float y) where T : Component
         {
             return O<T>(c => c.transform.position = new Vector3(x, y, 0f));
+        }
+
+        static Entry TrainBean()
+        {
+            return O<TrainBeanBeahviour>(b =>
+            {
+                b.JumpCurve = new AnimationCurve();
+                b.JumpCurve._Keys.AddRange(new[] { new Vector2(0f, 0f), new Vector2(0.5f, 1f), new Vector2(1f, 0f) });
+            });
         }
 
         static Entry Side(float x)
