@@ -357,6 +357,35 @@ namespace Game.Tests
         }
     }
 
+    public class WaspSceneTests : MiniGames31To40Test
+    {
+        [Fact]
+        public void SwattingEveryWaspWinsOnceTheyHaveFallenOffScreen()
+        {
+            WaspSceneController game = Play<WaspSceneController>("WaspScene");
+            WaspBehaviour[] wasps = Object.FindObjectsOfType<WaspBehaviour>();
+            Assert.Equal(2, wasps.Length);
+            foreach (WaspBehaviour wasp in wasps) Engine.PointerDown(wasp.gameObject, Engine.ScreenOf(wasp.transform.position));
+            Assert.All(wasps, w => Assert.Equal(WaspBehaviour.STATE_DEAD, w.State));
+            Assert.True(Result());
+            Assert.All(wasps, w => Assert.True(w.IsDead));
+        }
+
+        [Fact]
+        public void AFingerSlidOntoAWaspFreezesItButOnlyASwatCountsAndTheTimeOutFails()
+        {
+            WaspSceneController game = Play<WaspSceneController>("WaspScene", 5);
+            WaspBehaviour wasp = Object.FindObjectsOfType<WaspBehaviour>().First();
+            Engine.MouseDown(new Vector2(100f, 100f));
+            Engine.Frame();
+            Engine.MouseMove(Engine.ScreenOf(wasp.transform.position));
+            Engine.Frame();
+            Engine.PointerEnter(wasp.gameObject, Engine.ScreenOf(wasp.transform.position));
+            Assert.Equal(WaspBehaviour.STATE_STANDING, wasp.State);
+            Assert.False(Result());
+        }
+    }
+
     public class PsychoSceneTests : MiniGames31To40Test
     {
         [Fact]

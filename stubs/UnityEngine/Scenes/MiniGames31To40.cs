@@ -108,7 +108,15 @@ namespace UnityEngine
                 c.Beans = InScene<TrainBeanBeahviour>(c);
                 Cutscene(c, "animation");
             }), TrainBean(), TrainBean(), TrainBean()));
-            Scenes.Add("WaspScene", S(O<WaspSceneController>()));
+            // The wasp prefab: its script and collider (the controller hands itself to each copy).
+            Scenes.Add("WaspScene", S(O<WaspSceneController>(c =>
+            {
+                WaspBehaviour wasp = c.WaspPrefab.AddComponent<WaspBehaviour>();
+                AddCompanions(wasp);
+                Object.DestroyImmediate(wasp.Controller.gameObject);
+                wasp.Controller = null;
+                Cutscene(c);
+            })));
         }
 
         /// <summary>The components of that type in the scene being built, in the order of its entries.</summary>
