@@ -117,81 +117,81 @@ namespace UnityEngine
                 wasp.Controller = null;
                 Cutscene(c);
             })));
-        }
 
-        /// <summary>The components of that type in the scene being built, in the order of its entries.</summary>
-        static T[] InScene<T>(Component c) where T : Component
-        {
-            return Engine.Objects.Where(g => g.Alive && g.scene.Data == c.gameObject.scene.Data)
-                .Select(g => g.GetComponent<T>()).Where(x => x != null).ToArray();
-        }
+            // Helpers of this group's scenes, local so that they meet no other group's names.
 
-        /// <summary>The first n of the blank objects, the others gone.</summary>
-        static GameObject[] First(GameObject[] blanks, int n)
-        {
-            foreach (GameObject extra in blanks.Skip(n)) Object.DestroyImmediate(extra);
-            return blanks.Take(n).ToArray();
-        }
-
-        /// <summary>
-        /// The game's cutscene, off until the round ends: the animation it plays once shown, or
-        /// else the victory and failure animations that MiniGame plays on it.
-        /// </summary>
-        static void Cutscene(MiniGame game, string animation = null)
-        {
-            game.CutsceneAnimation.gameObject.SetActive(false);
-            if (animation != null)
+            // The components of that type in the scene being built, in the order of its entries.
+            static T[] InScene<T>(Component c) where T : Component
             {
-                Set(game.CutsceneAnimation, "_animationName", animation);
-                return;
+                return Engine.Objects.Where(g => g.Alive && g.scene.Data == c.gameObject.scene.Data)
+                    .Select(g => g.GetComponent<T>()).Where(x => x != null).ToArray();
             }
-            game.VictoryAnimation = "win";
-            game.FailureAnimation = "lose";
-        }
 
-        static Entry At<T>(float x, float y) where T : Component
-        {
-            return O<T>(c => c.transform.position = new Vector3(x, y, 0f));
-        }
-
-        static Entry TrainBean()
-        {
-            return O<TrainBeanBeahviour>(b =>
+            // The first n of the blank objects, the others gone.
+            static GameObject[] First(GameObject[] blanks, int n)
             {
-                b.JumpCurve = new AnimationCurve();
-                b.JumpCurve._Keys.AddRange(new[] { new Vector2(0f, 0f), new Vector2(0.5f, 1f), new Vector2(1f, 0f) });
-            });
-        }
+                foreach (GameObject extra in blanks.Skip(n)) Object.DestroyImmediate(extra);
+                return blanks.Take(n).ToArray();
+            }
 
-        static Entry Side(float x)
-        {
-            return O<BoxCollider2D>(b =>
+            // The game's cutscene, off until the round ends: the animation it plays once shown, or
+            // else the victory and failure animations that MiniGame plays on it.
+            static void Cutscene(MiniGame game, string animation = null)
             {
-                b.isTrigger = true;
-                b.transform.position = new Vector3(x, 0f, 0f);
-                b.size = new Vector2(0.5f, 4f);
-            });
-        }
+                game.CutsceneAnimation.gameObject.SetActive(false);
+                if (animation != null)
+                {
+                    Set(game.CutsceneAnimation, "_animationName", animation);
+                    return;
+                }
+                game.VictoryAnimation = "win";
+                game.FailureAnimation = "lose";
+            }
 
-        static Entry Water(float x)
-        {
-            return O<BoxCollider2D>(g =>
+            static Entry At<T>(float x, float y) where T : Component
             {
-                g.gameObject.tag = "Goal";
-                g.isTrigger = true;
-                g.transform.position = new Vector3(x, 0f, 0f);
-                g.size = new Vector2(5f, 10f);
-            });
-        }
+                return O<T>(c => c.transform.position = new Vector3(x, y, 0f));
+            }
 
-        static Entry Bean(float x)
-        {
-            return O<PlatformBeanBehaviour>(b =>
+            static Entry TrainBean()
             {
-                b.transform.position = new Vector3(x, 2f, -1f);
-                b.Goal.SetParent(null);
-                b.Goal.position = new Vector3(x, -2f, 0f);
-            });
+                return O<TrainBeanBeahviour>(b =>
+                {
+                    b.JumpCurve = new AnimationCurve();
+                    b.JumpCurve._Keys.AddRange(new[] { new Vector2(0f, 0f), new Vector2(0.5f, 1f), new Vector2(1f, 0f) });
+                });
+            }
+
+            static Entry Side(float x)
+            {
+                return O<BoxCollider2D>(b =>
+                {
+                    b.isTrigger = true;
+                    b.transform.position = new Vector3(x, 0f, 0f);
+                    b.size = new Vector2(0.5f, 4f);
+                });
+            }
+
+            static Entry Water(float x)
+            {
+                return O<BoxCollider2D>(g =>
+                {
+                    g.gameObject.tag = "Goal";
+                    g.isTrigger = true;
+                    g.transform.position = new Vector3(x, 0f, 0f);
+                    g.size = new Vector2(5f, 10f);
+                });
+            }
+
+            static Entry Bean(float x)
+            {
+                return O<PlatformBeanBehaviour>(b =>
+                {
+                    b.transform.position = new Vector3(x, 2f, -1f);
+                    b.Goal.SetParent(null);
+                    b.Goal.position = new Vector3(x, -2f, 0f);
+                });
+            }
         }
     }
 }
