@@ -77,7 +77,6 @@ namespace Game.Tests
             Engine.Send(go, "OnMouseUp");
         }
 
-
         /// <summary>The physics engine's step for the bodies: gravity on the dynamic ones, then each moves by its velocity.</summary>
         protected static void Move(IEnumerable<Rigidbody2D> bodies)
         {
@@ -89,6 +88,53 @@ namespace Game.Tests
         }
 
         protected static void Tap(GameObject go) { MouseDrag(go, go.transform.position, 0); }
+    }
+
+    public class PlatformSceneTests : MiniGames31To40Test
+    {
+        [Fact]
+        public void DraggingEachShownBeanDownOntoItsGoalWins()
+        {
+            PlatformSceneController game = Play<PlatformSceneController>("PlatformScene");
+            PlatformBeanBehaviour[] shown = game.Beans.Where(b => b.gameObject.activeSelf).ToArray();
+            Assert.Equal(3, shown.Length);
+            foreach (PlatformBeanBehaviour bean in shown) MouseDrag(bean.gameObject, bean.Goal.position - Vector3.up);
+            Assert.All(shown, b => Assert.True(b.IsGoal));
+            Assert.True(Result());
+        }
+
+        [Fact]
+        public void ABeanLetGoShortOfItsGoalGoesBackAndTheTimeOutFails()
+        {
+            PlatformSceneController game = Play<PlatformSceneController>("PlatformScene", 5);
+            PlatformBeanBehaviour bean = game.Beans.First(b => b.gameObject.activeSelf);
+            MouseDrag(bean.gameObject, bean.transform.position + Vector3.down);
+            Assert.False(bean.IsGoal);
+            Assert.Equal(2f, bean.transform.position.y);
+            Assert.False(Result());
+            Assert.False(bean);
+        }
+    }
+
+    public class PsychoSceneTests : MiniGames31To40Test
+    {
+        [Fact]
+        public void TappingTheSafeDoorWins()
+        {
+            PsychoSceneController game = Play<PsychoSceneController>("PsychoScene");
+            Tap(game.Doors.Single(d => d.IsSafe).gameObject);
+            Assert.True(game.Tapped);
+            Assert.True(Result());
+        }
+
+        [Fact]
+        public void OnlyTheFirstDoorTappedCountsAndAPsychoDoorFails()
+        {
+            PsychoSceneController game = Play<PsychoSceneController>("PsychoScene", 5);
+            Tap(game.Doors.First(d => !d.IsSafe).gameObject);
+            Tap(game.Doors.Single(d => d.IsSafe).gameObject);
+            Assert.False(Result());
+        }
     }
 
     public class PukeSceneTests : MiniGames31To40Test
@@ -383,53 +429,6 @@ namespace Game.Tests
             Engine.PointerEnter(wasp.gameObject, Engine.ScreenOf(wasp.transform.position));
             Assert.Equal(WaspBehaviour.STATE_STANDING, wasp.State);
             Assert.False(Result());
-        }
-    }
-
-    public class PsychoSceneTests : MiniGames31To40Test
-    {
-        [Fact]
-        public void TappingTheSafeDoorWins()
-        {
-            PsychoSceneController game = Play<PsychoSceneController>("PsychoScene");
-            Tap(game.Doors.Single(d => d.IsSafe).gameObject);
-            Assert.True(game.Tapped);
-            Assert.True(Result());
-        }
-
-        [Fact]
-        public void OnlyTheFirstDoorTappedCountsAndAPsychoDoorFails()
-        {
-            PsychoSceneController game = Play<PsychoSceneController>("PsychoScene", 5);
-            Tap(game.Doors.First(d => !d.IsSafe).gameObject);
-            Tap(game.Doors.Single(d => d.IsSafe).gameObject);
-            Assert.False(Result());
-        }
-    }
-
-    public class PlatformSceneTests : MiniGames31To40Test
-    {
-        [Fact]
-        public void DraggingEachShownBeanDownOntoItsGoalWins()
-        {
-            PlatformSceneController game = Play<PlatformSceneController>("PlatformScene");
-            PlatformBeanBehaviour[] shown = game.Beans.Where(b => b.gameObject.activeSelf).ToArray();
-            Assert.Equal(3, shown.Length);
-            foreach (PlatformBeanBehaviour bean in shown) MouseDrag(bean.gameObject, bean.Goal.position - Vector3.up);
-            Assert.All(shown, b => Assert.True(b.IsGoal));
-            Assert.True(Result());
-        }
-
-        [Fact]
-        public void ABeanLetGoShortOfItsGoalGoesBackAndTheTimeOutFails()
-        {
-            PlatformSceneController game = Play<PlatformSceneController>("PlatformScene", 5);
-            PlatformBeanBehaviour bean = game.Beans.First(b => b.gameObject.activeSelf);
-            MouseDrag(bean.gameObject, bean.transform.position + Vector3.down);
-            Assert.False(bean.IsGoal);
-            Assert.Equal(2f, bean.transform.position.y);
-            Assert.False(Result());
-            Assert.False(bean);
         }
     }
 }
