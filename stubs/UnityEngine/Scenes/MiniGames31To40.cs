@@ -1,5 +1,6 @@
 // Part of the scene table stand-in (SceneTable.cs): the scenes of mini-games 31 to 40 of GameSequenceController.Scenes.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -7,16 +8,189 @@ namespace UnityEngine
     {
         static partial void MiniGames31To40()
         {
-            Scenes.Add("PlatformScene", S(O<PlatformSceneController>()));
-            Scenes.Add("PsychoScene", S(O<PsychoSceneController>()));
-            Scenes.Add("PukeScene", S(O<PukeSceneController>()));
-            Scenes.Add("SpaceScene", S(O<SpaceSceneController>()));
-            Scenes.Add("Stumble2Scene", S(O<Stumble2SceneController>()));
-            Scenes.Add("Stupe2Scene", S(O<Stupe2SceneController>()));
-            Scenes.Add("Toast2Scene", S(O<Toast2SceneController>()));
-            Scenes.Add("ToastScene", S(O<ToastSceneController>()));
-            Scenes.Add("TrainJumpScene", S(O<TrainJumpSceneController>()));
-            Scenes.Add("WaspScene", S(O<WaspSceneController>()));
+            // Four beans in a row above their goals (Start hides one); the train cutscene waits off.
+            Scenes.Add("PlatformScene", S(O<PlatformSceneController>(c =>
+            {
+                c.Beans = InScene<PlatformBeanBehaviour>(c);
+                Cutscene(c, "animation");
+            }), Bean(-3f), Bean(-1f), Bean(1f), Bean(3f)));
+            // Three doors in a row, one of them safe.
+            Scenes.Add("PsychoScene", S(O<PsychoSceneController>(c =>
+            {
+                c.Doors = InScene<PsychoDoor>(c);
+                Cutscene(c);
+            }), At<PsychoDoor>(-3f, 0f), At<PsychoDoor>(0f, 0f), At<PsychoDoor>(3f, 0f)));
+            // The puke guy retches (the scene's first animation), then paint blobs (Goal-tagged
+            // triggers) cover the twenty segments of the floor.
+            Scenes.Add("PukeScene", S(new[] { O<PukeSceneController>(c =>
+            {
+                Set(c.PukeGuy, "_animationName", "puke");
+                c.PaintBlobPrefab.tag = "Goal";
+                c.PaintBlobPrefab.AddComponent<CircleCollider2D>().isTrigger = true;
+                c.PukeSegments = InScene<PukeCheck>(c);
+                Cutscene(c);
+            }) }.Concat(Enumerable.Range(0, 20).Select(i => O<PukeCheck>(p =>
+            {
+                p.transform.position = new Vector3(-4.75f + 0.5f * i, -3f, 0f);
+                Object.DestroyImmediate(p.Collider.gameObject);
+                p.Collider = p.GetComponent<BoxCollider2D>();
+                ((BoxCollider2D)p.Collider).size = new Vector2(0.5f, 0.5f);
+            }))).ToArray()));
+            // The spaceman, his helmet (the goal) and the drifting asteroids; the edge collider
+            // around the screen has its five points.
+            Scenes.Add("SpaceScene", S(O<SpaceSceneController>(c =>
+            {
+                c.Player = InScene<SpacePlayer>(c)[0].gameObject;
+                c.Helmet = InScene<SpaceHelmet>(c)[0].gameObject;
+                AddCompanions(c.AsteroidPrefab.AddComponent<SpaceAsteroid>());
+                c.WorldCollider.points = new Vector2[5];
+                Cutscene(c);
+            }), O<SpacePlayer>(), O<SpaceHelmet>(h => h.gameObject.tag = "Goal")));
+            // The camera carries the walker (a Goal-tagged collider) along the road past three
+            // crossing gates to the death zone; the goal lies beyond the gates.
+            Scenes.Add("Stumble2Scene", S(O<Stumble2SceneController>(c =>
+            {
+                c.TravelVector = new Vector2(1f, 0f);
+                c.AwayVector = new Vector2(0f, 1f);
+                c.StumbleAnim.transform.SetParent(c.MainCamera.transform);
+                c.StumbleAnim.gameObject.tag = "Goal";
+                c.StumbleAnim.gameObject.AddComponent<BoxCollider2D>();
+                c.Gates = InScene<Stumble2Gate>(c);
+                c.DeathZone = InScene<Stumble2DeathZone>(c)[0].gameObject;
+                Cutscene(c);
+            }), At<Stumble2Gate>(4f, 0f), At<Stumble2Gate>(7f, 0f), At<Stumble2Gate>(10f, 0f),
+                At<Stumble2DeathZone>(14f, 0f), O<Stumble2Goal>(g =>
+            {
+                g.transform.position = new Vector3(7f, 5f, 0f);
+                g.GetComponent<BoxCollider2D>().size = new Vector2(20f, 2f);
+            })));
+            // The plane on the middle of three lanes; eight cacti (Obstacle-tagged triggers) ride
+            // the ground, hidden until placed; a barrier runs along the top.
+            Scenes.Add("Stupe2Scene", S(new[] { O<Stupe2SceneController>(c =>
+            {
+                c.ForwardAngle = 36.5f;
+                c.BarrierLength = 1f;
+                c.LaneMarkers = First(c.LaneMarkers, 3);
+                c.Cacti = InScene<Stupe2Cactus>(c);
+                Cutscene(c);
+            }), O<Stupe2Behavior>(), O<Stupe2Barrier>(b => b.transform.SetParent(b.Controller.TopBarrier.transform)) }
+                .Concat(Enumerable.Range(0, 8).Select(i => O<Stupe2Cactus>(x =>
+            {
+                x.gameObject.tag = "Obstacle";
+                x.transform.SetParent(x.Controller.Ground.transform);
+                x.gameObject.SetActive(false);
+            }))).ToArray()));
+            // A container of sliding items for each difficulty (2, 2, 3, 3, 4, 4), item i on shelf i;
+            // the sink's water (Goal triggers) beside the shelves' ends.
+            int[] itemCounts = { 2, 2, 3, 3, 4, 4 };
+            float[] shelves = { 4f, 1.5f, -1f, -3.5f };
+            Scenes.Add("Toast2Scene", S(new[] { O<Toast2SceneController>(c =>
+            {
+                c.DifficultyContainers = First(c.DifficultyContainers, 6);
+                foreach (GameObject container in c.DifficultyContainers) container.SetActive(false);
+            }), Water(-5.5f), Water(5.5f) }.Concat(shelves.Select(y => O<BoxCollider2D>(b =>
+            {
+                b.transform.position = new Vector3(0f, y - 0.1f, 0f);
+                b.size = new Vector2(6f, 0.2f);
+            }))).Concat(Enumerable.Range(0, 6).SelectMany(d => Enumerable.Range(0, itemCounts[d]).Select(i => O<FallingItem>(f =>
+            {
+                f.Index = i;
+                f.transform.position = new Vector3(0f, shelves[i], 0f);
+                f.transform.SetParent(f.Controller.DifficultyContainers[d].transform);
+                f.GetComponent<BoxCollider2D>().offset = new Vector2(0f, 0.6f);
+            })))).ToArray()));
+            // The fork stands in the toaster's slot, between its two sides (triggers).
+            Scenes.Add("ToastScene", S(O<ToastSceneController>(c => Cutscene(c)), O<ForkBehaviour>(f =>
+                f.GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 3f)), Side(-0.75f), Side(0.75f)));
+            // Three beans walking to the platform's gap (Start spreads them out to the left).
+            Scenes.Add("TrainJumpScene", S(O<TrainJumpSceneController>(c =>
+            {
+                c.Beans = InScene<TrainBeanBeahviour>(c);
+                Cutscene(c, "animation");
+            }), TrainBean(), TrainBean(), TrainBean()));
+            // The wasp prefab: its script and collider (the controller hands itself to each copy).
+            Scenes.Add("WaspScene", S(O<WaspSceneController>(c =>
+            {
+                WaspBehaviour wasp = c.WaspPrefab.AddComponent<WaspBehaviour>();
+                AddCompanions(wasp);
+                wasp.Controller = null;
+                Cutscene(c);
+            })));
+
+            // Helpers of this group's scenes, local so that they meet no other group's names.
+
+            // The components of that type in the scene being built, in the order of its entries.
+            static T[] InScene<T>(Component c) where T : Component
+            {
+                return Engine.Objects.Where(g => g.Alive && g.scene.Data == c.gameObject.scene.Data)
+                    .Select(g => g.GetComponent<T>()).Where(x => x != null).ToArray();
+            }
+
+            // The first n of the blank objects, the others gone.
+            static GameObject[] First(GameObject[] blanks, int n)
+            {
+                foreach (GameObject extra in blanks.Skip(n)) Object.DestroyImmediate(extra);
+                return blanks.Take(n).ToArray();
+            }
+
+            // The game's cutscene, off until the round ends: the animation it plays once shown, or
+            // else the victory and failure animations that MiniGame plays on it.
+            static void Cutscene(MiniGame game, string animation = null)
+            {
+                game.CutsceneAnimation.gameObject.SetActive(false);
+                if (animation != null)
+                {
+                    Set(game.CutsceneAnimation, "_animationName", animation);
+                    return;
+                }
+                game.VictoryAnimation = "win";
+                game.FailureAnimation = "lose";
+            }
+
+            static Entry At<T>(float x, float y) where T : Component
+            {
+                return O<T>(c => c.transform.position = new Vector3(x, y, 0f));
+            }
+
+            static Entry TrainBean()
+            {
+                return O<TrainBeanBeahviour>(b =>
+                {
+                    b.JumpCurve = new AnimationCurve();
+                    b.JumpCurve._Keys.AddRange(new[] { new Vector2(0f, 0f), new Vector2(0.5f, 1f), new Vector2(1f, 0f) });
+                });
+            }
+
+            static Entry Side(float x)
+            {
+                return O<BoxCollider2D>(b =>
+                {
+                    b.isTrigger = true;
+                    b.transform.position = new Vector3(x, 0f, 0f);
+                    b.size = new Vector2(0.5f, 4f);
+                });
+            }
+
+            static Entry Water(float x)
+            {
+                return O<BoxCollider2D>(g =>
+                {
+                    g.gameObject.tag = "Goal";
+                    g.isTrigger = true;
+                    g.transform.position = new Vector3(x, 0f, 0f);
+                    g.size = new Vector2(5f, 10f);
+                });
+            }
+
+            static Entry Bean(float x)
+            {
+                return O<PlatformBeanBehaviour>(b =>
+                {
+                    b.transform.position = new Vector3(x, 2f, -1f);
+                    b.Goal.SetParent(null);
+                    b.Goal.position = new Vector3(x, -2f, 0f);
+                });
+            }
         }
     }
 }
