@@ -8,7 +8,8 @@
 //   new child object with it (none where a component of that type is being filled: a prefab's
 //   reference back to the scene's controller);
 // - an asset (AudioClip, Sprite, Material, TextAsset, SkeletonDataAsset …): a blank asset;
-// - an array or list of those: BlankCount blanks;
+// - an array or list of those: BlankCount blanks, each by the rules above (so the elements of an
+//   array of one of the project's components are all its live instance, or the first new one);
 // - a [Serializable] plain class: a new instance, filled the same way; strings get "" and arrays
 //   of plain values an empty array, as the engine's serializer gives them.
 using System;
