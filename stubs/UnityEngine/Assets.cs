@@ -2,7 +2,8 @@
 // Sprite, textures (with a real PNG encoder), Material, Shader, Mesh, AnimationClip and
 // AnimationCurve; Resources.Load from the Resources/ folder beside the build (TextAssets from
 // .json/.txt/.bytes/.csv files, a ScriptableObject from a JSON file of its fields, null where no
-// file is, and a blank placeholder named by the path for art); JsonUtility.FromJson.
+// file is, and a blank placeholder named by the path for art: a prefab gets the components that
+// SceneTable.ResourcePrefabs names for its folder); JsonUtility.FromJson.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -249,10 +250,18 @@ namespace UnityEngine
             {
                 return file == null ? null : TextAsset.FromFile(file);
             }
-            Object blank = systemTypeInstance == typeof(GameObject)
-                ? new GameObject(Path.GetFileName(path), null)
-                : Placeholders.NewAsset(systemTypeInstance, Path.GetFileName(path));
-            return blank;
+            if (systemTypeInstance == typeof(GameObject))
+            {
+                // A missing prefab: a blank object named by the path, with what the scene table says such prefabs hold.
+                GameObject prefab = new GameObject(Path.GetFileName(path), null);
+                foreach (KeyValuePair<string, Type[]> folder in SceneTable.ResourcePrefabs)
+                {
+                    if (!path.StartsWith(folder.Key)) continue;
+                    foreach (Type t in folder.Value) SceneTable.AddCompanions(prefab.AddComponent(t));
+                }
+                return prefab;
+            }
+            return Placeholders.NewAsset(systemTypeInstance, Path.GetFileName(path));
         }
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object
