@@ -161,5 +161,36 @@ namespace Game.Tests
             Assert.False(Editor.ShowVideoButton.activeSelf);
             Assert.Equal(0, GameSaveManager.Instance.Money);
         }
+
+        [Fact]
+        public void CreateStickerHandsTheRecordedFramesToTheStickerMakerAndWritesAThumbnail()
+        {
+            Open();
+            Click(Editor.CreateStickerButton.gameObject);
+            Assert.True(Editor.RecordingOverlay.activeSelf);
+            Assert.Equal("Death01", Bean.Animation.AnimationName);
+
+            Assert.True(Engine.RunUntil(() => !Editor.RecordingOverlay.activeSelf, 3f));
+            object[] call = AndroidJavaObject.Calls.Single(c => c.Method == "createStickerGIF").Arguments;
+            int[] lengths = (int[])call[3];
+            Assert.Equal(new object[] { Application.persistentDataPath, lengths.Length, 1f / 24 }, new[] { call[0], call[1], call[4] });
+            Assert.InRange(lengths.Length, 18, 24);
+            Assert.Equal(((byte[])call[2]).Length, lengths.Sum());
+            byte[] thumbnail = File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Thumbnails", "BeanSticker"));
+            Assert.Equal(((byte[])call[2]).Take(lengths[0]), thumbnail);
+            Assert.Equal("Idle", Bean.Animation.AnimationName);
+        }
+
+        [Fact]
+        public void AStickerWaitsTillEveryWornPartIsOwned()
+        {
+            Open();
+            Tab(1);
+            Pick("Hair02");
+            Click(Editor.CreateStickerButton.gameObject);
+            Assert.Equal("Unowned Items", Answer());
+            Engine.Seconds(1.5f);
+            Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.Method == "createStickerGIF");
+        }
     }
 }
