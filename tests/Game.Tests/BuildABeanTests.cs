@@ -14,12 +14,6 @@ namespace Game.Tests
     {
         BuildABeanController Editor;
 
-        public BuildABeanTests()
-        {
-            // GameSaveManager keeps Singleton's "initialized" flag past its OnDestroy; a new world loads its save anew.
-            typeof(Singleton<GameSaveManager>).GetField("_Initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        }
-
         void Open(ulong coins = 0)
         {
             SceneLoader.Instance.LoadScene("Main");
