@@ -91,6 +91,7 @@ namespace UnityEngine
             FrameCount = 0;
             _FixedAccumulator = 0f;
             Time.Reset();
+            Fetch.KeepRequestsHere();
             if (Resetting != null) Resetting();
             ActiveSceneData = new SceneData(FirstSceneName, 0) { Loaded = true };
             Scenes.Add(ActiveSceneData);

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine's downloads and asset bundles. No call leaves this machine: a
 // file:// URL or a path is read from disk, an http(s) URL is fetched only from this machine
-// (localhost), anything else fails as without a network. The engine's bundle format is not
+// (localhost), anything else fails as without a network; the game's own .NET web requests
+// (HttpWebRequest) go through a proxy on this machine, where nothing listens unless a test points
+// WebRequest.DefaultWebProxy at a server of its own. The engine's bundle format is not
 // rebuilt: a bundle is a folder of its assets (text files become TextAssets; other assets are
 // blanks named by the file), and the manifest asset "AssetBundleManifest" is a JSON file of that
 // name: {"bundles": {"name": {"hash": "…", "dependencies": ["…"]}}}.
@@ -8,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using LitJson;
@@ -25,6 +28,9 @@ namespace UnityEngine
     internal static class Fetch
     {
         static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+
+        /// <summary>At each reset: the game's own web requests go to a port of this machine where nothing listens.</summary>
+        internal static void KeepRequestsHere() { WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:9/"); }
 
         internal static string LocalPath(string url)
         {

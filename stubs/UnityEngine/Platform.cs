@@ -1,7 +1,9 @@
 // Stand-in for the device and its services, which are hosts and not rebuilt here:
 // - AndroidJavaClass/AndroidJavaObject and AndroidJNI stand for the Android activity and its
 //   plug-ins (ads, banner, sticker maker, billing): each call is recorded in AndroidJavaObject.Calls
-//   (class, method, arguments) for a test to read; nothing answers by itself.
+//   (class, method, arguments) for a test to read. A plug-in with a stand-in of its own
+//   (AndroidJavaObject.Plugins: billing, notifications) is told of its objects and calls and answers
+//   as its Java side would; Java's own arrays (java.lang.reflect.Array) hold their elements.
 // - Social (Game Center) is a sign-in service: the local user is not signed in, and Authenticate
 //   answers false, unless a test's own call to GameCenterStandIn.SignIn has signed it in.
 // - Analytics records its events in Analytics.Events.
@@ -34,8 +36,21 @@ namespace UnityEngine
             Engine.Resetting += delegate { Calls.Clear(); };
         }
 
+        /// <summary>
+        /// The plug-ins whose stand-ins answer, by Java class name: each is told of a new object
+        /// ("&lt;init&gt;") and of each call, and gives the call's answer (null for none).
+        /// </summary>
+        internal static readonly Dictionary<string, Func<AndroidJavaObject, string, object[], object>> Plugins = new Dictionary<string, Func<AndroidJavaObject, string, object[], object>>
+        {
+            { "java.lang.reflect.Array", JavaArray },
+            { BillingStandIn.ClassName, BillingStandIn.Answer },
+            { NotificationStandIn.ClassName, NotificationStandIn.Answer },
+        };
+
         internal readonly string ClassName;
         internal readonly object[] ConstructorArguments;
+        /// <summary>A Java array's elements.</summary>
+        internal object[] Elements;
         readonly IntPtr _Handle;
 
         public AndroidJavaObject(string className, params object[] args)
@@ -43,6 +58,21 @@ namespace UnityEngine
             ClassName = className;
             ConstructorArguments = args;
             _Handle = Handle(this);
+            Ask("<init>", args);
+        }
+
+        object Ask(string method, object[] args)
+        {
+            Func<AndroidJavaObject, string, object[], object> plugin;
+            return Plugins.TryGetValue(ClassName, out plugin) ? plugin(this, method, args ?? new object[0]) : null;
+        }
+
+        /// <summary>java.lang.reflect.Array: newInstance(class, length) makes an array, set(array, index, value) fills it.</summary>
+        static object JavaArray(AndroidJavaObject arrays, string method, object[] args)
+        {
+            if (method == "newInstance") return new AndroidJavaObject("[" + ((AndroidJavaObject)args[0]).ClassName) { Elements = new object[(int)args[1]] };
+            if (method == "set") ((AndroidJavaObject)args[0]).Elements[(int)args[1]] = args[2];
+            return null;
         }
 
         internal static IntPtr Handle(object o)
@@ -62,14 +92,15 @@ namespace UnityEngine
             Calls.Add(new AndroidCall { ClassName = className, Method = method, Arguments = args ?? new object[0] });
         }
 
-        public void Call(string methodName, params object[] args) { Record(ClassName, methodName, args); }
+        public void Call(string methodName, params object[] args) { Record(ClassName, methodName, args); Ask(methodName, args); }
 
-        public void CallStatic(string methodName, params object[] args) { Record(ClassName, methodName, args); }
+        public void CallStatic(string methodName, params object[] args) { Record(ClassName, methodName, args); Ask(methodName, args); }
 
         public T CallStatic<T>(string methodName, params object[] args)
         {
             Record(ClassName, methodName, args);
-            return Answer<T>(ClassName + "." + methodName);
+            object answer = Ask(methodName, args);
+            return answer is T ? (T)answer : Answer<T>(ClassName + "." + methodName);
         }
 
         public T GetStatic<T>(string fieldName)
@@ -77,7 +108,7 @@ namespace UnityEngine
             return Answer<T>(ClassName + "." + fieldName);
         }
 
-        /// <summary>No Android side answers: an object is a new handle named for what was asked, a value its default.</summary>
+        /// <summary>Where no stand-in answers: an object is a new handle named for what was asked, a value its default.</summary>
         static T Answer<T>(string what)
         {
             if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(what);
