@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using JalraTra.Core.Common;
+using JalraTra.Core.Purchasing;
+using UnityEngine;
+using UnityEngine.Analytics;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>A server of the test's own on this machine: each request (its first line, then its body) is kept and answered.</summary>
+    sealed class LocalServer : IDisposable
+    {
+        readonly TcpListener _Listener = new TcpListener(IPAddress.Loopback, 0);
+        public readonly List<string> Requests = new List<string>();
+
+        public LocalServer(Func<string, (int, string)> answer)
+        {
+            _Listener.Start();
+            Task.Run(() =>
+            {
+                while (true)
+                {
+                    using (TcpClient client = _Listener.AcceptTcpClient())
+                    {
+                        StreamReader reader = new StreamReader(client.GetStream(), Encoding.ASCII);
+                        string request = reader.ReadLine(), header;
+                        int length = 0;
+                        while ((header = reader.ReadLine()) != "")
+                        {
+                            if (header.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) length = int.Parse(header.Substring(15));
+                        }
+                        char[] body = new char[length];
+                        reader.ReadBlock(body, 0, length);
+                        request += "\n" + WebUtility.UrlDecode(new string(body));
+                        lock (Requests) Requests.Add(request);
+                        (int status, string text) = answer(request);
+                        client.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 " + status + " X\r\nContent-Length: " + text.Length + "\r\nConnection: close\r\n\r\n" + text));
+                    }
+                }
+            });
+        }
+
+        public string Url { get { return "http://127.0.0.1:" + ((IPEndPoint)_Listener.LocalEndpoint).Port; } }
+
+        public void Dispose() { _Listener.Stop(); }
+    }
+
+    /// <summary>In-app products through the billing stand-in: listed, bought only when paid, verified, restored.</summary>
+    public class PurchaseTests : HubWorld
+    {
+        const string Coins = "com.jalratra.dwtd.iap01.a", RemoveAds = "com.jalratra.dwtd.remove_ads";
+
+        /// <summary>The purchasing manager as a scene would hold it, with its verification chosen in the inspector.</summary>
+        static void Verification(PurchasingManager.Verification style, string url = null)
+        {
+            GameObject go = new GameObject("PurchasingManager");
+            go.SetActive(false);
+            PurchasingManager manager = go.AddComponent<PurchasingManager>();
+            manager.VerificationStyle = style;
+            manager.VerificationURL = url;
+            go.SetActive(true);
+        }
+
+        static PurchaseProductRequest Buy(string product)
+        {
+            PurchaseProductRequest request = new PurchaseProductRequest(product);
+            StoreController.Instance.StartCoroutine(request.Send());
+            Engine.Frame();
+            Assert.True(BillingStandIn.Waiting(product));
+            return request;
+        }
+
+        /// <summary>Runs frames until the purchase ends (a verification server answers in its own time).</summary>
+        static Request.State Outcome(PurchaseProductRequest request)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(10); request.CurrentState == Request.State.Active && DateTime.Now < end; Thread.Sleep(5)) Engine.Frame();
+            return request.CurrentState;
+        }
+
+        static bool Finished(string transaction) { return AndroidJavaObject.Calls.Any(c => c.Method == "consumeProduct" && (string)c.Arguments[0] == transaction); }
+
+        static bool Revenue(string product) { return Analytics.Events.Any(e => e.Key == "Transaction" && (string)e.Value["productId"] == product); }
+
+        [Fact]
+        public void StoreListsTheProductsAskedFor_APurchaseStaysUnpaidUntilThePlayerPays()
+        {
+            MainController main = Hub(1f);
+            main.ShowStore();
+            StoreController store = StoreController.Instance;
+            ProductItem pack = store.Products.Single(p => p.ProductKey == "DWTD_IAP_01");
+            Assert.Equal(Coins, pack.TitleText.text);
+            Assert.Equal(BillingStandIn.Price, pack.PriceText.text);
+            Assert.Equal("550", pack.RewardText.text);
+            Assert.Equal(BillingStandIn.Price, main.RemoveAdsProduct.PriceText.text);
+            Assert.True(main.RemoveAdsProduct.GetComponent<Selectable>().interactable);
+            ProductItem removeAds = store.Products.Single(p => p.ProductKey == "DWTD_IAP_REMOVE_ADS");
+            bool given = false;
+            removeAds.OnPurchase.AddListener(() => given = true); // what the scene wires to the reward
+
+            PurchaseProductRequest request = Buy(RemoveAds);
+            Engine.Seconds(3f);
+            Assert.Equal(Request.State.Active, request.CurrentState);
+            Assert.False(given);
+
+            string transaction = BillingStandIn.Pay(RemoveAds);
+            Assert.Equal(Request.State.Success, Outcome(request));
+            Assert.True(given);
+            Assert.True(Finished(transaction));
+            Assert.False(BillingStandIn.Owns(RemoveAds));
+            var revenue = Analytics.Events.Single(e => e.Key == "Transaction").Value;
+            Assert.Equal(6m, revenue["amount"]);
+            Assert.Equal("CNY", revenue["currency"]);
+            Assert.False(store.ErrorPopup.activeSelf);
+        }
+
+        [Fact]
+        public void APurchaseThePlayerCancelsShowsTheErrorAndGivesNothing()
+        {
+            Hub(1f);
+            PurchaseProductRequest request = Buy(Coins);
+            BillingStandIn.Decline(Coins);
+            Assert.Equal(Request.State.Error, Outcome(request));
+            Assert.True(StoreController.Instance.ErrorPopup.activeSelf);
+            Assert.Equal("购买失败", StoreController.Instance.ErrorHeader.text);
+            Assert.False(Revenue(Coins));
+            Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.Method == "consumeProduct");
+        }
+
+        [Fact]
+        public void OfflineTheProductListFails_TheCoinTabAsksAgainWhenOpened()
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+            MainController main = Hub(1f);
+            StoreController store = StoreController.Instance;
+            Assert.False(main.RemoveAdsProduct.gameObject.activeSelf);
+            Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.Method == "restorePurchases");
+            store.Show();
+            Engine.Frames(2);
+            Assert.False(store.CoinStoreGroup.activeSelf);
+            Assert.True(store.ErrorPopup.activeSelf);
+            Assert.Equal("连接错误", store.ErrorHeader.text);
+
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            store.HideErrorPopup();
+            store.ShowCoinTab();
+            Engine.Frames(2);
+            Assert.True(store.CoinStoreGroup.activeSelf);
+            Assert.Equal(BillingStandIn.Price, store.Products[0].PriceText.text);
+        }
+
+        [Fact]
+        public void UrlVerification_TheServersZeroGives_OneRefuses_BothFinish_AnErrorLeavesItOpen()
+        {
+            Queue<(int, string)> answers = new Queue<(int, string)>(new[] { (200, "1"), (200, "0"), (500, "") });
+            using (LocalServer server = new LocalServer(r => answers.Dequeue()))
+            {
+                Verification(PurchasingManager.Verification.URL, server.Url);
+                Hub(1f);
+                StoreController store = StoreController.Instance;
+
+                PurchaseProductRequest request = Buy(Coins);
+                string refused = BillingStandIn.Pay(Coins);
+                Assert.Equal(Request.State.Error, Outcome(request));
+                Assert.StartsWith("POST /receiptVerificationGoogle.php ", server.Requests[0]);
+                Assert.Contains("signed_data={\"orderId\":\"" + refused + "\",\"productId\":\"" + Coins + "\"", server.Requests[0]);
+                Assert.Contains("&signature=", server.Requests[0]);
+                Assert.Equal("Purchase Failed", store.ErrorHeader.text);
+                Assert.True(Finished(refused));
+                Assert.False(Revenue(Coins));
+
+                request = Buy(Coins);
+                string given = BillingStandIn.Pay(Coins);
+                Assert.Equal(Request.State.Success, Outcome(request));
+                Assert.True(Finished(given));
+                Assert.True(Revenue(Coins));
+
+                request = Buy(RemoveAds);
+                string open = BillingStandIn.Pay(RemoveAds);
+                Assert.Equal(Request.State.Error, Outcome(request));
+                Assert.Equal("购买失败", store.ErrorHeader.text);
+                Assert.False(Finished(open));
+                Assert.True(BillingStandIn.Owns(RemoveAds));
+                Assert.Equal(3, server.Requests.Count);
+            }
+        }
+
+        [Fact]
+        public void FuseVerification_NoServiceAnswersInThisBuild_APaidPurchaseStaysOpen()
+        {
+            Verification(PurchasingManager.Verification.Fuse);
+            Hub(1f);
+            PurchaseProductRequest request = Buy(RemoveAds);
+            string transaction = BillingStandIn.Pay(RemoveAds);
+            Engine.Seconds(2f);
+            Assert.Equal(Request.State.Active, request.CurrentState);
+            Assert.False(Finished(transaction));
+            Assert.False(Revenue(RemoveAds));
+        }
+    }
+}
