@@ -206,4 +206,48 @@ namespace Game.Tests
             Assert.False(Revenue(RemoveAds));
         }
     }
+
+    /// <summary>Restore purchases from the settings: the reachability check, then the billing service's owned products.</summary>
+    public class RestoreTests : HubWorld
+    {
+        [Fact]
+        public void RestoreInSettingsGivesBackWhatTheAccountOwns()
+        {
+            BillingStandIn.Own("com.jalratra.dwtd.remove_ads");
+            using (LocalServer proxy = new LocalServer(r => (204, "")))
+            {
+                SettingsController settings = Hub(1f).Settings;
+                settings.Show();
+                Assert.False(settings.RestorePopup.activeSelf);
+                WebRequest.DefaultWebProxy = new WebProxy(proxy.Url);
+                settings.TryRestorePurchases();
+                Engine.Frame();
+                Assert.Equal("GET http://clients3.google.com/generate_204 HTTP/1.1", proxy.Requests.Single().Split('\n')[0]);
+                Assert.True(settings.RestorePopup.activeSelf);
+                Assert.Equal("Hooray!", settings.RestoreHeader.text);
+                Assert.Equal("PURCHASES SUCCESSFULLY RESTORED", settings.RestoreBody.text);
+            }
+        }
+
+        [Fact]
+        public void WithoutAnswerFromTheNetTheConnectionErrorShows_NothingOwnedRestoresNothing()
+        {
+            SettingsController settings = Hub(1f).Settings;
+            settings.Show();
+            int asked = AndroidJavaObject.Calls.Count(c => c.Method == "restorePurchases");
+            settings.TryRestorePurchases();
+            Assert.Equal("Connection Error", settings.RestoreHeader.text);
+            Assert.Equal(asked, AndroidJavaObject.Calls.Count(c => c.Method == "restorePurchases"));
+
+            settings.HideRestorePopup();
+            using (LocalServer proxy = new LocalServer(r => (204, "")))
+            {
+                WebRequest.DefaultWebProxy = new WebProxy(proxy.Url);
+                settings.TryRestorePurchases();
+                Engine.Frame();
+            }
+            Assert.Equal(asked + 1, AndroidJavaObject.Calls.Count(c => c.Method == "restorePurchases"));
+            Assert.False(settings.RestorePopup.activeSelf);
+        }
+    }
 }

@@ -238,6 +238,8 @@ namespace JalraTra.Core.Purchasing
         {
             if (BillingEnabled == false)
                 return;
+
+            _JavaPurchasingManager.Call("restorePurchases");
         }
 
         /// <summary>
