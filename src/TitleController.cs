@@ -4,6 +4,7 @@ using UnityEngine;
 using JalraTra.Core.Common;
 using Spine.Unity;
 using JalraTra.Core.SceneManagement;
+using JalraTra.Core.Social;
 using DG.Tweening;
 using UnityEngine.UI;
 
@@ -21,6 +22,7 @@ public class TitleController : MonoBehaviour
     {
         // Single touch only on the title screen.
         Input.multiTouchEnabled = false;
+        Singleton<SocialManager>.Instance.Authenticate(OnAuthenticationSuccess);
         Singleton<TimerBarController>.Instance.Hide();
         if (Singleton<RatePopup>.Instance.ShouldShowPopup())
         {

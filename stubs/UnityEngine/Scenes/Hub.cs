@@ -46,6 +46,7 @@ namespace UnityEngine
             main.BuildAButton.onClick.AddListener(main.ShowBuildABean);
             main.DailyChallengesButton.onClick.AddListener(main.ShowDailyChallenges);
             main.VideoButton.onClick.AddListener(main.AwardPanelShow);
+            main.GameCenterButton.AddComponent<UI.Button>().onClick.AddListener(main.GameCenterButton.AddComponent<GameCenterButton>().OnPress);
         }
 
         /// <summary>A product's button, keyed as StoreController maps it.</summary>

@@ -31,9 +31,11 @@ namespace JalraTra.Core.Social
 		protected override void Init()
 		{
 			base.Init();
-			// Always the no-op socialer here, so Authenticate always reports false and UserID is
-			// always empty.
+			#if UNITY_IOS || UNITY_ANDROID
+			_Socialer = new GameCenterSocialer();
+			#else
 			_Socialer = new NoneSocialer();
+			#endif
 		}
 
 		/// <summary>
