@@ -18,6 +18,8 @@ public class NotificationManager : JalraTra.Core.Common.Singleton<NotificationMa
 	/// </summary>
 	private const string NotificationPreferenceKey = "NotificationManager.Authorized";
 
+	private const string NotificationPluginClass = "com.jalratra.notifications.NotificationManager";
+
 	public string GCMSenderID;
 	public int NotificationsPerPeriod;
 	/// <summary>
@@ -92,21 +94,23 @@ public class NotificationManager : JalraTra.Core.Common.Singleton<NotificationMa
 			return 0;
 		}
 
-		return 0;
+		Notification notification = FindNotification(notificationName);
+		return new AndroidJavaClass(NotificationPluginClass).CallStatic<int>("scheduleNotification", notification.Name, notification.Message, scheduleInSeconds);
 	}
 
 	public void CancelNotification(int notificationID)
 	{
-
+		new AndroidJavaClass(NotificationPluginClass).CallStatic("cancelNotification", notificationID);
 	}
 
 	public void CancelAllLocalNotifications()
 	{
-
+		new AndroidJavaClass(NotificationPluginClass).CallStatic("cancelAllNotifications");
 	}
 
 	private void ResetBadgeCount()
 	{
+		new AndroidJavaClass(NotificationPluginClass).CallStatic("clearBadge");
 	}
 	
 	private Notification FindNotification(string notificationName)
