@@ -38,12 +38,18 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Runs frames until NextGame has the round's result (as it reports it to Analytics): true
-        /// for a win, false for a loss, null if none came.
+        /// Runs frames, doing eachFrame (the player's input) before each, until NextGame has the
+        /// round's result (as it reports it to Analytics): true for a win, false for a loss, null if
+        /// none came.
         /// </summary>
-        protected bool? RoundResult(float maxSeconds = 20f)
+        protected bool? RoundResult(float maxSeconds = 20f, Action eachFrame = null)
         {
-            if (!Engine.RunUntil(() => Results() > _ResultsBefore, maxSeconds)) return null;
+            if (!Engine.RunUntil(() =>
+            {
+                if (Results() > _ResultsBefore) return true;
+                if (eachFrame != null) eachFrame();
+                return false;
+            }, maxSeconds)) return null;
             return GameSequenceController.Instance.DidWin;
         }
     }

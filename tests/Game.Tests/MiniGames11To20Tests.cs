@@ -3,34 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Spine.Unity;
 using UnityEngine;
-using UnityEngine.Analytics;
 using Xunit;
 using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-    /// <summary>
-    /// Mini-games 11 to 20. MiniGameTest.RoundResult reads DidWin, which the run's own first
-    /// NextGame(true) has already set, so the round's result is read from the second win or fail
-    /// event that NextGame records in Analytics.
-    /// </summary>
-    public abstract class MiniGames11To20Test : MiniGameTest
-    {
-        /// <summary>Runs frames, calling eachFrame before each, until NextGame has the round's result: true won, false lost, null none.</summary>
-        protected static bool? Result(float maxSeconds = 20f, Action eachFrame = null)
-        {
-            string end = null;
-            Engine.RunUntil(() =>
-            {
-                end = Analytics.Events.Select(e => e.Key).Where(k => k == "UserWinGame" || k == "UserFailGame").Skip(1).FirstOrDefault();
-                if (end == null && eachFrame != null) eachFrame();
-                return end != null;
-            }, maxSeconds);
-            return end == null ? (bool?)null : end == "UserWinGame";
-        }
-    }
-
-    public class Clod2SceneTests : MiniGames11To20Test
+    public class Clod2SceneTests : MiniGameTest
     {
         [Fact]
         public void HoldingThePointerOverClodLeadsTheSpotlightThereAndWins()
@@ -40,7 +18,7 @@ namespace Game.Tests
             Assert.False(light.IsTouching(clod));
 
             Engine.MouseDown(Engine.ScreenOf(game.Clod.transform.position));
-            Assert.True(Result(5f, () =>
+            Assert.True(RoundResult(5f, () =>
             {
                 if (light.IsTouching(clod)) Engine.Send(game.gameObject, "OnTriggerStay2D", clod);
             }));
@@ -50,11 +28,11 @@ namespace Game.Tests
         public void ClodNotFoundInTimeLoses()
         {
             Play<Clod2Spotlight>("Clod2Scene");
-            Assert.False(Result(12f));
+            Assert.False(RoundResult(12f));
         }
     }
 
-    public class Dimwit2SceneTests : MiniGames11To20Test
+    public class Dimwit2SceneTests : MiniGameTest
     {
         [Fact]
         public void TurningEachTileUntilItsWireJoinsWins()
@@ -72,18 +50,18 @@ namespace Game.Tests
                     Engine.Seconds(0.2f);
                 }
             }
-            Assert.True(Result(3f));
+            Assert.True(RoundResult(3f));
         }
 
         [Fact]
         public void WiresLeftOpenWhenTheTimeRunsOutLose()
         {
             Play<Dimwit2Controller>("Dimwit2Scene");
-            Assert.False(Result(12f));
+            Assert.False(RoundResult(12f));
         }
     }
 
-    public class Dippy2SceneTests : MiniGames11To20Test
+    public class Dippy2SceneTests : MiniGameTest
     {
         [Fact]
         public void RowingStrokesCarryDippyAcrossTheLakeAndWin()
@@ -96,7 +74,7 @@ namespace Game.Tests
                 Engine.Seconds(0.3f);
             }
             Assert.True(water.position.x <= -15f);
-            Assert.True(Result(5f));
+            Assert.True(RoundResult(5f));
         }
 
         [Fact]
@@ -105,17 +83,17 @@ namespace Game.Tests
             DippySceneController game = Play<DippySceneController>("Dippy2Scene");
             Engine.Drag(game.Dippy.gameObject, new Vector2(776f, 300f), new Vector2(200f, 300f));
             Assert.Equal(0f, game.Dippy.WaterGroup.position.x);
-            Assert.False(Result(12f));
+            Assert.False(RoundResult(12f));
         }
     }
 
-    public class Doofus2SceneTests : MiniGames11To20Test
+    public class Doofus2SceneTests : MiniGameTest
     {
         /// <summary>The round from a level hold, the physics engine's part played each frame: the nest's trigger stays on Doofus while they touch.</summary>
-        static bool? Round(Doofus2Bean bean, Action tilt)
+        bool? Round(Doofus2Bean bean, Action tilt)
         {
             Collider2D nest = bean.Nest.GetComponent<Collider2D>(), doofus = bean.GetComponent<Collider2D>();
-            return Result(12f, () =>
+            return RoundResult(12f, () =>
             {
                 tilt();
                 if (nest.IsTouching(doofus)) Engine.Send(nest.gameObject, "OnTriggerStay2D", doofus);
@@ -139,18 +117,18 @@ namespace Game.Tests
         }
     }
 
-    public class Doomed2SceneTests : MiniGames11To20Test
+    public class Doomed2SceneTests : MiniGameTest
     {
         /// <summary>
         /// Plays the round with a swipe whenever a pylon comes within 1.5 units, away from its lane
         /// (dodge) or into it; the physics engine's part: a pylon that reaches Doomed's depth less
         /// than a unit to his side enters his trigger.
         /// </summary>
-        static bool? Run(Doomed2Controller game, bool dodge)
+        bool? Run(Doomed2Controller game, bool dodge)
         {
             Transform doomed = game.Doomed.transform;
             Dictionary<Doomed2Pylon, float> lastZ = game.Pylons.ToDictionary(p => p, p => p.transform.position.z);
-            return Result(12f, () =>
+            return RoundResult(12f, () =>
             {
                 foreach (Doomed2Pylon p in game.Pylons)
                 {
@@ -187,7 +165,7 @@ namespace Game.Tests
         }
     }
 
-    public class DrugSceneTests : MiniGames11To20Test
+    public class DrugSceneTests : MiniGameTest
     {
         [Fact]
         public void SwipingAwayFromEachBatBeforeItSwingsOutlastsTheTimer()
@@ -196,7 +174,7 @@ namespace Game.Tests
             // The first bat comes in on the player's side.
             int side = game.Bats[0].gameObject.activeSelf ? -1 : 1;
             float dodged = 0f;
-            Assert.True(Result(12f, () =>
+            Assert.True(RoundResult(12f, () =>
             {
                 SkeletonAnimation bat = game.Bats[side == -1 ? 0 : 1];
                 if (Time.time < dodged + 1f || !bat.gameObject.activeInHierarchy || bat.AnimationName == "swing") return;
@@ -210,11 +188,11 @@ namespace Game.Tests
         public void StayingBesideTheBatWhenItSwingsLoses()
         {
             Play<DrugSceneController>("DrugScene");
-            Assert.False(Result(5f));
+            Assert.False(RoundResult(5f));
         }
     }
 
-    public class DryerSceneTests : MiniGames11To20Test
+    public class DryerSceneTests : MiniGameTest
     {
         /// <summary>Once the drum spins, holds the pointer down and traces from quadrant to quadrant, with the spin or against it.</summary>
         bool? Trace(bool withTheSpin)
@@ -224,7 +202,7 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => drum.rotation.z != 0f, 3f));
             int dir = (drum.rotation.z > 0f) == withTheSpin ? 1 : -1, quadrant = 0;
             Engine.MouseDown(Engine.ScreenOf(game.Quadrants[0].transform.position));
-            return Result(8f, () =>
+            return RoundResult(8f, () =>
             {
                 if (Engine.FrameCount % 3 != 0) return;
                 quadrant = (quadrant + dir + 4) % 4;
@@ -245,13 +223,13 @@ namespace Game.Tests
         }
     }
 
-    public class FireSceneTests : MiniGames11To20Test
+    public class FireSceneTests : MiniGameTest
     {
         [Fact]
         public void QuickTapsStompThroughTheFireAndWin()
         {
             FireSceneController game = Play<FireSceneController>("FireScene");
-            Assert.True(Result(8f, () =>
+            Assert.True(RoundResult(8f, () =>
             {
                 if (Engine.FrameCount % 3 == 0) Engine.PointerDown(game.gameObject, new Vector2(600f, 200f));
             }));
@@ -261,11 +239,11 @@ namespace Game.Tests
         public void NoTapsLeaveThePlayerInTheFireAndLose()
         {
             Play<FireSceneController>("FireScene");
-            Assert.False(Result(10f));
+            Assert.False(RoundResult(10f));
         }
     }
 
-    public class GlueSceneTests : MiniGames11To20Test
+    public class GlueSceneTests : MiniGameTest
     {
         /// <summary>
         /// Plays the round from a level hold, tilting each frame by how Calamity leans (0.5 of
@@ -277,7 +255,7 @@ namespace Game.Tests
             Transform calamity = Play<GlueSceneController>("GlueScene").Calamity.transform;
             Func<float> lean = () => (calamity.eulerAngles.z > 180f ? calamity.eulerAngles.z - 360f : calamity.eulerAngles.z) / 60f;
             float last = lean();
-            return Result(8f, () =>
+            return RoundResult(8f, () =>
             {
                 float now = lean(), x = Mathf.Clamp(sideways(now, (now - last) / Engine.FrameStep), -0.9f, 0.9f);
                 last = now;
@@ -298,14 +276,14 @@ namespace Game.Tests
         }
     }
 
-    public class Hapless2SceneTests : MiniGames11To20Test
+    public class Hapless2SceneTests : MiniGameTest
     {
         [Fact]
         public void ATapForEachStepOnceTheLastHasEndedReachesTheGoalAndWins()
         {
             Hapless2SceneController game = Play<Hapless2SceneController>("Hapless2Scene");
             int taps = 0;
-            Assert.True(Result(10f, () =>
+            Assert.True(RoundResult(10f, () =>
             {
                 if (Engine.FrameCount % 70 == 0 && !game.GameOver)
                 {
@@ -323,7 +301,7 @@ namespace Game.Tests
             Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
             Engine.Seconds(0.5f);
             Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
-            Assert.False(Result(5f));
+            Assert.False(RoundResult(5f));
         }
     }
 }

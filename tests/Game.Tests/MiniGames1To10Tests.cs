@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using Object = UnityEngine.Object;
 using UnityEngine;
@@ -7,70 +5,15 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>
-    /// Mini-games 1 to 10. MiniGameTest.RoundResult reads DidWin, which the run's own first
-    /// NextGame(true) has already set; the round's result is read instead from the second win or
-    /// fail event that NextGame sends to Analytics.
-    /// </summary>
-    public abstract class MiniGames1To10Test : MiniGameTest
-    {
-        /// <summary>
-        /// The physics engine's part, which the stand-in leaves to the test: each frame moves the
-        /// bodies by their velocity, then sends OnTriggerEnter2D to both objects of each watched pair
-        /// of colliders that has just come to touch.
-        /// </summary>
-        protected sealed class Physics
-        {
-            readonly Rigidbody2D[] _Bodies;
-            readonly List<Collider2D[]> _Pairs = new List<Collider2D[]>();
-            readonly HashSet<Collider2D[]> _Touching = new HashSet<Collider2D[]>();
-
-            internal Physics(params Rigidbody2D[] bodies) { _Bodies = bodies; }
-
-            internal Physics Watch(Collider2D a, Collider2D b)
-            {
-                _Pairs.Add(new[] { a, b });
-                return this;
-            }
-
-            internal void Frame()
-            {
-                Engine.Frame();
-                foreach (Rigidbody2D body in _Bodies) body.transform.position += (Vector3)(body.velocity * Engine.FrameStep);
-                foreach (Collider2D[] pair in _Pairs)
-                {
-                    if (!pair[0].IsTouching(pair[1])) _Touching.Remove(pair);
-                    else if (_Touching.Add(pair))
-                    {
-                        Engine.Send(pair[0].gameObject, "OnTriggerEnter2D", pair[1]);
-                        Engine.Send(pair[1].gameObject, "OnTriggerEnter2D", pair[0]);
-                    }
-                }
-            }
-        }
-
-        /// <summary>Runs frames, the player's input given before each, until NextGame has the round's result: true won, false lost, null none.</summary>
-        protected static bool? Result(float maxSeconds, Action input = null, Physics physics = null)
-        {
-            for (float t = 0f; ; t += Engine.FrameStep)
-            {
-                string[] ends = UnityEngine.Analytics.Analytics.Events.Select(e => e.Key).Where(k => k == "UserWinGame" || k == "UserFailGame").ToArray();
-                if (ends.Length > 1) return ends[1] == "UserWinGame";
-                if (t >= maxSeconds) return null;
-                if (input != null) input();
-                if (physics != null) physics.Frame(); else Engine.Frame();
-            }
-        }
-    }
-
-    public class AirplaneTests : MiniGames1To10Test
+    public class AirplaneTests : MiniGameTest
     {
         static readonly Vector2 Screen = new Vector2(480f, 320f);
 
-        Physics Flight(AirplaneSceneController game)
+        /// <summary>The plane flies by its velocity and meets the ground and the cloud, as the physics engine plays it.</summary>
+        static void Flight(AirplaneSceneController game)
         {
             Collider2D plane = game.Airplane.GetComponent<Collider2D>();
-            return new Physics(game.Airplane.GetComponent<Rigidbody2D>())
+            PhysicsPlay.Runs()
                 .Watch(plane, GameObject.Find("Ground").GetComponent<Collider2D>())
                 .Watch(plane, Object.FindObjectOfType<AirplaneClouds>().GetComponent<Collider2D>());
         }
@@ -80,19 +23,21 @@ namespace Game.Tests
         {
             AirplaneSceneController game = Play<AirplaneSceneController>("AirplaneScene");
             float height = game.Airplane.transform.position.y;
+            Flight(game);
 
-            Assert.Equal(true, Result(5f, () =>
+            Assert.Equal(true, RoundResult(5f, () =>
             {
                 if (game.Airplane.transform.position.y < height) Engine.PointerDown(game.gameObject, Screen);
-            }, Flight(game)));
+            }));
         }
 
         [Fact]
         public void UntappedThePlaneFallsToTheGroundAndCrashes()
         {
             AirplaneSceneController game = Play<AirplaneSceneController>("AirplaneScene");
+            Flight(game);
 
-            Assert.Equal(false, Result(5f, null, Flight(game)));
+            Assert.Equal(false, RoundResult(5f));
             Assert.True(game.Airplane.Dead);
         }
 
@@ -100,32 +45,33 @@ namespace Game.Tests
         public void AfterFlyingIntoTheCloudTapsNoLongerLiftThePlane()
         {
             AirplaneSceneController game = Play<AirplaneSceneController>("AirplaneScene");
+            Flight(game);
 
-            Assert.Equal(false, Result(8f, () => Engine.PointerDown(game.gameObject, Screen), Flight(game)));
+            Assert.Equal(false, RoundResult(8f, () => Engine.PointerDown(game.gameObject, Screen)));
             Assert.True(game.Airplane.Cloud.gameObject.activeSelf);
         }
     }
 
-    public class BaconTests : MiniGames1To10Test
+    public class BaconTests : MiniGameTest
     {
-        Physics Rolling(BaconController game)
+        /// <summary>The butter rolls by its velocity and meets the segments, as the physics engine plays it.</summary>
+        static void Rolling(BaconController game)
         {
-            Physics physics = new Physics(game.Butter.GetComponent<Rigidbody2D>());
+            PhysicsPlay physics = PhysicsPlay.Runs();
             foreach (PukeCheck segment in game.PukeSegments) physics.Watch(game.Butter.GetComponent<Collider2D>(), segment.GetComponent<Collider2D>());
-            return physics;
         }
 
         [Fact]
         public void TiltingRollsTheButterOverEverySegmentAndWins()
         {
             BaconController game = Play<BaconController>("BaconScene");
-            Physics physics = Rolling(game);
-            Assert.Null(Result(0.5f, null, physics));
+            Rolling(game);
+            Assert.Null(RoundResult(0.5f));
 
             // Tilted to the right after the flat start, which the butter took as its rest.
             Engine.Tilt(new Vector3(0.5f, 0f, -0.87f));
 
-            Assert.Equal(true, Result(8f, null, physics));
+            Assert.Equal(true, RoundResult(8f));
             Assert.All(game.PukeSegments, s => Assert.True(s.IsCovered));
         }
 
@@ -135,12 +81,14 @@ namespace Game.Tests
             Engine.Tilt(new Vector3(0.5f, 0f, -0.87f));
             BaconController game = Play<BaconController>("BaconScene");
 
-            Assert.Equal(false, Result(12f, null, Rolling(game)));
+            Rolling(game);
+
+            Assert.Equal(false, RoundResult(12f));
             Assert.DoesNotContain(game.PukeSegments, s => s.IsCovered);
         }
     }
 
-    public class BalloonTests : MiniGames1To10Test
+    public class BalloonTests : MiniGameTest
     {
         static void DragToTheHand(BalloonSceneController game, BalloonBehavior balloon, Vector3 offset)
         {
@@ -157,7 +105,7 @@ namespace Game.Tests
 
             foreach (BalloonBehavior balloon in balloons) DragToTheHand(game, balloon, Vector3.zero);
 
-            Assert.Equal(true, Result(3f));
+            Assert.Equal(true, RoundResult(3f));
         }
 
         [Fact]
@@ -170,13 +118,13 @@ namespace Game.Tests
             DragToTheHand(game, balloons[0], Vector3.zero);
             DragToTheHand(game, balloons[1], new Vector3(2f, 0f, 0f));
 
-            Assert.Equal(false, Result(10f));
+            Assert.Equal(false, RoundResult(10f));
             Assert.False(balloons[1].Caught);
             Assert.Equal("negative2", game.FailureAnimation);
         }
     }
 
-    public class BearTests : MiniGames1To10Test
+    public class BearTests : MiniGameTest
     {
         /// <summary>Where the bar's marker is in its loop, 0 to 1, as the player sees it.</summary>
         static float Marker(BearSceneController game)
@@ -191,7 +139,7 @@ namespace Game.Tests
             BearSceneController game = Play<BearSceneController>("BearScene");
 
             // Before the 8 s timer, whose running out would win as well.
-            Assert.Equal(true, Result(7f, () =>
+            Assert.Equal(true, RoundResult(7f, () =>
             {
                 float m = Marker(game);
                 if ((m > 0.22f && m < 0.3f) || (m > 0.7f && m < 0.78f)) Engine.PointerDown(game.gameObject, Vector2.zero);
@@ -207,7 +155,7 @@ namespace Game.Tests
             Engine.PointerDown(game.gameObject, Vector2.zero);
 
             Assert.True(game.GameOver);
-            Assert.Equal(false, Result(3f));
+            Assert.Equal(false, RoundResult(3f));
         }
 
         [Fact]
@@ -215,18 +163,18 @@ namespace Game.Tests
         {
             BearSceneController game = Play<BearSceneController>("BearScene");
 
-            Assert.Equal(false, Result(6f));
+            Assert.Equal(false, RoundResult(6f));
             Assert.True(Marker(game) > 0.32f);
         }
     }
 
-    public class Boomgates2Tests : MiniGames1To10Test
+    public class Boomgates2Tests : MiniGameTest
     {
-        static Physics Road(Boomgates2SceneController game)
+        /// <summary>The car meets the gates, as the physics engine plays it.</summary>
+        static void Road(Boomgates2SceneController game)
         {
-            Physics physics = new Physics();
+            PhysicsPlay physics = PhysicsPlay.Runs();
             foreach (BoneheadGate gate in Object.FindObjectsOfType<BoneheadGate>()) physics.Watch(game.Player.GetComponent<Collider2D>(), gate.GetComponent<Collider2D>());
-            return physics;
         }
 
         [Fact]
@@ -235,13 +183,14 @@ namespace Game.Tests
             Boomgates2SceneController game = Play<Boomgates2SceneController>("Boomgates2Scene");
             BoneheadGate[] gates = Object.FindObjectsOfType<BoneheadGate>();
             bool pressed = false;
+            Road(game);
 
-            Assert.Equal(true, Result(35f, () =>
+            Assert.Equal(true, RoundResult(35f, () =>
             {
                 bool lowered = gates.Any(g => g.State == BoneheadGate.GateState.Down && Camera.main.WorldToViewportPoint(g.transform.position).x < 1.2f);
                 if (pressed) Engine.MouseUp(); else if (lowered) Engine.MouseDown(new Vector2(480f, 320f));
                 pressed = !pressed && lowered;
-            }, Road(game)));
+            }));
             Assert.Equal(BoneheadCar.PlayerState.Win, game.Player.State);
         }
 
@@ -249,13 +198,14 @@ namespace Game.Tests
         public void UntappedTheCarDrivesIntoTheLoweredGate()
         {
             Boomgates2SceneController game = Play<Boomgates2SceneController>("Boomgates2Scene");
+            Road(game);
 
-            Assert.Equal(false, Result(10f, null, Road(game)));
+            Assert.Equal(false, RoundResult(10f));
             Assert.Equal(BoneheadCar.PlayerState.Fail, game.Player.State);
         }
     }
 
-    public class BoomgatesTests : MiniGames1To10Test
+    public class BoomgatesTests : MiniGameTest
     {
         /// <summary>The letter buttons in the order that the word PATIENCE spells them.</summary>
         static BoomgatesLetterButton[] Letters()
@@ -273,7 +223,7 @@ namespace Game.Tests
 
             foreach (BoomgatesLetterButton letter in letters) Engine.Send(letter.gameObject, "OnMouseDown");
 
-            Assert.Equal(true, Result(3f));
+            Assert.Equal(true, RoundResult(3f));
         }
 
         [Fact]
@@ -285,28 +235,25 @@ namespace Game.Tests
             Engine.Send(letters[1].gameObject, "OnMouseDown");
 
             Assert.Same(letters[1].IncorrectSprite, letters[1].GetComponent<UnityEngine.UI.Image>().sprite);
-            Assert.Equal(false, Result(10f));
+            Assert.Equal(false, RoundResult(10f));
         }
     }
 
-    public class Botch2Tests : MiniGames1To10Test
+    public class Botch2Tests : MiniGameTest
     {
-        static Physics Track(Botch2Controller game, Botch2Scroller obstacle)
-        {
-            return new Physics().Watch(game.Player.GetComponent<Collider2D>(), obstacle.GetComponent<Collider2D>());
-        }
 
         [Fact]
         public void TappingAsEachObstacleComesNearJumpsItUntilEnoughArePassed()
         {
             Botch2Controller game = Play<Botch2Controller>("Botch2Scene");
             Botch2Scroller obstacle = Object.FindObjectOfType<Botch2Scroller>();
+            PhysicsPlay.Runs().Watch(game.Player.GetComponent<Collider2D>(), obstacle.GetComponent<Collider2D>());
 
-            Assert.Equal(true, Result(8f, () =>
+            Assert.Equal(true, RoundResult(8f, () =>
             {
                 float gap = obstacle.transform.position.x - game.Player.transform.position.x;
                 if (gap > 0f && gap < 4f) Engine.MouseDown(new Vector2(480f, 320f)); else Engine.MouseUp();
-            }, Track(game, obstacle)));
+            }));
         }
 
         [Fact]
@@ -314,13 +261,14 @@ namespace Game.Tests
         {
             Botch2Controller game = Play<Botch2Controller>("Botch2Scene");
             Botch2Scroller obstacle = Object.FindObjectOfType<Botch2Scroller>();
+            PhysicsPlay.Runs().Watch(game.Player.GetComponent<Collider2D>(), obstacle.GetComponent<Collider2D>());
 
-            Assert.Equal(false, Result(5f, null, Track(game, obstacle)));
+            Assert.Equal(false, RoundResult(5f));
             Assert.Equal(0f, obstacle.Speed);
         }
     }
 
-    public class Bungle2Tests : MiniGames1To10Test
+    public class Bungle2Tests : MiniGameTest
     {
         /// <summary>Grabs the knob right of its centre and drags round to where that point would sit with the knob turned to the angle.</summary>
         static void Turn(Bungle2Knob knob, float angle)
@@ -339,7 +287,7 @@ namespace Game.Tests
             Turn(game.Knobs[0], 5f);
 
             Assert.True(game.Knobs[0].transform.rotation == Quaternion.identity);
-            Assert.Equal(true, Result(4f));
+            Assert.Equal(true, RoundResult(4f));
         }
 
         [Fact]
@@ -349,18 +297,18 @@ namespace Game.Tests
 
             Turn(game.Knobs[0], 90f);
 
-            Assert.Equal(false, Result(12f));
+            Assert.Equal(false, RoundResult(12f));
         }
     }
 
-    public class ButtonTests : MiniGames1To10Test
+    public class ButtonTests : MiniGameTest
     {
         [Fact]
         public void LeavingTheButtonAloneUntilTheTimerRunsOutWins()
         {
             Play<ButtonSceneController>("ButtonScene");
 
-            Assert.Equal(true, Result(8f));
+            Assert.Equal(true, RoundResult(8f));
         }
 
         [Fact]
@@ -372,11 +320,11 @@ namespace Game.Tests
             Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
 
             Assert.Equal("push", game.Button.AnimationName);
-            Assert.Equal(false, Result(3f));
+            Assert.Equal(false, RoundResult(3f));
         }
     }
 
-    public class Calamity2Tests : MiniGames1To10Test
+    public class Calamity2Tests : MiniGameTest
     {
         static void Strokes(Calamity2SceneController game, float fromX, float toX)
         {
@@ -391,7 +339,7 @@ namespace Game.Tests
             Strokes(game, 100f, 900f);
 
             Assert.Equal(6f, game.GlueCap.transform.localPosition.y);
-            Assert.Equal(true, Result(3f));
+            Assert.Equal(true, RoundResult(3f));
         }
 
         [Fact]
@@ -402,7 +350,7 @@ namespace Game.Tests
             Strokes(game, 900f, 100f);
 
             Assert.Equal(7.31f, game.GlueCap.transform.localPosition.y);
-            Assert.Equal(false, Result(8f));
+            Assert.Equal(false, RoundResult(8f));
         }
     }
 }

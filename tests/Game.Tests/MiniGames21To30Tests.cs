@@ -5,39 +5,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>A round of one of mini-games 21 to 30.</summary>
-    public abstract class Round : MiniGameTest
-    {
-        protected bool? Result(float maxSeconds = 20f)
-        {
-            return RoundResult(maxSeconds);
-        }
-    }
-
-    /// <summary>Helpers of the mini-games 21 to 30 tests.</summary>
-    static class Meeting
-    {
-        /// <summary>As the physics engine does when a collider meets others: OnTriggerEnter2D to both sides of each pair that overlaps.</summary>
-        internal static void Enter(Collider2D mover)
-        {
-            foreach (Collider2D other in Object.FindObjectsOfType<Collider2D>().Where(c => c != mover && c.IsTouching(mover)))
-            {
-                Engine.Send(other.gameObject, "OnTriggerEnter2D", mover);
-                Engine.Send(mover.gameObject, "OnTriggerEnter2D", other);
-            }
-        }
-
-        internal static Vector2 Screen(float x, float y) { return Engine.ScreenOf(new Vector3(x, y, 0f)); }
-    }
-
-    public class HotdogTests : Round
+    public class HotdogTests : MiniGameTest
     {
         bool? PaintFromLeftTo(float x)
         {
             HotdogSceneController game = Play<HotdogSceneController>("HotdogScene");
-            Engine.Drag(game.gameObject, Meeting.Screen(-3.5f, 0f), Meeting.Screen(x, 0f), 240);
-            foreach (Transform blob in game.PaintHolder) Meeting.Enter(blob.GetComponent<Collider2D>());
-            return Result();
+            Engine.Drag(game.gameObject, Engine.ScreenOf(new Vector3(-3.5f, 0f)), Engine.ScreenOf(new Vector3(x, 0f)), 240);
+            foreach (Transform blob in game.PaintHolder) PhysicsPlay.Enter(blob.GetComponent<Collider2D>());
+            return RoundResult();
         }
 
         [Fact]
@@ -53,12 +28,12 @@ namespace Game.Tests
         }
     }
 
-    public class KidneyTests : Round
+    public class KidneyTests : MiniGameTest
     {
         static void Stitch(KidneySceneController game, int from, int to)
         {
             Transform a = game.Dots[from].transform, b = game.Dots[to].transform;
-            Engine.Drag(a.gameObject, Meeting.Screen(a.position.x, a.position.y), Meeting.Screen(b.position.x, b.position.y));
+            Engine.Drag(a.gameObject, Engine.ScreenOf(new Vector3(a.position.x, a.position.y)), Engine.ScreenOf(new Vector3(b.position.x, b.position.y)));
         }
 
         [Fact]
@@ -66,7 +41,7 @@ namespace Game.Tests
         {
             KidneySceneController game = Play<KidneySceneController>("KidneyScene");
             for (int i = 1; i < game.Dots.Length; i++) Stitch(game, i - 1, i);
-            Assert.True(Result());
+            Assert.True(RoundResult());
         }
 
         [Fact]
@@ -75,11 +50,11 @@ namespace Game.Tests
             KidneySceneController game = Play<KidneySceneController>("KidneyScene");
             Stitch(game, 0, 2);
             for (int i = 3; i < game.Dots.Length; i++) Stitch(game, i - 1, i);
-            Assert.False(Result());
+            Assert.False(RoundResult());
         }
     }
 
-    public class Lax2Tests : Round
+    public class Lax2Tests : MiniGameTest
     {
         bool? TapWhenTheHandIsOverFood(bool rotten)
         {
@@ -88,7 +63,7 @@ namespace Game.Tests
             Assert.Contains(food, f => f.Rotten);
             Assert.True(Engine.RunUntil(() => food.Any(f => f.Rotten == rotten && Mathf.Abs(game.Hand.position.x - f.transform.position.x) < 0.4f), 5f));
             Engine.PointerDown(game.gameObject, Vector2.zero);
-            return Result();
+            return RoundResult();
         }
 
         [Fact]
@@ -104,7 +79,7 @@ namespace Game.Tests
         }
     }
 
-    public class MooseTests : Round
+    public class MooseTests : MiniGameTest
     {
         [Fact]
         public void ATouchOnTheHoleCoversItAndWins()
@@ -113,7 +88,7 @@ namespace Game.Tests
             MooseHoleBehaviour hole = null;
             Assert.True(Engine.RunUntil(() => (hole = Object.FindObjectOfType<MooseHoleBehaviour>()) != null, 2f));
             Engine.MouseDown(Engine.ScreenOf(hole.transform.position));
-            Assert.True(Result());
+            Assert.True(RoundResult());
         }
 
         [Fact]
@@ -128,11 +103,11 @@ namespace Game.Tests
             Engine.Frames(10);
             Assert.False(game.GameOver);
             Engine.PointerDown(holes[0].gameObject, Engine.ScreenOf(holes[0].transform.position));
-            Assert.True(Result());
+            Assert.True(RoundResult());
         }
     }
 
-    public class Ninny2Tests : Round
+    public class Ninny2Tests : MiniGameTest
     {
         bool? PressAButton(bool correct)
         {
@@ -141,7 +116,7 @@ namespace Game.Tests
             Engine.Frame();
             Ninny2Button button = Object.FindObjectsOfType<Ninny2Button>().First(b => game.IsCorrectButton(b.Index) == correct);
             Engine.Click(button.gameObject);
-            return Result();
+            return RoundResult();
         }
 
         [Fact]
@@ -157,7 +132,7 @@ namespace Game.Tests
         }
     }
 
-    public class Numskull2Tests : Round
+    public class Numskull2Tests : MiniGameTest
     {
         [Fact]
         public void PoppingEveryAsteroidUntilTheTimeRunsOutWins()
@@ -174,7 +149,7 @@ namespace Game.Tests
                 return ScoreScreenController.Instance.IsVisible;
             }, 8f));
             Assert.InRange(popped, 4, 100);
-            Assert.True(Result(0f));
+            Assert.True(RoundResult(0f));
         }
 
         [Fact]
@@ -183,12 +158,12 @@ namespace Game.Tests
             Numskull2Controller game = Play<Numskull2Controller>("Numskull2Scene");
             Numskull2Asteroid asteroid = Object.FindObjectOfType<Numskull2Asteroid>();
             asteroid.transform.position = game.Numskull.position + Vector3.right * 0.5f;
-            Meeting.Enter(asteroid.GetComponent<Collider2D>());
-            Assert.False(Result());
+            PhysicsPlay.Enter(asteroid.GetComponent<Collider2D>());
+            Assert.False(RoundResult());
         }
     }
 
-    public class Numpty2Tests : Round
+    public class Numpty2Tests : MiniGameTest
     {
         /// <summary>
         /// Moves Numpty along its thrown arc, as gravity would (the stand-in has no dynamics), until
@@ -209,11 +184,11 @@ namespace Game.Tests
                 body.velocity += Physics2D.gravity * Time.deltaTime;
                 numpty.transform.position += (Vector3)(body.velocity * Time.deltaTime);
                 float x = follow ? numpty.transform.position.x : (body.velocity.x > 0f ? -4f : 4f);
-                Engine.MouseMove(press + new Vector2(Meeting.Screen(x, 0f).x - Meeting.Screen(start, 0f).x, 0f));
+                Engine.MouseMove(press + new Vector2(Engine.ScreenOf(new Vector3(x, 0f)).x - Engine.ScreenOf(new Vector3(start, 0f)).x, 0f));
                 return body.velocity.y < 0f && Object.FindObjectsOfType<Collider2D>().Any(c => c != col && c.IsTouching(col));
             }, 5f));
             Engine.MouseUp();
-            Meeting.Enter(col);
+            PhysicsPlay.Enter(col);
         }
 
         [Fact]
@@ -222,7 +197,7 @@ namespace Game.Tests
             Numpty2SceneController game = Play<Numpty2SceneController>("Numpty2Scene");
             Flight(game, true);
             Flight(game, true);
-            Assert.True(Result());
+            Assert.True(RoundResult());
         }
 
         [Fact]
@@ -231,11 +206,11 @@ namespace Game.Tests
             Numpty2SceneController game = Play<Numpty2SceneController>("Numpty2Scene");
             Flight(game, true);
             Flight(game, false);
-            Assert.False(Result());
+            Assert.False(RoundResult());
         }
     }
 
-    public class PillTests : Round
+    public class PillTests : MiniGameTest
     {
         bool? TakeABottle(bool inDate)
         {
@@ -243,7 +218,7 @@ namespace Game.Tests
             int year = int.Parse(game.CalendarText.text);
             PillBottle bottle = Object.FindObjectsOfType<PillBottle>().First(b => int.Parse(b.Text.text) > year == inDate);
             Engine.Send(bottle.gameObject, "OnMouseDown");
-            return Result();
+            return RoundResult();
         }
 
         [Fact]
@@ -259,11 +234,11 @@ namespace Game.Tests
         }
     }
 
-    public class Pillock2Tests : Round
+    public class Pillock2Tests : MiniGameTest
     {
         static void DragCup(Pillock2Cup cup, float x)
         {
-            Engine.Drag(cup.gameObject, Meeting.Screen(cup.transform.position.x, 0f), Meeting.Screen(x, 0f), 30);
+            Engine.Drag(cup.gameObject, Engine.ScreenOf(new Vector3(cup.transform.position.x, 0f)), Engine.ScreenOf(new Vector3(x, 0f)), 30);
         }
 
         /// <summary>Holds the cup under the pour until it is filled to the share given, or until the round ends.</summary>
@@ -283,7 +258,7 @@ namespace Game.Tests
         {
             Pillock2SceneController game = Fill(0.7f);
             Assert.False(game.GameOver);
-            Assert.True(Result());
+            Assert.True(RoundResult());
         }
 
         [Fact]
@@ -291,11 +266,11 @@ namespace Game.Tests
         {
             Pillock2SceneController game = Fill(1f);
             Assert.InRange(game.FillPercentage, 0.84f, 0.9f);
-            Assert.False(Result(2f));
+            Assert.False(RoundResult(2f));
         }
     }
 
-    public class PiranhaTests : Round
+    public class PiranhaTests : MiniGameTest
     {
         [Fact]
         public void FlickingEachPiranhaAsItRearsUpWins()
@@ -314,14 +289,14 @@ namespace Game.Tests
                 return ScoreScreenController.Instance.IsVisible;
             }, 14f));
             Assert.Equal(3, flicked.Count);
-            Assert.True(Result(0f));
+            Assert.True(RoundResult(0f));
         }
 
         [Fact]
         public void APiranhaLeftAloneBitesAndLoses()
         {
             Play<PiranhaSceneController>("PiranhaScene");
-            Assert.False(Result(8f));
+            Assert.False(RoundResult(8f));
         }
     }
 }

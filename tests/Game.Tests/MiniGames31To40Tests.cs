@@ -1,96 +1,10 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Analytics;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Input for the mini-games 31 to 40 as the engine delivers it.</summary>
-    public abstract class MiniGames31To40Test : MiniGameTest
-    {
-        int _Events;
-
-        /// <summary>MiniGameTest.Play, noting the analytics events so far.</summary>
-        protected new T Play<T>(string scene, int difficulty = 0) where T : MiniGame
-        {
-            T game = base.Play<T>(scene, difficulty);
-            _Events = Analytics.Events.Count;
-            return game;
-        }
-
-        /// <summary>
-        /// The round's result as NextGame records it (MiniGameTest.RoundResult reads DidWin, which
-        /// the run's start already set true, so it cannot tell a win from no result yet); the
-        /// action, where given, runs after each frame.
-        /// </summary>
-        protected bool? Result(float maxSeconds = 20f, System.Action eachFrame = null)
-        {
-            for (int i = 0; i <= maxSeconds * 60f; i++)
-            {
-                string ended = Analytics.Events.Skip(_Events).Select(e => e.Key).FirstOrDefault(k => k == "UserWinGame" || k == "UserFailGame");
-                if (ended != null) return ended == "UserWinGame";
-                Engine.Frame();
-                if (eachFrame != null) eachFrame();
-            }
-            return null;
-        }
-
-        readonly HashSet<Collider2D> _Touching = new HashSet<Collider2D>();
-
-        /// <summary>
-        /// The physics engine's step for a moving collider: OnTriggerEnter2D and OnTriggerExit2D
-        /// to both objects as it comes to touch or leaves each of the triggers.
-        /// </summary>
-        protected void Triggers(Collider2D mover, IEnumerable<Collider2D> triggers)
-        {
-            foreach (Collider2D t in triggers)
-            {
-                bool now = mover.IsTouching(t);
-                if (now == _Touching.Contains(t)) continue;
-                string message = now ? "OnTriggerEnter2D" : "OnTriggerExit2D";
-                if (now) _Touching.Add(t); else _Touching.Remove(t);
-                Engine.Send(t.gameObject, message, mover);
-                Engine.Send(mover.gameObject, message, t);
-            }
-        }
-
-        /// <summary>
-        /// A press on the object's collider, moved to a world point in steps and let go: the engine
-        /// sends OnMouseDown, OnMouseDrag each held frame and OnMouseUp to the collider pressed.
-        /// </summary>
-        protected static void MouseDrag(GameObject go, Vector3 to, int steps = 5)
-        {
-            Vector3 from = go.transform.position;
-            Assert.Contains(go.GetComponent<Collider2D>(), Physics2D.OverlapPointAll(from));
-            Engine.MouseDown(Engine.ScreenOf(from));
-            Engine.Frame();
-            Engine.Send(go, "OnMouseDown");
-            for (int i = 1; i <= steps; i++)
-            {
-                Engine.MouseMove(Engine.ScreenOf(Vector3.Lerp(from, to, (float)i / steps)));
-                Engine.Frame();
-                Engine.Send(go, "OnMouseDrag");
-            }
-            Engine.MouseUp();
-            Engine.Frame();
-            Engine.Send(go, "OnMouseUp");
-        }
-
-        /// <summary>The physics engine's step for the bodies: gravity on the dynamic ones, then each moves by its velocity.</summary>
-        protected static void Move(IEnumerable<Rigidbody2D> bodies)
-        {
-            foreach (Rigidbody2D body in bodies)
-            {
-                if (!body.isKinematic) body.velocity += Physics2D.gravity * Time.deltaTime;
-                body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
-            }
-        }
-
-        protected static void Tap(GameObject go) { MouseDrag(go, go.transform.position, 0); }
-    }
-
-    public class PlatformSceneTests : MiniGames31To40Test
+    public class PlatformSceneTests : MiniGameTest
     {
         [Fact]
         public void DraggingEachShownBeanDownOntoItsGoalWins()
@@ -98,9 +12,9 @@ namespace Game.Tests
             PlatformSceneController game = Play<PlatformSceneController>("PlatformScene");
             PlatformBeanBehaviour[] shown = game.Beans.Where(b => b.gameObject.activeSelf).ToArray();
             Assert.Equal(3, shown.Length);
-            foreach (PlatformBeanBehaviour bean in shown) MouseDrag(bean.gameObject, bean.Goal.position - Vector3.up);
+            foreach (PlatformBeanBehaviour bean in shown) PhysicsPlay.MouseDrag(bean.gameObject, bean.Goal.position - Vector3.up);
             Assert.All(shown, b => Assert.True(b.IsGoal));
-            Assert.True(Result());
+            Assert.True(RoundResult());
         }
 
         [Fact]
@@ -108,36 +22,36 @@ namespace Game.Tests
         {
             PlatformSceneController game = Play<PlatformSceneController>("PlatformScene", 5);
             PlatformBeanBehaviour bean = game.Beans.First(b => b.gameObject.activeSelf);
-            MouseDrag(bean.gameObject, bean.transform.position + Vector3.down);
+            PhysicsPlay.MouseDrag(bean.gameObject, bean.transform.position + Vector3.down);
             Assert.False(bean.IsGoal);
             Assert.Equal(2f, bean.transform.position.y);
-            Assert.False(Result());
+            Assert.False(RoundResult());
             Assert.False(bean);
         }
     }
 
-    public class PsychoSceneTests : MiniGames31To40Test
+    public class PsychoSceneTests : MiniGameTest
     {
         [Fact]
         public void TappingTheSafeDoorWins()
         {
             PsychoSceneController game = Play<PsychoSceneController>("PsychoScene");
-            Tap(game.Doors.Single(d => d.IsSafe).gameObject);
+            PhysicsPlay.Tap(game.Doors.Single(d => d.IsSafe).gameObject);
             Assert.True(game.Tapped);
-            Assert.True(Result());
+            Assert.True(RoundResult());
         }
 
         [Fact]
         public void OnlyTheFirstDoorTappedCountsAndAPsychoDoorFails()
         {
             PsychoSceneController game = Play<PsychoSceneController>("PsychoScene", 5);
-            Tap(game.Doors.First(d => !d.IsSafe).gameObject);
-            Tap(game.Doors.Single(d => d.IsSafe).gameObject);
-            Assert.False(Result());
+            PhysicsPlay.Tap(game.Doors.First(d => !d.IsSafe).gameObject);
+            PhysicsPlay.Tap(game.Doors.Single(d => d.IsSafe).gameObject);
+            Assert.False(RoundResult());
         }
     }
 
-    public class PukeSceneTests : MiniGames31To40Test
+    public class PukeSceneTests : MiniGameTest
     {
         /// <summary>Drags the puke across the floor, then sends each segment the blobs that landed on it.</summary>
         static void Puke(PukeSceneController game, float toX)
@@ -145,10 +59,7 @@ namespace Game.Tests
             Engine.Drag(game.gameObject, Engine.ScreenOf(new Vector3(-4.75f, -3f)), Engine.ScreenOf(new Vector3(toX, -3f)), 150);
             Collider2D[] blobs = game.PaintHolder.gameObject.GetComponentsInChildren<Collider2D>();
             Assert.NotEmpty(blobs);
-            foreach (PukeCheck segment in game.PukeSegments)
-            {
-                foreach (Collider2D blob in blobs.Where(b => b.IsTouching(segment.Collider))) Engine.Send(segment.gameObject, "OnTriggerEnter2D", blob);
-            }
+            foreach (Collider2D blob in blobs) PhysicsPlay.Enter(blob);
         }
 
         [Fact]
@@ -157,7 +68,7 @@ namespace Game.Tests
             PukeSceneController game = Play<PukeSceneController>("PukeScene");
             Puke(game, 4.75f);
             Assert.True(game.Puke.activeSelf);
-            Assert.True(Result());
+            Assert.True(RoundResult());
         }
 
         [Fact]
@@ -165,12 +76,12 @@ namespace Game.Tests
         {
             PukeSceneController game = Play<PukeSceneController>("PukeScene");
             Puke(game, 0f);
-            Assert.False(Result());
+            Assert.False(RoundResult());
             Assert.InRange(game.PukeSegments.Count(s => s.IsCovered), 10, 18);
         }
     }
 
-    public class SpaceSceneTests : MiniGames31To40Test
+    public class SpaceSceneTests : MiniGameTest
     {
         /// <summary>
         /// Holds the phone flat while the game calibrates, then tilts it toward the helmet each
@@ -198,7 +109,7 @@ namespace Game.Tests
             SpaceSceneController game = Play<SpaceSceneController>("SpaceScene");
             Assert.True(Vector3.Distance(game.Player.transform.position, game.Helmet.transform.position) >= SpaceSceneController.MinDistance);
             FlyToTheHelmet(game, 5f);
-            Assert.True(Result());
+            Assert.True(RoundResult());
         }
 
         [Fact]
@@ -206,21 +117,21 @@ namespace Game.Tests
         {
             SpaceSceneController game = Play<SpaceSceneController>("SpaceScene", 5);
             Assert.Equal(4, game.GameScene.GetComponentsInChildren<SpaceAsteroid>().Length);
-            Assert.False(Result());
+            Assert.False(RoundResult());
         }
     }
 
-    public class Stumble2SceneTests : MiniGames31To40Test
+    public class Stumble2SceneTests : MiniGameTest
     {
         /// <summary>Plays the round, tapping once the condition holds; the walker meets the scene's triggers on the way.</summary>
         bool? Walk(Stumble2SceneController game, System.Func<bool> tapWhen)
         {
             Collider2D walker = game.StumbleAnim.GetComponent<Collider2D>();
-            Collider2D[] triggers = Object.FindObjectsOfType<Collider2D>().Where(c => c != walker).ToArray();
+            PhysicsPlay physics = PhysicsPlay.Runs();
+            foreach (Collider2D other in Object.FindObjectsOfType<Collider2D>().Where(c => c != walker)) physics.Watch(walker, other);
             bool tapped = false;
-            return Result(20f, () =>
+            return RoundResult(20f, () =>
             {
-                Triggers(walker, triggers);
                 if (!tapped && tapWhen()) Engine.Click(game.gameObject, new Vector2(480f, 320f));
                 tapped |= tapWhen();
             });
@@ -252,7 +163,7 @@ namespace Game.Tests
         }
     }
 
-    public class Stupe2SceneTests : MiniGames31To40Test
+    public class Stupe2SceneTests : MiniGameTest
     {
         /// <summary>
         /// Flies the round: each frame the plane meets the cacti it touches; when a cactus comes
@@ -264,10 +175,11 @@ namespace Game.Tests
             Collider2D plane = game.Airplane.GetComponent<Collider2D>();
             Vector2 right = new Vector2(Mathf.Cos((game.ForwardAngle - 55f) * Mathf.Deg2Rad), Mathf.Sin((game.ForwardAngle - 55f) * Mathf.Deg2Rad));
             Vector2 middle = game.LaneMarkers[1].transform.position;
-            return Result(20f, () =>
+            PhysicsPlay physics = PhysicsPlay.Runs();
+            foreach (Stupe2Cactus c in game.Cacti) physics.Watch(plane, c.GetComponent<Collider2D>());
+            return RoundResult(20f, () =>
             {
                 Stupe2Cactus[] cacti = game.Cacti.Where(c => c.gameObject.activeInHierarchy).ToArray();
-                Triggers(plane, cacti.Select(c => c.GetComponent<Collider2D>()));
                 if (game.GameOver || game.Airplane.Dead) return;
                 // The lanes with a cactus less than three units ahead or not yet passed: its place
                 // on the ground in steps along the track (F) and across the lanes (R, 55° off it).
@@ -302,7 +214,7 @@ namespace Game.Tests
         }
     }
 
-    public class Toast2SceneTests : MiniGames31To40Test
+    public class Toast2SceneTests : MiniGameTest
     {
         /// <summary>
         /// Plays the round: the items slide by their velocity, an item in the water splashes; the
@@ -312,14 +224,11 @@ namespace Game.Tests
         bool? Keep(Toast2SceneController game, bool keep)
         {
             FallingItem[] items = Object.FindObjectsOfType<FallingItem>();
-            Collider2D[] water = Object.FindObjectsOfType<BoxCollider2D>().Where(c => c.CompareTag("Goal")).ToArray();
-            return Result(20f, () =>
+            PhysicsPlay.Runs(true);
+            return RoundResult(20f, () =>
             {
-                FallingItem[] live = items.Where(i => i).ToArray();
-                Move(live.Select(i => i.GetComponent<Rigidbody2D>()));
-                foreach (FallingItem item in live)
+                foreach (FallingItem item in items.Where(i => i))
                 {
-                    foreach (Collider2D sink in water.Where(item.GetComponent<Collider2D>().IsTouching)) Engine.Send(item.gameObject, "OnTriggerEnter2D", sink);
                     Vector3 at = item.transform.position;
                     if (keep && !game.GameOver && Mathf.Abs(at.x) > 1.5f) Engine.Drag(item.gameObject, Engine.ScreenOf(at), Engine.ScreenOf(new Vector3(0f, at.y)), 3);
                 }
@@ -343,15 +252,13 @@ namespace Game.Tests
         }
     }
 
-    public class ToastSceneTests : MiniGames31To40Test
+    public class ToastSceneTests : MiniGameTest
     {
-        /// <summary>A swipe on the fork, the fork meeting the toaster's sides on the way as the physics engine reports it.</summary>
-        void Swipe(ForkBehaviour fork, Vector3 by, int steps)
+        /// <summary>A swipe on the fork (which meets the toaster's sides on the way, as PhysicsPlay reports it).</summary>
+        static void Swipe(ForkBehaviour fork, Vector3 by, int steps)
         {
-            Collider2D[] sides = Object.FindObjectsOfType<BoxCollider2D>().Where(b => b.isTrigger).ToArray();
             Vector3 from = fork.transform.position + Vector3.down * 4f;
             Engine.Drag(fork.gameObject, Engine.ScreenOf(from), Engine.ScreenOf(from + by), steps);
-            Triggers(fork.GetComponent<Collider2D>(), sides);
         }
 
         [Fact]
@@ -359,9 +266,10 @@ namespace Game.Tests
         {
             ToastSceneController game = Play<ToastSceneController>("ToastScene");
             ForkBehaviour fork = Object.FindObjectOfType<ForkBehaviour>();
+            PhysicsPlay.Runs();
             Swipe(fork, new Vector3(0f, 8f), 16);
             Assert.True(fork.transform.position.y >= 6.25f);
-            Assert.True(Result());
+            Assert.True(RoundResult());
         }
 
         [Fact]
@@ -369,23 +277,24 @@ namespace Game.Tests
         {
             ToastSceneController game = Play<ToastSceneController>("ToastScene");
             ForkBehaviour fork = Object.FindObjectOfType<ForkBehaviour>();
+            PhysicsPlay.Runs();
             Swipe(fork, new Vector3(0f, 2f), 4);
             Assert.True(fork.transform.position.y > 1f);
             Engine.Seconds(3f);
             Assert.Equal(0f, fork.transform.position.y);
             Assert.False(game.GameOver);
             Swipe(fork, new Vector3(4f, 0f), 4);
-            Assert.False(Result());
+            Assert.False(RoundResult());
         }
     }
 
-    public class TrainJumpSceneTests : MiniGames31To40Test
+    public class TrainJumpSceneTests : MiniGameTest
     {
         [Fact]
         public void TappingAsEachBeanReachesTheGapJumpsAllThreeAcross()
         {
             TrainJumpSceneController game = Play<TrainJumpSceneController>("TrainJumpScene", 3);
-            Assert.True(Result(20f, () =>
+            Assert.True(RoundResult(20f, () =>
             {
                 if (game.Beans.Any(b => b.CurrentState == TrainBeanBeahviour.State.Walking && b.transform.position.x >= 2.1f && b.transform.position.x < 2.25f))
                     Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
@@ -397,13 +306,13 @@ namespace Game.Tests
         public void ABeanWalkingIntoTheGapFallsOutOfSightAndFails()
         {
             TrainJumpSceneController game = Play<TrainJumpSceneController>("TrainJumpScene");
-            Assert.False(Result());
+            Assert.False(RoundResult());
             Assert.Equal(TrainBeanBeahviour.State.Dead, game.Beans[0].CurrentState);
             Assert.Equal(TrainBeanBeahviour.State.Failure, game.Beans[1].CurrentState);
         }
     }
 
-    public class WaspSceneTests : MiniGames31To40Test
+    public class WaspSceneTests : MiniGameTest
     {
         [Fact]
         public void SwattingEveryWaspWinsOnceTheyHaveFallenOffScreen()
@@ -413,7 +322,7 @@ namespace Game.Tests
             Assert.Equal(2, wasps.Length);
             foreach (WaspBehaviour wasp in wasps) Engine.PointerDown(wasp.gameObject, Engine.ScreenOf(wasp.transform.position));
             Assert.All(wasps, w => Assert.Equal(WaspBehaviour.STATE_DEAD, w.State));
-            Assert.True(Result());
+            Assert.True(RoundResult());
             Assert.All(wasps, w => Assert.True(w.IsDead));
         }
 
@@ -428,7 +337,7 @@ namespace Game.Tests
             Engine.Frame();
             Engine.PointerEnter(wasp.gameObject, Engine.ScreenOf(wasp.transform.position));
             Assert.Equal(WaspBehaviour.STATE_STANDING, wasp.State);
-            Assert.False(Result());
+            Assert.False(RoundResult());
         }
     }
 }

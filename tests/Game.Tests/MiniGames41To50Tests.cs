@@ -2,74 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Analytics;
 using Xunit;
 using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-    /// <summary>
-    /// MiniGameTest.RoundResult reads DidWin, which the run's start has already set (Initialize
-    /// starts the first game through NextGame(true)), so it answers true before the round ends.
-    /// The round's own result is the next win or fail that NextGame records.
-    /// </summary>
-    public abstract class RoundTest : MiniGameTest
-    {
-        /// <summary>Runs frames (doing eachFrame before each) until NextGame records the round's result.</summary>
-        protected static bool? Result(float maxSeconds = 20f, Action eachFrame = null)
-        {
-            string[] results = null;
-            bool ended = Engine.RunUntil(() =>
-            {
-                if (eachFrame != null) eachFrame();
-                return (results = Analytics.Events.Select(e => e.Key).Where(k => k == "UserWinGame" || k == "UserFailGame").ToArray()).Length > 1;
-            }, maxSeconds);
-            if (!ended) return null;
-            return results[1] == "UserWinGame";
-        }
-
-        /// <summary>From the next frame on, a PhysicsPlayer plays the physics engine's part (in a top view, without gravity).</summary>
-        protected static void PhysicsRuns(bool gravity = true)
-        {
-            new GameObject("Physics").AddComponent<PhysicsPlayer>().Gravity = gravity ? Physics2D.gravity : Vector2.zero;
-        }
-    }
-
-    /// <summary>
-    /// Plays the physics engine's part, which the stand-in leaves to tests: each fixed step, bodies
-    /// that are not kinematic fall under gravity and their forces, and two colliders, one of them
-    /// a trigger and one on a body, that come to touch get OnTriggerEnter2D on both objects.
-    /// </summary>
-    public sealed class PhysicsPlayer : MonoBehaviour
-    {
-        readonly HashSet<(Collider2D, Collider2D)> _Touching = new HashSet<(Collider2D, Collider2D)>();
-        internal Vector2 Gravity;
-
-        void FixedUpdate()
-        {
-            foreach (Rigidbody2D body in FindObjectsOfType<Rigidbody2D>().Where(b => !b.isKinematic))
-            {
-                body.velocity += (Gravity + body._Force) * Time.fixedDeltaTime;
-                body._Force = Vector2.zero;
-                body.transform.position += (Vector3)(body.velocity * Time.fixedDeltaTime);
-            }
-            Collider2D[] all = Physics2D.All().ToArray();
-            bool[] onBody = all.Select(c => c.GetComponent<Rigidbody2D>() != null).ToArray();
-            for (int i = 0; i < all.Length; i++)
-                for (int j = i + 1; j < all.Length; j++)
-                {
-                    Collider2D a = all[i], b = all[j];
-                    if (!(onBody[i] || onBody[j]) || !(a.isTrigger || b.isTrigger) || !a.IsTouching(b)) _Touching.Remove((a, b));
-                    else if (_Touching.Add((a, b)))
-                    {
-                        Engine.Send(a.gameObject, "OnTriggerEnter2D", b);
-                        Engine.Send(b.gameObject, "OnTriggerEnter2D", a);
-                    }
-                }
-        }
-    }
-
-    public class WireSceneTests : RoundTest
+    public class WireSceneTests : MiniGameTest
     {
         static void DragTo(GameObject end, Vector3 target)
         {
@@ -86,9 +24,9 @@ namespace Game.Tests
             DragTo(tops[0].gameObject, tops[0].Bottom.transform.position);
             DragTo(tops[1].gameObject, tops[1].Bottom.transform.position);
             DragTo(tops[2].Bottom, tops[2].transform.position);
-            Assert.Null(Result(1f));
+            Assert.Null(RoundResult(1f));
             DragTo(tops[3].Bottom, tops[3].transform.position);
-            Assert.True(Result());
+            Assert.True(RoundResult());
         }
 
         [Fact]
@@ -98,11 +36,11 @@ namespace Game.Tests
             WireBehaviour top = Object.FindObjectsOfType<WireBehaviour>()[0];
             WireBottomBehaviour other = Object.FindObjectsOfType<WireBottomBehaviour>().Single(b => b.gameObject != top.Bottom);
             DragTo(top.gameObject, other.transform.position);
-            Assert.False(Result(3f)); // before the 5.5 s timer
+            Assert.False(RoundResult(3f)); // before the 5.5 s timer
         }
     }
 
-    public class Putz2Tests : RoundTest
+    public class Putz2Tests : MiniGameTest
     {
         Putz2Player _Player;
 
@@ -111,9 +49,9 @@ namespace Game.Tests
         {
             Play<Putz2Controller>("Putz2Scene");
             _Player = Object.FindObjectOfType<Putz2Player>();
-            PhysicsRuns();
+            PhysicsPlay.Runs(true);
             float end = Time.time + holdSeconds;
-            return Result(12f, () =>
+            return RoundResult(12f, () =>
             {
                 if (Time.time < end) Engine.MouseDown(new Vector2(480f, 320f)); else Engine.MouseUp();
             });
@@ -141,7 +79,7 @@ namespace Game.Tests
         }
     }
 
-    public class Dunce2Tests : RoundTest
+    public class Dunce2Tests : MiniGameTest
     {
         [Fact]
         public void EachOrganTurnedAndDroppedInItsPlaceWins()
@@ -163,11 +101,11 @@ namespace Game.Tests
                     Engine.Seconds(0.2f);
                 }
             }
-            Assert.True(Result());
+            Assert.True(RoundResult());
         }
     }
 
-    public class PirateClodTests : RoundTest
+    public class PirateClodTests : MiniGameTest
     {
         PirateClodChest[] _Chests;
 
@@ -188,7 +126,7 @@ namespace Game.Tests
         public void TappingTheChestWithTheGoldAfterTheShuffleWins()
         {
             Engine.Send(Shuffled().gameObject, "OnMouseDown");
-            Assert.True(Result());
+            Assert.True(RoundResult());
         }
 
         [Fact]
@@ -196,11 +134,11 @@ namespace Game.Tests
         {
             PirateClodChest gold = Shuffled();
             Engine.Send(_Chests.First(c => c != gold).gameObject, "OnMouseDown");
-            Assert.False(Result(2f));
+            Assert.False(RoundResult(2f));
         }
     }
 
-    public class PirateDippyTests : RoundTest
+    public class PirateDippyTests : MiniGameTest
     {
         /// <summary>
         /// Plays the round; a balancing player watches Dippy's lean and how fast it changes, and
@@ -210,7 +148,7 @@ namespace Game.Tests
         {
             PirateDippySceneController game = Play<PirateDippySceneController>("PirateDippyScene", difficulty);
             float last = float.NaN;
-            return Result(maxSeconds, () =>
+            return RoundResult(maxSeconds, () =>
             {
                 float z = game.Dippy.transform.rotation.eulerAngles.z, lean = (z > 180f ? z - 360f : z) / 60f;
                 float swing = float.IsNaN(last) ? 0f : (lean - last) * 600f;
@@ -239,7 +177,7 @@ namespace Game.Tests
         }
     }
 
-    public class PirateStupeTests : RoundTest
+    public class PirateStupeTests : MiniGameTest
     {
         /// <summary>Watches the aiming dots until the arc they draw ends as asked, then taps to fire, and lets Stupe fly.</summary>
         bool? Fire(Func<Vector3, Collider2D, bool> arcEnd)
@@ -247,9 +185,9 @@ namespace Game.Tests
             PirateStupeSceneController game = Play<PirateStupeSceneController>("PirateStupeScene");
             Transform dots = game.DotParent;
             Assert.True(Engine.RunUntil(() => arcEnd(dots.GetChild(dots.childCount - 1).position, game.BoatCollider), 6f));
-            PhysicsRuns();
+            PhysicsPlay.Runs(true);
             Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
-            return Result(4f);
+            return RoundResult(4f);
         }
 
         [Fact]
@@ -265,7 +203,7 @@ namespace Game.Tests
         }
     }
 
-    public class NinnyHalloweenTests : RoundTest
+    public class NinnyHalloweenTests : MiniGameTest
     {
         /// <summary>Reads the potions off the clipboard, then knocks over the ones picked from that order, each once the last has fallen.</summary>
         bool? Knock(Func<int[], IEnumerable<int>> pick)
@@ -275,7 +213,7 @@ namespace Game.Tests
             int[] order = game.ClipSlots.Where(s => s.gameObject.activeSelf).Select(s => Array.IndexOf(game.ClipSymbols, s.sprite)).ToArray();
             Assert.Equal(5, order.Length);
             NinnyHalloweenButton[] potions = Object.FindObjectsOfType<NinnyHalloweenButton>();
-            PhysicsRuns();
+            PhysicsPlay.Runs(true);
             foreach (int index in pick(order))
             {
                 Transform potion = potions.Single(p => p.Index == index).transform;
@@ -283,7 +221,7 @@ namespace Game.Tests
                 Assert.True(Engine.RunUntil(() => potion.position.y < -2.6f, 2f));
                 Engine.Frame();
             }
-            return Result();
+            return RoundResult();
         }
 
         [Fact]
@@ -299,7 +237,7 @@ namespace Game.Tests
         }
     }
 
-    public class DimwitHalloweenTests : RoundTest
+    public class DimwitHalloweenTests : MiniGameTest
     {
         [Fact]
         public void HammeringEveryNailOnTheBoardsInWins()
@@ -309,23 +247,23 @@ namespace Game.Tests
             Assert.Equal(4, nails.Length);
             for (int tap = 0; tap < 3; tap++)
             {
-                Assert.Null(Result(0.1f));
+                Assert.Null(RoundResult(0.1f));
                 foreach (DimwitHalloweenNail nail in nails) Engine.Click(nail.gameObject);
             }
-            Assert.True(Result());
+            Assert.True(RoundResult());
         }
     }
 
-    public class HaplessHalloweenTests : RoundTest
+    public class HaplessHalloweenTests : MiniGameTest
     {
         [Fact]
         public void SlidingThePumpkinUnderEveryCandyLastsTheTimeAndWins()
         {
             Play<HaplessHalloweenController>("HaplessHalloweenScene");
-            PhysicsRuns();
+            PhysicsPlay.Runs(true);
             Transform pumpkin = Object.FindObjectOfType<HaplessHalloweenPumpkin>().transform;
             // The player slides the pumpkin under the lowest candy.
-            Assert.True(Result(10f, () =>
+            Assert.True(RoundResult(10f, () =>
             {
                 HaplessHalloweenCandy next = Object.FindObjectsOfType<HaplessHalloweenCandy>().OrderBy(c => c.transform.position.y).FirstOrDefault();
                 if (next == null || Mathf.Abs(next.transform.position.x - pumpkin.position.x) < 0.1f) return;
@@ -337,23 +275,23 @@ namespace Game.Tests
         public void ACandyFallingPastThePumpkinLoses()
         {
             Play<HaplessHalloweenController>("HaplessHalloweenScene");
-            PhysicsRuns();
-            Assert.False(Result(6f));
+            PhysicsPlay.Runs(true);
+            Assert.False(RoundResult(6f));
         }
     }
 
-    public class DoofusHolidayTests : RoundTest
+    public class DoofusHolidayTests : MiniGameTest
     {
         [Fact]
         public void TiltingTheBallAlongTheTrailGrowsItToTheGoalAndWins()
         {
             DoofusHolidayController game = Play<DoofusHolidayController>("DoofusHoliday2017Scene", 5);
             Assert.Equal(2, game.Rocks.Count(r => r.activeSelf));
-            PhysicsRuns(false);
+            PhysicsPlay.Runs();
             // Held flat while the ball takes the resting pose, then tipped to the right.
             Engine.Seconds(0.2f);
             Engine.Tilt(new Vector3(0.3f, 0f, -1f));
-            Assert.True(Result());
+            Assert.True(RoundResult());
             Assert.True(Object.FindObjectOfType<DoofusHolidayBall>().transform.localScale.x >= 1.279f);
         }
     }
