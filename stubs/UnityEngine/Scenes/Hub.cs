@@ -7,16 +7,6 @@ namespace UnityEngine
 {
     internal static partial class SceneTable
     {
-        /// <summary>A new child object of the parent with the component (blanks filled, companions beside it).</summary>
-        static T Child<T>(Component parent, string name) where T : Component
-        {
-            GameObject go = new GameObject(name, parent.gameObject.scene.Data);
-            go.transform.SetParent(parent.transform, false);
-            T c = go.AddComponent<T>();
-            AddCompanions(c);
-            return c;
-        }
-
         static void Hidden(params Component[] parts)
         {
             foreach (Component c in parts) c.gameObject.SetActive(false);

@@ -95,8 +95,7 @@ namespace UnityEngine
                 Cutscenes(c);
                 c.DryerAnim.timeScale = 0f;
                 Set(c.DryerAnim, "_animationName", "start");
-                foreach (Collider2D extra in c.Quadrants.Skip(4)) Object.DestroyImmediate(extra.gameObject);
-                c.Quadrants = c.Quadrants.Take(4).ToArray();
+                c.Quadrants = First(c.Quadrants, 4);
                 Place(c.Quadrants.Select(q => q.gameObject).ToArray(), new Vector3(1f, 1f), new Vector3(-1f, 1f), new Vector3(-1f, -1f), new Vector3(1f, -1f));
                 foreach (Collider2D q in c.Quadrants) ((BoxCollider2D)q).size = new Vector2(2f, 2f);
             })));
@@ -110,22 +109,6 @@ namespace UnityEngine
                 c.Bean.transform.position = new Vector3(-3f, -1f, 0f);
                 c.Goal.transform.position = new Vector3(0.5f, -1f, 0f);
             })));
-
-            // The cutscene's win and loss animations, as the base MiniGame plays them.
-            void Cutscenes(MiniGame game)
-            {
-                game.VictoryAnimation = "positive";
-                game.FailureAnimation = "negative";
-            }
-
-            // A new object of the parent's scene under it, at a local position.
-            GameObject Child(GameObject parent, string name, Vector3 localPosition)
-            {
-                GameObject go = new GameObject(name, parent.scene.Data);
-                go.transform.SetParent(parent.transform, false);
-                go.transform.localPosition = localPosition;
-                return go;
-            }
 
             // Sets the local positions of the first objects of a list.
             void Place(GameObject[] objects, params Vector3[] localPositions)

@@ -1,7 +1,4 @@
 // Part of the scene table stand-in (SceneTable.cs): the scenes of mini-games 1 to 10 of GameSequenceController.Scenes.
-using System;
-using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -12,7 +9,7 @@ namespace UnityEngine
             // The plane flies over a ground tagged Goal (touching it crashes) under a cloud tagged Cloud.
             Scenes.Add("AirplaneScene", S(O<AirplaneSceneController>(),
                 O<AirplaneBehavior>(p => p.transform.position = new Vector3(-2f, 1f, 0f)),
-                Named("Ground", O<BoxCollider2D>(g => { g.gameObject.tag = "Goal"; g.transform.position = new Vector3(0f, -3.5f, 0f); g.size = new Vector2(20f, 1f); })),
+                Placed<BoxCollider2D>("Ground", new Vector3(0f, -3.5f, 0f), g => { g.gameObject.tag = "Goal"; g.size = new Vector2(20f, 1f); }),
                 O<AirplaneClouds>(c => { c.gameObject.tag = "Cloud"; c.transform.position = new Vector3(-1f, 3.5f, 0f); c.GetComponent<BoxCollider2D>().size = new Vector2(4f, 1f); })));
             // The butter, tagged Goal, with the turning visual as its first child, rolls over three segments of the spill.
             Scenes.Add("BaconScene", S(O<BaconController>(c => { Cutscenes(c); c.PukeSegments = InScene<PukeCheck>(c); }),
@@ -105,40 +102,6 @@ namespace UnityEngine
         {
             knob.transform.position = new Vector3(x, 0f, 0f);
             knob.LinkedKnob = null;
-        }
-
-        /// <summary>The cutscene animations that the scene names for the base game's win and loss.</summary>
-        static void Cutscenes(MiniGame game)
-        {
-            game.VictoryAnimation = "positive";
-            game.FailureAnimation = "negative";
-        }
-
-        /// <summary>The components of that type in the scene being built, in the order listed.</summary>
-        static T[] InScene<T>(Component c) where T : Component
-        {
-            return Engine.FindComponents(typeof(T), true).Where(x => x.gameObject.scene.Data == c.gameObject.scene.Data).Cast<T>().ToArray();
-        }
-
-        /// <summary>
-        /// Puts the script, with its companions, on a prefab. A prefab points at no game of a
-        /// scene (the game hands each copy its controller), so the blank made for such a field goes.
-        /// </summary>
-        static T OnPrefab<T>(GameObject prefab) where T : Component
-        {
-            T script = prefab.AddComponent<T>();
-            AddCompanions(script);
-            foreach (FieldInfo f in Placeholders.SerializedFields(typeof(T)).Where(f => typeof(MiniGame).IsAssignableFrom(f.FieldType)))
-            {
-                f.SetValue(script, null);
-            }
-            return script;
-        }
-
-        static Entry Named(string name, Entry entry)
-        {
-            entry.Name = name;
-            return entry;
         }
     }
 }

@@ -10,7 +10,7 @@ namespace UnityEngine
         {
             Scenes.Add("HotdogScene", S(O<HotdogSceneController>(h =>
             {
-                Outcomes(h);
+                Cutscenes(h);
                 // The mustard line: four trigger pieces along y = 0; a paint blob is a Goal-tagged trigger.
                 Object.DestroyImmediate(h.LineSegments[0].gameObject);
                 h.LineSegments = new[] { -2.25f, -0.75f, 0.75f, 2.25f }.Select(x => Place<HotdogLineSegment>(h, x, 0f)).ToArray();
@@ -20,7 +20,7 @@ namespace UnityEngine
             })));
             Scenes.Add("KidneyScene", S(O<KidneySceneController>(k =>
             {
-                Outcomes(k);
+                Cutscenes(k);
                 // The stitch dots zigzag across the wound, each with its thread and the drag forwarder.
                 for (int i = 0; i < k.Dots.Length; i++)
                 {
@@ -31,7 +31,7 @@ namespace UnityEngine
             })));
             Scenes.Add("Lax2Scene", S(O<Lax2SceneController>(l =>
             {
-                Outcomes(l);
+                Cutscenes(l);
                 // One row of six food slots under the hand's sweep, the layout of every difficulty.
                 Lax2SceneController.FoodSlot row = new Lax2SceneController.FoodSlot();
                 row.Slots = Enumerable.Range(0, 6).Select(i => Place<Transform>(l, -3.75f + i * 1.5f, 0f)).ToList();
@@ -40,17 +40,16 @@ namespace UnityEngine
             })));
             Scenes.Add("MooseScene", S(O<MooseSceneController>(m =>
             {
-                Outcomes(m);
+                Cutscenes(m);
                 // A bullet hole: its cover behaviour and collider, and a spray of blood drops.
                 m.HolePrefab.AddComponent<CircleCollider2D>().radius = 0.75f;
                 m.HolePrefab.AddComponent<MooseHoleBehaviour>().Spawner.Prefab.AddComponent<MooseBloodBehaviour>();
             })));
             Scenes.Add("Ninny2Scene", S(O<Ninny2Controller>(n =>
             {
-                Outcomes(n);
+                Cutscenes(n);
                 // Six symbol slots on the clipboard; six buttons, one per symbol, shown after the clipboard.
-                foreach (SpriteRenderer extra in n.ClipSlots.Skip(6)) Object.DestroyImmediate(extra.gameObject);
-                n.ClipSlots = n.ClipSlots.Take(6).ToArray();
+                n.ClipSlots = First(n.ClipSlots, 6);
                 for (int i = 0; i < 6; i++)
                 {
                     Ninny2Button b = Place<Ninny2Button>(n.GameplayContainer.transform, -2.5f + i, 0f);
@@ -64,29 +63,26 @@ namespace UnityEngine
             })));
             Scenes.Add("Numskull2Scene", S(O<Numskull2Controller>(n =>
             {
-                Outcomes(n);
+                Cutscenes(n);
                 // Numskull is what the asteroids hit; the prefabs are a small, a medium and a large asteroid.
                 n.Numskull.gameObject.tag = "Player";
                 n.Numskull.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
-                foreach (GameObject extra in n.AsteroidPrefabs.Skip(3)) Object.DestroyImmediate(extra);
-                n.AsteroidPrefabs = n.AsteroidPrefabs.Take(3).ToArray();
+                n.AsteroidPrefabs = First(n.AsteroidPrefabs, 3);
                 for (int i = 0; i < 3; i++)
                 {
                     GameObject a = n.AsteroidPrefabs[i];
                     a.AddComponent<CircleCollider2D>().radius = 0.3f + 0.25f * i;
                     a.AddComponent<Rigidbody2D>();
                     a.AddComponent<SpriteRenderer>();
-                    Numskull2Asteroid asteroid = a.AddComponent<Numskull2Asteroid>();
+                    Numskull2Asteroid asteroid = OnPrefab<Numskull2Asteroid>(a);
                     asteroid.Type = (Numskull2Asteroid.AsteroidType)i;
-                    // A prefab points at no scene object: each copy is handed the controller when made.
-                    asteroid.Controller = null;
                     Set(asteroid.PoofAnim, "_animationName", "Poof");
                     asteroid.PoofAnim.gameObject.SetActive(false);
                 }
             })));
             Scenes.Add("Numpty2Scene", S(O<Numpty2SceneController>(n =>
             {
-                Outcomes(n);
+                Cutscenes(n);
                 // The trampoline is the Goal Numpty bounces on; the ground below is the Obstacle.
                 n.Trampoline.gameObject.tag = "Goal";
                 n.Trampoline.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.3f);
@@ -105,18 +101,17 @@ namespace UnityEngine
             })));
             Scenes.Add("PillScene", S(O<PillSceneController>(p =>
             {
-                Outcomes(p);
+                Cutscenes(p);
                 // Six dated bottles on the shelf and six pills in the cutscene, which waits paused until a pick.
                 Object.DestroyImmediate(p.PillSlots[0].gameObject);
                 p.PillSlots = Enumerable.Range(0, 6).Select(i => Place<PillBottle>(p, -3.75f + i * 1.5f, 0f)).ToArray();
-                foreach (GameObject extra in p.CustcenePills.Skip(6)) Object.DestroyImmediate(extra);
-                p.CustcenePills = p.CustcenePills.Take(6).ToArray();
+                p.CustcenePills = First(p.CustcenePills, 6);
                 Set(p.Animation, "_animationName", "Take_Pill");
                 p.Animation.timeScale = 0f;
             })));
             Scenes.Add("Pillock2Scene", S(O<Pillock2SceneController>(p =>
             {
-                Outcomes(p);
+                Cutscenes(p);
                 // The pour falls at x = 0; the cup, dragged along y = 0, starts to the side of it.
                 p.LiquidCollider.transform.position = new Vector3(0f, 1.5f, 0f);
                 p.LiquidCollider.size = new Vector2(0.3f, 2f);
@@ -128,30 +123,18 @@ namespace UnityEngine
             })));
             Scenes.Add("PiranhaScene", S(O<PiranhaSceneController>(p =>
             {
-                Outcomes(p);
+                Cutscenes(p);
                 p.Privates.position = new Vector3(0f, -1f, 0f);
                 p.PiranhaPrefab.AddComponent<CircleCollider2D>().radius = 0.6f;
-                PiranhaBehaviour fish = p.PiranhaPrefab.AddComponent<PiranhaBehaviour>();
-                // A prefab points at no scene object: each copy is handed the controller when made.
-                fish.Controller = null;
+                OnPrefab<PiranhaBehaviour>(p.PiranhaPrefab);
             })));
-        }
-
-        /// <summary>The cutscene animations that the scene names for a won and a lost round.</summary>
-        static void Outcomes(MiniGame game)
-        {
-            game.VictoryAnimation = "Victory";
-            game.FailureAnimation = "Failure";
         }
 
         /// <summary>A child object of the owner with the component (and its companions), placed at a world point.</summary>
         static T Place<T>(Component owner, float x, float y) where T : Component
         {
-            GameObject go = new GameObject(typeof(T).Name, owner.gameObject.scene.Data);
-            go.transform.SetParent(owner.transform);
-            go.transform.position = new Vector3(x, y, 0f);
-            T c = go.AddComponent<T>();
-            AddCompanions(c);
+            T c = Child<T>(owner, typeof(T).Name);
+            c.transform.position = new Vector3(x, y, 0f);
             return c;
         }
     }

@@ -42,7 +42,7 @@ namespace UnityEngine
             {
                 c.Player = InScene<SpacePlayer>(c)[0].gameObject;
                 c.Helmet = InScene<SpaceHelmet>(c)[0].gameObject;
-                AddCompanions(c.AsteroidPrefab.AddComponent<SpaceAsteroid>());
+                OnPrefab<SpaceAsteroid>(c.AsteroidPrefab);
                 c.WorldCollider.points = new Vector2[5];
                 Cutscene(c);
             }), O<SpacePlayer>(), O<SpaceHelmet>(h => h.gameObject.tag = "Goal")));
@@ -111,40 +111,19 @@ namespace UnityEngine
             // The wasp prefab: its script and collider (the controller hands itself to each copy).
             Scenes.Add("WaspScene", S(O<WaspSceneController>(c =>
             {
-                WaspBehaviour wasp = c.WaspPrefab.AddComponent<WaspBehaviour>();
-                AddCompanions(wasp);
-                wasp.Controller = null;
+                OnPrefab<WaspBehaviour>(c.WaspPrefab);
                 Cutscene(c);
             })));
 
             // Helpers of this group's scenes, local so that they meet no other group's names.
-
-            // The components of that type in the scene being built, in the order of its entries.
-            static T[] InScene<T>(Component c) where T : Component
-            {
-                return Engine.Objects.Where(g => g.Alive && g.scene.Data == c.gameObject.scene.Data)
-                    .Select(g => g.GetComponent<T>()).Where(x => x != null).ToArray();
-            }
-
-            // The first n of the blank objects, the others gone.
-            static GameObject[] First(GameObject[] blanks, int n)
-            {
-                foreach (GameObject extra in blanks.Skip(n)) Object.DestroyImmediate(extra);
-                return blanks.Take(n).ToArray();
-            }
 
             // The game's cutscene, off until the round ends: the animation it plays once shown, or
             // else the victory and failure animations that MiniGame plays on it.
             static void Cutscene(MiniGame game, string animation = null)
             {
                 game.CutsceneAnimation.gameObject.SetActive(false);
-                if (animation != null)
-                {
-                    Set(game.CutsceneAnimation, "_animationName", animation);
-                    return;
-                }
-                game.VictoryAnimation = "win";
-                game.FailureAnimation = "lose";
+                if (animation != null) Set(game.CutsceneAnimation, "_animationName", animation);
+                else Cutscenes(game);
             }
 
             static Entry At<T>(float x, float y) where T : Component
@@ -165,9 +144,8 @@ namespace UnityEngine
             {
                 return O<BoxCollider2D>(b =>
                 {
-                    b.isTrigger = true;
+                    Trigger(b.gameObject, "Untagged", new Vector2(0.5f, 4f));
                     b.transform.position = new Vector3(x, 0f, 0f);
-                    b.size = new Vector2(0.5f, 4f);
                 });
             }
 
@@ -175,10 +153,8 @@ namespace UnityEngine
             {
                 return O<BoxCollider2D>(g =>
                 {
-                    g.gameObject.tag = "Goal";
-                    g.isTrigger = true;
+                    Trigger(g.gameObject, "Goal", new Vector2(5f, 10f));
                     g.transform.position = new Vector3(x, 0f, 0f);
-                    g.size = new Vector2(5f, 10f);
                 });
             }
 

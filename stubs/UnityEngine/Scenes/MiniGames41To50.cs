@@ -8,9 +8,9 @@ namespace UnityEngine
     {
         static partial void MiniGames41To50()
         {
-            Scenes.Add("WireScene", S(O<WireSceneController>(c => { Cutscene41To50(c); c.WireTops = new GameObject[4]; c.WireBottoms = new GameObject[4]; }),
+            Scenes.Add("WireScene", S(O<WireSceneController>(c => { Cutscenes(c); c.WireTops = new GameObject[4]; c.WireBottoms = new GameObject[4]; }),
                 WireTop(0), WireTop(1), WireTop(2), WireTop(3), WireBottom(0), WireBottom(1), WireBottom(2), WireBottom(3)));
-            Scenes.Add("Putz2Scene", S(O<Putz2Controller>(Cutscene41To50),
+            Scenes.Add("Putz2Scene", S(O<Putz2Controller>(Cutscenes),
                 O<Putz2Player>(p =>
                 {
                     p.gameObject.tag = "Player";
@@ -22,7 +22,7 @@ namespace UnityEngine
             Scenes.Add("Dunce2Scene", S(O<Dunce2Controller>(Dunce2Organs), Dunce2GoalAt(Dunce2Organ.OrganType.Heart, -3f, 0),
                 Dunce2GoalAt(Dunce2Organ.OrganType.Lungs, -1f, 90), Dunce2GoalAt(Dunce2Organ.OrganType.KidneyL, 1f, 180), Dunce2GoalAt(Dunce2Organ.OrganType.KidneyR, 3f, 270)));
             Scenes.Add("PirateClodScene", S(O<PirateClodSceneController>(PirateClodAnchors), PirateClodChestAt(0), PirateClodChestAt(1), PirateClodChestAt(2)));
-            Scenes.Add("PirateDippyScene", S(O<PirateDippySceneController>(Cutscene41To50)));
+            Scenes.Add("PirateDippyScene", S(O<PirateDippySceneController>(Cutscenes)));
             Scenes.Add("PirateStupeScene", S(O<PirateStupeSceneController>(PirateStupeBoat), O<PirateStupe>(s =>
             {
                 s.Controller.StupeParent = s.transform;
@@ -33,45 +33,36 @@ namespace UnityEngine
             })));
             Scenes.Add("NinnyHalloweenScene", S(O<NinnyHalloweenController>(c =>
             {
-                Cutscene41To50(c);
+                Cutscenes(c);
                 c.ClipSlots = c.ClipSlots.Take(5).ToArray();
                 c.GameplayContainer.SetActive(false);
             }), NinnyPotion(0), NinnyPotion(1), NinnyPotion(2), NinnyPotion(3), NinnyPotion(4)));
             Scenes.Add("DimwitHalloweenScene", S(O<DimwitHalloweenController>(c =>
             {
-                Cutscene41To50(c);
+                Cutscenes(c);
                 c.Boards = c.Boards.Take(3).ToArray();
                 foreach (GameObject board in c.Boards) board.SetActive(false);
             }), DimwitNail(0), DimwitNail(1), DimwitNail(2), DimwitNail(3), DimwitNail(4), DimwitNail(5)));
             Scenes.Add("HaplessHalloweenScene", S(O<HaplessHalloweenController>(c =>
             {
-                Cutscene41To50(c);
+                Cutscenes(c);
                 c.Anchors = c.Anchors.Take(4).ToArray();
                 for (int i = 0; i < 4; i++) c.Anchors[i].position = new Vector3(new[] { -4f, -2f, 2f, 4f }[i], 4.61f, 0f);
                 c.CandyPrefab.AddComponent<SpriteRenderer>();
                 AddCompanions(c.CandyPrefab.AddComponent<HaplessHalloweenCandy>());
             }), O<HaplessHalloweenPumpkin>(p =>
             {
-                p.gameObject.tag = "Goal";
-                p.GetComponent<BoxCollider2D>().isTrigger = true;
-                p.GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 1f);
+                Trigger(p.gameObject, "Goal", new Vector2(1.5f, 1f));
                 p.transform.position = new Vector3(0f, -3f, 0f);
             })));
             Scenes.Add("DoofusHoliday2017Scene", S(O<DoofusHolidayController>(c =>
             {
-                Cutscene41To50(c);
+                Cutscenes(c);
                 c.Rocks = c.Rocks.Take(2).ToArray();
                 foreach (GameObject rock in c.Rocks) rock.SetActive(false);
             }), O<DoofusHolidayBall>(b => b.transform.position = new Vector3(-6.5f, 0f, 0f)),
                 PukePatch(0), PukePatch(1), PukePatch(2), PukePatch(3), PukePatch(4), PukePatch(5),
                 PukePatch(6), PukePatch(7), PukePatch(8), PukePatch(9), PukePatch(10), PukePatch(11)));
-        }
-
-        /// <summary>The names of the cutscene's win and loss animations, as the scene file holds them.</summary>
-        static void Cutscene41To50(MiniGame game)
-        {
-            game.VictoryAnimation = "win";
-            game.FailureAnimation = "fail";
         }
 
         /// <summary>The top end of a wire in its slot (0 to 3 from the left), hidden until the round picks it.</summary>
@@ -103,7 +94,7 @@ namespace UnityEngine
         /// <summary>The organ prefabs, one of each type, spawned at the bottom.</summary>
         static void Dunce2Organs(Dunce2Controller c)
         {
-            Cutscene41To50(c);
+            Cutscenes(c);
             c.SpawnPoint.position = new Vector3(0f, -3f, 0f);
             foreach (Dunce2Organ.OrganType type in Enum.GetValues(typeof(Dunce2Organ.OrganType)))
             {
@@ -131,7 +122,7 @@ namespace UnityEngine
         /// <summary>The three places the chests stand in, left to right.</summary>
         static void PirateClodAnchors(PirateClodSceneController c)
         {
-            Cutscene41To50(c);
+            Cutscenes(c);
             for (int i = 0; i < 3; i++)
             {
                 c.Anchors[i] = new GameObject("Anchor" + i, c.gameObject.scene.Data);
@@ -147,12 +138,9 @@ namespace UnityEngine
         /// <summary>The cannon and its dots at the origin, the boat (the goal) at the height it fires from.</summary>
         static void PirateStupeBoat(PirateStupeSceneController c)
         {
-            Cutscene41To50(c);
-            BoxCollider2D boat = (BoxCollider2D)c.BoatCollider;
-            boat.gameObject.tag = "Goal";
-            boat.isTrigger = true;
-            boat.size = new Vector2(0.4f, 0.3f);
-            boat.transform.position = new Vector3(1.8f, 0f, 0f);
+            Cutscenes(c);
+            Trigger(c.BoatCollider.gameObject, "Goal", new Vector2(0.4f, 0.3f));
+            c.BoatCollider.transform.position = new Vector3(1.8f, 0f, 0f);
         }
 
         /// <summary>A potion standing on the shelf (a body held still until knocked), shown with the gameplay.</summary>
@@ -173,11 +161,7 @@ namespace UnityEngine
         {
             return O<DimwitHalloweenNail>(n =>
             {
-                for (int k = 0; k < n.Nails.Length; k++)
-                {
-                    n.Nails[k] = new GameObject("Stage" + k, n.gameObject.scene.Data);
-                    n.Nails[k].transform.SetParent(n.transform, false);
-                }
+                for (int k = 0; k < n.Nails.Length; k++) n.Nails[k] = Child(n.gameObject, "Stage" + k, Vector3.zero);
                 n.transform.SetParent(n.Controller.Boards[i / 2].transform, false);
                 n.transform.localPosition = new Vector3(i % 2 - 0.5f, 0f, 0f);
             });
@@ -188,8 +172,7 @@ namespace UnityEngine
         {
             return O<PukeCheck>(p =>
             {
-                p.GetComponent<BoxCollider2D>().isTrigger = true;
-                p.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+                Trigger(p.gameObject, "Untagged", new Vector2(0.5f, 0.5f));
                 p.transform.position = new Vector3(-5.5f + i, 0f, 0f);
             });
         }

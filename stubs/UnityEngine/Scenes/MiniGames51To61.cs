@@ -75,14 +75,6 @@ namespace UnityEngine
                 Scenes.Add("DunceHoliday2017Scene", S(O<DunceHoliday2017Controller>(Cutscenes)));
             }
 
-            /// <summary>An entry named and placed as the scene file has it.</summary>
-            static Entry Placed<T>(string name, Vector3 position, Action<T> setup = null) where T : Component
-            {
-                Entry e = O<T>(c => { c.transform.position = position; if (setup != null) setup(c); });
-                e.Name = name;
-                return e;
-            }
-
             /// <summary>Six holders in a row at the top, one per category, six spawn points in a row at the bottom.</summary>
             static void MishapValentines(MishapValentinesController g)
             {
@@ -100,8 +92,7 @@ namespace UnityEngine
                     Trigger(holder.gameObject, "Untagged", Vector2.one);
                     Art(holder.gameObject);
                 }
-                MishapValentinesChocolate chocolate = g.ChocolatePrefab.AddComponent<MishapValentinesChocolate>();
-                chocolate.Controller = null;
+                OnPrefab<MishapValentinesChocolate>(g.ChocolatePrefab);
                 g.ChocolatePrefab.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
                 Art(g.ChocolatePrefab);
             }
@@ -205,15 +196,6 @@ namespace UnityEngine
                 g.MainCamera.gameObject.AddComponent<NumptyEaster2018Camera>();
             }
 
-            /// <summary>A child object placed in its parent.</summary>
-            static GameObject Child(GameObject parent, string name, Vector3 localPosition)
-            {
-                GameObject child = new GameObject(name, parent.scene.Data);
-                child.transform.SetParent(parent.transform, false);
-                child.transform.localPosition = localPosition;
-                return child;
-            }
-
             /// <summary>A private serialized field's value.</summary>
             static object Get(object target, string field)
             {
@@ -224,36 +206,6 @@ namespace UnityEngine
             static void Art(GameObject go)
             {
                 foreach (string name in new[] { "Sprite", "Mask" }) Child(go, name, Vector3.zero).AddComponent<SpriteRenderer>();
-            }
-
-            /// <summary>The first blanks of an array, the others removed.</summary>
-            static T[] First<T>(T[] blanks, int count) where T : Object
-            {
-                foreach (T extra in blanks.Skip(count)) Object.DestroyImmediate(extra is Component ? ((Component)(object)extra).gameObject : extra);
-                return blanks.Take(count).ToArray();
-            }
-
-            /// <summary>The components of the type placed in the same scene as the component.</summary>
-            static T[] InScene<T>(Component near) where T : Component
-            {
-                return Engine.Objects.Where(o => o.Alive && o.scene.Data == near.gameObject.scene.Data)
-                    .Select(o => o.GetComponent<T>()).Where(c => c != null).ToArray();
-            }
-
-            /// <summary>A tagged trigger box on the object.</summary>
-            static void Trigger(GameObject go, string tag, Vector2 size)
-            {
-                BoxCollider2D box = go.GetComponent<BoxCollider2D>() ?? go.AddComponent<BoxCollider2D>();
-                box.isTrigger = true;
-                box.size = size;
-                go.tag = tag;
-            }
-
-            /// <summary>The cutscene animations that the scene names for the round's end.</summary>
-            static void Cutscenes(MiniGame game)
-            {
-                game.VictoryAnimation = "positive_scene";
-                game.FailureAnimation = "negative_scene";
             }
         }
     }
