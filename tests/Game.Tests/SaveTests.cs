@@ -1,0 +1,118 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using JalraTra.Core.Common;
+using JalraTra.Core.SceneManagement;
+using LitJson;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Saved progress: save.json of GameSaveManager and the PlayerPrefs of PlayerData, across starts of the game.</summary>
+    public class SaveTests : World
+    {
+        string SaveFile { get { return Path.Combine(DataPath, "save.json"); } }
+
+        public SaveTests()
+        {
+            Relaunch();
+        }
+
+        /// <summary>Starts the game (again) from scene 0 to the splash, with what it saved.</summary>
+        static void Relaunch()
+        {
+            Engine.Reset();
+            // A new process: GameSaveManager keeps Singleton's "initialized" flag past its OnDestroy.
+            typeof(Singleton<GameSaveManager>).GetField("_Initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            new GameObject().AddComponent<FirstLoadController>();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("Splash").isLoaded && !SceneLoader.Instance.IsWorking, 5f));
+        }
+
+        [Fact]
+        public void CoinsOfTheFreeCoinsVideoAreSavedAndTheNextStartHasThem()
+        {
+            StoreController.Instance.HandleFreeCoinsClick();
+            Assert.Equal("SDKVideoShow", AndroidJavaObject.Calls.Last().Method);
+            SDKAdaptController.instance.SDKVideoBack("AwardCoin");
+            Engine.Frame();
+            Assert.Equal(100, (int)JsonMapper.ToObject(File.ReadAllText(SaveFile))["Money"]);
+
+            Relaunch();
+            Assert.Equal(100, GameSaveManager.Instance.Money);
+        }
+
+        [Fact]
+        public void EverySavedFieldIsReadBack_WrittenOnceAFrameInLateUpdate()
+        {
+            string before = File.ReadAllText(SaveFile);
+            GameSaveManager save = GameSaveManager.Instance;
+            save.Inventory.AddItem("Hair02");
+            save.Seen.AddItem("Scarf01");
+            save.AddPlaylistScene("FireScene");
+            save.UnlockGame("DryerScene");
+            save.HasEnteredBuildABean = true;
+            save.UseBeanInGame = true;
+            BeanState bean = new BeanState();
+            bean.LoadFromJSON(JsonMapper.ToObject("{\"parts\":{\"Hair\":\"Hair02\"},\"colors\":{\"Skin\":\"Skin02\"}}"));
+            save.CurrentBean = bean;
+            save.ConsumeMoney(0, "nothing");
+            Assert.Equal(before, File.ReadAllText(SaveFile));
+            Engine.Frame();
+            Assert.NotEqual(before, File.ReadAllText(SaveFile));
+
+            Relaunch();
+            save = GameSaveManager.Instance;
+            Assert.True(save.Inventory.ContainsItem("Hair02") && save.Inventory.ContainsItem("Body01"));
+            Assert.True(save.Seen.ContainsItem("Scarf01"));
+            Assert.Equal(new List<string> { "FireScene" }, save.AvailableScenes);
+            Assert.True(save.IsGameUnlocked("DryerScene"));
+            Assert.True(save.HasEnteredBuildABean && save.UseBeanInGame);
+            Assert.Equal("Hair02", save.CurrentBean.AttireIDs[BeanPartData.Type.Hair]);
+            Assert.Equal("Skin02", save.CurrentBean.ColorIDs["Skin"]);
+        }
+
+        [Fact]
+        public void WhatASaveLacksFallsBackToTheDefaults_AFreshInstallWritesThemAtOnce()
+        {
+            JsonData fresh = JsonMapper.ToObject(File.ReadAllText(SaveFile));
+            Assert.True((bool)fresh["FirstSession"]);
+            Assert.Equal("Body01", (string)fresh["CurrentBean"]["parts"]["Body_Type"]);
+            Assert.Equal(5, fresh["Inventory"]["items"].Count);
+
+            File.WriteAllText(SaveFile, "{\"Money\": 40, \"FirstSession\": false}");
+            Relaunch();
+            GameSaveManager save = GameSaveManager.Instance;
+            Assert.Equal(40, save.Money);
+            Assert.False(save.IsFirstSession);
+            Assert.Same(DataManager.Instance.DefaultBean, save.CurrentBean);
+            Assert.True(save.Inventory.ContainsItem("Death01"));
+            Assert.Equal("Body01", (string)JsonMapper.ToObject(File.ReadAllText(SaveFile))["CurrentBean"]["parts"]["Body_Type"]);
+        }
+
+        [Fact]
+        public void PlayerPrefsKeepTheHighScoreAndUnlocks_APendingUnlockHoldsTheNextUntilSeen()
+        {
+            PlayerData data = PlayerData.Instance;
+            Assert.True(data.SetHighScore(50));
+            Assert.Equal(1, data.GetUnlockLevel());
+            Assert.True(data.GetHasNewThingsOnTitle() && data.GetHasNewCharacterOnTitle());
+            Assert.False(data.SetHighScore(50));
+            Assert.Equal(1, data.GetUnlockLevel());
+            data.ToggleSound(false);
+
+            Relaunch();
+            data = PlayerData.Instance;
+            Assert.Equal(50, data.GetHighScore());
+            Assert.True(data.GetHasNewThingsOnTitle());
+            Assert.Equal(0f, AudioListener.volume);
+            data.SetHasSeenNewThings();
+            data.SetUnlockLevel(4);
+            data.SetHighScore(800);
+            Assert.Equal(5, data.GetUnlockLevel());
+            Assert.True(data.GetHasNewVideoOnTitle() && !data.GetHasNewCharacterOnTitle());
+        }
+    }
+}
