@@ -11,25 +11,30 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Saved progress: save.json of GameSaveManager and the PlayerPrefs of PlayerData, across starts of the game.</summary>
-    public class SaveTests : World
+    /// <summary>A world where the game is started from scene 0, as the engine does, and can be started again.</summary>
+    public abstract class LaunchWorld : World
     {
-        string SaveFile { get { return Path.Combine(DataPath, "save.json"); } }
-
-        public SaveTests()
+        protected LaunchWorld()
         {
-            Relaunch();
+            Launch();
         }
 
-        /// <summary>Starts the game (again) from scene 0 to the splash, with what it saved.</summary>
-        static void Relaunch()
+        /// <summary>Starts the game (again) to the splash, with what it saved and the device's language.</summary>
+        protected static void Launch(SystemLanguage language = SystemLanguage.English)
         {
             Engine.Reset();
+            Application.systemLanguage = language;
             // A new process: GameSaveManager keeps Singleton's "initialized" flag past its OnDestroy.
             typeof(Singleton<GameSaveManager>).GetField("_Initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             new GameObject().AddComponent<FirstLoadController>();
             Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("Splash").isLoaded && !SceneLoader.Instance.IsWorking, 5f));
         }
+    }
+
+    /// <summary>Saved progress: save.json of GameSaveManager and the PlayerPrefs of PlayerData, across starts of the game.</summary>
+    public class SaveTests : LaunchWorld
+    {
+        string SaveFile { get { return Path.Combine(DataPath, "save.json"); } }
 
         [Fact]
         public void CoinsOfTheFreeCoinsVideoAreSavedAndTheNextStartHasThem()
@@ -40,7 +45,7 @@ namespace Game.Tests
             Engine.Frame();
             Assert.Equal(100, (int)JsonMapper.ToObject(File.ReadAllText(SaveFile))["Money"]);
 
-            Relaunch();
+            Launch();
             Assert.Equal(100, GameSaveManager.Instance.Money);
         }
 
@@ -63,7 +68,7 @@ namespace Game.Tests
             Engine.Frame();
             Assert.NotEqual(before, File.ReadAllText(SaveFile));
 
-            Relaunch();
+            Launch();
             save = GameSaveManager.Instance;
             Assert.True(save.Inventory.ContainsItem("Hair02") && save.Inventory.ContainsItem("Body01"));
             Assert.True(save.Seen.ContainsItem("Scarf01"));
@@ -83,7 +88,7 @@ namespace Game.Tests
             Assert.Equal(5, fresh["Inventory"]["items"].Count);
 
             File.WriteAllText(SaveFile, "{\"Money\": 40, \"FirstSession\": false}");
-            Relaunch();
+            Launch();
             GameSaveManager save = GameSaveManager.Instance;
             Assert.Equal(40, save.Money);
             Assert.False(save.IsFirstSession);
@@ -103,7 +108,7 @@ namespace Game.Tests
             Assert.Equal(1, data.GetUnlockLevel());
             data.ToggleSound(false);
 
-            Relaunch();
+            Launch();
             data = PlayerData.Instance;
             Assert.Equal(50, data.GetHighScore());
             Assert.True(data.GetHasNewThingsOnTitle());
