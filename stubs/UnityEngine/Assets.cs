@@ -2,7 +2,8 @@
 // Sprite, textures (with a real PNG encoder), Material, Shader, Mesh, AnimationClip and
 // AnimationCurve; Resources.Load from the Resources/ folder beside the build (TextAssets from
 // .json/.txt/.bytes/.csv files, a ScriptableObject from a JSON file of its fields, null where no
-// file is, and a blank placeholder named by the path for art); JsonUtility.FromJson.
+// file is, and a blank placeholder named by the path for art), Resources.FindObjectsOfTypeAll;
+// JsonUtility.FromJson.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -266,6 +267,12 @@ namespace UnityEngine
         public static AsyncOperation UnloadUnusedAssets()
         {
             return new AsyncOperation { _IsDone = true };
+        }
+
+        /// <summary>Every object of the type the engine holds: active or not, in a scene or an asset (a prefab's).</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            return Engine.Objects.Where(g => g.Alive).SelectMany(g => new Object[] { g }.Concat(g._Components.Where(c => c.Alive))).OfType<T>().ToArray();
         }
     }
 
