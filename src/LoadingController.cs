@@ -9,7 +9,7 @@ public class LoadingController : MonoBehaviour
     protected GameObject _LoadingScreen;
 
     // Overrideable functions:
-    public virtual IEnumerator CreateLoadingScreen() { yield break; }
+    public virtual IEnumerator CreateLoadingScreen() { _LoadingScreen = Resources.FindObjectsOfTypeAll<LoadingScreenController>()[0].gameObject; yield break; }
 
     public virtual void ToggleLoadingScreen(bool toggle)
     {

@@ -379,6 +379,8 @@ namespace JalraTra.Core.SceneManagement
 			// Start loading... Show the loading screen first.
 			if (sceneLoadDefinition.ShowLoadingScreen)
 			{
+				yield return GetComponent<LoadingController>().CreateLoadingScreen();
+				GetComponent<LoadingController>().ToggleLoadingScreen(true);
 				// Unload all the scenes that aren't static or don't match our base name.
 				yield return UnloadSceneInternal(true);
 			}
@@ -469,6 +471,9 @@ namespace JalraTra.Core.SceneManagement
 			{
 				yield return null;
 			}
+
+			// Hide the loading screen.
+			yield return GetComponent<LoadingController>().FinishLoadingScreen();
 
 			// Toggle the event system back on, so we can interact again.
 			ToggleEventSystem(true);
