@@ -2,8 +2,7 @@
 // Sprite, textures (with a real PNG encoder), Material, Shader, Mesh, AnimationClip and
 // AnimationCurve; Resources.Load from the Resources/ folder beside the build (TextAssets from
 // .json/.txt/.bytes/.csv files, a ScriptableObject from a JSON file of its fields, null where no
-// file is, and a blank placeholder named by the path for art), Resources.FindObjectsOfTypeAll;
-// JsonUtility.FromJson.
+// file is, and a blank placeholder named by the path for art); JsonUtility.FromJson.
 using System;
 using System.Collections;
 using System.Collections.Generic;
