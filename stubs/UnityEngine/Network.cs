@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's downloads and asset bundles. No call leaves this machine: a
-// file:// URL or a path is read from disk (a path into the Android package, Application.dataPath +
-// "!assets/…", from the package's assets: StreamingAssets), an http(s) URL is fetched only from
-// this machine (localhost), anything else fails as without a network. The engine's bundle format is not
+// file:// URL or a path is read from disk, an http(s) URL is fetched only from this machine
+// (localhost), anything else fails as without a network. The engine's bundle format is not
 // rebuilt: a bundle is a folder of its assets (text files become TextAssets; other assets are
 // blanks named by the file), and the manifest asset "AssetBundleManifest" is a JSON file of that
 // name: {"bundles": {"name": {"hash": "…", "dependencies": ["…"]}}}.
@@ -31,6 +30,7 @@ namespace UnityEngine
         {
             if (url.StartsWith("file://")) return new Uri(url).LocalPath;
             if (url.Contains("://")) return null;
+            // A path into the Android package (dataPath + "!assets/…") reads its assets: StreamingAssets.
             string package = Application.dataPath + "!assets/";
             if (url.StartsWith(package)) return Path.Combine(Application.streamingAssetsPath, url.Substring(package.Length));
             return url;
