@@ -276,6 +276,12 @@ namespace UnityEngine
         {
             return new AsyncOperation { _IsDone = true };
         }
+
+        /// <summary>Every object of the type the engine holds: active or not, in a scene or an asset (a prefab's).</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            return Engine.Objects.Where(g => g.Alive).SelectMany(g => new Object[] { g }.Concat(g._Components.Where(c => c.Alive))).OfType<T>().ToArray();
+        }
     }
 
     /// <summary>The engine's JSON serializer: public and [SerializeField] fields, nested [Serializable] classes, arrays and lists.</summary>

@@ -36,6 +36,9 @@ namespace UnityEngine
         {
             if (url.StartsWith("file://")) return new Uri(url).LocalPath;
             if (url.Contains("://")) return null;
+            // A path into the Android package (dataPath + "!assets/…") reads its assets: StreamingAssets.
+            string package = Application.dataPath + "!assets/";
+            if (url.StartsWith(package)) return Path.Combine(Application.streamingAssetsPath, url.Substring(package.Length));
             return url;
         }
 
