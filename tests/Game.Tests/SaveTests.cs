@@ -22,10 +22,8 @@ namespace Game.Tests
         /// <summary>Starts the game (again) to the splash, with what it saved and the device's language.</summary>
         protected static void Launch(SystemLanguage language = SystemLanguage.English)
         {
-            Engine.Reset();
+            Relaunch();
             Application.systemLanguage = language;
-            // A new process: GameSaveManager keeps Singleton's "initialized" flag past its OnDestroy.
-            typeof(Singleton<GameSaveManager>).GetField("_Initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             new GameObject().AddComponent<FirstLoadController>();
             Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("Splash").isLoaded && !SceneLoader.Instance.IsWorking, 5f));
         }
