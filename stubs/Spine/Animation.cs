@@ -27,10 +27,6 @@ namespace Spine {
 		/// <summary>The events, in order of time.</summary>
 		public Event[] Events { get; private set; }
 
-		public EventTimeline (params Event[] events) {
-			Events = (events ?? new Event[0]).OrderBy(e => e.Time).ToArray();
-		}
-
 		/// <summary>Adds the events after lastTime up to and including time.</summary>
 		public void Apply (Skeleton skeleton, float lastTime, float time, ExposedList<Event> firedEvents, float alpha) {
 			if (firedEvents == null) return;

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 
 namespace Spine {
 	public class AtlasPage {
-		public string name;
 		/// <summary>What the engine draws the page with (a Material in Unity).</summary>
 		public object rendererObject;
 	}

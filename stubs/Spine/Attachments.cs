@@ -78,17 +78,7 @@ namespace Spine {
 	public class Skin {
 		readonly Dictionary<KeyValuePair<int, string>, Attachment> attachments = new Dictionary<KeyValuePair<int, string>, Attachment>();
 
-		public Skin (string name) {
-			if (name == null) throw new ArgumentNullException("name");
-			Name = name;
-		}
-
 		public string Name { get; private set; }
-
-		public void AddAttachment (int slotIndex, string name, Attachment attachment) {
-			if (attachment == null) throw new ArgumentNullException("attachment");
-			attachments[new KeyValuePair<int, string>(slotIndex, name)] = attachment;
-		}
 
 		/// <summary>The attachment for the slot index and name, or null.</summary>
 		public Attachment GetAttachment (int slotIndex, string name) {

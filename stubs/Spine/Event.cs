@@ -6,11 +6,6 @@ namespace Spine {
 	public class EventData {
 		public string Name { get; private set; }
 
-		public EventData (string name) {
-			if (name == null) throw new ArgumentNullException("name");
-			Name = name;
-		}
-
 		public override string ToString () {
 			return Name;
 		}
@@ -21,12 +16,6 @@ namespace Spine {
 		/// <summary>Seconds from the start of the animation.</summary>
 		public float Time { get; private set; }
 		public string String { get; set; }
-
-		public Event (float time, EventData data) {
-			if (data == null) throw new ArgumentNullException("data");
-			Time = time;
-			Data = data;
-		}
 
 		public override string ToString () {
 			return Data.Name;

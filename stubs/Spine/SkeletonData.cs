@@ -36,9 +36,6 @@ namespace Spine {
 		readonly bool blank;
 		readonly float blankDuration;
 
-		public SkeletonData () {
-		}
-
 		/// <summary>A blank one, whose placeholder animations last blankAnimationDuration seconds.</summary>
 		internal SkeletonData (float blankAnimationDuration) {
 			blank = true;

@@ -48,7 +48,7 @@ namespace UnityEngine
         public TextureWrapMode wrapMode { get; set; }
     }
 
-    public enum TextureWrapMode { Repeat, Clamp }
+    public enum TextureWrapMode { Clamp = 1 }
     public enum TextureFormat { ARGB32 = 5 }
     public enum RenderTextureFormat { ARGB32 = 0 }
 

@@ -339,8 +339,6 @@ namespace UnityEngine
             public MinMaxCurve(float constant) { constantMax = constant; }
 
             public float constantMax { get; set; }
-
-            public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }
     }
 

@@ -64,11 +64,11 @@ namespace UnityEngine
         OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
     public enum SystemLanguage
     {
-        Chinese = 6, English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Spanish = 34, Unknown = 42
+        Chinese = 6, English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Spanish = 34
     }
 
     public static class Application
@@ -120,7 +120,7 @@ namespace UnityEngine
         }
     }
 
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4 }
+    public enum ScreenOrientation { LandscapeLeft = 3 }
 
     public static class Screen
     {

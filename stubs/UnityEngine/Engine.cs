@@ -97,9 +97,6 @@ namespace UnityEngine
             Scenes.Add(ActiveSceneData);
         }
 
-        /// <summary>Makes Random repeatable.</summary>
-        public static void Seed(int seed) { Random.Seed(seed); }
-
         public static void Frames(int count)
         {
             for (int i = 0; i < count; i++) Frame();
@@ -621,11 +618,6 @@ namespace UnityEngine
         public static void PointerEnter(GameObject target, Vector2 screenPosition)
         {
             Execute<IPointerEnterHandler>(target, h => h.OnPointerEnter(Pointer(screenPosition, target)));
-        }
-
-        public static void PointerExit(GameObject target, Vector2 screenPosition)
-        {
-            Execute<IPointerExitHandler>(target, h => h.OnPointerExit(Pointer(screenPosition, target)));
         }
 
         /// <summary>A tap: down, up and click on the same object.</summary>

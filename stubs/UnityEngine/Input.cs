@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None = 0, Space = 32, A = 97, D = 100, Escape = 27 }
+    public enum KeyCode { Space = 32, A = 97, D = 100, Escape = 27 }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 

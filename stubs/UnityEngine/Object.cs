@@ -203,7 +203,6 @@ namespace UnityEngine
         public bool CompareTag(string tag) { return _GameObject.CompareTag(tag); }
         public T GetComponent<T>() { return _GameObject.GetComponent<T>(); }
         public T GetComponentInParent<T>() { return _GameObject.GetComponentInParent<T>(); }
-        internal T GetComponentInChildren<T>() { return _GameObject.GetComponentInChildren<T>(); }
 
         /// <summary>Calls the named method on every component of this object that has it.</summary>
         public void SendMessage(string methodName, object value)

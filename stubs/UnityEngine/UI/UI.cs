@@ -67,7 +67,7 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-    public enum CanvasUpdate { Prelayout, Layout, PostLayout, PreRender, LatePreRender }
+    public enum CanvasUpdate { }
 
     [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour

@@ -6,13 +6,6 @@ using UnityEngine;
 
 namespace Spine.Unity.MeshGeneration {
 	public class MeshAndMaterials {
-		public readonly Mesh mesh;
-		public readonly Material[] materials;
-
-		public MeshAndMaterials (Mesh mesh, Material[] materials) {
-			this.mesh = mesh;
-			this.materials = materials;
-		}
 	}
 
 	public class SubmeshInstruction {
