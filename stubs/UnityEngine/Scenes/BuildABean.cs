@@ -4,7 +4,6 @@
 // part tabs (the body and hair tabs each open a colour set), the two buy popups, each on its own
 // popup view with its buttons inside, and the buttons' calls.
 using System.Linq;
-using System.Reflection;
 using UnityEngine.Events;
 
 namespace UnityEngine
@@ -19,13 +18,13 @@ namespace UnityEngine
 
             BeanEditorController editor = c.BeanEditor;
             BeanDrop(editor, editor.Characters[0]);
-            editor.Characters = new[] { BeanChild<BeanAppearance>(editor, "Character 1"), BeanChild<BeanAppearance>(editor, "Character 2") };
+            editor.Characters = new[] { Child<BeanAppearance>(editor, "Character 1"), Child<BeanAppearance>(editor, "Character 2") };
             foreach (BeanAppearance bean in editor.Characters) bean.CurrentIdleName = "Idle";
 
             // The list and the tabs are the scene's own (a blank takes the store's in Persistent).
             BeanDrop(c, c.ElementSpawner);
             BeanDrop(c, c.PartTabController);
-            BeanPartDataElementSpawner spawner = c.ElementSpawner = BeanChild<BeanPartDataElementSpawner>(c, "Attire List");
+            BeanPartDataElementSpawner spawner = c.ElementSpawner = Child<BeanPartDataElementSpawner>(c, "Attire List");
             BeanDrop(spawner, spawner.ContainerTemplate);
             BeanDrop(spawner, spawner.Template);
             BeanDrop(spawner, spawner.ContentParent);
@@ -34,7 +33,7 @@ namespace UnityEngine
             spawner.ContentParent = c.AttireScrollRect.content;
 
             ColorSet skin = BeanColors(c, "Skin"), hair = BeanColors(c, "Hair");
-            TabController tabs = c.PartTabController = BeanChild<TabController>(c, "Part Tabs");
+            TabController tabs = c.PartTabController = Child<TabController>(c, "Part Tabs");
             foreach (Transform blank in tabs.transform._Children.ToList()) Object.DestroyImmediate(blank.gameObject);
             tabs.Pages = new[]
             {
@@ -49,7 +48,7 @@ namespace UnityEngine
             c.ShowVideoButton.transform.SetParent(c.BuySingle.transform, false);
             BeanButton(c.ShowVideoButton, c.BuySingle.ShowVideoDiscount);
             BeanPopup(c.BuyMultiple, c.BuyMultiple.HandleBuyButtonClick, c.BuyMultiple.HandleBackButtonClick, c.BuyMultiple.HandleRemoveButtonClick);
-            BeanField<GameObject>(c.BuyMultiple, "_RemoveButtonPrefab").AddComponent<BuyMultipleButton>();
+            ((GameObject)Get(c.BuyMultiple, "_RemoveButtonPrefab")).AddComponent<BuyMultipleButton>();
 
             BeanButton(c.DoneButton.gameObject, c.HandleDoneButtonClick);
             BeanButton(c.BuyButton.gameObject, c.HandleBuyButtonClick);
@@ -57,16 +56,6 @@ namespace UnityEngine
             BeanButton(c.CreateStickerButton.gameObject, c.HandleCreateStickerButtonClick);
             BeanButton(c.PlayButton, c.HandlePlayPressed);
             BeanButton(c.GetMoneyButton, c.HandleGetMoneyClicked);
-        }
-
-        /// <summary>A new child object of the parent with the component (blanks filled, companions beside it).</summary>
-        static T BeanChild<T>(Component parent, string name) where T : Component
-        {
-            GameObject go = new GameObject(name, parent.gameObject.scene.Data);
-            go.transform.SetParent(parent.transform, false);
-            T c = go.AddComponent<T>();
-            AddCompanions(c);
-            return c;
         }
 
         /// <summary>A prefab (an object outside the scene) holding the component, which the game copies.</summary>
@@ -83,11 +72,6 @@ namespace UnityEngine
             if (blank != null && blank.transform.parent == owner.transform) Object.DestroyImmediate(blank.gameObject);
         }
 
-        static T BeanField<T>(object target, string field)
-        {
-            return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
-        }
-
         static void BeanButton(GameObject go, UnityAction call)
         {
             (go.GetComponent<UI.Button>() ?? go.AddComponent<UI.Button>()).onClick.AddListener(call);
@@ -96,7 +80,7 @@ namespace UnityEngine
         /// <summary>A colour set under the controller's ColorSets, with its swatch prefab.</summary>
         static ColorSet BeanColors(BuildABeanController c, string colorName)
         {
-            ColorSet set = BeanChild<ColorSet>(c.ColorSets.transform, colorName);
+            ColorSet set = Child<ColorSet>(c.ColorSets.transform, colorName);
             BeanDrop(set, set.ColorTemplate);
             set.ColorName = colorName;
             set.ColorTemplate = BeanTemplate<ColorButton>("Color Button");
@@ -106,7 +90,7 @@ namespace UnityEngine
         /// <summary>A tab: the part types it lists, the set it opens, its on and off images, and a button that selects it.</summary>
         static TabPage BeanTab(TabController tabs, string name, ExtraSet extraSet, params BeanPartData.Type[] types)
         {
-            TabPage page = BeanChild<TabPage>(tabs, name);
+            TabPage page = Child<TabPage>(tabs, name);
             foreach (Transform blank in page.transform._Children.ToList()) Object.DestroyImmediate(blank.gameObject);
             page.PartType = types;
             page.ExtraSet = extraSet;
@@ -121,11 +105,11 @@ namespace UnityEngine
         /// <summary>A popup on a view of its own (the blank view would be shared by both popups), with its buttons' calls.</summary>
         static void BeanPopup(MonoBehaviour popup, UnityAction buy, UnityAction back, UnityAction remove)
         {
-            BeanDrop(popup, BeanField<PopupView>(popup, "_PopupView"));
+            BeanDrop(popup, (PopupView)Get(popup, "_PopupView"));
             Set(popup, "_PopupView", popup.gameObject.AddComponent<PopupView>());
-            BeanButton(BeanField<GameObject>(popup, "_BuyButton"), buy);
-            BeanButton(BeanField<GameObject>(popup, "_BackButton"), back);
-            BeanButton(BeanField<GameObject>(popup, "_RemoveButton"), remove);
+            BeanButton((GameObject)Get(popup, "_BuyButton"), buy);
+            BeanButton((GameObject)Get(popup, "_BackButton"), back);
+            BeanButton((GameObject)Get(popup, "_RemoveButton"), remove);
         }
     }
 }

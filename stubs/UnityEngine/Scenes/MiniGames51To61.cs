@@ -196,12 +196,6 @@ namespace UnityEngine
                 g.MainCamera.gameObject.AddComponent<NumptyEaster2018Camera>();
             }
 
-            /// <summary>A private serialized field's value.</summary>
-            static object Get(object target, string field)
-            {
-                return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-            }
-
             /// <summary>The "Sprite" and "Mask" children of a chocolate or holder.</summary>
             static void Art(GameObject go)
             {
