@@ -1,9 +1,8 @@
 // Stand-in for the Spine runtime's attachments and skins: Attachment (named), RegionAttachment (a
 // textured quad with its placement and the size of its atlas region), VertexAttachment and
-// MeshAttachment (vertices, UVs and triangles over an atlas region), and Skin (attachments by slot
-// index and name). They hold state; nothing is drawn.
+// MeshAttachment (vertices, UVs and triangles over an atlas region), and Skin (a type the
+// attachment loader's calls name). They hold state; nothing is drawn.
 using System;
-using System.Collections.Generic;
 
 namespace Spine {
 	public abstract class Attachment {
@@ -76,19 +75,5 @@ namespace Spine {
 	}
 
 	public class Skin {
-		readonly Dictionary<KeyValuePair<int, string>, Attachment> attachments = new Dictionary<KeyValuePair<int, string>, Attachment>();
-
-		public string Name { get; private set; }
-
-		/// <summary>The attachment for the slot index and name, or null.</summary>
-		public Attachment GetAttachment (int slotIndex, string name) {
-			Attachment attachment;
-			attachments.TryGetValue(new KeyValuePair<int, string>(slotIndex, name), out attachment);
-			return attachment;
-		}
-
-		public override string ToString () {
-			return Name;
-		}
 	}
 }

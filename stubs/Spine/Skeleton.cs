@@ -41,19 +41,18 @@ namespace Spine {
 		public float B { get { return b; } set { b = value; } }
 		public float A { get { return a; } set { a = value; } }
 
-		/// <summary>The slot of that name, or null where the (non-blank) data has none.</summary>
+		/// <summary>The slot of that name, added to the (blank) data the first time it is asked.</summary>
 		public Slot FindSlot (string slotName) {
 			int index = FindSlotIndex(slotName);
-			return index < 0 ? null : slots.Items[index];
+			return slots.Items[index];
 		}
 
-		/// <summary>The index of the slot of that name in slots, or -1 where the (non-blank) data has none.</summary>
+		/// <summary>The index of the slot of that name in slots, added to the (blank) data the first time it is asked.</summary>
 		public int FindSlotIndex (string slotName) {
 			if (slotName == null) throw new ArgumentNullException("slotName");
 			AddNewSlots();
 			for (int i = 0; i < slots.Count; i++)
 				if (slots.Items[i].data.name == slotName) return i;
-			if (!data.IsBlank) return -1;
 			data.AddSlot(slotName);
 			AddNewSlots();
 			return slots.Count - 1;
@@ -67,15 +66,10 @@ namespace Spine {
 		public void UpdateWorldTransform () {
 		}
 
-		/// <summary>Makes a slot, with its setup attachment, for each slot the data has gained.</summary>
+		/// <summary>Makes a slot, empty, for each slot the data has gained.</summary>
 		void AddNewSlots () {
-			for (int i = slots.Count; i < data.slots.Count; i++) {
-				SlotData slotData = data.slots.Items[i];
-				Slot slot = new Slot(slotData);
-				if (slotData.attachmentName != null && data.defaultSkin != null)
-					slot.attachment = data.defaultSkin.GetAttachment(i, slotData.attachmentName);
-				slots.Add(slot);
-			}
+			for (int i = slots.Count; i < data.slots.Count; i++)
+				slots.Add(new Slot(data.slots.Items[i]));
 		}
 	}
 }

@@ -1,16 +1,14 @@
 // Stand-in for the Spine runtime's SkeletonData and SlotData: the setup data of a skeleton, with
-// its slots (by name, in order), the attachment each slot starts with, and its animations.
-// A blank SkeletonData (what a blank SkeletonDataAsset gives for a missing skeleton file) starts
-// with no slots and no animations and answers every name asked: FindAnimation of any name gives a
-// placeholder animation of the asset's placeholder length with no timelines (so no events), made
-// once per name, and Skeleton.FindSlot / FindSlotIndex of any name add a slot of that name, empty.
+// its slots (by name, in order) and its animations. The skeleton files are missing art, so every
+// SkeletonData is a blank one (what a blank SkeletonDataAsset gives): it starts with no slots and
+// no animations and answers every name asked: FindAnimation of any name gives a placeholder
+// animation of the asset's placeholder length with no timelines (so no events), made once per
+// name, and Skeleton.FindSlot / FindSlotIndex of any name add a slot of that name, empty.
 using System;
 
 namespace Spine {
 	public class SlotData {
 		public string name;
-		/// <summary>The attachment of the default skin that the slot starts with, or null for none.</summary>
-		public string attachmentName;
 
 		public SlotData (int index, string name) {
 			if (name == null) throw new ArgumentNullException("name");
@@ -30,29 +28,23 @@ namespace Spine {
 		public ExposedList<SlotData> slots = new ExposedList<SlotData>();
 		/// <summary>Identifies the skeleton data; the game keys its attachment caches by it.</summary>
 		public string hash = string.Empty;
-		/// <summary>Where each slot's setup attachment is looked up, by slot index and attachment name.</summary>
-		public Skin defaultSkin;
 		readonly ExposedList<Animation> animations = new ExposedList<Animation>();
-		readonly bool blank;
 		readonly float blankDuration;
 
 		/// <summary>A blank one, whose placeholder animations last blankAnimationDuration seconds.</summary>
 		internal SkeletonData (float blankAnimationDuration) {
-			blank = true;
 			blankDuration = blankAnimationDuration;
 			hash = "blank";
 		}
 
 		public ExposedList<SlotData> Slots { get { return slots; } }
 		public ExposedList<Animation> Animations { get { return animations; } }
-		internal bool IsBlank { get { return blank; } }
 
-		/// <summary>The animation of that name, or null; a blank one answers every name.</summary>
+		/// <summary>The animation of that name, made as a placeholder the first time it is asked.</summary>
 		public Animation FindAnimation (string animationName) {
 			if (animationName == null) throw new ArgumentNullException("animationName");
 			foreach (Animation animation in animations)
 				if (animation.Name == animationName) return animation;
-			if (!blank) return null;
 			Animation placeholder = new Animation(animationName, new ExposedList<Timeline>(), blankDuration);
 			animations.Add(placeholder);
 			return placeholder;
