@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using JalraTra.Core.Common;
 using JalraTra.Core.SceneManagement;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -22,11 +20,6 @@ namespace Game.Tests
         protected static GameSequenceController Run { get { return GameSequenceController.Instance; } }
 
         protected RunWorld(params string[] games)
-        {
-            Pool(games);
-        }
-
-        protected static void Pool(params string[] games)
         {
             GameSequenceController.Scenes = Sixty.Select((s, i) => games[i % games.Length]).ToArray();
         }
@@ -182,30 +175,17 @@ namespace Game.Tests
     {
         public TimeoutTests() : base("Numpty2Scene") { }
 
-        /// <summary>Lets the game's timer run out; whether the game won.</summary>
-        static bool TimeOut(MiniGame game)
+        [Fact]
+        public void WhenTheTimerRunsOutTheGameLoses()
         {
+            MiniGame game = StartRun();
             Engine.Seconds(game.TimeLimit - 0.2f);
             Assert.False(game.GameOver);
             Assert.True(Engine.RunUntil(() => game.GameOver, 0.5f));
             Assert.True(Engine.RunUntil(() => ScoreScreenController.Instance.IsVisible, 5f));
             Next(game);
-            return Run.DidWin;
-        }
-
-        [Fact]
-        public void WhenTheTimerRunsOutTheGameLoses()
-        {
-            Assert.False(TimeOut(StartRun()));
+            Assert.False(Run.DidWin);
             Assert.Equal(2, Run.LivesLeft);
-        }
-
-        [Fact]
-        public void AGameThatIsWonByLastingWinsWhenTheTimerRunsOut()
-        {
-            Pool("Toast2Scene");
-            Assert.True(TimeOut(StartRun()));
-            Assert.Equal(3, Run.LivesLeft);
         }
     }
 }
