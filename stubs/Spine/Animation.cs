@@ -2,7 +2,6 @@
 // (the events an animation fires, each at its time) and DeformTimeline (a mesh deform keyed to an
 // attachment). No pose is computed, so only an EventTimeline does anything when applied.
 using System;
-using System.Linq;
 
 namespace Spine {
 	public class Animation {

@@ -1,6 +1,5 @@
 // Stand-in for the Spine runtime's Event and EventData: an event that an animation's EventTimeline
 // fires when its time comes, carrying its data (whose Name says which event it is) and a string.
-using System;
 
 namespace Spine {
 	public class EventData {

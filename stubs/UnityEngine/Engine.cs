@@ -10,7 +10,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {

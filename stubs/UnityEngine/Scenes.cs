@@ -2,7 +2,6 @@
 // (SceneTable.cs) instead of scene files. A load takes effect at the start of the next frame, as
 // in the engine; objects made while a scene is active belong to it, and unloading a scene
 // destroys its objects.
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's Transform and RectTransform: parent and children, with real
 // local and world position, rotation and scale.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 

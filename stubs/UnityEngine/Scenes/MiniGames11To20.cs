@@ -1,5 +1,4 @@
 // Part of the scene table stand-in (SceneTable.cs): the scenes of mini-games 11 to 20 of GameSequenceController.Scenes.
-using System;
 using System.Linq;
 
 namespace UnityEngine

@@ -1,5 +1,4 @@
 // Part of the scene table stand-in (SceneTable.cs): the scenes of mini-games 21 to 30 of GameSequenceController.Scenes.
-using System;
 using System.Linq;
 
 namespace UnityEngine

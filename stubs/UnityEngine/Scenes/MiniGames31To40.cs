@@ -1,5 +1,4 @@
 // Part of the scene table stand-in (SceneTable.cs): the scenes of mini-games 31 to 40 of GameSequenceController.Scenes.
-using System;
 using System.Linq;
 
 namespace UnityEngine
