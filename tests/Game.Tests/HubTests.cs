@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using JalraTra.Core.Common;
 using JalraTra.Core.SceneManagement;
 using LitJson;
 using UnityEngine;
