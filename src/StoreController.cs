@@ -215,8 +215,8 @@ public class StoreController : Singleton<StoreController> {
 			return;
 
 		_PurchasingItem = product;
-		_PurchasingItem.ValidatePurchase();
-		_PurchasingItem = null;
+		ShowSpinner();
+		PurchasingManager.Instance.PurchaseProduct( _KeyToIAP[product.ProductKey] );
 	}
 
 
@@ -556,14 +556,18 @@ public class StoreController : Singleton<StoreController> {
 
 	public void OnRemoveAdsSuccess()
 	{
+		PlayerPrefs.SetInt( "Purchased:DWTD_IAP_REMOVE_ADS", 1 );
 	}
 
 	public void OnDoubleCoinSuccess()
 	{
+		PlayerPrefs.SetInt( "Purchased:DWTD_IAP_COIN_DOUBLER", 1 );
 	}
 
 	public void OnAwardCoinsSuccess( string key )
 	{
+		GameSaveManager.Instance.AwardMoney( ( ulong )_IAPToValue[key] );
+		CoinCounterStore.text = GameSaveManager.Instance.Money.ToString();
 	}
 
 	public void ShowSpinner()

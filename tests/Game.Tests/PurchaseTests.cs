@@ -102,18 +102,15 @@ namespace Game.Tests
             Assert.Equal("550", pack.RewardText.text);
             Assert.Equal(BillingStandIn.Price, main.RemoveAdsProduct.PriceText.text);
             Assert.True(main.RemoveAdsProduct.GetComponent<Selectable>().interactable);
-            ProductItem removeAds = store.Products.Single(p => p.ProductKey == "DWTD_IAP_REMOVE_ADS");
-            bool given = false;
-            removeAds.OnPurchase.AddListener(() => given = true); // what the scene wires to the reward
 
             PurchaseProductRequest request = Buy(RemoveAds);
             Engine.Seconds(3f);
             Assert.Equal(Request.State.Active, request.CurrentState);
-            Assert.False(given);
+            Assert.False(GameSaveManager.Instance.HasRemovedAds);
 
             string transaction = BillingStandIn.Pay(RemoveAds);
             Assert.Equal(Request.State.Success, Outcome(request));
-            Assert.True(given);
+            Assert.True(GameSaveManager.Instance.HasRemovedAds);
             Assert.True(Finished(transaction));
             Assert.False(BillingStandIn.Owns(RemoveAds));
             var revenue = Analytics.Events.Single(e => e.Key == "Transaction").Value;
@@ -133,6 +130,52 @@ namespace Game.Tests
             Assert.Equal("购买失败", StoreController.Instance.ErrorHeader.text);
             Assert.False(Revenue(Coins));
             Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.Method == "consumeProduct");
+        }
+
+        [Fact]
+        public void ACoinPackTappedInTheStoreGivesItsCoinsOncePaid_RemoveAdsPaidShowsOwned_BothKept()
+        {
+            Hub(1f, () => GameSaveManager.Instance.AwardMoney(50));
+            StoreController store = StoreController.Instance;
+            store.Show();
+            Engine.Click(store.Products.Single(p => p.ProductKey == "DWTD_IAP_01").gameObject);
+            Engine.Seconds(3f);
+            Assert.True(BillingStandIn.Waiting(Coins));
+            Assert.Equal(1f, store.LoaderSpinner.GetComponent<CanvasGroup>().alpha);
+            Assert.Equal("50", store.CoinCounterStore.text);
+
+            BillingStandIn.Pay(Coins);
+            Engine.Frame();
+            Assert.Equal("600", store.CoinCounterStore.text);
+            Assert.Equal("600", store.CoinCounterMain.text);
+            Assert.Equal(0f, store.LoaderSpinner.GetComponent<CanvasGroup>().alpha);
+            Engine.Click(store.Products.Single(p => p.ProductKey == "DWTD_IAP_REMOVE_ADS").gameObject);
+            BillingStandIn.Pay(RemoveAds);
+            Engine.Frame();
+
+            Relaunch();
+            Hub(1f);
+            store = StoreController.Instance;
+            store.Show();
+            Assert.Equal("600", store.CoinCounterStore.text);
+            Assert.Equal("OWNED", store.Products.Single(p => p.ProductKey == "DWTD_IAP_REMOVE_ADS").PriceText.text);
+        }
+
+        [Fact]
+        public void ACoinPackDeclinedInTheStoreShowsTheFailureAndGivesNothing()
+        {
+            Hub(1f);
+            StoreController store = StoreController.Instance;
+            store.Show();
+            GameObject pack = store.Products.Single(p => p.ProductKey == "DWTD_IAP_01").gameObject;
+            Engine.Click(pack);
+            BillingStandIn.Decline(Coins);
+            Engine.Frame();
+            Assert.True(store.ErrorPopup.activeSelf);
+            Assert.Equal("购买失败", store.ErrorHeader.text);
+            Assert.Equal("0", store.CoinCounterStore.text);
+            Engine.Click(pack);
+            Assert.True(BillingStandIn.Waiting(Coins));
         }
 
         [Fact]

@@ -65,6 +65,8 @@ namespace Game.Tests
             ProductItem doubler = store.Products.Single(p => p.ProductKey == "DWTD_IAP_COIN_DOUBLER");
             store.OnCoinDoublerClicked(doubler);
             store.BuyPopup.OnBuyPressed(store);
+            BillingStandIn.Pay("com.jalratra.dwtd.coin_doubler");
+            Engine.Frames(2);
             Assert.Equal("DoubleCoin_Store", LastVideo());
             Assert.False(GameSaveManager.Instance.HasCoinDoubler);
 
