@@ -26,6 +26,10 @@ namespace Spine {
 		/// <summary>The events, in order of time.</summary>
 		public Event[] Events { get; private set; }
 
+		internal EventTimeline (Event[] events) {
+			Events = events;
+		}
+
 		/// <summary>Adds the events after lastTime up to and including time.</summary>
 		public void Apply (Skeleton skeleton, float lastTime, float time, ExposedList<Event> firedEvents, float alpha) {
 			if (firedEvents == null) return;

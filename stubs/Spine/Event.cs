@@ -5,6 +5,10 @@ namespace Spine {
 	public class EventData {
 		public string Name { get; private set; }
 
+		internal EventData (string name) {
+			Name = name;
+		}
+
 		public override string ToString () {
 			return Name;
 		}
@@ -15,6 +19,11 @@ namespace Spine {
 		/// <summary>Seconds from the start of the animation.</summary>
 		public float Time { get; private set; }
 		public string String { get; set; }
+
+		internal Event (float time, EventData data) {
+			Time = time;
+			Data = data;
+		}
 
 		public override string ToString () {
 			return Data.Name;

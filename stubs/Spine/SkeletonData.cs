@@ -3,7 +3,9 @@
 // SkeletonData is a blank one (what a blank SkeletonDataAsset gives): it starts with no slots and
 // no animations and answers every name asked: FindAnimation of any name gives a placeholder
 // animation of the asset's placeholder length with no timelines (so no events), made once per
-// name, and Skeleton.FindSlot / FindSlotIndex of any name add a slot of that name, empty.
+// name, and Skeleton.FindSlot / FindSlotIndex of any name add a slot of that name, empty. Where
+// the game waits on an animation's event or end, the scene table gives that placeholder the
+// length and events the art would hold (Hold).
 using System;
 
 namespace Spine {
@@ -48,6 +50,20 @@ namespace Spine {
 			Animation placeholder = new Animation(animationName, new ExposedList<Timeline>(), blankDuration);
 			animations.Add(placeholder);
 			return placeholder;
+		}
+
+		/// <summary>
+		/// What the missing skeleton file holds for one animation that the game waits on: its
+		/// length and its named events at their times (the scene table gives it, as the art would).
+		/// </summary>
+		internal void Hold (string animationName, float duration, params (string name, float time)[] events) {
+			Animation animation = FindAnimation(animationName);
+			animation.Duration = duration;
+			animation.Timelines.Clear();
+			Event[] fired = new Event[events.Length];
+			for (int i = 0; i < events.Length; i++)
+				fired[i] = new Event(events[i].time, new EventData(events[i].name));
+			animation.Timelines.Add(new EventTimeline(fired));
 		}
 
 		internal SlotData AddSlot (string slotName) {

@@ -180,6 +180,9 @@ namespace UnityEngine
     /// <summary>A blank clip lasts one second.</summary>
     public sealed class AnimationClip : Object
     {
+        /// <summary>The clip's AnimationEvents, each the method it calls at its time (the scene table gives them, as the missing art would).</summary>
+        internal readonly List<KeyValuePair<float, string>> _Events = new List<KeyValuePair<float, string>>();
+
         public float length { get; internal set; }
 
         internal AnimationClip() { length = 1f; }

@@ -244,7 +244,10 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The legacy animation component. A blank one holds a one-second clip named "clip", and answers any clip name asked.</summary>
+    /// <summary>
+    /// The legacy animation component. A blank one holds a one-second clip named "clip", and answers
+    /// any clip name asked. A clip's events call their methods as its time passes them.
+    /// </summary>
     public sealed class Animation : Behaviour
     {
         static readonly List<Animation> _Running = new List<Animation>();
@@ -297,7 +300,13 @@ namespace UnityEngine
             {
                 if (!a.Alive || a._Current == null) { _Running.Remove(a); continue; }
                 if (!a._Enabled || !a.gameObject.activeInHierarchy) continue;
+                float from = a._Current._Time;
                 a._Current._Time += Time.deltaTime * a._Current.speed;
+                // An AnimationEvent calls its method on the scripts of the animation's object as its time passes.
+                foreach (KeyValuePair<float, string> e in a._Current._Clip._Events.ToList())
+                {
+                    if (e.Key >= from && e.Key < a._Current._Time + 1e-5f && (e.Key > from || from == 0f)) Engine.Send(a.gameObject, e.Value);
+                }
                 if (!a.isPlaying) _Running.Remove(a);
             }
         }
@@ -342,8 +351,21 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A 3D collider: only its type is used, by OnTriggerEnter.</summary>
-    public class Collider : Component { }
+    /// <summary>A 3D collider, a box of its size around its object (scaled with it), for OnTriggerEnter.</summary>
+    public class Collider : Component
+    {
+        internal Vector3 _Size = Vector3.one;
+
+        public bool isTrigger { get; set; }
+
+        internal bool Touches(Collider other)
+        {
+            Vector3 d = transform.position - other.transform.position;
+            Vector3 a = Vector3.Scale(_Size, transform.lossyScale), b = Vector3.Scale(other._Size, other.transform.lossyScale);
+            return Mathf.Abs(d.x) * 2f <= Mathf.Abs(a.x) + Mathf.Abs(b.x) && Mathf.Abs(d.y) * 2f <= Mathf.Abs(a.y) + Mathf.Abs(b.y)
+                && Mathf.Abs(d.z) * 2f <= Mathf.Abs(a.z) + Mathf.Abs(b.z);
+        }
+    }
 
     public sealed class Collision2D
     {

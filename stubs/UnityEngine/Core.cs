@@ -41,6 +41,12 @@ namespace UnityEngine
             deltaTime = step * _TimeScale;
             time += deltaTime;
         }
+
+        /// <summary>Inside the fixed step deltaTime is fixedDeltaTime, as in Unity; after it, the frame's step again.</summary>
+        internal static void FixedStep(bool inside)
+        {
+            deltaTime = inside ? fixedDeltaTime : unscaledDeltaTime * _TimeScale;
+        }
     }
 
     public static class Debug

@@ -1,8 +1,9 @@
 // Stand-in for the Unity engine's player loop. Not part of Unity: the one static entry that the
 // host and the tests use to reset the world, run frames or seconds, give input and deliver the
-// messages that the engine's physics and event system would send. Each frame runs in the
-// engine's order: scene loads, Start, FixedUpdate, Update, tweens, coroutines, LateUpdate,
-// end of frame (WaitForEndOfFrame, then destroys).
+// pointer events that the event system would send. Each frame runs in the engine's order: scene
+// loads, Start, fixed steps (FixedUpdate, then the physics of Physics2D.cs with its contact
+// messages), OnMouse messages, Update, tweens, coroutines, LateUpdate, end of frame
+// (WaitForEndOfFrame, then destroys).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -89,6 +90,7 @@ namespace UnityEngine
             RethrowErrors = true;
             FrameCount = 0;
             _FixedAccumulator = 0f;
+            _MousePressed = null;
             Time.Reset();
             Fetch.KeepRequestsHere();
             if (Resetting != null) Resetting();
@@ -142,8 +144,12 @@ namespace UnityEngine
             while (_FixedAccumulator >= Time.fixedDeltaTime - 1e-6f && Time.fixedDeltaTime > 0f)
             {
                 _FixedAccumulator -= Time.fixedDeltaTime;
+                Time.FixedStep(true);
                 Broadcast("FixedUpdate");
+                Physics2D.Step(Time.fixedDeltaTime);
+                Time.FixedStep(false);
             }
+            MouseEvents();
             Broadcast("Update");
             if (TweenTick != null) TweenTick();
             RunCoroutines(false);
@@ -542,6 +548,32 @@ namespace UnityEngine
         }
 
         // ---------------------------------------------------------------- input
+
+        static GameObject _MousePressed;
+
+        /// <summary>
+        /// OnMouseDown to the object whose collider is under a new press (through the main camera,
+        /// the nearest first), OnMouseDrag to it each frame the press is held, OnMouseUp as it lifts.
+        /// </summary>
+        static void MouseEvents()
+        {
+            if (Input.GetMouseButtonDown(0) && Camera.main != null)
+            {
+                Vector3 world = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+                Collider2D hit = Physics2D.OverlapPointAll(world).OrderBy(c => c.transform.position.z).FirstOrDefault();
+                _MousePressed = hit == null ? null : hit.gameObject;
+                if (_MousePressed != null) Send(_MousePressed, "OnMouseDown");
+            }
+            else if (_MousePressed != null && _MousePressed.Alive && Input.GetMouseButton(0))
+            {
+                Send(_MousePressed, "OnMouseDrag");
+            }
+            if (_MousePressed != null && Input.GetMouseButtonUp(0))
+            {
+                if (_MousePressed.Alive) Send(_MousePressed, "OnMouseUp");
+                _MousePressed = null;
+            }
+        }
 
         /// <summary>Puts the mouse (and the first touch) down at a screen position for the next frame.</summary>
         public static void MouseDown(Vector2 screenPosition) { Input.SetMouse(screenPosition, true); }

@@ -1,8 +1,12 @@
-// Stand-in for the Unity engine's 2D physics, without dynamics: colliders (box, circle, polygon
+// Stand-in for the Unity engine's 2D physics, the engine's part for every scene. Each fixed step
+// moves every Rigidbody2D by its velocity (a dynamic one first speeding up under the gravity times
+// its gravityScale and the forces it was given), then sends each pair of touching colliders, one
+// of them with a body, OnTriggerEnter2D/Stay2D/Exit2D where one is a trigger, else
+// OnCollisionEnter2D/Stay2D/Exit2D, to both objects as they come to touch, touch and part. The 3D
+// colliders that a scene holds are boxes that send OnTriggerEnter/Exit likewise, with no bodies.
+// There is no collision response: bodies pass through each other. Colliders (box, circle, polygon
 // and edge by their points) placed by their transforms answer OverlapPoint, OverlapCircle,
-// Raycast, IsTouching and OverlapCollider by plain geometry. Trigger and collision messages are
-// sent by a test (Engine.Send) as the physics engine would send them. Rigidbody2D keeps its
-// velocity and the forces it is given.
+// Raycast, IsTouching and OverlapCollider by plain geometry.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -126,9 +130,28 @@ namespace UnityEngine
         internal Vector2 Center;
         internal float Radius;
 
-        internal static Shape Polygon(Vector2[] pts) { return new Shape { Points = pts, Closed = true }; }
-        internal static Shape Polyline(Vector2[] pts) { return new Shape { Points = pts }; }
-        internal static Shape Circle(Vector2 c, float r) { return new Shape { IsCircle = true, Center = c, Radius = r, Points = new[] { c } }; }
+        internal Vector2 Min, Max;
+
+        internal static Shape Polygon(Vector2[] pts) { return Boxed(new Shape { Points = pts, Closed = true }); }
+        internal static Shape Polyline(Vector2[] pts) { return Boxed(new Shape { Points = pts }); }
+        internal static Shape Circle(Vector2 c, float r) { return new Shape { IsCircle = true, Center = c, Radius = r, Points = new[] { c }, Min = c - new Vector2(r, r), Max = c + new Vector2(r, r) }; }
+
+        static Shape Boxed(Shape s)
+        {
+            s.Min = s.Max = s.Points[0];
+            foreach (Vector2 p in s.Points)
+            {
+                s.Min = new Vector2(Mathf.Min(s.Min.x, p.x), Mathf.Min(s.Min.y, p.y));
+                s.Max = new Vector2(Mathf.Max(s.Max.x, p.x), Mathf.Max(s.Max.y, p.y));
+            }
+            return s;
+        }
+
+        /// <summary>Whether the bounding boxes meet, the quick test before Intersects.</summary>
+        internal bool Near(Shape o)
+        {
+            return Min.x <= o.Max.x + 1e-5f && o.Min.x <= Max.x + 1e-5f && Min.y <= o.Max.y + 1e-5f && o.Min.y <= Max.y + 1e-5f;
+        }
 
         IEnumerable<Vector2[]> Segments()
         {
@@ -222,6 +245,10 @@ namespace UnityEngine
 
     public static class Physics2D
     {
+        static readonly HashSet<(Component, Component)> _Touching = new HashSet<(Component, Component)>();
+
+        static Physics2D() { Engine.Resetting += _Touching.Clear; }
+
         static Vector2 _Gravity = new Vector2(0f, -9.81f);
 
         public static Vector2 gravity { get { return _Gravity; } set { _Gravity = value; } }
@@ -240,6 +267,64 @@ namespace UnityEngine
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
         {
             return All().Where(c => c.WorldShape.OverlapsCircle(point, radius)).ToArray();
+        }
+
+        /// <summary>One fixed step: the bodies move, then the contacts that began, go on and ended are sent.</summary>
+        internal static void Step(float dt)
+        {
+            foreach (Rigidbody2D body in Engine.FindComponents(typeof(Rigidbody2D), false).Cast<Rigidbody2D>().ToList())
+            {
+                if (!body.isKinematic) body.velocity += (gravity * body.gravityScale + body._Force) * dt;
+                body._Force = Vector2.zero;
+                body.transform.position += (Vector3)(body.velocity * dt);
+            }
+            HashSet<(Component, Component)> touching = new HashSet<(Component, Component)>();
+            Collider2D[] all = All().ToArray();
+            Shape[] shapes = all.Select(c => c.WorldShape).ToArray();
+            bool[] bodies = all.Select(c => c.GetComponentInParent<Rigidbody2D>() != null).ToArray();
+            for (int i = 0; i < all.Length; i++)
+            {
+                for (int j = i + 1; j < all.Length; j++)
+                {
+                    if ((bodies[i] || bodies[j]) && shapes[i].Near(shapes[j]) && shapes[i].Intersects(shapes[j])) touching.Add((all[i], all[j]));
+                }
+            }
+            Collider[] all3D = Engine.FindComponents(typeof(Collider), false).Cast<Collider>().ToArray();
+            for (int i = 0; i < all3D.Length; i++)
+            {
+                for (int j = i + 1; j < all3D.Length; j++)
+                {
+                    if ((all3D[i].isTrigger || all3D[j].isTrigger) && all3D[i].Touches(all3D[j])) touching.Add((all3D[i], all3D[j]));
+                }
+            }
+            foreach ((Component, Component) gone in _Touching.Where(p => !touching.Contains(p)).ToList()) Contact(gone, "Exit");
+            foreach ((Component, Component) pair in touching.ToList()) Contact(pair, _Touching.Contains(pair) ? "Stay" : "Enter");
+            _Touching.Clear();
+            _Touching.UnionWith(touching);
+        }
+
+        /// <summary>The message of a contact to both objects (and to a body's object above a collider), each told of the other.</summary>
+        static void Contact((Component, Component) pair, string phase)
+        {
+            Collider2D a = pair.Item1 as Collider2D, b = pair.Item2 as Collider2D;
+            if (a == null)
+            {
+                if (phase == "Stay") return;
+                Receive(pair.Item1.gameObject, null, "OnTrigger" + phase, pair.Item2);
+                Receive(pair.Item2.gameObject, null, "OnTrigger" + phase, pair.Item1);
+                return;
+            }
+            bool trigger = a.isTrigger || b.isTrigger;
+            string message = (trigger ? "OnTrigger" : "OnCollision") + phase + "2D";
+            Receive(a.gameObject, a.GetComponentInParent<Rigidbody2D>(), message, trigger ? (object)b : new Collision2D(b));
+            Receive(b.gameObject, b.GetComponentInParent<Rigidbody2D>(), message, trigger ? (object)a : new Collision2D(a));
+        }
+
+        static void Receive(GameObject go, Rigidbody2D body, string message, object other)
+        {
+            if (!go.Alive) return;
+            Engine.Send(go, message, other);
+            if (body != null && body.Alive && body.gameObject != go) Engine.Send(body.gameObject, message, other);
         }
 
         /// <summary>The nearest collider along the ray; one that the ray starts in is hit at once, as queriesStartInColliders has it.</summary>
@@ -263,11 +348,14 @@ namespace UnityEngine
 
     public sealed class Rigidbody2D : Component
     {
-        /// <summary>The force given since the last fixed step, kept for a test to read.</summary>
+        /// <summary>The force given since the last fixed step.</summary>
         internal Vector2 _Force;
         internal float _Torque;
 
+        public Rigidbody2D() { gravityScale = 1f; }
+
         public Vector2 velocity { get; set; }
+        public float gravityScale { get; set; }
         public bool isKinematic { get; set; }
         public bool freezeRotation { get; set; }
 

@@ -1,7 +1,8 @@
 // Stand-in for spine-unity's SkeletonDataAsset: the asset that gives a skeleton's SkeletonData.
 // The skeleton files are missing art, so a blank SkeletonDataAsset (the engine stand-in's
 // placeholder, or new SkeletonDataAsset()) gives a blank SkeletonData: every animation name asked
-// is answered with one placeholder animation, BlankAnimationDuration seconds long, with no events;
+// is answered with one placeholder animation, BlankAnimationDuration seconds long, with no events
+// unless the scene table gives it the length and events the art holds (SkeletonData.Hold);
 // every slot name asked gets a slot (see SkeletonData). One made from a SkeletonData gives that.
 using UnityEngine;
 
