@@ -9,21 +9,11 @@ namespace Game.Tests
     {
         static readonly Vector2 Screen = new Vector2(480f, 320f);
 
-        /// <summary>The plane flies by its velocity and meets the ground and the cloud, as the physics engine plays it.</summary>
-        static void Flight(AirplaneSceneController game)
-        {
-            Collider2D plane = game.Airplane.GetComponent<Collider2D>();
-            PhysicsPlay.Runs()
-                .Watch(plane, GameObject.Find("Ground").GetComponent<Collider2D>())
-                .Watch(plane, Object.FindObjectOfType<AirplaneClouds>().GetComponent<Collider2D>());
-        }
-
         [Fact]
         public void TappingWheneverThePlaneSinksKeepsItUpUntilTheTimerRunsOut()
         {
             AirplaneSceneController game = Play<AirplaneSceneController>("AirplaneScene");
             float height = game.Airplane.transform.position.y;
-            Flight(game);
 
             Assert.Equal(true, RoundResult(5f, () =>
             {
@@ -35,7 +25,6 @@ namespace Game.Tests
         public void UntappedThePlaneFallsToTheGroundAndCrashes()
         {
             AirplaneSceneController game = Play<AirplaneSceneController>("AirplaneScene");
-            Flight(game);
 
             Assert.Equal(false, RoundResult(5f));
             Assert.True(game.Airplane.Dead);
@@ -45,7 +34,6 @@ namespace Game.Tests
         public void AfterFlyingIntoTheCloudTapsNoLongerLiftThePlane()
         {
             AirplaneSceneController game = Play<AirplaneSceneController>("AirplaneScene");
-            Flight(game);
 
             Assert.Equal(false, RoundResult(8f, () => Engine.PointerDown(game.gameObject, Screen)));
             Assert.True(game.Airplane.Cloud.gameObject.activeSelf);
@@ -54,18 +42,10 @@ namespace Game.Tests
 
     public class BaconTests : MiniGameTest
     {
-        /// <summary>The butter rolls by its velocity and meets the segments, as the physics engine plays it.</summary>
-        static void Rolling(BaconController game)
-        {
-            PhysicsPlay physics = PhysicsPlay.Runs();
-            foreach (PukeCheck segment in game.PukeSegments) physics.Watch(game.Butter.GetComponent<Collider2D>(), segment.GetComponent<Collider2D>());
-        }
-
         [Fact]
         public void TiltingRollsTheButterOverEverySegmentAndWins()
         {
             BaconController game = Play<BaconController>("BaconScene");
-            Rolling(game);
             Assert.Null(RoundResult(0.5f));
 
             // Tilted to the right after the flat start, which the butter took as its rest.
@@ -80,8 +60,6 @@ namespace Game.Tests
         {
             Engine.Tilt(new Vector3(0.5f, 0f, -0.87f));
             BaconController game = Play<BaconController>("BaconScene");
-
-            Rolling(game);
 
             Assert.Equal(false, RoundResult(12f));
             Assert.DoesNotContain(game.PukeSegments, s => s.IsCovered);
@@ -170,22 +148,14 @@ namespace Game.Tests
 
     public class Boomgates2Tests : MiniGameTest
     {
-        /// <summary>The car meets the gates, as the physics engine plays it.</summary>
-        static void Road(Boomgates2SceneController game)
-        {
-            PhysicsPlay physics = PhysicsPlay.Runs();
-            foreach (BoneheadGate gate in Object.FindObjectsOfType<BoneheadGate>()) physics.Watch(game.Player.GetComponent<Collider2D>(), gate.GetComponent<Collider2D>());
-        }
-
         [Fact]
         public void TappingWhileLoweredGatesAreOnScreenCallsTheirTrainsSoTheCarDrivesThrough()
         {
             Boomgates2SceneController game = Play<Boomgates2SceneController>("Boomgates2Scene");
             BoneheadGate[] gates = Object.FindObjectsOfType<BoneheadGate>();
             bool pressed = false;
-            Road(game);
 
-            Assert.Equal(true, RoundResult(35f, () =>
+            Assert.Equal(true, RoundResult(12f, () =>
             {
                 bool lowered = gates.Any(g => g.State == BoneheadGate.GateState.Down && Camera.main.WorldToViewportPoint(g.transform.position).x < 1.2f);
                 if (pressed) Engine.MouseUp(); else if (lowered) Engine.MouseDown(new Vector2(480f, 320f));
@@ -198,7 +168,6 @@ namespace Game.Tests
         public void UntappedTheCarDrivesIntoTheLoweredGate()
         {
             Boomgates2SceneController game = Play<Boomgates2SceneController>("Boomgates2Scene");
-            Road(game);
 
             Assert.Equal(false, RoundResult(10f));
             Assert.Equal(BoneheadCar.PlayerState.Fail, game.Player.State);
@@ -207,11 +176,19 @@ namespace Game.Tests
 
     public class BoomgatesTests : MiniGameTest
     {
-        /// <summary>The letter buttons in the order that the word PATIENCE spells them.</summary>
+        /// <summary>The letter buttons in the order that the word PATIENCE spells them, once their row has slid into view.</summary>
         static BoomgatesLetterButton[] Letters()
         {
-            Engine.Seconds(0.1f);
+            Engine.Seconds(0.3f);
             return Object.FindObjectsOfType<BoomgatesLetterButton>().OrderBy(b => b.Index).ToArray();
+        }
+
+        static void Tap(BoomgatesLetterButton letter)
+        {
+            Engine.MouseDown(Engine.ScreenOf(letter.transform.position));
+            Engine.Frame();
+            Engine.MouseUp();
+            Engine.Frame();
         }
 
         [Fact]
@@ -221,7 +198,7 @@ namespace Game.Tests
             BoomgatesLetterButton[] letters = Letters();
             Assert.Equal(2, letters.Length);
 
-            foreach (BoomgatesLetterButton letter in letters) Engine.Send(letter.gameObject, "OnMouseDown");
+            foreach (BoomgatesLetterButton letter in letters) Tap(letter);
 
             Assert.Equal(true, RoundResult(3f));
         }
@@ -232,7 +209,7 @@ namespace Game.Tests
             Play<BoomgatesSceneController>("BoomgatesScene");
             BoomgatesLetterButton[] letters = Letters();
 
-            Engine.Send(letters[1].gameObject, "OnMouseDown");
+            Tap(letters[1]);
 
             Assert.Same(letters[1].IncorrectSprite, letters[1].GetComponent<UnityEngine.UI.Image>().sprite);
             Assert.Equal(false, RoundResult(10f));
@@ -241,13 +218,11 @@ namespace Game.Tests
 
     public class Botch2Tests : MiniGameTest
     {
-
         [Fact]
         public void TappingAsEachObstacleComesNearJumpsItUntilEnoughArePassed()
         {
             Botch2Controller game = Play<Botch2Controller>("Botch2Scene");
             Botch2Scroller obstacle = Object.FindObjectOfType<Botch2Scroller>();
-            PhysicsPlay.Runs().Watch(game.Player.GetComponent<Collider2D>(), obstacle.GetComponent<Collider2D>());
 
             Assert.Equal(true, RoundResult(8f, () =>
             {
@@ -261,7 +236,6 @@ namespace Game.Tests
         {
             Botch2Controller game = Play<Botch2Controller>("Botch2Scene");
             Botch2Scroller obstacle = Object.FindObjectOfType<Botch2Scroller>();
-            PhysicsPlay.Runs().Watch(game.Player.GetComponent<Collider2D>(), obstacle.GetComponent<Collider2D>());
 
             Assert.Equal(false, RoundResult(5f));
             Assert.Equal(0f, obstacle.Speed);

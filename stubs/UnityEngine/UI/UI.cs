@@ -1,7 +1,8 @@
 // Stand-in for Unity's UI (UnityEngine.UI), its events (UnityEngine.Events) and its event system
-// (UnityEngine.EventSystems): state holders for graphics, buttons, toggles and scroll views. The
-// engine's raycast is not rebuilt: Engine.Click, PointerDown, Drag and the like deliver a pointer
-// event to the object a test names, through its handlers, as the EventSystem would.
+// (UnityEngine.EventSystems): state holders for graphics, buttons, toggles and scroll views, and a
+// horizontal layout group that lays its children out in a row. The engine's raycast is not rebuilt:
+// Engine.Click, PointerDown, Drag and the like deliver a pointer event to the object a test names,
+// through its handlers, as the EventSystem would.
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -177,7 +178,25 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup { }
 
-    public class HorizontalLayoutGroup : LayoutGroup { }
+    /// <summary>While enabled, lays its active children out side by side by their widths, centred on the row.</summary>
+    public class HorizontalLayoutGroup : LayoutGroup
+    {
+        void LateUpdate()
+        {
+            List<RectTransform> row = new List<RectTransform>();
+            foreach (Transform child in transform)
+            {
+                if (child is RectTransform && child.gameObject.activeSelf) row.Add((RectTransform)child);
+            }
+            float x = 0f;
+            foreach (RectTransform child in row) x -= child.rect.width / 2f;
+            foreach (RectTransform child in row)
+            {
+                child.anchoredPosition = new Vector2(x + child.rect.width / 2f, 0f);
+                x += child.rect.width;
+            }
+        }
+    }
 }
 
 namespace UnityEngine
