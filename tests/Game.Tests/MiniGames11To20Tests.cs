@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using Spine.Unity;
 using UnityEngine;
 using Xunit;
@@ -14,14 +12,9 @@ namespace Game.Tests
         public void HoldingThePointerOverClodLeadsTheSpotlightThereAndWins()
         {
             Clod2Spotlight game = Play<Clod2Spotlight>("Clod2Scene");
-            Collider2D light = game.GetComponent<Collider2D>(), clod = game.Clod.GetComponent<Collider2D>();
-            Assert.False(light.IsTouching(clod));
-
+            Assert.False(game.GetComponent<Collider2D>().IsTouching(game.Clod.GetComponent<Collider2D>()));
             Engine.MouseDown(Engine.ScreenOf(game.Clod.transform.position));
-            Assert.True(RoundResult(5f, () =>
-            {
-                if (light.IsTouching(clod)) Engine.Send(game.gameObject, "OnTriggerStay2D", clod);
-            }));
+            Assert.True(RoundResult(5f));
         }
 
         [Fact]
@@ -89,55 +82,50 @@ namespace Game.Tests
 
     public class Doofus2SceneTests : MiniGameTest
     {
-        /// <summary>The round from a level hold, the physics engine's part played each frame: the nest's trigger stays on Doofus while they touch.</summary>
-        bool? Round(Doofus2Bean bean, Action tilt)
+        /// <summary>Throws after a catch: the caught nest, hidden in Doofus's hands, shows again as he throws it.</summary>
+        int _Rethrows;
+
+        /// <summary>The round from a level hold, tilting each frame as tilt says.</summary>
+        bool? Round(Func<Doofus2Bean, float> tilt)
         {
-            Collider2D nest = bean.Nest.GetComponent<Collider2D>(), doofus = bean.GetComponent<Collider2D>();
+            Engine.Tilt(new Vector3(0f, 0f, -1f));
+            Doofus2Bean bean = Play<Doofus2Controller>("Doofus2Scene").Bean.GetComponent<Doofus2Bean>();
+            SpriteRenderer nest = bean.Nest.GetComponent<SpriteRenderer>();
+            bool shown = nest.enabled;
             return RoundResult(12f, () =>
             {
-                tilt();
-                if (nest.IsTouching(doofus)) Engine.Send(nest.gameObject, "OnTriggerStay2D", doofus);
+                Engine.Tilt(new Vector3(tilt(bean), 0f, -1f));
+                if (nest.enabled && !shown) _Rethrows++;
+                shown = nest.enabled;
             });
         }
 
         [Fact]
-        public void TiltingDoofusUnderTheFallingNestCatchesItAndOutlastsTheTimer()
+        public void TiltingDoofusUnderTheFallingNestCatchesEachThrowAndOutlastsTheTimer()
         {
-            Engine.Tilt(new Vector3(0f, 0f, -1f));
-            Doofus2Bean bean = Play<Doofus2Controller>("Doofus2Scene").Bean.GetComponent<Doofus2Bean>();
-            Assert.True(Round(bean, () => Engine.Tilt(new Vector3(Mathf.Clamp(bean.Nest.transform.position.x - bean.transform.position.x, -0.5f, 0.5f), 0f, -1f))));
+            Assert.True(Round(bean => Mathf.Clamp(bean.Nest.transform.position.x - bean.transform.position.x, -0.5f, 0.5f)));
+            Assert.Equal(2, _Rethrows);
         }
 
         [Fact]
         public void ANestLeftToFallIsDroppedAndLoses()
         {
-            Engine.Tilt(new Vector3(0f, 0f, -1f));
-            Doofus2Bean bean = Play<Doofus2Controller>("Doofus2Scene").Bean.GetComponent<Doofus2Bean>();
-            Assert.False(Round(bean, () => { }));
+            Assert.False(Round(bean => 0f));
+            Assert.Equal(0, _Rethrows);
         }
     }
 
     public class Doomed2SceneTests : MiniGameTest
     {
-        /// <summary>
-        /// Plays the round with a swipe whenever a pylon comes within 1.5 units, away from its lane
-        /// (dodge) or into it; the physics engine's part: a pylon that reaches Doomed's depth less
-        /// than a unit to his side enters his trigger.
-        /// </summary>
+        /// <summary>Plays the round with a swipe whenever a pylon comes within 1.5 units, away from its lane (dodge) or into it.</summary>
         bool? Run(Doomed2Controller game, bool dodge)
         {
             Transform doomed = game.Doomed.transform;
-            Dictionary<Doomed2Pylon, float> lastZ = game.Pylons.ToDictionary(p => p, p => p.transform.position.z);
             return RoundResult(12f, () =>
             {
                 foreach (Doomed2Pylon p in game.Pylons)
                 {
                     Vector3 at = p.transform.position;
-                    if (lastZ[p] < doomed.position.z && at.z >= doomed.position.z && Mathf.Abs(at.x - doomed.position.x) < 1f)
-                    {
-                        Engine.Send(doomed.gameObject, "OnTriggerEnter", p.GetComponent<Collider>());
-                    }
-                    lastZ[p] = at.z;
                     float ahead = doomed.position.z - at.z;
                     if (ahead > 0f && ahead < 1.5f && ((at.x > 0f ? 1 : 0) == game.Doomed.CurrentLane) == dodge)
                     {
@@ -150,10 +138,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SwipingAwayFromEachPylonOutlastsTheTimer()
+        public void SwipingAwayFromEachPylonOutlastsTheTimerAndTheWinEndsCleanly()
         {
             Doomed2Controller game = Play<Doomed2Controller>("Doomed2Scene");
             Assert.True(Run(game, true));
+            // The win's cutscene plays on past the step at 2.07 s (errors would fail the test here).
+            Engine.Seconds(2f);
         }
 
         [Fact]
