@@ -11,7 +11,6 @@ namespace Game.Tests
         {
             HotdogSceneController game = Play<HotdogSceneController>("HotdogScene");
             Engine.Drag(game.gameObject, Engine.ScreenOf(new Vector3(-3.5f, 0f)), Engine.ScreenOf(new Vector3(x, 0f)), 240);
-            foreach (Transform blob in game.PaintHolder) PhysicsPlay.Enter(blob.GetComponent<Collider2D>());
             return RoundResult();
         }
 
@@ -153,12 +152,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnAsteroidThatReachesNumskullLoses()
+        public void AnAsteroidLeftToDriftIntoNumskullLoses()
         {
-            Numskull2Controller game = Play<Numskull2Controller>("Numskull2Scene");
-            Numskull2Asteroid asteroid = Object.FindObjectOfType<Numskull2Asteroid>();
-            asteroid.transform.position = game.Numskull.position + Vector3.right * 0.5f;
-            PhysicsPlay.Enter(asteroid.GetComponent<Collider2D>());
+            Play<Numskull2Controller>("Numskull2Scene");
             Assert.False(RoundResult());
         }
     }
@@ -166,47 +162,28 @@ namespace Game.Tests
     public class Numpty2Tests : MiniGameTest
     {
         /// <summary>
-        /// Moves Numpty along its thrown arc, as gravity would (the stand-in has no dynamics), until
-        /// it comes down on something, while the player's finger drags the trampoline under it or
-        /// away from it; then the trigger message of that meeting.
+        /// The player presses on the trampoline and, each frame, drags it under Numpty, or holds it
+        /// at x = away.
         /// </summary>
-        static void Flight(Numpty2SceneController game, bool follow)
+        bool? Catch(int difficulty, float? away = null)
         {
-            Numpty2Behavior numpty = Object.FindObjectOfType<Numpty2Behavior>();
-            Rigidbody2D body = numpty.GetComponent<Rigidbody2D>();
-            Collider2D col = numpty.GetComponent<Collider2D>();
-            Assert.True(Engine.RunUntil(() => body.velocity.y > 0f, 3f));
-            Vector2 press = Engine.ScreenOf(game.Trampoline.position);
-            float start = game.Trampoline.position.x;
-            Engine.MouseDown(press);
-            Assert.True(Engine.RunUntil(() =>
-            {
-                body.velocity += Physics2D.gravity * Time.deltaTime;
-                numpty.transform.position += (Vector3)(body.velocity * Time.deltaTime);
-                float x = follow ? numpty.transform.position.x : (body.velocity.x > 0f ? -4f : 4f);
-                Engine.MouseMove(press + new Vector2(Engine.ScreenOf(new Vector3(x, 0f)).x - Engine.ScreenOf(new Vector3(start, 0f)).x, 0f));
-                return body.velocity.y < 0f && Object.FindObjectsOfType<Collider2D>().Any(c => c != col && c.IsTouching(col));
-            }, 5f));
-            Engine.MouseUp();
-            PhysicsPlay.Enter(col);
+            Numpty2SceneController game = Play<Numpty2SceneController>("Numpty2Scene", difficulty);
+            Transform numpty = Object.FindObjectOfType<Numpty2Behavior>().transform;
+            Engine.MouseDown(Engine.ScreenOf(game.Trampoline.position));
+            Engine.Frame();
+            return RoundResult(30f, () => Engine.MouseMove(Engine.ScreenOf(new Vector3(away ?? numpty.position.x, 0f))));
         }
 
         [Fact]
         public void KeepingTheTrampolineUnderNumptyWins()
         {
-            Numpty2SceneController game = Play<Numpty2SceneController>("Numpty2Scene");
-            Flight(game, true);
-            Flight(game, true);
-            Assert.True(RoundResult());
+            Assert.True(Catch(5));
         }
 
         [Fact]
         public void NumptyHittingTheGroundLoses()
         {
-            Numpty2SceneController game = Play<Numpty2SceneController>("Numpty2Scene");
-            Flight(game, true);
-            Flight(game, false);
-            Assert.False(RoundResult());
+            Assert.False(Catch(0, 5f));
         }
     }
 
@@ -217,7 +194,9 @@ namespace Game.Tests
             PillSceneController game = Play<PillSceneController>("PillScene");
             int year = int.Parse(game.CalendarText.text);
             PillBottle bottle = Object.FindObjectsOfType<PillBottle>().First(b => int.Parse(b.Text.text) > year == inDate);
-            Engine.Send(bottle.gameObject, "OnMouseDown");
+            Engine.MouseDown(Engine.ScreenOf(bottle.transform.position));
+            Engine.Frame();
+            Engine.MouseUp();
             return RoundResult();
         }
 

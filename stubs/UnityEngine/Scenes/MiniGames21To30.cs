@@ -10,10 +10,17 @@ namespace UnityEngine
             Scenes.Add("HotdogScene", S(O<HotdogSceneController>(h =>
             {
                 Cutscenes(h);
-                // The mustard line: four trigger pieces along y = 0; a paint blob is a Goal-tagged trigger.
+                // The mustard line: four trigger pieces along y = 0, each with a kinematic body (so the
+                // blobs' triggers reach them); a paint blob is a Goal-tagged trigger.
                 Object.DestroyImmediate(h.LineSegments[0].gameObject);
                 h.LineSegments = new[] { -2.25f, -0.75f, 0.75f, 2.25f }.Select(x => Place<HotdogLineSegment>(h, x, 0f)).ToArray();
-                foreach (HotdogLineSegment s in h.LineSegments) s.GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 0.5f);
+                foreach (HotdogLineSegment s in h.LineSegments)
+                {
+                    BoxCollider2D box = s.GetComponent<BoxCollider2D>();
+                    box.size = new Vector2(1.5f, 0.5f);
+                    box.isTrigger = true;
+                    s.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+                }
                 h.PaintBlobPrefab.tag = "Goal";
                 h.PaintBlobPrefab.AddComponent<CircleCollider2D>().isTrigger = true;
             })));
@@ -63,7 +70,9 @@ namespace UnityEngine
             Scenes.Add("Numskull2Scene", S(O<Numskull2Controller>(n =>
             {
                 Cutscenes(n);
-                // Numskull is what the asteroids hit; the prefabs are a small, a medium and a large asteroid.
+                // Numskull is what the asteroids hit; the prefabs are a small, a medium and a large
+                // asteroid, bodies that drift in space (no gravity), pushed hard enough to reach
+                // Numskull from a corner of the screen within the 5 s round.
                 n.Numskull.gameObject.tag = "Player";
                 n.Numskull.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
                 n.AsteroidPrefabs = First(n.AsteroidPrefabs, 3);
@@ -71,10 +80,11 @@ namespace UnityEngine
                 {
                     GameObject a = n.AsteroidPrefabs[i];
                     a.AddComponent<CircleCollider2D>().radius = 0.3f + 0.25f * i;
-                    a.AddComponent<Rigidbody2D>();
+                    a.AddComponent<Rigidbody2D>().gravityScale = 0f;
                     a.AddComponent<SpriteRenderer>();
                     Numskull2Asteroid asteroid = OnPrefab<Numskull2Asteroid>(a);
                     asteroid.Type = (Numskull2Asteroid.AsteroidType)i;
+                    asteroid.FloatForce = 100f;
                     Set(asteroid.PoofAnim, "_animationName", "Poof");
                     asteroid.PoofAnim.gameObject.SetActive(false);
                 }
@@ -82,17 +92,18 @@ namespace UnityEngine
             Scenes.Add("Numpty2Scene", S(O<Numpty2SceneController>(n =>
             {
                 Cutscenes(n);
-                // The trampoline is the Goal Numpty bounces on; the ground below is the Obstacle.
-                n.Trampoline.gameObject.tag = "Goal";
-                n.Trampoline.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.3f);
+                // The trampoline is the Goal trigger Numpty bounces on; the ground below is the Obstacle trigger.
+                Trigger(n.Trampoline.gameObject, "Goal", new Vector2(2f, 0.3f));
                 n.Trampoline.gameObject.AddComponent<Spine.Unity.SkeletonAnimation>();
                 n.Trampoline.position = new Vector3(0f, -2.62f, -3f);
-                BoxCollider2D ground = Place<BoxCollider2D>(n, 0f, -3.6f);
-                ground.size = new Vector2(16f, 0.5f);
-                ground.gameObject.tag = "Obstacle";
+                Trigger(Place<BoxCollider2D>(n, 0f, -3.6f).gameObject, "Obstacle", new Vector2(16f, 0.5f));
             }), O<Numpty2Behavior>(b =>
             {
-                // Numpty's skeleton is its first child; the two targets mark the span it is thrown across.
+                // Numpty is a trigger whose body stays kinematic, held where the scene put it, until
+                // its first throw. Its skeleton is its first child; the two targets mark the span it
+                // is thrown across.
+                b.GetComponent<CircleCollider2D>().isTrigger = true;
+                b.GetComponent<Rigidbody2D>().isKinematic = true;
                 foreach (Transform t in b.Target) Object.DestroyImmediate(t.gameObject);
                 Object.DestroyImmediate(b.Controller.NumptyAnim.gameObject);
                 b.Controller.NumptyAnim = Place<Spine.Unity.SkeletonAnimation>(b, 0f, 0f);
@@ -101,7 +112,8 @@ namespace UnityEngine
             Scenes.Add("PillScene", S(O<PillSceneController>(p =>
             {
                 Cutscenes(p);
-                // Six dated bottles on the shelf and six pills in the cutscene, which waits paused until a pick.
+                // Six dated bottles on the shelf (each a box collider that a press picks) and six pills
+                // in the cutscene, which waits paused until a pick.
                 Object.DestroyImmediate(p.PillSlots[0].gameObject);
                 p.PillSlots = Enumerable.Range(0, 6).Select(i => Place<PillBottle>(p, -3.75f + i * 1.5f, 0f)).ToArray();
                 p.CustcenePills = First(p.CustcenePills, 6);
