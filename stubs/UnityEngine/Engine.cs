@@ -91,6 +91,7 @@ namespace UnityEngine
             FrameCount = 0;
             _FixedAccumulator = 0f;
             _MousePressed = null;
+            _HeldDragEnd = null;
             Time.Reset();
             Fetch.KeepRequestsHere();
             if (Resetting != null) Resetting();
@@ -581,8 +582,17 @@ namespace UnityEngine
         /// <summary>Moves the mouse (and a held touch) for the next frame.</summary>
         public static void MouseMove(Vector2 screenPosition) { Input.MoveMouse(screenPosition); }
 
-        /// <summary>Lifts the mouse (and the touch) for the next frame.</summary>
-        public static void MouseUp() { Input.ReleaseMouse(); }
+        /// <summary>The end of a drag whose finger is held (Drag with hold), given when it lifts.</summary>
+        static Action _HeldDragEnd;
+
+        /// <summary>Lifts the mouse (and the touch) for the next frame, and the finger of a held drag at once.</summary>
+        public static void MouseUp()
+        {
+            Input.ReleaseMouse();
+            Action end = _HeldDragEnd;
+            _HeldDragEnd = null;
+            if (end != null) end();
+        }
 
         /// <summary>Holds a key from the next frame until KeyUp.</summary>
         public static void KeyDown(KeyCode key) { Input.SetKey(key, true); }
@@ -661,9 +671,10 @@ namespace UnityEngine
 
         /// <summary>
         /// A drag from one screen point to another in steps, one frame apart, with a drop on the
-        /// object under the end point where one is named.
+        /// object under the end point where one is named. With hold, the finger stays down at the
+        /// end point: the drop, end and up come with the next MouseUp.
         /// </summary>
-        public static void Drag(GameObject target, Vector2 from, Vector2 to, int steps = 5, GameObject dropOn = null)
+        public static void Drag(GameObject target, Vector2 from, Vector2 to, int steps = 5, GameObject dropOn = null, bool hold = false)
         {
             PointerDown(target, from);
             Execute<IBeginDragHandler>(target, h => h.OnBeginDrag(Pointer(from, target)));
@@ -681,9 +692,13 @@ namespace UnityEngine
             // The gesture's last events still carry the press position, as every event of it does.
             PointerEventData end = Pointer(to, target);
             end.pressPosition = from;
-            if (dropOn != null) Execute<IDropHandler>(dropOn, h => h.OnDrop(end));
-            Execute<IEndDragHandler>(target, h => h.OnEndDrag(end));
-            Execute<IPointerUpHandler>(target, h => h.OnPointerUp(end));
+            Action lift = () =>
+            {
+                if (dropOn != null) Execute<IDropHandler>(dropOn, h => h.OnDrop(end));
+                Execute<IEndDragHandler>(target, h => h.OnEndDrag(end));
+                Execute<IPointerUpHandler>(target, h => h.OnPointerUp(end));
+            };
+            if (hold) _HeldDragEnd = lift; else lift();
         }
     }
 }

@@ -6,13 +6,27 @@ namespace Game.Tests
 {
     public class PlatformSceneTests : MiniGameTest
     {
+        /// <summary>A finger pressed on a world point, moved to another in steps a frame apart, and lifted.</summary>
+        internal static void Press(Vector3 from, Vector3 to, int steps = 5)
+        {
+            Engine.MouseDown(Engine.ScreenOf(from));
+            Engine.Frame();
+            for (int i = 1; i <= steps; i++)
+            {
+                Engine.MouseMove(Engine.ScreenOf(Vector3.Lerp(from, to, (float)i / steps)));
+                Engine.Frame();
+            }
+            Engine.MouseUp();
+            Engine.Frame();
+        }
+
         [Fact]
         public void DraggingEachShownBeanDownOntoItsGoalWins()
         {
             PlatformSceneController game = Play<PlatformSceneController>("PlatformScene");
             PlatformBeanBehaviour[] shown = game.Beans.Where(b => b.gameObject.activeSelf).ToArray();
             Assert.Equal(3, shown.Length);
-            foreach (PlatformBeanBehaviour bean in shown) PhysicsPlay.MouseDrag(bean.gameObject, bean.Goal.position - Vector3.up);
+            foreach (PlatformBeanBehaviour bean in shown) Press(bean.transform.position, bean.Goal.position - Vector3.up);
             Assert.All(shown, b => Assert.True(b.IsGoal));
             Assert.True(RoundResult());
         }
@@ -22,7 +36,7 @@ namespace Game.Tests
         {
             PlatformSceneController game = Play<PlatformSceneController>("PlatformScene", 5);
             PlatformBeanBehaviour bean = game.Beans.First(b => b.gameObject.activeSelf);
-            PhysicsPlay.MouseDrag(bean.gameObject, bean.transform.position + Vector3.down);
+            Press(bean.transform.position, bean.transform.position + Vector3.down);
             Assert.False(bean.IsGoal);
             Assert.Equal(2f, bean.transform.position.y);
             Assert.False(RoundResult());
@@ -36,7 +50,8 @@ namespace Game.Tests
         public void TappingTheSafeDoorWins()
         {
             PsychoSceneController game = Play<PsychoSceneController>("PsychoScene");
-            PhysicsPlay.Tap(game.Doors.Single(d => d.IsSafe).gameObject);
+            Vector3 door = game.Doors.Single(d => d.IsSafe).transform.position;
+            PlatformSceneTests.Press(door, door, 0);
             Assert.True(game.Tapped);
             Assert.True(RoundResult());
         }
@@ -45,21 +60,17 @@ namespace Game.Tests
         public void OnlyTheFirstDoorTappedCountsAndAPsychoDoorFails()
         {
             PsychoSceneController game = Play<PsychoSceneController>("PsychoScene", 5);
-            PhysicsPlay.Tap(game.Doors.First(d => !d.IsSafe).gameObject);
-            PhysicsPlay.Tap(game.Doors.Single(d => d.IsSafe).gameObject);
+            foreach (PsychoDoor door in game.Doors.OrderBy(d => d.IsSafe)) PlatformSceneTests.Press(door.transform.position, door.transform.position, 0);
             Assert.False(RoundResult());
         }
     }
 
     public class PukeSceneTests : MiniGameTest
     {
-        /// <summary>Drags the puke across the floor, then sends each segment the blobs that landed on it.</summary>
+        /// <summary>Drags the puke across the floor from its left end.</summary>
         static void Puke(PukeSceneController game, float toX)
         {
             Engine.Drag(game.gameObject, Engine.ScreenOf(new Vector3(-4.75f, -3f)), Engine.ScreenOf(new Vector3(toX, -3f)), 150);
-            Collider2D[] blobs = game.PaintHolder.gameObject.GetComponentsInChildren<Collider2D>();
-            Assert.NotEmpty(blobs);
-            foreach (Collider2D blob in blobs) PhysicsPlay.Enter(blob);
         }
 
         [Fact]
@@ -83,33 +94,18 @@ namespace Game.Tests
 
     public class SpaceSceneTests : MiniGameTest
     {
-        /// <summary>
-        /// Holds the phone flat while the game calibrates, then tilts it toward the helmet each
-        /// frame; the test moves the spaceman by his velocity and reports the collision with the
-        /// helmet, as the physics engine would.
-        /// </summary>
-        static void FlyToTheHelmet(SpaceSceneController game, float seconds)
-        {
-            Engine.Frames(6);
-            Transform player = game.Player.transform;
-            Collider2D helmet = game.Helmet.GetComponent<Collider2D>();
-            for (int i = 0; i < seconds * 60f && !game.GameOver; i++)
-            {
-                Vector3 toward = (game.Helmet.transform.position - player.position).normalized;
-                Engine.Tilt(new Vector3(toward.x, toward.y, -1f));
-                Engine.Frame();
-                player.position += (Vector3)game.Player.GetComponent<Rigidbody2D>().velocity * Time.deltaTime;
-                if (game.Player.GetComponent<Collider2D>().IsTouching(helmet)) Engine.Send(game.Player, "OnCollisionEnter2D", new Collision2D(helmet));
-            }
-        }
-
         [Fact]
         public void TiltingTheSpacemanOntoHisHelmetWins()
         {
             SpaceSceneController game = Play<SpaceSceneController>("SpaceScene");
             Assert.True(Vector3.Distance(game.Player.transform.position, game.Helmet.transform.position) >= SpaceSceneController.MinDistance);
-            FlyToTheHelmet(game, 5f);
-            Assert.True(RoundResult());
+            // The phone lies flat while the game calibrates, then tilts toward the helmet.
+            Engine.Frames(6);
+            Assert.True(RoundResult(7f, () =>
+            {
+                Vector3 toward = (game.Helmet.transform.position - game.Player.transform.position).normalized;
+                Engine.Tilt(new Vector3(toward.x, toward.y, -1f));
+            }));
         }
 
         [Fact]
@@ -123,12 +119,9 @@ namespace Game.Tests
 
     public class Stumble2SceneTests : MiniGameTest
     {
-        /// <summary>Plays the round, tapping once the condition holds; the walker meets the scene's triggers on the way.</summary>
+        /// <summary>Plays the round, tapping once the condition holds.</summary>
         bool? Walk(Stumble2SceneController game, System.Func<bool> tapWhen)
         {
-            Collider2D walker = game.StumbleAnim.GetComponent<Collider2D>();
-            PhysicsPlay physics = PhysicsPlay.Runs();
-            foreach (Collider2D other in Object.FindObjectsOfType<Collider2D>().Where(c => c != walker)) physics.Watch(walker, other);
             bool tapped = false;
             return RoundResult(20f, () =>
             {
@@ -166,17 +159,13 @@ namespace Game.Tests
     public class Stupe2SceneTests : MiniGameTest
     {
         /// <summary>
-        /// Flies the round: each frame the plane meets the cacti it touches; when a cactus comes
-        /// near, the player swipes one lane toward a lane free of cacti (dodge) or toward the
-        /// cactus (not).
+        /// Flies the round: when a cactus comes near, the player swipes one lane toward a lane
+        /// free of cacti (dodge) or toward the cactus (not).
         /// </summary>
         bool? Fly(Stupe2SceneController game, bool dodge)
         {
-            Collider2D plane = game.Airplane.GetComponent<Collider2D>();
             Vector2 right = new Vector2(Mathf.Cos((game.ForwardAngle - 55f) * Mathf.Deg2Rad), Mathf.Sin((game.ForwardAngle - 55f) * Mathf.Deg2Rad));
             Vector2 middle = game.LaneMarkers[1].transform.position;
-            PhysicsPlay physics = PhysicsPlay.Runs();
-            foreach (Stupe2Cactus c in game.Cacti) physics.Watch(plane, c.GetComponent<Collider2D>());
             return RoundResult(20f, () =>
             {
                 Stupe2Cactus[] cacti = game.Cacti.Where(c => c.gameObject.activeInHierarchy).ToArray();
@@ -217,14 +206,12 @@ namespace Game.Tests
     public class Toast2SceneTests : MiniGameTest
     {
         /// <summary>
-        /// Plays the round: the items slide by their velocity, an item in the water splashes; the
-        /// player, where he keeps them, drags each item nearing its shelf's end back
-        /// to the middle.
+        /// Plays the round: the player, where he keeps them, drags each item nearing its shelf's
+        /// end back to the middle.
         /// </summary>
         bool? Keep(Toast2SceneController game, bool keep)
         {
             FallingItem[] items = Object.FindObjectsOfType<FallingItem>();
-            PhysicsPlay.Runs(true);
             return RoundResult(20f, () =>
             {
                 foreach (FallingItem item in items.Where(i => i))
@@ -254,36 +241,34 @@ namespace Game.Tests
 
     public class ToastSceneTests : MiniGameTest
     {
-        /// <summary>A swipe on the fork (which meets the toaster's sides on the way, as PhysicsPlay reports it).</summary>
-        static void Swipe(ForkBehaviour fork, Vector3 by, int steps)
+        /// <summary>A swipe from the fork's lower end; held, the finger stays on the screen at its end.</summary>
+        static void Swipe(ForkBehaviour fork, Vector3 by, int steps, bool hold = false)
         {
-            Vector3 from = fork.transform.position + Vector3.down * 4f;
-            Engine.Drag(fork.gameObject, Engine.ScreenOf(from), Engine.ScreenOf(from + by), steps);
+            Vector3 from = fork.transform.position + Vector3.down;
+            Engine.Drag(fork.gameObject, Engine.ScreenOf(from), Engine.ScreenOf(from + by), steps, null, hold);
         }
 
         [Fact]
-        public void SwipingTheForkStraightUpOutOfTheToasterWins()
+        public void SwipingTheForkUpAndHoldingItOutOfTheToasterWins()
         {
             ToastSceneController game = Play<ToastSceneController>("ToastScene");
             ForkBehaviour fork = Object.FindObjectOfType<ForkBehaviour>();
-            PhysicsPlay.Runs();
-            Swipe(fork, new Vector3(0f, 8f), 16);
-            Assert.True(fork.transform.position.y >= 6.25f);
+            Swipe(fork, new Vector3(0f, 5.5f), 8, true);
             Assert.True(RoundResult());
+            Assert.True(fork.transform.position.y >= 6.25f);
         }
 
         [Fact]
-        public void ALowSwipeLetsTheForkFallBackAndASidewaysOneTouchesTheToaster()
+        public void TheSameSwipeLetGoStopsShortAndFallsBackAndASidewaysOneTouchesTheToaster()
         {
             ToastSceneController game = Play<ToastSceneController>("ToastScene");
             ForkBehaviour fork = Object.FindObjectOfType<ForkBehaviour>();
-            PhysicsPlay.Runs();
-            Swipe(fork, new Vector3(0f, 2f), 4);
-            Assert.True(fork.transform.position.y > 1f);
-            Engine.Seconds(3f);
-            Assert.Equal(0f, fork.transform.position.y);
+            Swipe(fork, new Vector3(0f, 5.5f), 8);
+            Assert.InRange(fork.transform.position.y, 1f, 6.25f);
+            Assert.True(Engine.RunUntil(() => fork.transform.position.y == 0f, 7f));
             Assert.False(game.GameOver);
             Swipe(fork, new Vector3(4f, 0f), 4);
+            Assert.True(game.GameOver);
             Assert.False(RoundResult());
         }
     }
@@ -293,7 +278,7 @@ namespace Game.Tests
         [Fact]
         public void TappingAsEachBeanReachesTheGapJumpsAllThreeAcross()
         {
-            TrainJumpSceneController game = Play<TrainJumpSceneController>("TrainJumpScene", 3);
+            TrainJumpSceneController game = Play<TrainJumpSceneController>("TrainJumpScene");
             Assert.True(RoundResult(20f, () =>
             {
                 if (game.Beans.Any(b => b.CurrentState == TrainBeanBeahviour.State.Walking && b.transform.position.x >= 2.1f && b.transform.position.x < 2.25f))

@@ -20,12 +20,14 @@ namespace UnityEngine
                 Cutscene(c);
             }), At<PsychoDoor>(-3f, 0f), At<PsychoDoor>(0f, 0f), At<PsychoDoor>(3f, 0f)));
             // The puke guy retches (the scene's first animation), then paint blobs (Goal-tagged
-            // triggers) cover the twenty segments of the floor.
+            // triggers with a kinematic body, laid where the finger goes) cover the twenty
+            // segments of the floor.
             Scenes.Add("PukeScene", S(new[] { O<PukeSceneController>(c =>
             {
                 Set(c.PukeGuy, "_animationName", "puke");
                 c.PaintBlobPrefab.tag = "Goal";
                 c.PaintBlobPrefab.AddComponent<CircleCollider2D>().isTrigger = true;
+                c.PaintBlobPrefab.AddComponent<Rigidbody2D>().isKinematic = true;
                 c.PukeSegments = InScene<PukeCheck>(c);
                 Cutscene(c);
             }) }.Concat(Enumerable.Range(0, 20).Select(i => O<PukeCheck>(p =>
@@ -35,18 +37,23 @@ namespace UnityEngine
                 p.Collider = p.GetComponent<BoxCollider2D>();
                 ((BoxCollider2D)p.Collider).size = new Vector2(0.5f, 0.5f);
             }))).ToArray()));
-            // The spaceman, his helmet (the goal) and the drifting asteroids; the edge collider
-            // around the screen has its five points.
+            // The spaceman, his helmet (the goal) and the drifting asteroids, bodies without
+            // gravity (a top view); the edge collider around the screen has its five points.
             Scenes.Add("SpaceScene", S(O<SpaceSceneController>(c =>
             {
                 c.Player = InScene<SpacePlayer>(c)[0].gameObject;
                 c.Helmet = InScene<SpaceHelmet>(c)[0].gameObject;
-                OnPrefab<SpaceAsteroid>(c.AsteroidPrefab);
+                OnPrefab<SpaceAsteroid>(c.AsteroidPrefab).GetComponent<Rigidbody2D>().gravityScale = 0f;
                 c.WorldCollider.points = new Vector2[5];
                 Cutscene(c);
-            }), O<SpacePlayer>(), O<SpaceHelmet>(h => h.gameObject.tag = "Goal")));
-            // The camera carries the walker (a Goal-tagged collider) along the road past three
-            // crossing gates to the death zone; the goal lies beyond the gates.
+            }), O<SpacePlayer>(p => p.GetComponent<Rigidbody2D>().gravityScale = 0f), O<SpaceHelmet>(h =>
+            {
+                h.gameObject.tag = "Goal";
+                h.GetComponent<Rigidbody2D>().gravityScale = 0f;
+            })));
+            // The camera carries the walker (a Goal-tagged collider on a kinematic body) along the
+            // road past three crossing gates to the death zone; the goal lies beyond the gates.
+            // Gates, death zone and goal are triggers.
             Scenes.Add("Stumble2Scene", S(O<Stumble2SceneController>(c =>
             {
                 c.TravelVector = new Vector2(1f, 0f);
@@ -54,17 +61,15 @@ namespace UnityEngine
                 c.StumbleAnim.transform.SetParent(c.MainCamera.transform);
                 c.StumbleAnim.gameObject.tag = "Goal";
                 c.StumbleAnim.gameObject.AddComponent<BoxCollider2D>();
+                c.StumbleAnim.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
                 c.Gates = InScene<Stumble2Gate>(c);
                 c.DeathZone = InScene<Stumble2DeathZone>(c)[0].gameObject;
                 Cutscene(c);
-            }), At<Stumble2Gate>(4f, 0f), At<Stumble2Gate>(7f, 0f), At<Stumble2Gate>(10f, 0f),
-                At<Stumble2DeathZone>(14f, 0f), O<Stumble2Goal>(g =>
-            {
-                g.transform.position = new Vector3(7f, 5f, 0f);
-                g.GetComponent<BoxCollider2D>().size = new Vector2(20f, 2f);
-            })));
-            // The plane on the middle of three lanes; eight cacti (Obstacle-tagged triggers) ride
-            // the ground, hidden until placed; a barrier runs along the top.
+            }), TriggerAt<Stumble2Gate>(4f, 0f), TriggerAt<Stumble2Gate>(7f, 0f), TriggerAt<Stumble2Gate>(10f, 0f),
+                TriggerAt<Stumble2DeathZone>(14f, 0f), TriggerAt<Stumble2Goal>(7f, 5f, new Vector2(20f, 2f))));
+            // The plane (a kinematic body) on the middle of three lanes; eight cacti
+            // (Obstacle-tagged triggers) ride the ground, hidden until placed; a barrier runs
+            // along the top.
             Scenes.Add("Stupe2Scene", S(new[] { O<Stupe2SceneController>(c =>
             {
                 c.ForwardAngle = 36.5f;
@@ -72,10 +77,11 @@ namespace UnityEngine
                 c.LaneMarkers = First(c.LaneMarkers, 3);
                 c.Cacti = InScene<Stupe2Cactus>(c);
                 Cutscene(c);
-            }), O<Stupe2Behavior>(), O<Stupe2Barrier>(b => b.transform.SetParent(b.Controller.TopBarrier.transform)) }
+            }), O<Stupe2Behavior>(p => p.gameObject.AddComponent<Rigidbody2D>().isKinematic = true), O<Stupe2Barrier>(b => b.transform.SetParent(b.Controller.TopBarrier.transform)) }
                 .Concat(Enumerable.Range(0, 8).Select(i => O<Stupe2Cactus>(x =>
             {
                 x.gameObject.tag = "Obstacle";
+                x.GetComponent<BoxCollider2D>().isTrigger = true;
                 x.transform.SetParent(x.Controller.Ground.transform);
                 x.gameObject.SetActive(false);
             }))).ToArray()));
@@ -98,15 +104,21 @@ namespace UnityEngine
                 f.transform.SetParent(f.Controller.DifficultyContainers[d].transform);
                 f.GetComponent<BoxCollider2D>().offset = new Vector2(0f, 0.6f);
             })))).ToArray()));
-            // The fork stands in the toaster's slot, between its two sides (triggers).
+            // The fork (a kinematic body) stands in the toaster's slot, between its two sides (triggers).
             Scenes.Add("ToastScene", S(O<ToastSceneController>(c => Cutscene(c)), O<ForkBehaviour>(f =>
-                f.GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 3f)), Side(-0.75f), Side(0.75f)));
-            // Three beans walking to the platform's gap (Start spreads them out to the left).
+            {
+                f.GetComponent<BoxCollider2D>().size = new Vector2(0.4f, 3f);
+                f.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+            }), Side(-0.75f), Side(0.75f)));
+            // Three beans walking in a row to the platform's gap (2.25 to 3.08), the first at 1.75:
+            // Start puts the other two 2 to 6 units behind each other, so the last is at worst
+            // 14.66 units from safety (4.41), which it walks in 9.8 s at the slowest speed (1.5),
+            // within the 10 s round.
             Scenes.Add("TrainJumpScene", S(O<TrainJumpSceneController>(c =>
             {
                 c.Beans = InScene<TrainBeanBeahviour>(c);
                 Cutscene(c, "animation");
-            }), TrainBean(), TrainBean(), TrainBean()));
+            }), TrainBean(1.75f), TrainBean(-0.25f), TrainBean(-2.25f)));
             // The wasp prefab: its script and collider (the controller hands itself to each copy).
             Scenes.Add("WaspScene", S(O<WaspSceneController>(c =>
             {
@@ -130,12 +142,22 @@ namespace UnityEngine
                 return O<T>(c => c.transform.position = new Vector3(x, y, 0f));
             }
 
-            static Entry TrainBean()
+            static Entry TrainBean(float x)
             {
                 return O<TrainBeanBeahviour>(b =>
                 {
+                    b.transform.position = new Vector3(x, 0f, 0f);
                     b.JumpCurve = new AnimationCurve();
                     b.JumpCurve._Keys.AddRange(new[] { new Vector2(0f, 0f), new Vector2(0.5f, 1f), new Vector2(1f, 0f) });
+                });
+            }
+
+            static Entry TriggerAt<T>(float x, float y, Vector2? size = null) where T : Component
+            {
+                return O<T>(t =>
+                {
+                    Trigger(t.gameObject, "Untagged", size ?? Vector2.one);
+                    t.transform.position = new Vector3(x, y, 0f);
                 });
             }
 
