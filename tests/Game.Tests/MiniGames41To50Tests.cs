@@ -49,11 +49,11 @@ namespace Game.Tests
         {
             Play<Putz2Controller>("Putz2Scene");
             _Player = Object.FindObjectOfType<Putz2Player>();
-            PhysicsPlay.Runs(true);
+            if (holdSeconds > 0f) Engine.MouseDown(new Vector2(480f, 320f));
             float end = Time.time + holdSeconds;
             return RoundResult(12f, () =>
             {
-                if (Time.time < end) Engine.MouseDown(new Vector2(480f, 320f)); else Engine.MouseUp();
+                if (Time.time >= end) Engine.MouseUp();
             });
         }
 
@@ -96,18 +96,41 @@ namespace Game.Tests
                 for (int turn = 0; organ.Shadow.activeSelf; turn++)
                 {
                     Assert.True(turn < 4);
-                    Engine.Send(goal.gameObject, "OnTriggerStay2D", organ.GetComponent<Collider2D>());
                     Engine.Click(organ.gameObject);
                     Engine.Seconds(0.2f);
                 }
             }
             Assert.True(RoundResult());
         }
+
+        [Fact]
+        public void AnOrganInAnotherOrgansPlaceNeverSnapsAndTheTimeRunsOut()
+        {
+            Play<Dunce2Controller>("Dunce2Scene");
+            Dunce2Organ organ = Object.FindObjectOfType<Dunce2Organ>();
+            Dunce2Goal goal = Object.FindObjectsOfType<Dunce2Goal>().First(g => g.Type != organ.Type);
+            Engine.Drag(organ.gameObject, Engine.ScreenOf(organ.transform.position), Engine.ScreenOf(goal.transform.position));
+            for (int turn = 0; turn < 4; turn++)
+            {
+                Engine.Click(organ.gameObject);
+                Engine.Seconds(0.2f);
+            }
+            Assert.False(RoundResult(10f));
+            Assert.True(organ.Shadow.activeSelf);
+        }
     }
 
     public class PirateClodTests : MiniGameTest
     {
         PirateClodChest[] _Chests;
+
+        static void Tap(PirateClodChest chest)
+        {
+            Engine.MouseDown(Engine.ScreenOf(chest.transform.position));
+            Engine.Frame();
+            Engine.MouseUp();
+            Engine.Frame();
+        }
 
         /// <summary>Plays until the shuffle is over (a tap during it does nothing) and returns the chest with the gold.</summary>
         PirateClodChest Shuffled()
@@ -116,7 +139,7 @@ namespace Game.Tests
             _Chests = Object.FindObjectsOfType<PirateClodChest>();
             Engine.Seconds(3f);
             PirateClodChest gold = _Chests.Single(c => c.IsSafe);
-            Engine.Send(_Chests.First(c => c != gold).gameObject, "OnMouseDown");
+            Tap(_Chests.First(c => c != gold));
             Assert.True(Engine.RunUntil(() => game.Choosing, 5f));
             Assert.False(game.Tapped);
             return gold;
@@ -125,7 +148,7 @@ namespace Game.Tests
         [Fact]
         public void TappingTheChestWithTheGoldAfterTheShuffleWins()
         {
-            Engine.Send(Shuffled().gameObject, "OnMouseDown");
+            Tap(Shuffled());
             Assert.True(RoundResult());
         }
 
@@ -133,7 +156,7 @@ namespace Game.Tests
         public void TappingAnotherChestLoses()
         {
             PirateClodChest gold = Shuffled();
-            Engine.Send(_Chests.First(c => c != gold).gameObject, "OnMouseDown");
+            Tap(_Chests.First(c => c != gold));
             Assert.False(RoundResult(2f));
         }
     }
@@ -185,7 +208,6 @@ namespace Game.Tests
             PirateStupeSceneController game = Play<PirateStupeSceneController>("PirateStupeScene");
             Transform dots = game.DotParent;
             Assert.True(Engine.RunUntil(() => arcEnd(dots.GetChild(dots.childCount - 1).position, game.BoatCollider), 6f));
-            PhysicsPlay.Runs(true);
             Engine.PointerDown(game.gameObject, new Vector2(480f, 320f));
             return RoundResult(4f);
         }
@@ -213,7 +235,6 @@ namespace Game.Tests
             int[] order = game.ClipSlots.Where(s => s.gameObject.activeSelf).Select(s => Array.IndexOf(game.ClipSymbols, s.sprite)).ToArray();
             Assert.Equal(5, order.Length);
             NinnyHalloweenButton[] potions = Object.FindObjectsOfType<NinnyHalloweenButton>();
-            PhysicsPlay.Runs(true);
             foreach (int index in pick(order))
             {
                 Transform potion = potions.Single(p => p.Index == index).transform;
@@ -252,6 +273,18 @@ namespace Game.Tests
             }
             Assert.True(RoundResult());
         }
+
+        [Fact]
+        public void ANailLeftShortOfTheBoardWhenTheTimeRunsOutLoses()
+        {
+            Play<DimwitHalloweenController>("DimwitHalloweenScene", 2);
+            DimwitHalloweenNail[] nails = Object.FindObjectsOfType<DimwitHalloweenNail>();
+            for (int tap = 0; tap < 3; tap++)
+            {
+                foreach (DimwitHalloweenNail nail in nails.Skip(tap == 2 ? 1 : 0)) Engine.Click(nail.gameObject);
+            }
+            Assert.False(RoundResult(10f));
+        }
     }
 
     public class HaplessHalloweenTests : MiniGameTest
@@ -260,7 +293,6 @@ namespace Game.Tests
         public void SlidingThePumpkinUnderEveryCandyLastsTheTimeAndWins()
         {
             Play<HaplessHalloweenController>("HaplessHalloweenScene");
-            PhysicsPlay.Runs(true);
             Transform pumpkin = Object.FindObjectOfType<HaplessHalloweenPumpkin>().transform;
             // The player slides the pumpkin under the lowest candy.
             Assert.True(RoundResult(10f, () =>
@@ -275,7 +307,6 @@ namespace Game.Tests
         public void ACandyFallingPastThePumpkinLoses()
         {
             Play<HaplessHalloweenController>("HaplessHalloweenScene");
-            PhysicsPlay.Runs(true);
             Assert.False(RoundResult(6f));
         }
     }
@@ -287,12 +318,21 @@ namespace Game.Tests
         {
             DoofusHolidayController game = Play<DoofusHolidayController>("DoofusHoliday2017Scene", 5);
             Assert.Equal(2, game.Rocks.Count(r => r.activeSelf));
-            PhysicsPlay.Runs();
             // Held flat while the ball takes the resting pose, then tipped to the right.
             Engine.Seconds(0.2f);
             Engine.Tilt(new Vector3(0.3f, 0f, -1f));
             Assert.True(RoundResult());
             Assert.True(Object.FindObjectOfType<DoofusHolidayBall>().transform.localScale.x >= 1.279f);
+        }
+
+        [Fact]
+        public void TiltingTheBallAwayFromTheTrailLetsTheTimeRunOutAndLoses()
+        {
+            Play<DoofusHolidayController>("DoofusHoliday2017Scene", 5);
+            Engine.Seconds(0.2f);
+            Engine.Tilt(new Vector3(-0.3f, 0f, -1f));
+            Assert.False(RoundResult(10f));
+            Assert.Equal(1f, Object.FindObjectOfType<DoofusHolidayBall>().transform.localScale.x);
         }
     }
 }

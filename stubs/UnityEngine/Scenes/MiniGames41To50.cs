@@ -18,7 +18,8 @@ namespace UnityEngine
                     p.transform.position = new Vector3(-3f, 0f, 0f);
                 }),
                 O<Putz2Bird>(b => { b.GetComponent<BoxCollider2D>().isTrigger = true; b.transform.position = new Vector3(-1f, -1.2f, 0f); }),
-                O<Putz2Cloud>(c => c.transform.position = new Vector3(4f, 4f, 0f))));
+                // A cloud drifts behind Putz: a trigger that nothing hears.
+                O<Putz2Cloud>(c => { c.GetComponent<BoxCollider2D>().isTrigger = true; c.transform.position = new Vector3(4f, 4f, 0f); })));
             Scenes.Add("Dunce2Scene", S(O<Dunce2Controller>(Dunce2Organs), Dunce2GoalAt(Dunce2Organ.OrganType.Heart, -3f, 0),
                 Dunce2GoalAt(Dunce2Organ.OrganType.Lungs, -1f, 90), Dunce2GoalAt(Dunce2Organ.OrganType.KidneyL, 1f, 180), Dunce2GoalAt(Dunce2Organ.OrganType.KidneyR, 3f, 270)));
             Scenes.Add("PirateClodScene", S(O<PirateClodSceneController>(PirateClodAnchors), PirateClodChestAt(0), PirateClodChestAt(1), PirateClodChestAt(2)));
@@ -48,6 +49,7 @@ namespace UnityEngine
                 Cutscenes(c);
                 c.Anchors = c.Anchors.Take(4).ToArray();
                 for (int i = 0; i < 4; i++) c.Anchors[i].position = new Vector3(new[] { -4f, -2f, 2f, 4f }[i], 4.61f, 0f);
+                // A candy falls by its own body under gravity (a side view) into the pumpkin's Goal trigger.
                 c.CandyPrefab.AddComponent<SpriteRenderer>();
                 AddCompanions(c.CandyPrefab.AddComponent<HaplessHalloweenCandy>());
             }), O<HaplessHalloweenPumpkin>(p =>
@@ -60,7 +62,12 @@ namespace UnityEngine
                 Cutscenes(c);
                 c.Rocks = c.Rocks.Take(2).ToArray();
                 foreach (GameObject rock in c.Rocks) rock.SetActive(false);
-            }), O<DoofusHolidayBall>(b => b.transform.position = new Vector3(-6.5f, 0f, 0f)),
+            }), O<DoofusHolidayBall>(b =>
+            {
+                // The table is seen from above: the tilt's pushes roll the ball, no gravity pulls it.
+                b.GetComponent<Rigidbody2D>().gravityScale = 0f;
+                b.transform.position = new Vector3(-6.5f, 0f, 0f);
+            }),
                 PukePatch(0), PukePatch(1), PukePatch(2), PukePatch(3), PukePatch(4), PukePatch(5),
                 PukePatch(6), PukePatch(7), PukePatch(8), PukePatch(9), PukePatch(10), PukePatch(11)));
         }
@@ -99,7 +106,9 @@ namespace UnityEngine
             foreach (Dunce2Organ.OrganType type in Enum.GetValues(typeof(Dunce2Organ.OrganType)))
             {
                 Dunce2Organ organ = new GameObject(type + "Prefab", null).AddComponent<Dunce2Organ>();
+                // The organ's body is kinematic: the drag moves it, and the goal's trigger hears it.
                 organ.gameObject.AddComponent<BoxCollider2D>();
+                organ.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
                 organ.Type = type;
                 organ.Sprite.AddComponent<SpriteRenderer>();
                 organ.Shadow.AddComponent<SpriteRenderer>();
@@ -130,6 +139,7 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A chest, whose box takes the tap (OnMouseDown) where it stands.</summary>
         static Entry PirateClodChestAt(int i)
         {
             return O<PirateClodChest>(chest => chest.Controller.Chests[i] = chest);
