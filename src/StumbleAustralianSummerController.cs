@@ -107,12 +107,16 @@ public class StumbleAustralianSummerController : MiniGame
         _GameOver = true;
 
         // The second part plays after the first cutscene finishes, and only then does the next
-        // game start.
-        CutsceneAnimation.state.Complete += delegate
+        // game start. The handler removes itself, so the end of part two does not start part two
+        // again.
+        Spine.AnimationState.CompleteDelegate partOneDone = null;
+        partOneDone = delegate
         {
+            CutsceneAnimation.state.Complete -= partOneDone;
             PlayFailurePartTwo();
             waveSplashAudioSource.Play();
         };
+        CutsceneAnimation.state.Complete += partOneDone;
     }
 
     private void PlayFailurePartTwo()

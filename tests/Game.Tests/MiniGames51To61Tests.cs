@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Analytics;
 using Xunit;
 
 namespace Game.Tests
@@ -33,7 +32,6 @@ namespace Game.Tests
 		{
 			BoneheadValentineController game = Play<BoneheadValentineController>("BoneheadValentinesScene", 5);
 			Rigidbody2D car = game.Player.GetComponent<Rigidbody2D>();
-			PhysicsPlay.Runs();
 			Assert.True(Engine.RunUntil(() => car.transform.position.x > game.StopSign.position.x, 10f));
 			Engine.MouseDown(new Vector2(480, 320));
 			Assert.True(Engine.RunUntil(() => game.GameOver, 10f));
@@ -46,7 +44,6 @@ namespace Game.Tests
 		{
 			BoneheadValentineController game = Play<BoneheadValentineController>("BoneheadValentinesScene");
 			Rigidbody2D car = game.Player.GetComponent<Rigidbody2D>();
-			PhysicsPlay.Runs();
 			Assert.True(Engine.RunUntil(() => car.velocity.x > 0f, 10f));
 			Engine.MouseDown(new Vector2(480, 320));
 			Assert.True(Engine.RunUntil(() => game.GameOver, 10f));
@@ -60,7 +57,6 @@ namespace Game.Tests
 		public void PaintingEverySegmentOfTheHeartWins()
 		{
 			CalamityValentinesController game = Play<CalamityValentinesController>("CalamityValentinesScene", 5);
-			PhysicsPlay.Runs();
 			foreach (HeartLineSegment line in game.LineSegments)
 			{
 				// A blob comes each half second of dragging, where the finger is then.
@@ -95,7 +91,6 @@ namespace Game.Tests
 		public void DraggingEachChocolateIntoItsHolderWins()
 		{
 			MishapValentinesController game = Play<MishapValentinesController>("MishapValentinesScene", 5);
-			PhysicsPlay.Runs();
 			Engine.Frame(); // the first frame the player sees: the chocolates' Start finds their controller
 			MishapValentinesChocolate[] chocolates = UnityEngine.Object.FindObjectsOfType<MishapValentinesChocolate>();
 			Assert.Equal(6, chocolates.Length);
@@ -112,7 +107,6 @@ namespace Game.Tests
 		public void AChocolateDroppedOnTheWrongHolderGoesBackAndTheTimeRunsOut()
 		{
 			MishapValentinesController game = Play<MishapValentinesController>("MishapValentinesScene");
-			PhysicsPlay.Runs();
 			Engine.Frame(); // the first frame the player sees: the chocolates' Start finds their controller
 			MishapValentinesChocolate chocolate = UnityEngine.Object.FindObjectOfType<MishapValentinesChocolate>();
 			Vector3 start = chocolate.transform.position;
@@ -126,7 +120,7 @@ namespace Game.Tests
 	public class StumbleAustralianSummerTests : MiniGameTest
 	{
 		/// <summary>The lean the player sees, from -30 to 30 degrees.</summary>
-		static float Lean(StumbleAustralianSummerController game)
+		internal static float Lean(StumbleAustralianSummerController game)
 		{
 			float z = game.transform.Find("Stumble").eulerAngles.z;
 			return z > 180f ? z - 360f : z;
@@ -148,17 +142,40 @@ namespace Game.Tests
 			Assert.True(Math.Abs(Lean(game)) < 30f);
 			Assert.True(RoundResult());
 		}
+	}
+
+	/// <summary>A normal run of Stumble's games: each lost round costs one life and the next game loads.</summary>
+	public class StumbleAustralianSummerRunTests : RunWorld
+	{
+		public StumbleAustralianSummerRunTests() : base("StumbleAustralianSummer2018") { }
+
+		/// <summary>Tilts with the lean until he falls in, then holds the phone level again.</summary>
+		static void TipIntoTheWater(MiniGame game)
+		{
+			StumbleAustralianSummerController stumble = (StumbleAustralianSummerController)game;
+			Assert.True(Engine.RunUntil(() => StumbleAustralianSummerTests.Lean(stumble) != 0f, 1f));
+			Engine.Tilt(new Vector3(-Math.Sign(StumbleAustralianSummerTests.Lean(stumble)) * 0.5f, 0, -1));
+			Assert.True(Engine.RunUntil(() => game.GameOver, 3f));
+			Engine.Tilt(new Vector3(0, 0, -1));
+		}
 
 		[Fact]
-		public void TiltingWithTheLeanTipsHimIntoTheWater()
+		public void EachFallIntoTheWaterCostsOneLifeAndTheNextGameLoads()
 		{
 			Engine.Tilt(new Vector3(0, 0, -1));
-			StumbleAustralianSummerController game = Play<StumbleAustralianSummerController>("StumbleAustralianSummer2018");
-			Engine.Tilt(new Vector3(-Math.Sign(Lean(game)) * 0.5f, 0, -1));
-			Assert.True(Engine.RunUntil(() => game.GameOver, 3f));
-			Assert.False(RoundResult());
+			MiniGame game = StartRun();
+			for (int lives = 2; lives > 0; lives--)
+			{
+				TipIntoTheWater(game);
+				game = Next(game);
+				Assert.False(Run.DidWin);
+				Assert.Equal(lives, Run.LivesLeft);
+			}
+			// The last fall ends the run: its scene stays under the score screen and takes no more lives.
+			TipIntoTheWater(game);
+			Assert.True(Engine.RunUntil(() => ScoreScreenController.Instance.IsVisible, 5f));
 			Engine.Seconds(3f);
-			Assert.Equal(1, Analytics.Events.Count(e => e.Key == "UserFailGame"));
+			Assert.Equal(0, Run.LivesLeft);
 		}
 	}
 
@@ -189,13 +206,24 @@ namespace Game.Tests
 			Assert.True(flips >= 3);
 			Assert.True(RoundResult());
 		}
+	}
+
+	/// <summary>A normal run of Dummkopf's games: each round lost costs one life, the first and those after it, and the next game loads.</summary>
+	public class DummkopfAustralianSummerRunTests : RunWorld
+	{
+		public DummkopfAustralianSummerRunTests() : base("DummkopfAustralianSummer2018") { }
 
 		[Fact]
-		public void AnUnflippedBurgerBurnsAndLoses()
+		public void AnUnflippedBurgerBurnsAndCostsOneLife()
 		{
-			DummkopfAustralianSummerController game = Play<DummkopfAustralianSummerController>("DummkopfAustralianSummer2018");
-			Assert.True(Engine.RunUntil(() => game.GameOver, 5f));
-			Assert.False(RoundResult());
+			MiniGame game = StartRun();
+			for (int lives = 2; lives > 0; lives--)
+			{
+				Assert.True(Engine.RunUntil(() => game.GameOver, 5f));
+				game = Next(game);
+				Assert.False(Run.DidWin);
+				Assert.Equal(lives, Run.LivesLeft);
+			}
 		}
 	}
 
@@ -212,7 +240,6 @@ namespace Game.Tests
 		public void RunningUnderEachBallKeepsThemAllUp()
 		{
 			DoomedAustralianSummer2018Controller game = Play<DoomedAustralianSummer2018Controller>("DoomedAustralianSummer2018", 5);
-			PhysicsPlay.Runs(true);
 			for (int i = 0; i < 3; i++)
 			{
 				DoomedAustralianSummer2018Ball ball = NextBall();
@@ -229,7 +256,6 @@ namespace Game.Tests
 		public void ABallThatLandsLoses()
 		{
 			DoomedAustralianSummer2018Controller game = Play<DoomedAustralianSummer2018Controller>("DoomedAustralianSummer2018", 5);
-			PhysicsPlay.Runs(true);
 			DoomedAustralianSummer2018Ball ball = NextBall();
 			Engine.PointerDown(game.gameObject, Engine.ScreenOf(new Vector3(ball.transform.position.x > 0 ? -5 : 5, -1.8f, 0)));
 			Assert.True(Engine.RunUntil(() => game.GameOver, 4f));
@@ -242,9 +268,7 @@ namespace Game.Tests
 		/// <summary>The obscurities slide in; the title animation's event at its end is the last ready call.</summary>
 		static BotchEasterObscurityScript[] Ready(BotchEasterController game)
 		{
-			Assert.True(game.TitleAnim.isPlaying);
-			Assert.True(Engine.RunUntil(() => !game.TitleAnim.isPlaying, 3f));
-			game.GameStart();
+			Assert.False(game.CanPlay);
 			Assert.True(Engine.RunUntil(() => game.CanPlay, 3f));
 			return UnityEngine.Object.FindObjectsOfType<BotchEasterObscurityScript>();
 		}
@@ -291,7 +315,6 @@ namespace Game.Tests
 		public void DraggingEveryGoodEggIntoTheBasketWins()
 		{
 			LaxEasterController game = Play<LaxEasterController>("LaxEasterScene", 5);
-			PhysicsPlay.Runs();
 			LaxEasterEggScript[] eggs = UnityEngine.Object.FindObjectsOfType<LaxEasterEggScript>();
 			Assert.Equal(9, eggs.Length);
 			foreach (LaxEasterEggScript egg in eggs.Where(e => e.Type == LaxEasterEggScript.EggType.Good)) Carry(egg, game.Basket);
@@ -303,7 +326,6 @@ namespace Game.Tests
 		public void ABadEggInTheBasketLoses()
 		{
 			LaxEasterController game = Play<LaxEasterController>("LaxEasterScene");
-			PhysicsPlay.Runs();
 			Carry(UnityEngine.Object.FindObjectsOfType<LaxEasterEggScript>().First(e => e.Type == LaxEasterEggScript.EggType.Bad), game.Basket);
 			Assert.True(game.Basket.BadEgged);
 			Assert.True(Engine.RunUntil(() => game.GameOver, 1f));
@@ -313,29 +335,15 @@ namespace Game.Tests
 
 	public class NumptyEaster2018Tests : MiniGameTest
 	{
-		/// <summary>The egg falls, as physics would have it, while nothing holds it up.</summary>
-		static Action Gravity(NumptyEaster2018Controller game)
-		{
-			Rigidbody2D egg = game.Egg.GetComponent<Rigidbody2D>();
-			Collider2D spoon = game.Spoon.GetComponent<Collider2D>();
-			return () =>
-			{
-				if (!spoon.IsTouching(egg.GetComponent<Collider2D>())) egg.velocity += Physics2D.gravity * Time.deltaTime;
-			};
-		}
-
 		[Fact]
 		public void TiltingToKeepTheSpoonUnderTheEggLastsTheRace()
 		{
 			Engine.Tilt(new Vector3(0, 0, -1));
 			NumptyEaster2018Controller game = Play<NumptyEaster2018Controller>("NumptyEaster2018Scene", 5);
 			Rigidbody2D spoon = game.Spoon.GetComponent<Rigidbody2D>();
-			Action fall = Gravity(game);
-			PhysicsPlay.Runs();
 			Assert.True(Engine.RunUntil(() =>
 			{
 				if (game.GameOver) return true;
-				fall();
 				float off = game.Egg.transform.position.x - spoon.transform.position.x;
 				Engine.Tilt(new Vector3(0.09f * off - 0.09f * spoon.velocity.x, 0, -1));
 				return false;
@@ -350,14 +358,7 @@ namespace Game.Tests
 			Engine.Tilt(new Vector3(0, 0, -1));
 			NumptyEaster2018Controller game = Play<NumptyEaster2018Controller>("NumptyEaster2018Scene");
 			Engine.Tilt(new Vector3(0.5f, 0, -1));
-			Action fall = Gravity(game);
-			PhysicsPlay.Runs();
-			Assert.True(Engine.RunUntil(() =>
-			{
-				if (game.GameOver) return true;
-				fall();
-				return false;
-			}, 3f));
+			Assert.True(Engine.RunUntil(() => game.GameOver, 3f));
 			Assert.False(RoundResult());
 		}
 	}

@@ -22,7 +22,8 @@ namespace UnityEngine
                 Scenes.Add("SantaHoliday2017Scene", S(O<SantaHoliday2017Controller>(Cutscenes)));
                 Scenes.Add("BoneheadValentinesScene", S(
                     O<BoneheadValentineController>(g => { Cutscenes(g); Trigger(g.StopSign.gameObject, "Obstacle", new Vector2(1, 10)); }),
-                    O<BoneheadValentinePlayer>(),
+                    // The car drives along the road, which holds it up (the stand-in has no collision response): no gravity on it.
+                    O<BoneheadValentinePlayer>(p => p.GetComponent<Rigidbody2D>().gravityScale = 0f),
                     Placed<BoxCollider2D>("Goal", new Vector3(30, 0, 0), c => Trigger(c.gameObject, "Goal", new Vector2(1, 10)))));
                 Scenes.Add("CalamityValentinesScene", S(
                     O<CalamityValentinesController>(g =>
@@ -31,7 +32,9 @@ namespace UnityEngine
                         g.LineSegments = InScene<HeartLineSegment>(g);
                         g.CutsceneMid.SetActive(false);
                         Set(g.CutsceneMid.AddComponent<Spine.Unity.SkeletonAnimation>(), "_animationName", "cutscene_mid");
+                        // A blob is a trigger with a kinematic body, so the heart's lines hear it land on them.
                         Trigger(g.PaintBlobPrefab, "Goal", new Vector2(0.5f, 0.5f));
+                        g.PaintBlobPrefab.AddComponent<Rigidbody2D>().isKinematic = true;
                     }),
                     Placed<HeartLineSegment>("Heart Line 0", new Vector3(-2, 1, 0)),
                     Placed<HeartLineSegment>("Heart Line 1", new Vector3(2, 1, 0)),
@@ -67,10 +70,17 @@ namespace UnityEngine
                         BoxCollider2D box = b.gameObject.AddComponent<BoxCollider2D>();
                         box.size = new Vector2(2, 2);
                         Set(b, "_coll", box);
+                        // Shaken by the code, the basket's body is kinematic; the eggs' triggers meet it.
+                        b.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
                     })));
                 Scenes.Add("NumptyEaster2018Scene", S(
                     O<NumptyEaster2018Controller>(NumptyEaster2018),
-                    Placed<NumptyEaster2018Egg>("Spoon", new Vector3(0, -1, 0), s => s.GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 0.3f)),
+                    // The hand holds the spoon at its height (no gravity on it); the egg falls unless the spoon holds it up.
+                    Placed<NumptyEaster2018Egg>("Spoon", new Vector3(0, -1, 0), s =>
+                    {
+                        s.GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 0.3f);
+                        s.GetComponent<Rigidbody2D>().gravityScale = 0f;
+                    }),
                     Placed<CircleCollider2D>("Egg", new Vector3(0, -0.6f, 0), c => { c.radius = 0.3f; c.gameObject.AddComponent<Rigidbody2D>(); })));
                 Scenes.Add("DunceHoliday2017Scene", S(O<DunceHoliday2017Controller>(Cutscenes)));
             }
@@ -92,8 +102,10 @@ namespace UnityEngine
                     Trigger(holder.gameObject, "Untagged", Vector2.one);
                     Art(holder.gameObject);
                 }
+                // A chocolate, moved by the code, has a kinematic body; the holders are triggers.
                 OnPrefab<MishapValentinesChocolate>(g.ChocolatePrefab);
                 g.ChocolatePrefab.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+                g.ChocolatePrefab.AddComponent<Rigidbody2D>().isKinematic = true;
                 Art(g.ChocolatePrefab);
             }
 
@@ -110,10 +122,13 @@ namespace UnityEngine
                     Set(lengths, "burnLengths", new List<float> { longest - 1f, longest - 0.5f, longest });
                     difficulties.Add(lengths);
                 }
+                // The cutscenes are hidden until the round ends; the burgers lie on the grill, hidden with it.
                 foreach (string cutscene in new[] { "victoryCutscene", "failureCutscene" })
                 {
                     Set(Get(g, cutscene), "_animationName", cutscene);
+                    ((Component)Get(g, cutscene)).gameObject.SetActive(false);
                 }
+                foreach (DummkopfAustralianSummerBurger burger in InScene<DummkopfAustralianSummerBurger>(g)) burger.transform.SetParent(((GameObject)Get(g, "grill")).transform);
             }
 
             /// <summary>
@@ -140,7 +155,9 @@ namespace UnityEngine
                 CircleCollider2D volleyball = ball.gameObject.AddComponent<CircleCollider2D>();
                 volleyball.isTrigger = true;
                 Set(ball, "volleyball", volleyball);
+                // The ball's body is kinematic in its scripted drop; a bounce makes it dynamic, under gravity.
                 Set(ball, "ballRigidBody", ball.gameObject.AddComponent<Rigidbody2D>());
+                ball.IsKinematic = true;
                 AnimationCurve fall = (AnimationCurve)Get(prefab, "ballFallCurve");
                 fall._Keys.Add(new Vector2(0, 0));
                 fall._Keys.Add(new Vector2(1, 1));
@@ -148,11 +165,17 @@ namespace UnityEngine
 
             /// <summary>
             /// The map reference holds one hidden map per difficulty, each of three obscurities laid
-            /// over the bunny at the centre.
+            /// over the bunny at the centre. The title animation sits on the controller's object: its
+            /// clip's event at its end calls GameStart, the last ready call. The cutscene is an object
+            /// of its own, so it still plays once the title (with the controller) is hidden.
             /// </summary>
             static void BotchEaster(BotchEasterController g)
             {
                 Cutscenes(g);
+                Object.DestroyImmediate(g.TitleAnim.gameObject);
+                g.TitleAnim = g.gameObject.AddComponent<Animation>();
+                g.TitleAnim.clip._Events.Add(new KeyValuePair<float, string>(g.TitleAnim.clip.length, "GameStart"));
+                g.CutsceneAnimation.transform.SetParent(null);
                 GameObject maps = (GameObject)Get(g, "_MapReference");
                 for (int level = 0; level < 6; level++)
                 {
@@ -181,7 +204,7 @@ namespace UnityEngine
                 }
             }
 
-            /// <summary>The egg resting on the spoon; the camera that walks the race.</summary>
+            /// <summary>The egg resting on the spoon, which holds it up; the camera that walks the race.</summary>
             static void NumptyEaster2018(NumptyEaster2018Controller g)
             {
                 Cutscenes(g);
@@ -193,7 +216,26 @@ namespace UnityEngine
                 g.Spoon = spoon.gameObject;
                 g.Egg = egg;
                 spoon.Egg = egg.transform;
+                egg.AddComponent<RestsOn>().Spoon = spoon.GetComponent<Collider2D>();
                 g.MainCamera.gameObject.AddComponent<NumptyEaster2018Camera>();
+            }
+
+            /// <summary>
+            /// The spoon holding the egg up: the one contact response this scene needs, which the
+            /// stand-in's physics lacks. While the egg's centre is over the spoon's top and they
+            /// touch, it does not fall into the spoon (nor slide with it); off the spoon it falls.
+            /// </summary>
+            sealed class RestsOn : MonoBehaviour
+            {
+                internal Collider2D Spoon;
+
+                void FixedUpdate()
+                {
+                    Rigidbody2D body = GetComponent<Rigidbody2D>();
+                    Bounds top = Spoon.bounds;
+                    bool over = Mathf.Abs(transform.position.x - top.center.x) <= top.extents.x && transform.position.y > top.max.y;
+                    if (over && body.velocity.y <= 0f && GetComponent<Collider2D>().IsTouching(Spoon)) body.velocity = new Vector2(body.velocity.x, -Physics2D.gravity.y * body.gravityScale * Time.fixedDeltaTime);
+                }
             }
 
             /// <summary>The "Sprite" and "Mask" children of a chocolate or holder.</summary>
