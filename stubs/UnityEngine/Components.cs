@@ -305,7 +305,7 @@ namespace UnityEngine
                 // An AnimationEvent calls its method on the scripts of the animation's object as its time passes.
                 foreach (KeyValuePair<float, string> e in a._Current._Clip._Events.ToList())
                 {
-                    if (e.Key >= from && e.Key < a._Current._Time + 1e-5f && (e.Key > from || from == 0f)) Engine.Send(a.gameObject, e.Value);
+                    if (e.Key > (from == 0f ? -1f : from + 1e-5f) && e.Key <= a._Current._Time + 1e-5f) Engine.Send(a.gameObject, e.Value);
                 }
                 if (!a.isPlaying) _Running.Remove(a);
             }
@@ -371,7 +371,7 @@ namespace UnityEngine
     {
         internal Collider2D _Collider;
 
-        public Collision2D(Collider2D collider) { _Collider = collider; }
+        internal Collision2D(Collider2D collider) { _Collider = collider; }
 
         public GameObject gameObject { get { return _Collider.gameObject; } }
     }

@@ -221,9 +221,9 @@ namespace UnityEngine
 
         /// <summary>
         /// Delivers a message to every script of the object, as the engine sends OnTriggerEnter2D,
-        /// OnCollisionEnter2D, OnMouseDown, OnApplicationPause and the like.
+        /// OnCollisionEnter2D, OnMouseDown, an AnimationEvent's method and the like.
         /// </summary>
-        public static void Send(GameObject target, string message, object argument = null)
+        internal static void Send(GameObject target, string message, object argument = null)
         {
             foreach (Component c in target._Components.ToList())
             {

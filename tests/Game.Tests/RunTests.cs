@@ -173,7 +173,7 @@ namespace Game.Tests
 
     public class TimeoutTests : RunWorld
     {
-        public TimeoutTests() : base("Numpty2Scene") { }
+        public TimeoutTests() : base("BalloonScene") { }
 
         [Fact]
         public void WhenTheTimerRunsOutTheGameLoses()
