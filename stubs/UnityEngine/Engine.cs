@@ -1,8 +1,9 @@
 // Stand-in for the Unity engine's player loop. Not part of Unity: the one static entry that the
 // host and the tests use to reset the world, run frames or seconds, give input and deliver the
-// messages that the engine's physics and event system would send. Each frame runs in the
-// engine's order: scene loads, Start, FixedUpdate, Update, tweens, coroutines, LateUpdate,
-// end of frame (WaitForEndOfFrame, then destroys).
+// pointer events that the event system would send. Each frame runs in the engine's order: scene
+// loads, Start, fixed steps (FixedUpdate, then the physics of Physics2D.cs with its contact
+// messages), OnMouse messages, Update, tweens, coroutines, LateUpdate, end of frame
+// (WaitForEndOfFrame, then destroys).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -89,6 +90,8 @@ namespace UnityEngine
             RethrowErrors = true;
             FrameCount = 0;
             _FixedAccumulator = 0f;
+            _MousePressed = null;
+            _HeldDragEnd = null;
             Time.Reset();
             Fetch.KeepRequestsHere();
             if (Resetting != null) Resetting();
@@ -142,8 +145,12 @@ namespace UnityEngine
             while (_FixedAccumulator >= Time.fixedDeltaTime - 1e-6f && Time.fixedDeltaTime > 0f)
             {
                 _FixedAccumulator -= Time.fixedDeltaTime;
+                Time.FixedStep(true);
                 Broadcast("FixedUpdate");
+                Physics2D.Step(Time.fixedDeltaTime);
+                Time.FixedStep(false);
             }
+            MouseEvents();
             Broadcast("Update");
             if (TweenTick != null) TweenTick();
             RunCoroutines(false);
@@ -214,9 +221,9 @@ namespace UnityEngine
 
         /// <summary>
         /// Delivers a message to every script of the object, as the engine sends OnTriggerEnter2D,
-        /// OnCollisionEnter2D, OnMouseDown, OnApplicationPause and the like.
+        /// OnCollisionEnter2D, OnMouseDown, an AnimationEvent's method and the like.
         /// </summary>
-        public static void Send(GameObject target, string message, object argument = null)
+        internal static void Send(GameObject target, string message, object argument = null)
         {
             foreach (Component c in target._Components.ToList())
             {
@@ -543,14 +550,49 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- input
 
+        static GameObject _MousePressed;
+
+        /// <summary>
+        /// OnMouseDown to the object whose collider is under a new press (through the main camera,
+        /// the nearest first), OnMouseDrag to it each frame the press is held, OnMouseUp as it lifts.
+        /// </summary>
+        static void MouseEvents()
+        {
+            if (Input.GetMouseButtonDown(0) && Camera.main != null)
+            {
+                Vector3 world = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+                Collider2D hit = Physics2D.OverlapPointAll(world).OrderBy(c => c.transform.position.z).FirstOrDefault();
+                _MousePressed = hit == null ? null : hit.gameObject;
+                if (_MousePressed != null) Send(_MousePressed, "OnMouseDown");
+            }
+            else if (_MousePressed != null && _MousePressed.Alive && Input.GetMouseButton(0))
+            {
+                Send(_MousePressed, "OnMouseDrag");
+            }
+            if (_MousePressed != null && Input.GetMouseButtonUp(0))
+            {
+                if (_MousePressed.Alive) Send(_MousePressed, "OnMouseUp");
+                _MousePressed = null;
+            }
+        }
+
         /// <summary>Puts the mouse (and the first touch) down at a screen position for the next frame.</summary>
         public static void MouseDown(Vector2 screenPosition) { Input.SetMouse(screenPosition, true); }
 
         /// <summary>Moves the mouse (and a held touch) for the next frame.</summary>
         public static void MouseMove(Vector2 screenPosition) { Input.MoveMouse(screenPosition); }
 
-        /// <summary>Lifts the mouse (and the touch) for the next frame.</summary>
-        public static void MouseUp() { Input.ReleaseMouse(); }
+        /// <summary>The end of a drag whose finger is held (Drag with hold), given when it lifts.</summary>
+        static Action _HeldDragEnd;
+
+        /// <summary>Lifts the mouse (and the touch) for the next frame, and the finger of a held drag at once.</summary>
+        public static void MouseUp()
+        {
+            Input.ReleaseMouse();
+            Action end = _HeldDragEnd;
+            _HeldDragEnd = null;
+            if (end != null) end();
+        }
 
         /// <summary>Holds a key from the next frame until KeyUp.</summary>
         public static void KeyDown(KeyCode key) { Input.SetKey(key, true); }
@@ -629,9 +671,10 @@ namespace UnityEngine
 
         /// <summary>
         /// A drag from one screen point to another in steps, one frame apart, with a drop on the
-        /// object under the end point where one is named.
+        /// object under the end point where one is named. With hold, the finger stays down at the
+        /// end point: the drop, end and up come with the next MouseUp.
         /// </summary>
-        public static void Drag(GameObject target, Vector2 from, Vector2 to, int steps = 5, GameObject dropOn = null)
+        public static void Drag(GameObject target, Vector2 from, Vector2 to, int steps = 5, GameObject dropOn = null, bool hold = false)
         {
             PointerDown(target, from);
             Execute<IBeginDragHandler>(target, h => h.OnBeginDrag(Pointer(from, target)));
@@ -649,9 +692,13 @@ namespace UnityEngine
             // The gesture's last events still carry the press position, as every event of it does.
             PointerEventData end = Pointer(to, target);
             end.pressPosition = from;
-            if (dropOn != null) Execute<IDropHandler>(dropOn, h => h.OnDrop(end));
-            Execute<IEndDragHandler>(target, h => h.OnEndDrag(end));
-            Execute<IPointerUpHandler>(target, h => h.OnPointerUp(end));
+            Action lift = () =>
+            {
+                if (dropOn != null) Execute<IDropHandler>(dropOn, h => h.OnDrop(end));
+                Execute<IEndDragHandler>(target, h => h.OnEndDrag(end));
+                Execute<IPointerUpHandler>(target, h => h.OnPointerUp(end));
+            };
+            if (hold) _HeldDragEnd = lift; else lift();
         }
     }
 }
