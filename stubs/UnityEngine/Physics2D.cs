@@ -40,9 +40,7 @@ namespace UnityEngine
             {
                 Shape s = WorldShape;
                 if (s.IsCircle) return new Bounds(s.Center, new Vector3(s.Radius * 2f, s.Radius * 2f, 0f));
-                float minX = s.Points.Min(p => p.x), maxX = s.Points.Max(p => p.x);
-                float minY = s.Points.Min(p => p.y), maxY = s.Points.Max(p => p.y);
-                return new Bounds(new Vector3((minX + maxX) / 2f, (minY + maxY) / 2f, transform.position.z), new Vector3(maxX - minX, maxY - minY, 0f));
+                return new Bounds(new Vector3((s.Min.x + s.Max.x) / 2f, (s.Min.y + s.Max.y) / 2f, transform.position.z), new Vector3(s.Max.x - s.Min.x, s.Max.y - s.Min.y, 0f));
             }
         }
 
