@@ -133,9 +133,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ACoinPackTappedInTheStoreGivesItsCoinsOncePaid_RemoveAdsPaidShowsOwned_BothKept()
+        public void ACoinPackTappedInTheStoreGivesItsCoinsOncePaid_RemoveAdsTappedOnTheHubAndPaidIsOwned_BothKept()
         {
-            Hub(1f, () => GameSaveManager.Instance.AwardMoney(50));
+            MainController main = Hub(1f, () => GameSaveManager.Instance.AwardMoney(50));
             StoreController store = StoreController.Instance;
             store.Show();
             Engine.Click(store.Products.Single(p => p.ProductKey == "DWTD_IAP_01").gameObject);
@@ -149,12 +149,14 @@ namespace Game.Tests
             Assert.Equal("600", store.CoinCounterStore.text);
             Assert.Equal("600", store.CoinCounterMain.text);
             Assert.Equal(0f, store.LoaderSpinner.GetComponent<CanvasGroup>().alpha);
-            Engine.Click(store.Products.Single(p => p.ProductKey == "DWTD_IAP_REMOVE_ADS").gameObject);
+            store.Hide();
+            Engine.Click(main.RemoveAdsProduct.gameObject);
             BillingStandIn.Pay(RemoveAds);
             Engine.Frame();
 
             Relaunch();
-            Hub(1f);
+            main = Hub(1f);
+            Assert.False(main.RemoveAdsProduct.GetComponent<Selectable>().interactable);
             store = StoreController.Instance;
             store.Show();
             Assert.Equal("600", store.CoinCounterStore.text);

@@ -17,7 +17,7 @@ namespace UnityEngine
             foreach (GameObject go in parts) go.SetActive(false);
         }
 
-        /// <summary>The hub: a dancer and a train seat per character, four speech bubbles, its own title products, its buttons.</summary>
+        /// <summary>The hub: a dancer and a train seat per character, four speech bubbles, its own title products sold through the store, its buttons.</summary>
         static void MainHub(MainController main)
         {
             for (int i = main.Dancers.Count; i < PlayerData.CharactersForLevel.Length; i++) main.Dancers.Add(Child<Transform>(main.DancerAnchor, "Dancer " + i).gameObject);
@@ -30,6 +30,8 @@ namespace UnityEngine
             main.RemoveAdsProduct = Product(main, "Remove Ads", "DWTD_IAP_REMOVE_ADS");
             main.CoinDoublerProduct = Product(main, "Coin Doubler", "DWTD_IAP_COIN_DOUBLER");
             main.RemoveAdsProduct.Consumable = main.CoinDoublerProduct.Consumable = false;
+            Sells(StoreController.Instance, main.RemoveAdsProduct);
+            Sells(StoreController.Instance, main.CoinDoublerProduct);
             Hidden(main.AwardPanel, main.NotNetworkPanel);
             main.BuildABeanDancer.CurrentIdleName = "Idle";
             main.PlayButton.onClick.AddListener(main.StartSequence);
