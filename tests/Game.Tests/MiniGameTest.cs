@@ -37,6 +37,17 @@ namespace Game.Tests
             return game;
         }
 
+        /// <summary>The playlist's next round once it runs; the last round gave exactly one result.</summary>
+        protected T NextRound<T>(T last) where T : MiniGame
+        {
+            T game = null;
+            Assert.True(Engine.RunUntil(() => (game = UnityEngine.Object.FindObjectOfType<T>()) != null && game != last && game._Started && !game.Paused, 20f),
+                "no next round");
+            Assert.Equal(_ResultsBefore + 1, Results());
+            _ResultsBefore = Results();
+            return game;
+        }
+
         /// <summary>
         /// Runs frames, doing eachFrame (the player's input) before each, until NextGame has the
         /// round's result (as it reports it to Analytics): true for a win, false for a loss, null if

@@ -94,18 +94,37 @@ namespace Game.Tests
 
     public class SpaceSceneTests : MiniGameTest
     {
+        /// <summary>The phone lies flat while the game calibrates, then tilts toward the helmet.</summary>
+        bool? TiltTowardTheHelmet(SpaceSceneController game)
+        {
+            Engine.Tilt(new Vector3(0f, 0f, -1f));
+            Engine.Frames(6);
+            return RoundResult(7f, () =>
+            {
+                Vector3 toward = (game.Helmet.transform.position - game.Player.transform.position).normalized;
+                Engine.Tilt(new Vector3(toward.x, toward.y, -1f));
+            });
+        }
+
         [Fact]
         public void TiltingTheSpacemanOntoHisHelmetWins()
         {
             SpaceSceneController game = Play<SpaceSceneController>("SpaceScene");
             Assert.True(Vector3.Distance(game.Player.transform.position, game.Helmet.transform.position) >= SpaceSceneController.MinDistance);
-            // The phone lies flat while the game calibrates, then tilts toward the helmet.
-            Engine.Frames(6);
-            Assert.True(RoundResult(7f, () =>
-            {
-                Vector3 toward = (game.Helmet.transform.position - game.Player.transform.position).normalized;
-                Engine.Tilt(new Vector3(toward.x, toward.y, -1f));
-            }));
+            Assert.True(TiltTowardTheHelmet(game));
+        }
+
+        [Fact]
+        public void PlayedAgainAfterTheScoreScreen_TheRoundLeftAloneIsLostOnceAndCostsALife()
+        {
+            SpaceSceneController game = Play<SpaceSceneController>("SpaceScene");
+            Assert.True(TiltTowardTheHelmet(game));
+            // A playlist of one starts its sequence again each round, which raises the difficulty by one.
+            game = NextRound(game);
+            Assert.Equal(1, GameSequenceController.Instance.Difficulty);
+            Assert.False(RoundResult());
+            Assert.Equal(2, GameSequenceController.Instance.LivesLeft);
+            NextRound(game);
         }
 
         [Fact]

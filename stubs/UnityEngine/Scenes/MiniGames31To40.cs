@@ -38,7 +38,8 @@ namespace UnityEngine
                 ((BoxCollider2D)p.Collider).size = new Vector2(0.5f, 0.5f);
             }))).ToArray()));
             // The spaceman, his helmet (the goal) and the drifting asteroids, bodies without
-            // gravity (a top view); the edge collider around the screen has its five points.
+            // gravity (a top view); the edge collider around the screen has its five points. The
+            // spaceman and his helmet stand apart until Start places them.
             Scenes.Add("SpaceScene", S(O<SpaceSceneController>(c =>
             {
                 c.Player = InScene<SpacePlayer>(c)[0].gameObject;
@@ -46,7 +47,8 @@ namespace UnityEngine
                 OnPrefab<SpaceAsteroid>(c.AsteroidPrefab).GetComponent<Rigidbody2D>().gravityScale = 0f;
                 c.WorldCollider.points = new Vector2[5];
                 Cutscene(c);
-            }), O<SpacePlayer>(p => p.GetComponent<Rigidbody2D>().gravityScale = 0f), O<SpaceHelmet>(h =>
+            }), Placed<SpacePlayer>("SpacePlayer", new Vector3(-3f, 0f, 0f), p => p.GetComponent<Rigidbody2D>().gravityScale = 0f),
+                Placed<SpaceHelmet>("SpaceHelmet", new Vector3(3f, 0f, 0f), h =>
             {
                 h.gameObject.tag = "Goal";
                 h.GetComponent<Rigidbody2D>().gravityScale = 0f;
