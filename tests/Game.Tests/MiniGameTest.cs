@@ -29,20 +29,25 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => !SceneLoader.Instance.IsWorking, 5f));
             GameSaveManager.Instance.AvailableScenes = new List<string> { scene };
             GameSequenceController.Instance.Initialize(GameSequenceController.GameType.Playlist, null, difficulty);
-            T game = null;
-            Assert.True(Engine.RunUntil(() => (game = UnityEngine.Object.FindObjectOfType<T>()) != null && game._Started && !game.Paused, 10f),
-                scene + " did not start");
+            T game = Running<T>(null, 10f, scene + " did not start");
             Assert.Equal(scene, GameSequenceController.Instance.CurrentGame);
             _ResultsBefore = Results();
+            return game;
+        }
+
+        /// <summary>The game other than the last one, once its Start has begun the timer.</summary>
+        static T Running<T>(T last, float seconds, string failure) where T : MiniGame
+        {
+            T game = null;
+            Assert.True(Engine.RunUntil(() => (game = UnityEngine.Object.FindObjectOfType<T>()) != null && game != last && game._Started && !game.Paused, seconds),
+                failure);
             return game;
         }
 
         /// <summary>The playlist's next round once it runs; the last round gave exactly one result.</summary>
         protected T NextRound<T>(T last) where T : MiniGame
         {
-            T game = null;
-            Assert.True(Engine.RunUntil(() => (game = UnityEngine.Object.FindObjectOfType<T>()) != null && game != last && game._Started && !game.Paused, 20f),
-                "no next round");
+            T game = Running(last, 20f, "no next round");
             Assert.Equal(_ResultsBefore + 1, Results());
             _ResultsBefore = Results();
             return game;
