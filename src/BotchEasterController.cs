@@ -252,6 +252,7 @@ public class BotchEasterController : MiniGame
         if (_GameOver) {
             return;
         }
+        _GameOver = true;
 
         // The renderer is hidden here and shown again 0.05 seconds after the cutscene is enabled,
         // which keeps its setup frame off screen.
@@ -269,9 +270,6 @@ public class BotchEasterController : MiniGame
             _Obscurities.Clear();
             Singleton<TimerBarController>.Instance.Stop();
             Singleton<TimerBarController>.Instance.Hide();
-            // _GameOver is set only after the 0.5 second delay, so the guard above does not block
-            // a failure that arrives during that window.
-            _GameOver = true;
 
             DOTweenExtensions.Wait(1.0f, () => {
                 OneShotAudio.PlayOneShot(HatSwitchSFX);

@@ -296,6 +296,21 @@ namespace Game.Tests
 			Engine.Drag(obscurity.gameObject, Engine.ScreenOf(obscurity.transform.position), Engine.ScreenOf(new Vector3(4, 3, 0)));
 			Assert.False(RoundResult());
 		}
+
+		[Fact]
+		public void UncoveringTheBunnyJustBeforeTheTimeRunsOutWinsOnce()
+		{
+			BotchEasterController game = Play<BotchEasterController>("BotchEasterScene", 5);
+			BotchEasterObscurityScript[] obscurities = Ready(game);
+			Assert.True(Engine.RunUntil(() => TimerBarController.Instance.CurrentTime > game.TimeLimit - 0.4f, 7f));
+			foreach (BotchEasterObscurityScript obscurity in obscurities)
+			{
+				Vector3 at = obscurity.transform.position;
+				Engine.Drag(obscurity.gameObject, Engine.ScreenOf(at), Engine.ScreenOf(at + (at - game.Bunny.transform.position).normalized * 3f), 1);
+			}
+			Assert.True(RoundResult());
+			NextRound(game);
+		}
 	}
 
 	public class LaxEasterTests : MiniGameTest
