@@ -43,6 +43,8 @@ public class DoomedAustralianSummer2018Behaviour : MonoBehaviour
     }
 
     private DoomedAnimationState currentAnimationState;
+    // The one Complete handler of the animation last started; each start replaces it.
+    private Spine.AnimationState.CompleteDelegate animationComplete;
 
     public void Initialize(float minXValue, float maxXValue)
     {
@@ -103,9 +105,9 @@ public class DoomedAustralianSummer2018Behaviour : MonoBehaviour
 
         currentAnimationState = DoomedAnimationState.Jumping;
         var jumpTrack = doomedSkeletonAnimation.state.SetAnimation(0, JUMP_ANIMATION, false);
-        // Handlers added to Complete are never removed, so every earlier run, stop and jump
-        // handler fires again on each later completion.
-        doomedSkeletonAnimation.state.Complete += (state, index, loop) => { doomedSkeletonAnimation.state.SetAnimation(0, IDLE_ANIMATION, true); currentAnimationState = DoomedAnimationState.Idle; };
+        doomedSkeletonAnimation.state.Complete -= animationComplete;
+        animationComplete = (state, index, loop) => { doomedSkeletonAnimation.state.SetAnimation(0, IDLE_ANIMATION, true); currentAnimationState = DoomedAnimationState.Idle; };
+        doomedSkeletonAnimation.state.Complete += animationComplete;
     }
 
     #region Family Mode Animations
@@ -114,14 +116,18 @@ public class DoomedAustralianSummer2018Behaviour : MonoBehaviour
     {
         currentAnimationState = DoomedAnimationState.RunningRampUp;
         doomedSkeletonAnimation.state.SetAnimation(0, RUN_START_ANIMATION, false);
-        doomedSkeletonAnimation.state.Complete += (state, index, loop) => { currentAnimationState = DoomedAnimationState.Running; doomedSkeletonAnimation.state.SetAnimation(0, RUN_LOOP_ANIMATION, true); };
+        doomedSkeletonAnimation.state.Complete -= animationComplete;
+        animationComplete = (state, index, loop) => { currentAnimationState = DoomedAnimationState.Running; doomedSkeletonAnimation.state.SetAnimation(0, RUN_LOOP_ANIMATION, true); };
+        doomedSkeletonAnimation.state.Complete += animationComplete;
     }
 
     private void StopRunning()
     {
         currentAnimationState = DoomedAnimationState.RunningRampDown;
         doomedSkeletonAnimation.state.SetAnimation(0, RUN_STOP_ANIMATION, false);
-        doomedSkeletonAnimation.state.Complete += (state, index, loop) => { currentAnimationState = DoomedAnimationState.Idle; doomedSkeletonAnimation.state.SetAnimation(0, IDLE_ANIMATION, true); };
+        doomedSkeletonAnimation.state.Complete -= animationComplete;
+        animationComplete = (state, index, loop) => { currentAnimationState = DoomedAnimationState.Idle; doomedSkeletonAnimation.state.SetAnimation(0, IDLE_ANIMATION, true); };
+        doomedSkeletonAnimation.state.Complete += animationComplete;
     }
     #endregion
 }
