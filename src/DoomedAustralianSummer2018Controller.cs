@@ -124,7 +124,8 @@ public class DoomedAustralianSummer2018Controller : MiniGame, IPointerDownHandle
 		
 		gameplayTimer = 0;
 		
-		doomedController.Initialize(leftExtent.position.x, rightExtent.position.x);
+		// In GameScene's local space, as the touch positions are.
+		doomedController.Initialize(GameScene.transform.InverseTransformPoint(leftExtent.position).x, GameScene.transform.InverseTransformPoint(rightExtent.position).x);
 
         ballMissed = false;
         Audio.Stop ();
