@@ -258,6 +258,7 @@ public class DrugSceneController : MiniGame, IPointerDownHandler, IPointerUpHand
 
                     DOTweenExtensions.Wait(SwingTime[Singleton<GameSequenceController>.Instance.Difficulty], () =>
                     {
+                        _BatStarted = true;
                         Audio.PlayOneShot(SwingSFX);
 
                         Bats[0].state.SetAnimation(0, "swing", false);
@@ -283,6 +284,7 @@ public class DrugSceneController : MiniGame, IPointerDownHandler, IPointerUpHand
 
                     DOTweenExtensions.Wait(SwingTime[Singleton<GameSequenceController>.Instance.Difficulty], () =>
                     {
+                        _BatStarted = true;
                         Audio.PlayOneShot(SwingSFX);
 
                         Bats[1].state.SetAnimation(0, "swing", false);

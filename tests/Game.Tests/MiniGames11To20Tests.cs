@@ -175,6 +175,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASwipeWhileALaterBatSwingsIsRefused()
+        {
+            DrugSceneController game = Play<DrugSceneController>("DrugScene");
+            int side = game.Bats[0].gameObject.activeSelf ? -1 : 1;
+            Engine.Drag(game.gameObject, new Vector2(480f, 320f), new Vector2(480f - side * 100f, 320f), 3);
+            string pose = game.PlayerAnim.AnimationName;
+            SkeletonAnimation next = null;
+            Assert.True(Engine.RunUntil(() => (next = Array.Find(game.Bats, b => b.gameObject.activeInHierarchy && b.AnimationName == "bat_idle")) != null, 4f));
+            Assert.True(Engine.RunUntil(() => next.AnimationName == "swing", 2f));
+            Engine.Drag(game.gameObject, new Vector2(480f, 320f), new Vector2(480f + side * 100f, 320f), 3);
+            Assert.Equal(pose, game.PlayerAnim.AnimationName);
+        }
+
+        [Fact]
         public void StayingBesideTheBatWhenItSwingsLoses()
         {
             Play<DrugSceneController>("DrugScene");
