@@ -78,13 +78,17 @@ public class DryerSceneController : MiniGame
 
         Audio.PlayOneShot(GameStartSFX);
 
-        DryerAnim.state.Complete += delegate(AnimationState state, int index, int loop)
+        // Only the start animation's end starts the spin; the handler then removes itself.
+        AnimationState.CompleteDelegate startComplete = null;
+        startComplete = delegate(AnimationState state, int index, int loop)
         {
+            DryerAnim.state.Complete -= startComplete;
             DryerAnim.AnimationName = "spin";
 
             _Spinning = true;
             LoopingAudio.Play();
         };
+        DryerAnim.state.Complete += startComplete;
     }
 
     protected override void HandleFailure()

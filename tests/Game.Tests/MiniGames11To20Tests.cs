@@ -198,12 +198,15 @@ namespace Game.Tests
 
     public class DryerSceneTests : MiniGameTest
     {
-        /// <summary>Once the drum spins, holds the pointer down and traces from quadrant to quadrant, with the spin or against it.</summary>
-        bool? Trace(bool withTheSpin)
+        DryerSceneController game;
+
+        /// <summary>Once the drum spins (and after a wait), holds the pointer down and traces from quadrant to quadrant, with the spin or against it.</summary>
+        bool? Trace(bool withTheSpin, float wait = 0f)
         {
-            DryerSceneController game = Play<DryerSceneController>("DryerScene");
+            game = Play<DryerSceneController>("DryerScene");
             Transform drum = game.DryerAnim.transform;
             Assert.True(Engine.RunUntil(() => drum.rotation.z != 0f, 3f));
+            Engine.Seconds(wait);
             int dir = (drum.rotation.z > 0f) == withTheSpin ? 1 : -1, quadrant = 0;
             Engine.MouseDown(Engine.ScreenOf(game.Quadrants[0].transform.position));
             return RoundResult(8f, () =>
@@ -218,6 +221,13 @@ namespace Game.Tests
         public void TracingRoundTheDrumTheWayItSpinsBrakesItAndWins()
         {
             Assert.True(Trace(true));
+        }
+
+        [Fact]
+        public void BrakingJustBeforeTheSpinAnimationEndsWinsOnce()
+        {
+            Assert.True(Trace(true, 0.6f));
+            NextRound(game);
         }
 
         [Fact]
