@@ -14,6 +14,15 @@ public class LaxEasterBasketScript : MonoBehaviour
 
     private int _EggsCollected;
     private bool _BadEgg;
+    // The pose at rest, to which every shake returns, even one begun during another.
+    private Vector3 _RestPos;
+    private Quaternion _RestRot;
+
+    private void Awake()
+    {
+        _RestPos = transform.position;
+        _RestRot = transform.rotation;
+    }
 
     public int EggsCollected
     {
@@ -43,14 +52,14 @@ public class LaxEasterBasketScript : MonoBehaviour
         // repeated stay callbacks from counting it again.
         if (component != null && _coll.OverlapPoint(collision.bounds.center) && !component._IsProcessing)
         {
-            Vector3 storePos = transform.position;
-            Quaternion storeRot = transform.rotation;
+            Vector3 storePos = _RestPos;
+            Quaternion storeRot = _RestRot;
 
             component._IsProcessing = true;
 
             var shakeSequence = DOTween.Sequence();
 
-            // Both shakes snap back to the stored pose when they finish, so the drift from
+            // Both shakes snap back to the rest pose when they finish, so the drift from
             // repeated shakes does not add up.
             var shakePos = transform.DOShakePosition(_Controller._BasketShakeDuration, 1, _Controller._BasketShakeIntensity, 90, false, true).OnComplete(() => transform.position = storePos);
             // Rewinding keeps the shakes from running on their own, so they only play through the
