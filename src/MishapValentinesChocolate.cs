@@ -44,6 +44,8 @@ public class MishapValentinesChocolate : MonoBehaviour, IPointerDownHandler, IPo
         {
             var chocolatePos = gameObject.transform.position;
             var mousePos = Controller.SceneCamera.ScreenToWorldPoint(Input.mousePosition);
+            // On the chocolate's plane, so the camera's depth is not counted in the distance.
+            mousePos.z = chocolatePos.z;
 
             // Each frame moves ChocolateDrag (0.25) of the way toward the pointer, e.g. 4 units
             // away moves 1 unit.
