@@ -68,7 +68,7 @@ public class MooseHoleBehaviour : MonoBehaviour, IPointerDownHandler, IPointerUp
 
 	public void OnPointerEnter(PointerEventData eventData)
 	{
-		bool mouseHeld = true;
+		bool mouseHeld = Input.GetMouseButton(0);
 		if (mouseHeld)
 		{
 			OnCovered();
