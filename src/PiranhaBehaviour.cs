@@ -94,9 +94,9 @@ public class PiranhaBehaviour : MonoBehaviour {
 			transform.DOMove (new Vector3 (flickVector.x < 0f ? - screenPos * 1.2f : screenPos * 1.2f, transform.position.y + flickVector.y * 0.2f, 0f), 0.33f).SetEase (Ease.OutQuad);
 			transform.DORotate (new Vector3 (0f, 0f, flickVector.x < 0f ? -180f : 180f), 0.33f, RotateMode.Fast).SetEase (Ease.OutQuad);
 
-			// The count reaches 0 once the last fish has spawned, so flicking any rearing fish
-			// after that wins the round.
-			if (Controller.PirahnasRemaining == 0) {
+			// The count reaches 0 once the last fish has spawned; the round is won when every fish
+			// then in the water has been flicked.
+			if (Controller.PirahnasRemaining == 0 && Array.TrueForAll (Controller.FishParent.GetComponentsInChildren<PiranhaBehaviour> (), p => p._State == State.Flicked)) {
 				Controller.Win ();
 			}
 		}
