@@ -87,12 +87,14 @@ public class DummkopfAustralianSummerBurger : MonoBehaviour, IPointerDownHandler
         burgerCookingCoroutine = null;
         StartCoroutine(FlipColorReset());
 
-        // This handler is added again on every flip and is never removed, so it fires once for
-        // each earlier flip; FinishedFlip ignores the extra calls.
-        burgerAnimator.state.Complete += delegate
+        // The handler removes itself, so each flip's end calls FinishedFlip once.
+        Spine.AnimationState.CompleteDelegate flipDone = null;
+        flipDone = delegate
         {
+            burgerAnimator.state.Complete -= flipDone;
             FinishedFlip();
         };
+        burgerAnimator.state.Complete += flipDone;
         burgerRenderer.enabled = true;
         
         burgerFlipAudioSource.Play();
