@@ -121,7 +121,8 @@ public class ForkBehaviour : MonoBehaviour, IBeginDragHandler, IEndDragHandler, 
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        if (Controller.Paused || Singleton<ScoreScreenController>.Instance.IsVisible || Controller.GameOver) return;
+        // A release while paused still lets go of the fork.
+        if (Singleton<ScoreScreenController>.Instance.IsVisible || Controller.GameOver) return;
         if (!_Touched)
             return;
 
