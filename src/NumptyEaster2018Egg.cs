@@ -70,8 +70,8 @@ public class NumptyEaster2018Egg : MonoBehaviour
 		Vector3 raw = GetAccelerometer();
 
 		// Only the calibrated x tilt pushes the spoon; a tilt of 1 adds an impulse of 0.75 each
-		// frame.
-		GetComponent<Rigidbody2D>().AddForce(new Vector3(raw.x * 0.75f, 0, 0), ForceMode2D.Impulse);
+		// 1/60 s (the game's frame rate), whatever the frame rate.
+		GetComponent<Rigidbody2D>().AddForce(new Vector3(raw.x * 0.75f * Time.deltaTime * 60f, 0, 0), ForceMode2D.Impulse);
 
 		// Clamps the spoon to x between -2.55 and 2.55 and reverses its velocity, bouncing it off
 		// the edges.

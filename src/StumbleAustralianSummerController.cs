@@ -68,12 +68,12 @@ public class StumbleAustralianSummerController : MiniGame
             return;
         }
 
-        // Sensitivity grows every frame, not per second. For example, at difficulty 0 it reaches
-        // about 1.6 after 60 frames.
-        sensitive += volatileMap[Singleton<GameSequenceController>.Instance.Difficulty];
+        // Sensitivity and the tilt's push are given per 1/60 s (the game's frame rate), whatever
+        // the frame rate. For example, at difficulty 0 sensitivity reaches about 1.6 after a second.
+        sensitive += volatileMap[Singleton<GameSequenceController>.Instance.Difficulty] * Time.deltaTime * 60f;
 
         var accelerometer = GetAccelerometer();
-        momentum += accelerometer.x * -1f * sensitive;
+        momentum += accelerometer.x * -1f * sensitive * Time.deltaTime * 60f;
 
         momentum += rotation * Time.deltaTime;
         rotation += (momentum * .1f) * Time.deltaTime;
