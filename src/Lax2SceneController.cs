@@ -47,6 +47,7 @@ public class Lax2SceneController : MiniGame, IPointerDownHandler
 		_Audio = GetComponent<AudioSource>();
 		
 		int rottenCount = 0;
+		int rottable = 0;
 		for(int j = 0; j < _ActiveSlots.Slots.Count; j++)
 		{
 			_ActiveSlots.Slots[j].gameObject.SetActive(true);
@@ -54,8 +55,10 @@ public class Lax2SceneController : MiniGame, IPointerDownHandler
 			item.SR = _ActiveSlots.Slots[j].gameObject.AddComponent<SpriteRenderer>();
 			
 			// The range is 0 to 5 inclusive. Sprite 5 has no rotten variant, so it can never be
-			// made rotten.
-			int num = Random.Range(0, 6);
+			// made rotten; it is drawn only while the slots left can still hold the rotten count.
+			int num = Random.Range(0, _ActiveSlots.Slots.Count - j > RottenCount[GameSequenceController.Instance.Difficulty] - rottable ? 6 : 5);
+			if(num < 5)
+				rottable++;
 			
 			item.FoodSprite = FoodImages[num];
 			item.SR.sprite = item.FoodSprite;
@@ -67,8 +70,7 @@ public class Lax2SceneController : MiniGame, IPointerDownHandler
 		}
 		
 		// The loop keeps sweeping with a 50% chance per eligible item until the required count is
-		// met, and an item can be chosen again on a later sweep. If too few slots hold rottable
-		// food, this loop never ends.
+		// met; an item already rotten is passed over on a later sweep.
 		while(rottenCount < RottenCount[GameSequenceController.Instance.Difficulty])
 		{
 			for(int j = 0; j < _ActiveSlots.Slots.Count; j++)
@@ -78,7 +80,7 @@ public class Lax2SceneController : MiniGame, IPointerDownHandler
 			
 				Lax2FoodItem item = _ActiveSlots.Slots[j].GetComponent<Lax2FoodItem>();
 				
-				if(item.FoodSprite == FoodImages[5])
+				if(item.FoodSprite == FoodImages[5] || item.Rotten)
 					continue;
 				
 				float rnd = Random.value;

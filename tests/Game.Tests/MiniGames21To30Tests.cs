@@ -55,9 +55,9 @@ namespace Game.Tests
 
     public class Lax2Tests : MiniGameTest
     {
-        bool? TapWhenTheHandIsOverFood(bool rotten)
+        bool? TapWhenTheHandIsOverFood(bool rotten, Lax2SceneController game = null)
         {
-            Lax2SceneController game = Play<Lax2SceneController>("Lax2Scene");
+            game = game ?? Play<Lax2SceneController>("Lax2Scene");
             Lax2FoodItem[] food = game.FoodSlots[0].Slots.Select(s => s.GetComponent<Lax2FoodItem>()).ToArray();
             Assert.Contains(food, f => f.Rotten);
             Assert.True(Engine.RunUntil(() => food.Any(f => f.Rotten == rotten && Mathf.Abs(game.Hand.position.x - f.transform.position.x) < 0.4f), 5f));
@@ -75,6 +75,19 @@ namespace Game.Tests
         public void TakingRottenFoodLoses()
         {
             Assert.False(TapWhenTheHandIsOverFood(true));
+        }
+
+        [Fact]
+        public void EachRoundHasAsManyRottenFoodsAsItsDifficultyAsks()
+        {
+            // The rotten foods are drawn at random, so ten rounds at difficulty 5 (four rotten) are played.
+            Lax2SceneController game = Play<Lax2SceneController>("Lax2Scene", 5);
+            for (int round = 0; round < 10; round++)
+            {
+                if (round > 0) game = NextRound(game);
+                Assert.Equal(4, game.FoodSlots[5].Slots.Count(s => s.GetComponent<Lax2FoodItem>().Rotten));
+                Assert.True(TapWhenTheHandIsOverFood(false, game));
+            }
         }
     }
 
