@@ -15,8 +15,6 @@ public class Ninny2Button : MonoBehaviour, IPointerClickHandler {
     private State _State;
     private SkeletonAnimation _Anim;
 
-    private bool _Correct;
-
     public int Index = -1;
 
     public string TransitionAnim = string.Empty;
@@ -28,12 +26,6 @@ public class Ninny2Button : MonoBehaviour, IPointerClickHandler {
     /// </summary>
     public void OnPointerClick(PointerEventData eventData) {
         if (_State == State.Up) {
-            if (Controller.IsCorrectButton(Index)) {
-                _Correct = true;
-            }
-            else {
-                _Correct = false;
-            }
             _State = State.Transitioning;
             _Anim.state.SetAnimation(0, TransitionAnim, false);
             // The handler removes itself on completion, so each press advances or fails the
@@ -44,12 +36,13 @@ public class Ninny2Button : MonoBehaviour, IPointerClickHandler {
     }
 
     /// <summary>
-    /// Fires when the press animation ends; the result decided at click time is applied only now.
+    /// Fires when the press animation ends; the press is judged only now, against the sequence as
+    /// the presses before it have advanced it.
     /// </summary>
     private void OnAnimComplete(Spine.AnimationState state, int trackIndex, int loopCount) {
         _Anim.state.Complete -= OnAnimComplete;
         _Anim.state.SetAnimation(0, DownAnim, true);
-        if (_Correct) {
+        if (Controller.IsCorrectButton(Index)) {
             Controller.AdvanceSequence();
         }
         else {

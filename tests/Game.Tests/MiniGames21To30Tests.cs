@@ -142,6 +142,22 @@ namespace Game.Tests
         {
             Assert.False(PressAButton(false));
         }
+
+        [Fact]
+        public void PressingTheNextButtonWhileThePreviousGoesDownStillCounts()
+        {
+            Ninny2Controller game = Play<Ninny2Controller>("Ninny2Scene", 1);
+            Assert.True(Engine.RunUntil(() => game.GameplayContainer.activeInHierarchy, 5f));
+            Engine.Frame();
+            Ninny2Button[] buttons = Object.FindObjectsOfType<Ninny2Button>();
+            // The clipboard's first two symbols, pressed one frame apart.
+            for (int slot = 0; slot < 2; slot++)
+            {
+                Engine.Click(buttons.Single(b => game.ClipSymbols[b.Index] == game.ClipSlots[slot].sprite).gameObject);
+                Engine.Frame();
+            }
+            Assert.True(RoundResult());
+        }
     }
 
     public class Numskull2Tests : MiniGameTest
