@@ -139,7 +139,7 @@ public class Stumble2SceneController : MiniGame, IPointerClickHandler
                     StumbleAnim.transform.position = new Vector3(StumbleAnim.transform.position.x, StumbleAnim.transform.position.y, -0.05f);
                     StumbleAnim.gameObject.SetActive(false);
                     TrainRush.gameObject.SetActive(false);
-                    transform.position = new Vector3(0, 0, -10);
+                    MainCamera.transform.position = new Vector3(0, 0, -10);
                     Fail();
                     DOTweenExtensions.Wait(
                         0.2f,

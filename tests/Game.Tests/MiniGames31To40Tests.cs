@@ -167,11 +167,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AfterTheTrainHitTheCameraIsBackAtTheStartForTheCutscene()
+        {
+            Stumble2SceneController game = Play<Stumble2SceneController>("Stumble2Scene");
+            Assert.False(Walk(game, () => game.MainCamera.transform.position.x >= 2f));
+            Assert.Equal(new Vector3(0f, 0f, -10f), game.MainCamera.transform.position);
+        }
+
+        [Fact]
         public void NoTapCarriesTheWalkerIntoTheDeathZone()
         {
             Stumble2SceneController game = Play<Stumble2SceneController>("Stumble2Scene");
-            Assert.False(Walk(game, () => false));
-            Assert.True(game.MainCamera.transform.position.x >= 12f);
+            // The camera carries the walker; the train hit then puts it back for the cutscene.
+            float furthest = 0f;
+            Assert.False(Walk(game, () => { furthest = Mathf.Max(furthest, game.MainCamera.transform.position.x); return false; }));
+            Assert.True(furthest >= 12f);
         }
     }
 
