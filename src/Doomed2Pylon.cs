@@ -38,10 +38,12 @@ public class Doomed2Pylon : MonoBehaviour
 
     public void SetPosition(int lane, int screen)
     {
-        // Right-lane pylons are mirrored, and the mirrored scale also flips the side of the lane
-        // marker that the offset below uses.
+        // Right-lane pylons are mirrored and left-lane ones (a reused pylon too) are not; the
+        // mirrored scale also flips the side of the lane marker that the offset below uses.
         if (lane > 0)
             transform.localScale = new Vector3(-Mathf.Abs(transform.localScale.x), transform.localScale.y, transform.localScale.z);
+        else
+            transform.localScale = new Vector3(Mathf.Abs(transform.localScale.x), transform.localScale.y, transform.localScale.z);
 
         gameObject.SetActive(true);
         // Half a unit to the side of the lane marker, with the side set by the sign of the x

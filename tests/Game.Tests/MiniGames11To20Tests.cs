@@ -147,6 +147,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APylonFromTheRightLaneReusedInTheLeftLaneStandsLeftOfItsMarker()
+        {
+            Doomed2Controller game = Play<Doomed2Controller>("Doomed2Scene");
+            Doomed2Pylon pylon = game.Pylons[7];
+            pylon.SetPosition(1, 1);
+            Assert.Equal(1.5f, pylon.transform.position.x);
+            pylon.SetPosition(0, 9);
+            Assert.Equal(-1.5f, pylon.transform.position.x);
+            Assert.True(pylon.transform.localScale.x > 0f);
+        }
+
+        [Fact]
         public void SwipingIntoAPylonsLaneCrashesAndLoses()
         {
             Doomed2Controller game = Play<Doomed2Controller>("Doomed2Scene");
