@@ -9,6 +9,7 @@ public class Doomed2Pylon : MonoBehaviour
 {
     public Doomed2Controller Controller;
     private bool _Active;
+    private bool _Crushed;
 
     void Start()
     {
@@ -28,10 +29,10 @@ public class Doomed2Pylon : MonoBehaviour
 
         transform.Translate(Vector3.forward * Controller.RealPylonSpeed * Time.deltaTime, Space.World); //Override the ground movespeed
 
-        // Past this depth the crush animation is set again every frame while the pylon stays
-        // active.
-        if(transform.position.z >= 17.8f)
+        // Past this depth the crush animation is set once each time the pylon is placed.
+        if(transform.position.z >= 17.8f && !_Crushed)
         {
+            _Crushed = true;
             GetComponent<SkeletonAnimation>().state.SetAnimation(0, "Pylon_Crush", false);
         }
     }
@@ -51,6 +52,7 @@ public class Doomed2Pylon : MonoBehaviour
         Vector3 position = Controller.LaneMarkers[lane].transform.position - Vector3.right * 0.5f * Mathf.Sign(transform.localScale.x);
         gameObject.transform.position = position;
         _Active = true;
+        _Crushed = false;
     }
 
     public void Hide()
