@@ -16,8 +16,9 @@ public class Dunce2Goal : MonoBehaviour
 		// Organ and trigger must be of the same type.
 		if (organ != null && organ.Type == Type)
 		{
-			// Organ has been placed on the correct side.
-			if (Mathf.Approximately((int)organ.Sprite.transform.rotation.eulerAngles.z, Rotation))
+			// Organ has been placed on the correct side, its angle rounded to whole degrees since a
+			// turn may end just short of them.
+			if (Mathf.Approximately((int)(organ.Sprite.transform.rotation.eulerAngles.z + 0.5f) % 360, Rotation))
 			{
 				// All terms satisfied, organ is now locked into place.
 				organ.SnapToSolution(transform.position - new Vector3(0, 0, 0.1f));
