@@ -49,9 +49,10 @@ public class Dunce2Controller : MiniGame
     {
         // The list is consumed as organs spawn, so an empty list here means every organ has
         // already been placed.
-        if (OrganPrefabs.Count == 0 && !_GameOver)
+        if (OrganPrefabs.Count == 0)
         {
-            Win();
+            if (!_GameOver)
+                Win();
             return;
         }
 
