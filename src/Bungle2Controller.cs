@@ -100,6 +100,7 @@ public class Bungle2Controller : MiniGame
 		}
 		Singleton<PauseController>.Instance.ShowPauseButton();
 		DryerAnim.timeScale = 1f;
+		_CurSpeed = SpinStartSpeed;
 		// Once the intro animation completes, the dryer switches to its spin loop. Spinning, and
 		// with it the win check, only begins from then.
 		DryerAnim.state.Complete += delegate
