@@ -40,7 +40,7 @@ public class Bungle2Knob : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
 		if (!_Locked && !Controller.GameOver)
 		{
 			OnSubDrag(eventData, isDrivenByParent: false);
-			if (LinkedKnob != null)
+			if (LinkedKnob != null && !LinkedKnob._Locked)
 			{
 				LinkedKnob.OnSubDrag(eventData, isDrivenByParent: true);
 			}
@@ -70,13 +70,14 @@ public class Bungle2Knob : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
 				Controller.Audio.Play();
 			}
 		}
-		// Only the knob being dragged snaps into place, within 10 degrees of zero. A linked knob
-		// that is being driven never snaps by itself.
+		// Only the knob being dragged snaps into place, within 10 degrees of zero, and is locked
+		// there. A linked knob that is being driven never snaps by itself.
 		if (!isDrivenByParent)
 		{
 			if (base.transform.rotation.eulerAngles.z >= 350f || base.transform.rotation.eulerAngles.z <= 10f)
 			{
 				base.transform.rotation = Quaternion.identity;
+				_Locked = true;
 				Controller.Audio.PlayOneShot(Controller.DialCorrect);
 			}
 		}

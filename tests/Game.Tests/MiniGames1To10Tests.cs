@@ -269,7 +269,8 @@ namespace Game.Tests
         {
             Bungle2Controller game = Play<Bungle2Controller>("Bungle2Scene");
 
-            Turn(game.Knobs[0], 90f);
+            // Turned the short way from its start (30 to 329 degrees) to 180, it never passes its mark.
+            Turn(game.Knobs[0], 180f);
 
             Assert.Equal(false, RoundResult(12f));
         }
