@@ -79,11 +79,13 @@ public class Doofus2Nest : MonoBehaviour {
 
         var x = transform.position.x;
         var camWidth = Controller.MainCamera.aspect * Controller.MainCamera.orthographicSize * 0.85f;
-        // Both edges set the direction to -1, and only a catch resets it to 1.
-        if (x > camWidth && _Direction == 1) {
-            _Direction = -1;
-        } else if (x < -camWidth) {
-            _Direction = -1;
+        // The nest heads the way of the angle's cosine times _Direction; an edge turns it back
+        // when it heads out past it, and a catch resets the direction to 1.
+        var heading = Mathf.Cos(_Angle * Mathf.Deg2Rad) * _Direction;
+        if (x > camWidth && heading > 0) {
+            _Direction = -_Direction;
+        } else if (x < -camWidth && heading < 0) {
+            _Direction = -_Direction;
         }
 
         _Time += Time.deltaTime;
