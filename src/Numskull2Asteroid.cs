@@ -40,8 +40,8 @@ public class Numskull2Asteroid : MonoBehaviour, IPointerDownHandler
             yield return null;
         }
         _Rigidbody = GetComponent<Rigidbody2D>();
-        // Pushes toward Numskull at a random offset so the asteroid also spins.
-        _Rigidbody.AddForceAtPosition((Controller.Numskull.position - transform.position).normalized * FloatForce, Random.insideUnitCircle * ForceOffset);
+        // Pushes toward Numskull at a random offset from the asteroid so it also spins.
+        _Rigidbody.AddForceAtPosition((Controller.Numskull.position - transform.position).normalized * FloatForce, (Vector2)transform.position + Random.insideUnitCircle * ForceOffset);
     }
 
     public void OnPointerDown(PointerEventData eventData) {
@@ -51,14 +51,14 @@ public class Numskull2Asteroid : MonoBehaviour, IPointerDownHandler
             if (r <= BreakProbabilities[Singleton<GameSequenceController>.Instance.Difficulty]) {
                 //Create splits
                 var dir = (Controller.Numskull.position - transform.position).normalized;
-                // The two perpendiculars to the Numskull direction; pieces alternate sides so they
-                // do not stack.
+                // The two perpendiculars to the Numskull direction; pieces alternate sides, each pair
+                // further out than the last, so they do not stack.
                 var side = new Vector3(dir.y, -dir.x, 0);
                 var otherSide = new Vector3(-dir.y, dir.x, 0);
                 var max = MaxBreakage[Singleton<GameSequenceController>.Instance.Difficulty];
                 for (int i = 0; i < max; i++) {
                     var pos = transform.position;
-                    pos += (i % 2 == 0 ? side : otherSide) * GetComponent<CircleCollider2D>().radius * 0.5f;
+                    pos += (i % 2 == 0 ? side : otherSide) * GetComponent<CircleCollider2D>().radius * 0.5f * (i / 2 + 1);
                     // A large asteroid splits into medium ones (prefab 1), a medium into small
                     // ones (prefab 0).
                     var go = Instantiate(Type == AsteroidType.Large ? Controller.AsteroidPrefabs[1] : Controller.AsteroidPrefabs[0], pos, Quaternion.identity);
