@@ -173,12 +173,10 @@ public class BeanAppearance : MonoBehaviour
 
     public Tweener TweenColor(Color newColor, float duration, Ease ease = Ease.Linear)
     {
-        // Only the red channel's tweener is returned, so a caller that kills or waits on it
-        // affects red alone; the other three channels run on independently.
-        Tweener t = DOTween.To(() => { return Animation.Skeleton.R; }, x => { Animation.Skeleton.R = x; }, newColor.r, duration).SetEase(ease);
-        DOTween.To(() => { return Animation.Skeleton.G; }, x => { Animation.Skeleton.G = x; }, newColor.g, duration).SetEase(ease);
-        DOTween.To(() => { return Animation.Skeleton.B; }, x => { Animation.Skeleton.B = x; }, newColor.b, duration).SetEase(ease);
-        DOTween.To(() => { return Animation.Skeleton.A; }, x => { Animation.Skeleton.A = x; }, newColor.a, duration).SetEase(ease);
+        // One tweener moves all four channels from the current colour, so a caller that kills or
+        // waits on it affects the whole colour.
+        Color startColor = new Color(Animation.Skeleton.R, Animation.Skeleton.G, Animation.Skeleton.B, Animation.Skeleton.A);
+        Tweener t = DOTween.To(() => { return 0f; }, x => { Animation.Skeleton.SetColor(Color.Lerp(startColor, newColor, x)); }, 1f, duration).SetEase(ease);
         return t;
     }
 
@@ -449,17 +447,23 @@ public class BeanAppearance : MonoBehaviour
         {
             if (pair.Value != null)
             {
-                // Add throws on a duplicate key; a dictionary key is unique, so each type is
-                // written once.
-                state.AttireIDs.Add(pair.Key, pair.Value.ID);
+                // The new state already holds every type as "None", so each part is written over
+                // its entry.
+                state.AttireIDs[pair.Key] = pair.Value.ID;
             }
             else
             {
-                state.AttireIDs.Add(pair.Key, "None");
+                state.AttireIDs[pair.Key] = "None";
             }
         }
 
-        // SkinColor and HairColor must be set before this is called, or it throws.
+        // Body type and death animation are not in the outfit setup, so they are taken from the
+        // skeleton's body type and the loaded state.
+        state.AttireIDs[BeanPartData.Type.Body_Type] = BodyType;
+        state.AttireIDs[BeanPartData.Type.Death_Animation] = BeanState.AttireIDs[BeanPartData.Type.Death_Animation];
+
+        // A state must have been loaded, and SkinColor and HairColor set, before this is called,
+        // or it throws.
         state.ColorIDs.Add("Skin", SkinColor.ColorID);
         state.ColorIDs.Add("Hair", HairColor.ColorID);
 
@@ -612,8 +616,9 @@ public class BeanAppearance : MonoBehaviour
         // non looping must have the event attached so we know we stopped
         if (loop == false)
         {
-            // A handler is added on each non-looping play; AnimationCompleted removes one on the
-            // next completion of any track.
+            // Removing before adding keeps one handler however many non-looping plays come before
+            // a completion; AnimationCompleted removes it on the next completion of any track.
+            Animation.state.Complete -= new Spine.AnimationState.CompleteDelegate(AnimationCompleted);
             Animation.state.Complete += new Spine.AnimationState.CompleteDelegate(AnimationCompleted);
         }
 

@@ -185,5 +185,37 @@ namespace Game.Tests
             Engine.Seconds(1.5f);
             Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.Method == "createStickerGIF");
         }
+
+        [Fact]
+        public void ABeanTurnedBackIntoItsStateReloadsWithItsBodyTypeAndDeathAnimation()
+        {
+            Open();
+            Pick("Body02");
+            BeanState state = Bean.ConvertToCharacterState();
+            Assert.Equal("Death01", state.AttireIDs[BeanPartData.Type.Death_Animation]);
+            Bean.LoadBeanState(state);
+            Assert.Equal("Body02", Bean.BodyType);
+        }
+
+        [Fact]
+        public void TwoDeathAnimationsPlayedBackToBackCompleteOnce()
+        {
+            Open();
+            int completed = 0;
+            Bean.OnAnimationCompleted += b => completed++;
+            Bean.PlayAnimation("Death01", false);
+            Bean.PlayAnimation("Death02", false);
+            Engine.Seconds(1.5f);
+            Assert.Equal(1, completed);
+        }
+
+        [Fact]
+        public void KillingTheBeansColourTweenStopsEveryChannel()
+        {
+            Open();
+            Bean.TweenColor(Color.black, 1f).Kill(false);
+            Engine.Seconds(1.1f);
+            Assert.Equal(1f, Bean.Animation.Skeleton.G);
+        }
     }
 }
