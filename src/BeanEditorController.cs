@@ -208,9 +208,8 @@ public class BeanEditorController : MonoBehaviour
     // MY REFERENCE: Save and return the character data
     public BeanState SaveCharacter()
     {
-        // The editor state object itself is stored, not a clone, so later edits change the saved
-        // bean until it is cloned again.
-        GameSaveManager.Instance.CurrentBean = EditorCharacterState;
+        // A clone is stored, so edits made after saving do not change the saved bean.
+        GameSaveManager.Instance.CurrentBean = EditorCharacterState.Clone();
         GameSaveManager.Instance.Save();
 
         return GameSaveManager.Instance.CurrentBean;

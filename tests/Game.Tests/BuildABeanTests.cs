@@ -198,6 +198,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APartTappedWhileTheSavedBeanFadesOutIsNotKept()
+        {
+            Open();
+            Click(Editor.DoneButton.gameObject);
+            Pick("Body02");
+            Assert.True(Engine.RunUntil(() => SceneLoader.Instance.CurrentScene.SceneName == "Main" && !SceneLoader.Instance.IsWorking, 5f));
+            Assert.Equal("Body01", MainController.instance.BuildABeanDancer.BodyType);
+        }
+
+        [Fact]
         public void TwoDeathAnimationsPlayedBackToBackCompleteOnce()
         {
             Open();
