@@ -54,7 +54,8 @@ public class FrameCapturer : MonoBehaviour
 	public IEnumerator Capture()
 	{
 		Camera.enabled = true;
-		// Each capture gets a new render target. The earlier ones are not released here.
+		// Each capture gets a new render target; the previous one, already read, is destroyed.
+		Destroy(Camera.targetTexture);
 		Camera.targetTexture = new RenderTexture((int) ImageSize.x, (int) ImageSize.y, 0, RenderTextureFormat.ARGB32);
 
 		// Waits until rendering has finished for this frame, so ReadPixels copies a complete
@@ -79,7 +80,7 @@ public class FrameCapturer : MonoBehaviour
 
 	public void StartCapture()
 	{
-		Frames.Clear();
+		ClearFrames();
 		// Starting the total one interval ahead makes the first Update start a capture right away.
 		_TotalTime 			= _FrameTime;
 		_LastCaptureTime 	= 0;
@@ -96,9 +97,8 @@ public class FrameCapturer : MonoBehaviour
 	{
 		string fullPath = Path.Combine(Application.persistentDataPath, path);
 
-		// GetDirectoryName drops the last part of fullPath, so only its parent folder is created
-		// here. The files are written inside fullPath itself.
-		Directory.CreateDirectory(Path.GetDirectoryName(fullPath));
+		// The files are written inside fullPath itself, so that folder is created.
+		Directory.CreateDirectory(fullPath);
 
 		for (int index = 0; index < Frames.Count; ++index)
 		{
@@ -112,6 +112,11 @@ public class FrameCapturer : MonoBehaviour
 
 	public void ClearFrames()
 	{
+		// The frames are destroyed, not only dropped, so their textures' memory is freed.
+		foreach (Texture2D frame in Frames)
+		{
+			Destroy(frame);
+		}
 		Frames.Clear();
 	}
 }

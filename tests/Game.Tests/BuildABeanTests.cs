@@ -227,5 +227,21 @@ namespace Game.Tests
             Engine.Seconds(1.1f);
             Assert.Equal(1f, Bean.Animation.Skeleton.G);
         }
+
+        [Fact]
+        public void TheStickerCaptureSavesItsFramesIntoANewFolder_AndFreesTheRenderTargetsAndFramesItIsDoneWith()
+        {
+            Open();
+            Click(Editor.CreateStickerButton.gameObject);
+            FrameCapturer capture = Editor.CaptureCamera;
+            RenderTexture target = capture.Camera.targetTexture;
+            Texture2D frame = capture.Frames[0];
+            capture.SaveFrames("Frames", "Bean");
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Frames", "Bean00.png")));
+            Assert.True(Engine.RunUntil(() => !Editor.RecordingOverlay.activeSelf, 3f));
+            Engine.Frames(1);
+            Assert.True(target == null, "render target kept");
+            Assert.True(frame == null, "frame kept");
+        }
     }
 }
