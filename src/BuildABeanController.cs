@@ -92,7 +92,7 @@ public class BuildABeanController : MonoBehaviour
 	private void Update()
 	{
 		// Escape closes the topmost overlay first, the store, then multi-buy, then single-buy, and
-		// only then acts as Back.
+		// only then acts as Back, while the Back button is enabled.
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			if (Singleton<StoreController>.Instance.IsShowing)
@@ -101,7 +101,7 @@ public class BuildABeanController : MonoBehaviour
 				BuyMultiple.Close();
 			else if (BuySingle.IsOpen)
 				BuySingle.Close();
-			else
+			else if (BackButton.interactable)
 				HandleBackButtonClick();
 		}
 	}
@@ -112,12 +112,13 @@ public class BuildABeanController : MonoBehaviour
 		ElementSpawner.OnElementSpawned -= HandleAttireSpawned;
 		ElementSpawner.OnElementRefreshed -= HandleAttireRefreshed;
 
-		// Spawned elements outlive this handler's subscription check, so their click events are
-		// detached here.
+		// Spawned elements outlive this handler's subscription check, so their click and buy events
+		// are detached here.
 		for (int i = 0; i < ElementSpawner.SpawnedElements.Count; i++)
 		{
 			BeanPartDataElement element = ElementSpawner.SpawnedElements[i];
 			element.OnButtonClick -= HandleAttireButtonClick;
+			element.OnBuyPressed -= HandleBuyAttireClick;
 		}
 	}
 

@@ -32,7 +32,7 @@ public class BuyMultipleButton : MonoBehaviour {
 		Data = data;
 		// The prefab path is the bundle name followed by the icon ID.
 		var iconContainer = Resources.Load<GameObject>(data.IconArtBundleName + data.IconID);
-		var iconObject = Object.Instantiate(iconContainer);
+		var iconObject = iconContainer != null ? Object.Instantiate(iconContainer) : null;
 		if(iconObject != null) {
 			iconObject.transform.SetParent(IconContainer.transform, false);
 			var image = iconObject.GetComponentInChildren<Image>();

@@ -120,7 +120,7 @@ public class BuySinglePopup : MonoBehaviour {
 		}
 		
 		var iconContainer = Resources.Load<GameObject>(data.IconArtBundleName + data.IconID);
-		var iconObject = Object.Instantiate(iconContainer);
+		var iconObject = iconContainer != null ? Object.Instantiate(iconContainer) : null;
 		if(iconObject != null) {
 			iconObject.transform.SetParent(_IconContainer.transform, false);
 			var image = iconObject.GetComponentInChildren<Image>();
