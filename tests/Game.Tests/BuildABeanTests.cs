@@ -185,5 +185,63 @@ namespace Game.Tests
             Engine.Seconds(1.5f);
             Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.Method == "createStickerGIF");
         }
+
+        [Fact]
+        public void ABeanTurnedBackIntoItsStateReloadsWithItsBodyTypeAndDeathAnimation()
+        {
+            Open();
+            Pick("Body02");
+            BeanState state = Bean.ConvertToCharacterState();
+            Assert.Equal("Death01", state.AttireIDs[BeanPartData.Type.Death_Animation]);
+            Bean.LoadBeanState(state);
+            Assert.Equal("Body02", Bean.BodyType);
+        }
+
+        [Fact]
+        public void APartTappedWhileTheSavedBeanFadesOutIsNotKept()
+        {
+            Open();
+            Click(Editor.DoneButton.gameObject);
+            Pick("Body02");
+            Assert.True(Engine.RunUntil(() => SceneLoader.Instance.CurrentScene.SceneName == "Main" && !SceneLoader.Instance.IsWorking, 5f));
+            Assert.Equal("Body01", MainController.instance.BuildABeanDancer.BodyType);
+        }
+
+        [Fact]
+        public void TwoDeathAnimationsPlayedBackToBackCompleteOnce()
+        {
+            Open();
+            int completed = 0;
+            Bean.OnAnimationCompleted += b => completed++;
+            Bean.PlayAnimation("Death01", false);
+            Bean.PlayAnimation("Death02", false);
+            Engine.Seconds(1.5f);
+            Assert.Equal(1, completed);
+        }
+
+        [Fact]
+        public void KillingTheBeansColourTweenStopsEveryChannel()
+        {
+            Open();
+            Bean.TweenColor(Color.black, 1f).Kill(false);
+            Engine.Seconds(1.1f);
+            Assert.Equal(1f, Bean.Animation.Skeleton.G);
+        }
+
+        [Fact]
+        public void TheStickerCaptureSavesItsFramesIntoANewFolder_AndFreesTheRenderTargetsAndFramesItIsDoneWith()
+        {
+            Open();
+            Click(Editor.CreateStickerButton.gameObject);
+            FrameCapturer capture = Editor.CaptureCamera;
+            RenderTexture target = capture.Camera.targetTexture;
+            Texture2D frame = capture.Frames[0];
+            capture.SaveFrames("Frames", "Bean");
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Frames", "Bean00.png")));
+            Assert.True(Engine.RunUntil(() => !Editor.RecordingOverlay.activeSelf, 3f));
+            Engine.Frames(1);
+            Assert.True(target == null, "render target kept");
+            Assert.True(frame == null, "frame kept");
+        }
     }
 }
