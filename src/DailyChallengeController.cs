@@ -167,6 +167,7 @@ public class DailyChallengeController : Singleton<DailyChallengeController> {
                 FailedLastChallenge = false;
                 newDay = true;
                 fail = false;
+                currentDay = progress;
 
                 Nodes[progress].Fail();
                 // The video retry is offered only while isFirstLiveDay is set and the device has a

@@ -100,6 +100,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheRetryVideoAfterARelaunchRestoresTheProgressOfThatDay()
+        {
+            Screen(true);
+            PlayerPrefs.SetInt("DailyChallenge.Progress", 2);
+            Relaunch();
+            Engine.Click(Hub(1f).DailyChallengesButton.gameObject);
+            Engine.Click(Screen().Nodes[2].gameObject);
+            Round(false);
+            DailyChallengeController daily = Screen();
+            daily.CloseFailPopupVideo();
+            SDKAdaptController.instance.SDKVideoBack("DayLive");
+            Assert.True(Engine.RunUntil(() => daily == null, 5f));
+            Assert.Equal("11100", Stations(Screen(), n => n.UnlockedGroup));
+        }
+
+        [Fact]
         public void TheLastStationPlaysAtItsDifficulty_ItsWinShowsTheWinPopupThatPays2500()
         {
             Screen(true);
