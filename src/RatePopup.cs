@@ -62,7 +62,10 @@ public class RatePopup : Singleton<RatePopup> {
     }
 
     public void HandleNeverClick() {
+        var settings = Resources.Load<JalraTra.Core.Common.CommonSettings>("PRCommonSettings");
+
         PlayerPrefs.SetInt("HasRated", (int)RateValue.NoThanks);
+        PlayerPrefs.SetInt("RatedVersion", settings.ToDecimal());
 
         Popup.ClosePopup();
     }

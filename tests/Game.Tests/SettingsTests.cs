@@ -133,5 +133,13 @@ namespace Game.Tests
             PlayerPrefs.SetInt("RatedVersion", 0); // rated in an older version
             Assert.True(LaunchAsks(9));
         }
+
+        [Fact]
+        public void NoThanksHoldsUntilANewVersion()
+        {
+            Assert.True(LaunchAsks(9));
+            RatePopup.Instance.HandleNeverClick();
+            Assert.False(LaunchAsks(9));
+        }
     }
 }
