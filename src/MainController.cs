@@ -173,7 +173,7 @@ public class MainController : MonoBehaviour
                 yield return null;
             }
 
-            CharacterBubble.Text = PlayerData.Instance.GetCharacterAtLevel(PlayerData.Instance.GetUnlockLevel());
+            CharacterBubble.Text = PlayerData.Instance.GetCharacterAtLevel(charsUnlocked - 1);
             CharacterBubble.Show();
 
             yield return new WaitForSeconds(2f);

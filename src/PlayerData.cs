@@ -44,7 +44,8 @@ public class PlayerData : Singleton<PlayerData>
     }
 
     /// <summary>
-    /// Indexed by unlock level. GetCharacterAtLevel clamps into this range.
+    /// One name per character in unlock order (the video at level 5 takes none). GetCharacterAtLevel
+    /// clamps into this range.
     /// </summary>
     public static string[] CharactersForLevel = { "当斯", "倒霉蛋", "皮洛克", "蠢蛋", "洗衣豆", "米什普", "气球豆", "迪皮", "笨小子", "拉克斯",
         "卡拉米迪", "沃克曼", "科尔", "笨脑袋", "波驰", "尼尼", "呆头", "迪姆维", "杜姆", "飞行豆" };
@@ -291,7 +292,7 @@ public class PlayerData : Singleton<PlayerData>
         int lvl = GetUnlockLevel();
         if(lvl > 4)
         {
-            return lvl + 1;
+            return lvl;
         }
         return 1 + lvl;
     }

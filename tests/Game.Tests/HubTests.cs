@@ -62,6 +62,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheVideoAtLevelFiveIsNoCharacter_LevelSixBringsTheSixthByTrain()
+        {
+            PlayerPrefs.SetInt("UnlockLevel", 6);
+            MainController main = Hub(1.5f);
+            Assert.Equal(6, main.Dancers.Count(d => d.activeSelf));
+            Assert.Same(main.TrainAnchors[5], main.Dancers[5].transform.parent);
+            Assert.True(Engine.RunUntil(() => main.CharacterBubble.gameObject.activeSelf, 3f));
+            Assert.Equal(PlayerData.CharactersForLevel[5], main.CharacterBubble.TextObject.text);
+        }
+
+        [Fact]
         public void EveryCharacterUnlockedSkipsTheTrain_TheCustomBeanDancesWhenUsedInGame()
         {
             PlayerPrefs.SetInt("UnlockLevel", 20);
