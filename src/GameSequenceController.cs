@@ -159,12 +159,11 @@ public class GameSequenceController : Singleton<GameSequenceController> {
     _CurrentSequence = gameList.OrderBy(a => Random.Range(0, gameList.Count)).ToList<string>();
 
     _TotalGameCount = 0;
+    // Reset unloads the last run's score screen before the new one is requested, and runs before
+    // difficulty is applied, so the difficulty argument is not cleared by it.
+    Reset();
     SceneManager.LoadScene("ScoreScreen", LoadSceneMode.Additive);
     FadeController.Instance.FadeFromBlack(null);
-    
-    // Reset runs after the score screen load is requested and before difficulty is applied, so the
-    // difficulty argument is not cleared by it.
-    Reset();
 
     _CurrentDifficulty = difficulty;
     SFXController.Instance.PlayMusic(GameLoopMUS[0]);
