@@ -47,6 +47,8 @@ public class Popup : MonoBehaviour {
         if (!_IsOpen) {
             _IsOpen = true;
 
+            HandlePopupWillOpen();
+
             if (Backdrop) {
                 if (ShowBackdrop) {
                     if (CloseBackdropOnClick) {
@@ -61,8 +63,6 @@ public class Popup : MonoBehaviour {
                     Backdrop.PushState(Backdrop.StateType.Hide, null);
                 }
             }
-
-            HandlePopupWillOpen();
         }
     }
 
