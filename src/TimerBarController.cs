@@ -33,7 +33,7 @@ public class TimerBarController : Singleton<TimerBarController> {
 
 	public void SetBarColor( Color col )
 	{
-		TimerFill.color = new Color( 1f, 1f, 1f, 1.0f );
+		TimerFill.color = col;
 	}
 
 	public void Stop()
