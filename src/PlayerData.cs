@@ -378,7 +378,7 @@ public class PlayerData : Singleton<PlayerData>
         using (BinaryReader br = new BinaryReader(fs))
         {
             // version
-            int version = (br.ReadByte() << 2) | br.ReadByte();
+            int version = (br.ReadByte() << 8) | br.ReadByte();
 
             if (version != SOL_HEADER_VERSION)
             {
@@ -439,7 +439,7 @@ public class PlayerData : Singleton<PlayerData>
 
 
             // body
-            while(br.BaseStream.CanRead)
+            while(br.BaseStream.Position < br.BaseStream.Length)
             {
                 string word = ReadStringHelper(br);
             }
@@ -448,8 +448,8 @@ public class PlayerData : Singleton<PlayerData>
 
     private string ReadStringHelper(BinaryReader br)
     {
-        // Strings are prefixed by a 16-bit length, read in the reader's little-endian order.
-        uint stringLength = br.ReadUInt16();
+        // Strings are prefixed by a big-endian 16-bit length.
+        uint stringLength = (uint)((br.ReadByte() << 8) | br.ReadByte());
         return new String(br.ReadChars((int)stringLength));
     }
 }
