@@ -69,6 +69,8 @@ public class CreditsScroller : MonoBehaviour
 
 	public void Hide()
 	{
+		Credits.transform.Find( "Image - Credits" ).GetComponent<RectTransform>().DOKill();
+		CreditsSplash.DOKill();
 		Credits.SetActive( false );
 		Options.SetActive( true );
 		BackButton.SetActive( false );

@@ -10,6 +10,8 @@ public class TitleSpeechBubble : MonoBehaviour
     public TextMeshProUGUI TextObject;
     public float CloseTimeout = 5.0f;
 
+    private int _ShowCount;
+
     /// <summary>
     /// The bubble fades in over 0.5 s. Old tweens are killed first so a running fade-out cannot
     /// finish and hide the bubble again.
@@ -31,10 +33,12 @@ public class TitleSpeechBubble : MonoBehaviour
         if (CloseTimeout > 0.0f)
         {
             // Auto-hide is scheduled only when CloseTimeout is positive. Otherwise the bubble
-            // stays until Hide is called.
+            // stays until Hide is called. A later Show makes this timer's hide stale.
+            int showCount = ++_ShowCount;
             CloseTimeout.Wait(() =>
             {
-                Hide();
+                if (showCount == _ShowCount)
+                    Hide();
             });
         }
     }
