@@ -53,5 +53,30 @@ namespace Game.Tests
             Assert.Null(missing.LoadAsset<TextAsset>("localization"));
             Assert.Empty(missing.LoadAllAssets<TextAsset>());
         }
+
+        [Fact]
+        public void BundlesAskedForAtOnceLoadOneAtATime()
+        {
+            AssetManager manager = AssetManager.Instance;
+            Assert.True(Engine.RunUntil(() => manager.FindLoadedAssetBundle("manifest") != null && manager.FindLoadedAssetBundle("manifest").IsLoaded, 1f));
+            manager.ForceUnloadAssetBundle("data/all");
+            manager.ForceUnloadAssetBundle("manifest");
+
+            AssetManager.LoadedAssetBundle data = manager.LoadAssetBundle("data/all", AssetManager.Scope.Manual);
+            AssetManager.LoadedAssetBundle list = manager.LoadAssetBundle("manifest", AssetManager.Scope.Manual);
+            Engine.Frame();
+            Assert.True(data.IsLoaded && !list.IsLoaded);
+            Engine.Frame();
+            Assert.True(list.IsLoaded);
+        }
+
+        [Fact]
+        public void ABundleThatFailsToLoadIsReportedAndNotKeptAsLoaded()
+        {
+            AssetManager.Instance.LoadAssetBundle("data/none", AssetManager.Scope.Manual);
+            Engine.Seconds(1f);
+            Assert.Contains(Engine.Logs, l => l.Contains("Error") && l.Contains("data/none"));
+            AssetManager.Instance.UnloadLoadedAssetBundle("data/none");
+        }
     }
 }

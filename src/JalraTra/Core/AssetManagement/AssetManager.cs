@@ -517,6 +517,8 @@ namespace JalraTra.Core.AssetManagement
                 _AllAssetBundlesWithVariant = _AssetBundleManifest.GetAllAssetBundlesWithVariant();
 
                 manifestBundle.Unload(false);
+                // Released before the live-event load, which waits for a request of its own.
+                DisposeAssetBundleRequest(assetBundleRequest);
                 
                 // Live-event tables load only after the list is set, and that step itself waits
                 // for the list.
@@ -525,9 +527,8 @@ namespace JalraTra.Core.AssetManagement
             else
             {
                 LogMessage(Log.Error, "Error loading asset bundle manifest from streaming assets folder [" + assetBundleRequest.ErrorMessage + "].");
+                DisposeAssetBundleRequest(assetBundleRequest);
             }
-
-            DisposeAssetBundleRequest(assetBundleRequest);
             
             // Streamed mode tracks readiness through _AssetBundleManifest alone, which
             // ManifestDownloaded checks.
@@ -957,10 +958,16 @@ namespace JalraTra.Core.AssetManagement
                     if( loadedDependencyBundle == null ) 
                     {
                         loadedDependencyBundle = new LoadedAssetBundle( assetBundleDependency );
+                        loadedDependencyBundle.SetScope( Scope.Dependent );
                     }
 
                     if( !loadedDependencyBundle.IsLoaded ) 
                     {
+                        // One that another caller is loading gains a reference for this bundle too.
+                        if( _LoadingAssetBundles.Contains( loadedDependencyBundle ) )
+                        {
+                            loadedDependencyBundle.AddReference();
+                        }
                         yield return LoadAssetBundleInternal( loadedDependencyBundle, Scope.Dependent, suppressWarnings );
                     } 
                     else 
@@ -1346,8 +1353,8 @@ namespace JalraTra.Core.AssetManagement
                     break;
             }
 
-            // Nothing here adds the new request to _ActiveRequests, while
-            // DisposeAssetBundleRequest removes from it.
+            // DisposeAssetBundleRequest removes it again.
+            _ActiveRequests.Add(assetBundleRequest);
             return true;
         }
 
@@ -1613,10 +1620,10 @@ namespace JalraTra.Core.AssetManagement
             public override Type RequestType { get { return Type.AssetBundleCreateRequest; } }
             public override AssetBundle AssetBundle { get { return _Request.assetBundle; } }
             /// <summary>
-            /// LoadFromFileAsync reports no error string, so a failed load surfaces as a null
-            /// AssetBundle rather than IsError.
+            /// LoadFromFileAsync reports no error string, so a failed load is told by its null
+            /// AssetBundle.
             /// </summary>
-            public override bool IsError { get { return false; } }
+            public override bool IsError { get { return _Request.assetBundle == null; } }
             public override string ErrorMessage { get { return "[AssetBundleCreateRequest]"; } }
             
             private AssetBundleCreateRequest _Request;
