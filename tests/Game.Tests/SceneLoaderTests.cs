@@ -26,5 +26,43 @@ namespace Game.Tests
             Assert.Equal("Title", SceneLoader.Instance.CurrentScene.SceneName);
             Assert.Equal("Title", SceneManager.GetActiveScene().name);
         }
+
+        [Fact]
+        public void ALoadWithTheScreenUnloadsEveryOldScene()
+        {
+            SceneManager.LoadSceneAsync("Splash", LoadSceneMode.Additive);
+            SceneManager.LoadSceneAsync("Title", LoadSceneMode.Additive);
+            SceneLoader.Instance.LoadScene("Main");
+            Assert.True(Engine.RunUntil(() => !SceneLoader.Instance.IsWorking, 5f));
+            Assert.False(SceneManager.GetSceneByName("Splash").isLoaded);
+            Assert.False(SceneManager.GetSceneByName("Title").isLoaded);
+        }
+
+        [Fact]
+        public void ALoadWithoutTheScreenUnloadsThePreviousSceneAfter()
+        {
+            SceneLoader.SceneLoadDefinition title = new SceneLoader.SceneLoadDefinition("Title");
+            title.ShowLoadingScreen = false;
+            SceneLoader.Instance.LoadScene(title);
+            Assert.True(Engine.RunUntil(() => !SceneLoader.Instance.IsWorking, 5f));
+            SceneLoader.SceneLoadDefinition main = new SceneLoader.SceneLoadDefinition("Main");
+            main.ShowLoadingScreen = false;
+            SceneLoader.Instance.LoadScene(main);
+            Assert.True(Engine.RunUntil(() => !SceneLoader.Instance.IsWorking, 5f));
+            Assert.True(Engine.RunUntil(() => !SceneManager.GetSceneByName("Title").isLoaded, 1f));
+            Assert.True(SceneManager.GetSceneByName("Main").isLoaded);
+        }
+
+        [Fact]
+        public void TheFirstSceneStacksNothing_GoingBackThenDoesNothing()
+        {
+            SceneLoader.SceneLoadDefinition title = new SceneLoader.SceneLoadDefinition("Title");
+            title.StackPreviousScene = true;
+            SceneLoader.Instance.LoadScene(title);
+            Assert.True(Engine.RunUntil(() => !SceneLoader.Instance.IsWorking, 5f));
+            Assert.False(SceneLoader.Instance.HasStackedScenes);
+            SceneLoader.Instance.LoadPreviousScene();
+            Assert.False(SceneLoader.Instance.IsWorking);
+        }
     }
 }

@@ -350,10 +350,9 @@ namespace JalraTra.Core.SceneManagement
 			ToggleEventSystem(false);
 
 			// Push the previous scene onto the scene stack.
-			if (sceneLoadDefinition.StackPreviousScene)
+			if (sceneLoadDefinition.StackPreviousScene && CurrentScene != null)
 			{
-				// On the very first load CurrentScene is still null, so stacking would push a null
-				// entry.
+				// On the very first load CurrentScene is still null, and there is nothing to stack.
 				_SceneStack.Push(CurrentScene);
 			}
 
@@ -388,6 +387,12 @@ namespace JalraTra.Core.SceneManagement
 			// Complete the scene transition.
 			yield return CompleteSceneTransition();
 
+			// Without the loading screen the old scenes were kept through the load; unload them after.
+			if (!sceneLoadDefinition.ShowLoadingScreen)
+			{
+				yield return UnloadSceneInternal(false);
+			}
+
 			yield break;
 		}
 
@@ -400,7 +405,7 @@ namespace JalraTra.Core.SceneManagement
 		IEnumerator UnloadSceneInternal(bool unloadCurrentScene)
 		{
 			// The count and indices are read again on each pass while scenes are unloaded by the
-			// same loop, so an unload can shift later scenes to lower indices.
+			// same loop; an unload shifts the later scenes down one index, so the index steps back.
 			for (int i = 0; i < SceneManager.sceneCount; ++i)
 			{
 				// Grab the scene at our current index.
@@ -424,6 +429,7 @@ namespace JalraTra.Core.SceneManagement
 					// The scene named "ScoreScreen" is always kept, along with the base and static
 					// scenes.
 					yield return SceneManager.UnloadSceneAsync(scene.name);
+					--i;
 				}
 			}
 
@@ -446,8 +452,6 @@ namespace JalraTra.Core.SceneManagement
 		{
 			// Load the new scene.
 			AsyncOperation loadAsyncSceneOperation = SceneManager.LoadSceneAsync(CurrentScene.SceneName, LoadSceneMode.Additive);
-			// With ShowLoadingScreen off, the old scene is never unloaded in this path, so it
-			// stays loaded next to the new one.
 			while (!loadAsyncSceneOperation.isDone)
 			{
 				yield return null;
