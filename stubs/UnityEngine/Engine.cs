@@ -670,9 +670,9 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// A drag from one screen point to another in steps, one frame apart, with a drop on the
-        /// object under the end point where one is named. With hold, the finger stays down at the
-        /// end point: the drop, end and up come with the next MouseUp.
+        /// A drag from one screen point to another in steps, one frame apart, with an enter and a
+        /// drop on the object under the end point where one is named. With hold, the finger stays
+        /// down at the end point: the drop, end and up come with the next MouseUp.
         /// </summary>
         public static void Drag(GameObject target, Vector2 from, Vector2 to, int steps = 5, GameObject dropOn = null, bool hold = false)
         {
@@ -692,6 +692,8 @@ namespace UnityEngine
             // The gesture's last events still carry the press position, as every event of it does.
             PointerEventData end = Pointer(to, target);
             end.pressPosition = from;
+            // The pointer arrives over the object it is dropped on, which hears it enter with the drag.
+            if (dropOn != null) Execute<IPointerEnterHandler>(dropOn, h => h.OnPointerEnter(end));
             Action lift = () =>
             {
                 if (dropOn != null) Execute<IDropHandler>(dropOn, h => h.OnDrop(end));

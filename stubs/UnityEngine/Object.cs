@@ -163,7 +163,12 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            return Engine.InHierarchy(this, false).SelectMany(g => g._Components).Where(c => !c._Destroyed).OfType<T>().FirstOrDefault();
+            return GetComponentInChildren<T>(false);
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return Engine.InHierarchy(this, includeInactive).SelectMany(g => g._Components).Where(c => !c._Destroyed).OfType<T>().FirstOrDefault();
         }
 
         public T[] GetComponentsInChildren<T>()

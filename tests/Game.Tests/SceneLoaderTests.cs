@@ -1,6 +1,9 @@
+using System.Linq;
 using JalraTra.Core.SceneManagement;
+using JalraTra.Core.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -63,6 +66,70 @@ namespace Game.Tests
             Assert.False(SceneLoader.Instance.HasStackedScenes);
             SceneLoader.Instance.LoadPreviousScene();
             Assert.False(SceneLoader.Instance.IsWorking);
+        }
+    }
+
+    /// <summary>The framework's drag, drop and dropdown elements, under a main camera away from the origin.</summary>
+    public class FrameworkUITests : World
+    {
+        public FrameworkUITests()
+        {
+            GameObject camera = new GameObject("Main Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            camera.transform.position = new Vector3(4f, 2f, -10f);
+        }
+
+        [Fact]
+        public void ADraggedElementIsUnderThePointerOnACanvasSeenByTheCamera()
+        {
+            DragElement drag = new GameObject("Item").AddComponent<DragElement>();
+            drag.SpawnLocation = new GameObject("Canvas").AddComponent<RectTransform>();
+            Engine.Frame();
+            Vector2 to = new Vector2(700f, 500f);
+            Engine.Drag(drag.gameObject, new Vector2(100f, 100f), to, hold: true);
+            Vector3 under = Camera.main.ScreenToWorldPoint(to), at = drag.Meta.SpawnedObject.transform.position;
+            Assert.Equal(under.x, at.x, 3);
+            Assert.Equal(under.y, at.y, 3);
+            Engine.MouseUp();
+        }
+
+        [Fact]
+        public void AnElementDroppedOnAZoneReachesAListenerOfDropsAlone()
+        {
+            DragElement drag = new GameObject("Item").AddComponent<DragElement>();
+            DropElement zone = new GameObject("Zone").AddComponent<DropElement>();
+            DragElement.Metadata dropped = null;
+            zone.OnElementDrop += m => dropped = m;
+            Engine.Frame();
+            Engine.Drag(drag.gameObject, new Vector2(100f, 100f), new Vector2(300f, 200f), dropOn: zone.gameObject);
+            Assert.True(dropped != null && dropped.WasDropped);
+        }
+
+        static DropdownItem Item(string label)
+        {
+            GameObject item = new GameObject(label);
+            new GameObject("Label").AddComponent<Text>().transform.SetParent(item.transform, false);
+            item.GetComponentInChildren<Text>().text = label;
+            return item.AddComponent<DropdownItem>();
+        }
+
+        [Fact]
+        public void DropdownItemsShowTheirOptions_TheChosenOneShowsOnTheClosedDropdown()
+        {
+            Dropdown dropdown = new GameObject("Dropdown").AddComponent<Dropdown>();
+            dropdown.Template = Item("Template");
+            dropdown.Active = Item("Active");
+            dropdown.AddOption("Easy");
+            dropdown.AddOption("Hard");
+            Engine.Frame();
+
+            Engine.Click(dropdown.Active.gameObject);
+            Engine.Frame();
+            Text[] shown = dropdown.Grid.gameObject.GetComponentsInChildren<Text>();
+            Assert.Equal(new[] { "Hard" }, shown.Select(t => t.text));
+            Engine.Click(shown[0].transform.parent.gameObject);
+            Assert.Equal("Hard", dropdown.Active.gameObject.GetComponentInChildren<Text>().text);
         }
     }
 }

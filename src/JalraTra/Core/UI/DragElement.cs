@@ -348,11 +348,11 @@ namespace JalraTra.Core.UI
 				Transform draggedObject = _DraggingObjects[eventData.pointerId];
 				Transform draggedPlane = _DraggingPlanes[eventData.pointerId];
 				Vector3 globalMousePos;
-				// A null camera here fits a screen-space overlay canvas; otherwise the fallback
-				// projects to a depth equal to minus the camera's z position.
+				// The press camera is null for a screen-space overlay canvas and the canvas's camera
+				// otherwise; the fallback projects to a depth equal to minus the camera's z position.
 				if (draggedPlane is RectTransform && RectTransformUtility.ScreenPointToWorldPointInRectangle(draggedPlane as RectTransform,
 					eventData.position,
-					null,
+					eventData.pressEventCamera,
 					out globalMousePos))
 				{
 					draggedObject.position = globalMousePos;

@@ -82,14 +82,13 @@ namespace JalraTra.Core.UI
 				DragElement dragElement = draggedObject.GetComponent<DragElement>();
 
 				// Send enter event...
-				if (OnElementEnter != null &&
-					dragElement != null &&
+				if (dragElement != null &&
 					dragElement.TestValidClick(eventData))
 				{
-					// Drops are armed only when someone listens to OnElementEnter.
+					// Drops are armed whether or not someone listens to OnElementEnter.
 					_CanDrop = true;
 
-					OnElementEnter(dragElement.Meta);
+					if (OnElementEnter != null) { OnElementEnter(dragElement.Meta); }
 				}
 			}
 		}
@@ -107,13 +106,12 @@ namespace JalraTra.Core.UI
 				DragElement dragElement = draggedObject.GetComponent<DragElement>();
 
 				// Send exit event...
-				if (OnElementExit != null &&
-					dragElement != null &&
+				if (dragElement != null &&
 					dragElement.TestValidClick(eventData))
 				{
 					_CanDrop = false;
 
-					OnElementExit(dragElement.Meta);
+					if (OnElementExit != null) { OnElementExit(dragElement.Meta); }
 				}
 			}
 		}

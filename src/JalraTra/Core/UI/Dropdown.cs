@@ -119,9 +119,8 @@ namespace JalraTra.Core.UI
 		/// <param name="newValue"></param>
 		public void SelectValue(int newValue)
 		{
-			// The upper bound is the count plus one, one more than the highest item value, so a
-			// value that matches no item can still be stored.
-			newValue = Mathf.Clamp(newValue, 1, _DropdownItems.Count + 1);
+			// The upper bound is the highest item value (1 while there are no items yet).
+			newValue = Mathf.Clamp(newValue, 1, Mathf.Max(_DropdownItems.Count, 1));
 
 			// The index (Unity version)...
 			int unityIndex = 0;
@@ -132,8 +131,9 @@ namespace JalraTra.Core.UI
 				DropdownItem dropdownItem = _DropdownItems[i];
 				if (dropdownItem.Value == newValue)
 				{
-					// Active takes on the number only; its label text is never set here.
+					// Active takes on the number and shows the item's label.
 					Active.Value = newValue;
+					Active.gameObject.GetComponentInChildren<Text>(true).text = dropdownItem.gameObject.GetComponentInChildren<Text>(true).text;
 				}
 				else
 				{
@@ -163,6 +163,7 @@ namespace JalraTra.Core.UI
 
 			DropdownItem dropdownItem = gameObject.GetComponent<DropdownItem>();
 			dropdownItem.Value = value;
+			gameObject.GetComponentInChildren<Text>(true).text = text;
 			dropdownItem.OnClick += HandleDropdownItemClick;
 			_DropdownItems.Add(dropdownItem);
 		}
