@@ -295,4 +295,21 @@ namespace Game.Tests
             Assert.False(settings.RestorePopup.activeSelf);
         }
     }
+
+    /// <summary>The framework's request builder, to a server of the test's own.</summary>
+    public class RequestsTests : World
+    {
+        [Fact]
+        public void AGetRequestCarriesEachValueWhole()
+        {
+            using (LocalServer server = new LocalServer(r => (200, "0")))
+            {
+                WWW www = JalraTra.Core.Networking.Requests.CreateGETRequest(server.Url + "/verify", new Dictionary<string, string> { { "q", "a b&c=d" } });
+                for (DateTime end = DateTime.Now.AddSeconds(10); !www.isDone && DateTime.Now < end; Thread.Sleep(5)) { }
+                string line = server.Requests.Single().Split('\n')[0];
+                string query = line.Substring(line.IndexOf('?') + 1).Split(' ')[0];
+                Assert.Equal("a b&c=d", System.Web.HttpUtility.ParseQueryString(query)["q"]);
+            }
+        }
+    }
 }

@@ -116,4 +116,33 @@ namespace Game.Tests
             Assert.True(data.GetHasNewVideoOnTitle() && !data.GetHasNewCharacterOnTitle());
         }
     }
+
+    /// <summary>The framework's JSON and time helpers that the save and data loads use.</summary>
+    public class UtilsTests
+    {
+        [Fact]
+        public void APathThroughAValueThatHoldsNoKeysIsNotFound()
+        {
+            JsonData data = JsonMapper.ToObject("{\"money\": 5, \"bean\": null, \"items\": [1]}");
+            string found;
+            Assert.False(JalraTra.Core.Common.Utils.ParseJson(data, "money/id", out found));
+            Assert.False(JalraTra.Core.Common.Utils.ParseJson(data, "bean/id", out found));
+            Assert.False(JalraTra.Core.Common.Utils.ParseJson(data, "items/id", out found));
+        }
+
+        [Fact]
+        public void ALongFieldHoldingASmallNumberIsRead()
+        {
+            long value;
+            Assert.True(JalraTra.Core.Common.Utils.ParseJson(JsonMapper.ToObject("{\"time\": 42}"), "time", out value));
+            Assert.Equal(42L, value);
+        }
+
+        [Fact]
+        public void TheNextLocalMidnightIsStillToCome_AnHourBeforeUtcMidnightEastOfUtc()
+        {
+            // 23:30 UTC is 00:30 at UTC+1: the next local midnight is 23:00 UTC the next day.
+            Assert.Equal(86400L + 82800L, JalraTra.Core.Common.Utils.NextLocalMidnight(84600, 1));
+        }
+    }
 }

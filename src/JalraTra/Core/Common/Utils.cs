@@ -24,8 +24,9 @@ public class Utils
 			// cannot be reached.
 			if (int.TryParse(keyString, out keyInt))
 			{
-				// A negative index is not rejected by this check.
-				if (data.Count > keyInt)
+				// A negative index is not rejected by this check. A null or a single value holds no
+				// index.
+				if (data != null && (data.IsArray || data.IsObject) && data.Count > keyInt)
 				{
 					data = data[keyInt];
 				}
@@ -37,7 +38,8 @@ public class Utils
 			}
 			else
 			{
-				if (data.Keys.Contains(keyString))
+				// Only an object holds keys; an array, a single value or a null does not.
+				if (data != null && data.IsObject && data.Keys.Contains(keyString))
 				{
 					data = data [keyString];
 				}
@@ -233,10 +235,16 @@ public class Utils
 				return false;
 			}
 			
-			// Only values read as long pass; small whole numbers read as int fail here.
 			if (tempOutData.IsLong)
 			{
 				outData = (long)tempOutData;
+				return true;
+			}
+
+			// Small whole numbers in JSON are read as ints, so they are accepted and widened.
+			if (tempOutData.IsInt)
+			{
+				outData = (int)tempOutData;
 				return true;
 			}
 		}
@@ -279,12 +287,13 @@ public class Utils
 	}
 
 	/// <summary>
-	/// Rounds up to the next UTC day boundary, then shifts by the offset in hours. Example: time
-	/// 90000 gives 172800, minus 3600 for offset 1 gives 169200.
+	/// Rounds the local time (UTC shifted by the offset in hours) up to its next day boundary and
+	/// gives that back in UTC. Example: time 84600 with offset 1 is local 88200, which rounds up
+	/// to 172800, minus 3600 gives 169200.
 	/// </summary>
 	public static long NextLocalMidnight(long currentUnixTime, double timeZoneOffset)
 	{
-		long nextTime = currentUnixTime + 86400;
+		long nextTime = currentUnixTime + (long)(timeZoneOffset * 3600.0) + 86400;
 		long endOfDay = nextTime - (nextTime % 86400);
 		long localMidnight = (long)(endOfDay - (timeZoneOffset * 3600.0));
 		

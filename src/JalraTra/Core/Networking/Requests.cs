@@ -15,11 +15,11 @@ public class Requests
 		endUrl.Append("?");
 		
 		int paramIndex = 0;
-		// Keys and values are appended without URL escaping.
+		// Keys and values are escaped, so spaces, '&' and '=' stay inside their value.
 		foreach (var p in parameters) {
-			endUrl.Append(p.Key);
+			endUrl.Append(System.Uri.EscapeDataString(p.Key));
 			endUrl.Append("=");
-			endUrl.Append(p.Value);
+			endUrl.Append(System.Uri.EscapeDataString(p.Value));
 			// An ampersand goes between pairs, none after the last.
 			if ((paramIndex + 1) < parameters.Keys.Count) {
 				endUrl.Append("&");
