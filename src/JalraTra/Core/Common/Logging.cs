@@ -21,11 +21,11 @@ public class Logging
 		{
 			Debug.LogError("[" + name + "] " + message);
 		}
-		else if ( level == Level.Warning && (int)level <= (int)Level.Warning)
+		else if ( level == Level.Warning && level <= Level.Warning)
 		{
 			Debug.LogWarning( "[" + name + "] " + message );
 		}
-		else if ( level == Level.Verbose && (int)level <= (int)Level.Verbose)
+		else if ( level == Level.Verbose && level <= Level.Verbose)
 		{
 			Debug.Log( "[" + name + "] " + message );
 		}
@@ -43,11 +43,11 @@ public class Logging
 		{
 			Debug.LogError("[" + nameOfClass + "] " + message);
 		}
-		else if ( level == Level.Warning && (int)level <= (int)Level.Warning)
+		else if ( level == Level.Warning && level <= Level.Warning)
 		{
 			Debug.LogWarning( "[" + nameOfClass + "] " + message );
 		}
-		else if ( level == Level.Verbose && (int)level <= (int)Level.Verbose)
+		else if ( level == Level.Verbose && level <= Level.Verbose)
 		{
 			Debug.Log( "[" + nameOfClass + "] " + message );
 		}

@@ -181,8 +181,7 @@ public class Utils
 			// Whole numbers in JSON are read as ints, so they are accepted and widened.
 			if (tempOutData.IsInt)
 			{
-				int intData = (int)tempOutData;
-				outData = intData;
+				outData = (int)tempOutData;
 				return true;
 			}
 		}

@@ -376,7 +376,7 @@ namespace JalraTra.Core.UI
 			// If we don't already contain an object...
 			if (!IsObjectSpawned(eventData))
 			{
-				var createdObject = Instantiate(SpawnObject) as GameObject;
+				var createdObject = Instantiate(SpawnObject);
 				createdObject.name = "Drag Object";
 				createdObject.SetActive(true);
 				// Parenting with worldPositionStays false and moving to the last sibling draws the

@@ -157,7 +157,7 @@ namespace JalraTra.Core.UI
 		/// <param name="text"></param>
 		void SpawnItem(int value, string text)
 		{
-			var gameObject = Instantiate(Template.gameObject) as GameObject;
+			var gameObject = Instantiate(Template.gameObject);
 			gameObject.transform.SetParent(Grid.transform, false);
 			gameObject.transform.localScale = Vector3.one;
 
