@@ -157,13 +157,13 @@ namespace JalraTra.Core.UI
 		/// <param name="text"></param>
 		void SpawnItem(int value, string text)
 		{
-			var gameObject = Instantiate(Template.gameObject);
-			gameObject.transform.SetParent(Grid.transform, false);
-			gameObject.transform.localScale = Vector3.one;
+			var itemObject = Instantiate(Template.gameObject);
+			itemObject.transform.SetParent(Grid.transform, false);
+			itemObject.transform.localScale = Vector3.one;
 
-			DropdownItem dropdownItem = gameObject.GetComponent<DropdownItem>();
+			DropdownItem dropdownItem = itemObject.GetComponent<DropdownItem>();
 			dropdownItem.Value = value;
-			gameObject.GetComponentInChildren<Text>(true).text = text;
+			itemObject.GetComponentInChildren<Text>(true).text = text;
 			dropdownItem.OnClick += HandleDropdownItemClick;
 			_DropdownItems.Add(dropdownItem);
 		}

@@ -30,11 +30,11 @@ namespace JalraTra.Core.UI
 		public Sprite[] Sprites = new Sprite[] { };
 
 		/// <summary>
-		/// Starts at zero so the first Update always finds a difference and computes _FrameRate.
+		/// Starts at zero so the first Update always finds a difference and computes _SecondsPerFrame.
 		/// </summary>
 		int _FramesPerSecond = 0;
 		int _CurrentFrame = 0;
-		float _FrameRate = 0;
+		float _SecondsPerFrame = 0;
 		float _CurrentTime = 0;
 		SpriteRenderer _SpriteRenderer;
 		Image _Image;
@@ -67,10 +67,10 @@ namespace JalraTra.Core.UI
 			_CurrentTime += Time.deltaTime;
 
 			// Move to the next sprite...
-			if (_CurrentTime >= _FrameRate)
+			if (_CurrentTime >= _SecondsPerFrame)
 			{
 				// Subtract the current time, so we keep an accurate frame rate.
-				_CurrentTime -= _FrameRate;
+				_CurrentTime -= _SecondsPerFrame;
 
 				// Increment current frame...
 				_CurrentFrame++;
@@ -141,7 +141,7 @@ namespace JalraTra.Core.UI
 		{
 			_FramesPerSecond = newFramesPerSecond;
 			// Example: 30 frames per second gives about 0.0333 seconds per frame.
-			_FrameRate = 1f / _FramesPerSecond;
+			_SecondsPerFrame = 1f / _FramesPerSecond;
 		}
 	}
 }
