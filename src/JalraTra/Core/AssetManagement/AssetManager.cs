@@ -1227,21 +1227,21 @@ namespace JalraTra.Core.AssetManagement
             {
                 // Only the text before the first dot is compared, so "ui.1x" and "ui" both match
                 // the bundles named "ui.*".
-                string[] bundlesWithVariant = assetBundleName.Split('.');
+                string[] nameParts = assetBundleName.Split('.');
                 int bestVariantPriority = int.MaxValue;
                 int bestVariantIndex = -1;
 
                 for (int i = 0; i < _AllAssetBundlesWithVariant.Length; ++i)
                 {
-                    string[] variantName = _AllAssetBundlesWithVariant[i].Split('.');
-                    if (!variantName[0].Equals(bundlesWithVariant[0]))
+                    string[] variantNameParts = _AllAssetBundlesWithVariant[i].Split('.');
+                    if (!variantNameParts[0].Equals(nameParts[0]))
                     {
                         continue;
                     }
 
                     // Any bundle in _AllAssetBundlesWithVariant has a dot, so index 1 exists for
                     // it.
-                    int priority = _AssetVariants.IndexOf(variantName[1]);
+                    int priority = _AssetVariants.IndexOf(variantNameParts[1]);
                     if (priority == -1)
                     {
                         // An unlisted suffix gets a priority just below the starting value. This
@@ -1368,15 +1368,15 @@ namespace JalraTra.Core.AssetManagement
             assetBundleRequest.Dispose();
         }
 
-        private void LogMessage(Log logMode, string logMessage)
+        private void LogMessage(Log logLevel, string logMessage)
         {
             // Errors always log. Warnings log when LogMode is Verbose or Warning, and other
             // messages only when it is Verbose.
-            if (logMode == Log.Error)
+            if (logLevel == Log.Error)
             {
                 Debug.LogError("[AssetManager] " + logMessage);
             }
-            else if ((logMode == Log.Warning) && (LogMode <= Log.Warning))
+            else if ((logLevel == Log.Warning) && (LogMode <= Log.Warning))
             {
                 Debug.LogWarning("[AssetManager] " + logMessage);
             }
