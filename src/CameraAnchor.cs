@@ -54,8 +54,8 @@ public class CameraAnchor : MonoBehaviour
 				return;
 			}
 
-			float height 	= (float) Screen.height;
-			float width 	= (float) Screen.width;
+			float height 	= Screen.height;
+			float width 	= Screen.width;
 
 			// World units per pixel: orthographicSize is half the view height. With size 5 and a
 			// 1080 pixel screen, each pixel is 5 / 540 ≈ 0.00926 units.

@@ -82,7 +82,7 @@ public class DailyChallengeNode : MonoBehaviour {
             {
                 _Sprites.Add(rr.asset as Sprite);
 
-                GameObject go = Instantiate(DailyChallengeController.Instance.PlatformBeanPrefab) as GameObject;
+                GameObject go = Instantiate(DailyChallengeController.Instance.PlatformBeanPrefab);
                 // Parenting under the grid can change the scale, so it is set back to one
                 // afterwards.
                 go.transform.SetParent(PlatformGrid);

@@ -44,7 +44,7 @@ public static class JalraTraHelpers
             if (Int32.TryParse(key, out index))
             {
                 // Negative indices are not rejected here.
-                if ((currentJData as JsonData).Count > index)
+                if (currentJData.Count > index)
                 {
                     currentJData = currentJData[index];
                 }

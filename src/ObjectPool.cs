@@ -94,7 +94,7 @@ public class ObjectPool : Singleton<ObjectPool>
 
             if (_Inactive.Count == 0)
             {
-                obj = (GameObject)Object.Instantiate(_Prefab, pos, rot);
+                obj = Object.Instantiate(_Prefab, pos, rot);
                 obj.name = _Prefab.name + " (" + _NextID++ + ")";
                 obj.AddComponent<PoolMember>().Pool = this;
             }
