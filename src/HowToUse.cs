@@ -10,8 +10,7 @@ public class HowToUse : Singleton<HowToUse>, UnityEngine.EventSystems.IPointerCl
 	{
 		get
 		{
-			bool test = true;
-			return GetComponent<Image>().enabled == test;
+			return GetComponent<Image>().enabled;
 		}
 	}
 

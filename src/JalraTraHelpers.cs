@@ -14,8 +14,7 @@ public static class JalraTraHelpers
     {
         // True whenever any touch exists, even if every touch has ended or been cancelled and the
         // returned array is empty.
-        bool hasTouch = false;
-        hasTouch = Input.touchCount > 0;
+        bool hasTouch = Input.touchCount > 0;
 
         List<Vector3> worldTouchPositions = new List<Vector3>();
         for (int i = 0; i < Input.touchCount; i++)

@@ -31,8 +31,6 @@ public class TitleController : MonoBehaviour
         // The start panel begins off-screen and slides up to 0 once the fade completes.
         StartContainer.anchoredPosition = new Vector2(0, -555);
 
-        float timer = 0;
-
         yield return new WaitForSeconds(0.75f);
 
         Singleton<FadeController>.Instance.FadeFromBlack(delegate ()
