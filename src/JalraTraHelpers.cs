@@ -265,17 +265,17 @@ public static class JalraTraHelpers
     /// </summary>
     public static Texture2D LoadTextureFromFile(string filepath)
     {
-        string mIMGsource = Path.Combine(Application.persistentDataPath, filepath);
-        if (File.Exists(mIMGsource))
+        string fullPath = Path.Combine(Application.persistentDataPath, filepath);
+        if (File.Exists(fullPath))
         {
-            byte[] _bytes;
-            Texture2D _logoFile = null;
-            _bytes = File.ReadAllBytes(mIMGsource);
-            if (_bytes != null && _bytes.Length > 0)
+            byte[] bytes;
+            Texture2D texture = null;
+            bytes = File.ReadAllBytes(fullPath);
+            if (bytes != null && bytes.Length > 0)
             {
-                _logoFile = new Texture2D(4, 4, TextureFormat.ARGB32, false);
-                _logoFile.LoadImage(_bytes);
-                return _logoFile;
+                texture = new Texture2D(4, 4, TextureFormat.ARGB32, false);
+                texture.LoadImage(bytes);
+                return texture;
             }
         }
         return null;
@@ -283,14 +283,14 @@ public static class JalraTraHelpers
 
     public static byte[] LoadBytesFromFile(string filePath)
     {
-        string mIMGsource = Path.Combine(Application.persistentDataPath, filePath);
-        if (File.Exists(mIMGsource))
+        string fullPath = Path.Combine(Application.persistentDataPath, filePath);
+        if (File.Exists(fullPath))
         {
-            byte[] _bytes;
-            _bytes = File.ReadAllBytes(mIMGsource);
-            if (_bytes != null && _bytes.Length > 0)
+            byte[] bytes;
+            bytes = File.ReadAllBytes(fullPath);
+            if (bytes != null && bytes.Length > 0)
             {
-                return _bytes;
+                return bytes;
             }
         }
         return null;
