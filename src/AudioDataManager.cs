@@ -19,8 +19,8 @@ public class AudioDataManager : Singleton<AudioDataManager> {
 
 	protected override void Init() {
 		base.Init();
-		var csv = Resources.Load<TextAsset>("sfxAudio");
-		string raw = csv.text;
+		var sfxAsset = Resources.Load<TextAsset>("sfxAudio");
+		string raw = sfxAsset.text;
 		LitJson.JsonData json = LitJson.JsonMapper.ToObject(raw);
 		LoadSFXJSON(json);
 	}
@@ -40,16 +40,16 @@ public class AudioDataManager : Singleton<AudioDataManager> {
 			var map = data.GetX2JSONHeaderMap();
 			if (data.GetJsonData("data", out data)) {
 				for (int i = 0; i < data.Count; i++) {
-					var SFXA = new SFXAudioData();
+					var sfx = new SFXAudioData();
 					// Rows are arrays, so each column index comes from the header map; a missing
 					// header name throws here.
-					SFXA.ID = (string)data[i][map["audio_id"]];
-					SFXA.FileName = (string)data[i][map["Filename"]];
-					SFXA.Bank = (string)data[i][map["Bank"]];
+					sfx.ID = (string)data[i][map["audio_id"]];
+					sfx.FileName = (string)data[i][map["Filename"]];
+					sfx.Bank = (string)data[i][map["Bank"]];
 					// Any Loop value other than "OneHit", including an empty one, counts as
 					// looping.
-					SFXA.IsLoop = (string)data[i][map["Loop"]] == "OneHit" ? false : true;
-					_SoundEffectsDB.Add(SFXA);
+					sfx.IsLoop = (string)data[i][map["Loop"]] == "OneHit" ? false : true;
+					_SoundEffectsDB.Add(sfx);
 				}
 			}
 		}

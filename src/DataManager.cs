@@ -137,11 +137,11 @@ public class DataManager : Singleton<DataManager> {
             JsonData data;
             if(JalraTraHelpers.GetJsonData(json, colorName, out data)) {
                 for(int k = 0; k < data.Count; k++) {
-                    JsonData data2 = data[k];
+                    JsonData colorData = data[k];
                     AttireColorData color = new AttireColorData();
                     color.AttireColorType = colorName;
 
-                    if(color.LoadFromJson(data2)) {
+                    if(color.LoadFromJson(colorData)) {
 
                         // If a ColorID appears twice within a category, the later entry replaces
                         // the earlier one.

@@ -81,7 +81,7 @@ public class DebugStageSelectController : MonoBehaviour
     {
         for (int i = 0; i < GameSequenceController.Scenes.Length; i++)
         {
-            string jarName = GameSequenceController.Scenes[i];
+            string sceneName = GameSequenceController.Scenes[i];
 
             GameObject go = GameObject.Instantiate(spawnPrefab);
             go.transform.SetParent(SpawnRoot, false);
@@ -91,7 +91,7 @@ public class DebugStageSelectController : MonoBehaviour
             // ClearList never removes them.
             if(toggle != null)
             {
-                toggle.Setup(jarName, Singleton<GameSaveManager>.Instance.AvailableScenes.Contains(jarName));
+                toggle.Setup(sceneName, Singleton<GameSaveManager>.Instance.AvailableScenes.Contains(sceneName));
 
                 Toggles.Add(toggle);
             }

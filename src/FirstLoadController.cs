@@ -11,8 +11,8 @@ public class FirstLoadController : MonoBehaviour {
         // DOTween is set up before the first scene load so tweens created during loading already
         // have their settings.
         DOTween.Init();
-        SceneLoader.SceneLoadDefinition did = new SceneLoader.SceneLoadDefinition(FirstSceneToLoad);
-        did.ShowLoadingScreen = false;
-        SceneLoader.Instance.LoadScene(did);
+        SceneLoader.SceneLoadDefinition definition = new SceneLoader.SceneLoadDefinition(FirstSceneToLoad);
+        definition.ShowLoadingScreen = false;
+        SceneLoader.Instance.LoadScene(definition);
     }
 }

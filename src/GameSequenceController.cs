@@ -214,7 +214,7 @@ public class GameSequenceController : Singleton<GameSequenceController> {
     
     _DidWin = didWin;
 
-    string game_name;
+    string eventName;
     if (CurrentGameType == GameType.DailyChallenge) {
       // A daily challenge ends on its first loss, or on a win once every game in its sequence has
       // been played.
@@ -241,11 +241,11 @@ public class GameSequenceController : Singleton<GameSequenceController> {
 
     if (!didWin) {
       _GameLoseCount++;
-      game_name = $"UserFailGame";
-      Analytics.CustomEvent(game_name, new Dictionary<string, object>{ { "game", CurrentGame }, { "difficulty", _CurrentDifficulty } });
+      eventName = $"UserFailGame";
+      Analytics.CustomEvent(eventName, new Dictionary<string, object>{ { "game", CurrentGame }, { "difficulty", _CurrentDifficulty } });
     } else {
-      game_name = $"UserWinGame";
-      Analytics.CustomEvent(game_name, new Dictionary<string, object>{ { "game", CurrentGame }, { "difficulty", _CurrentDifficulty } });
+      eventName = $"UserWinGame";
+      Analytics.CustomEvent(eventName, new Dictionary<string, object>{ { "game", CurrentGame }, { "difficulty", _CurrentDifficulty } });
     }
 
     // At game over no win or fail clip plays, leaving the score screen to own the audio.
@@ -257,8 +257,8 @@ public class GameSequenceController : Singleton<GameSequenceController> {
     }
 
     if (_GameLoseCount >= BASE_LIVES) {
-      var game_end_name = $"UserGameOver";
-      Analytics.CustomEvent(game_end_name, new Dictionary<string, object>{ { "GameCount", _TotalGameCount}, { "Score", _CurrentScore } });
+      var gameOverEventName = $"UserGameOver";
+      Analytics.CustomEvent(gameOverEventName, new Dictionary<string, object>{ { "GameCount", _TotalGameCount}, { "Score", _CurrentScore } });
       ScoreScreenController.Instance.Show(true);
     } else {
       // Offers the extra-life ad only once per drop to the last life; isLastLive is re-armed only

@@ -22,10 +22,10 @@ public class PlayerData : Singleton<PlayerData>
         public int Plays;
         public int Score;
 
-        public Unlock(int p, int s)
+        public Unlock(int plays, int score)
         {
-            Plays = p;
-            Score = s;
+            Plays = plays;
+            Score = score;
         }
     }
 

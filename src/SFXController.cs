@@ -38,8 +38,8 @@ public class SFXController : Singleton<SFXController> {
 	public void PlayVictoryClip () {
 		// The integer overload excludes the upper bound, so every index is valid; an empty array
 		// throws.
-		var clip = Random.Range(0, VictoryClips.Length);
-		Audio.PlayOneShot(VictoryClips[clip]);
+		var index = Random.Range(0, VictoryClips.Length);
+		Audio.PlayOneShot(VictoryClips[index]);
 	}
 	public void PlayButtonSound () {
 		AudioBackup.PlayOneShot(ButtonPress);
@@ -68,8 +68,8 @@ public class SFXController : Singleton<SFXController> {
 	/// Plays the failure clip.
 	/// </summary>
 	public void PlayFailureClip () {
-		var clip = Random.Range(0, FailureClips.Length);
-		Audio.PlayOneShot(FailureClips[clip]);
+		var index = Random.Range(0, FailureClips.Length);
+		Audio.PlayOneShot(FailureClips[index]);
 	}
 
 	/// <summary>

@@ -171,9 +171,9 @@ public class ScoreScreenController : Singleton<ScoreScreenController>
 				idx++;
 			}
 
-			foreach (var kev in Lives)
+			foreach (var life in Lives)
 			{
-				kev.gameObject.SetActive(false);
+				life.gameObject.SetActive(false);
 			}
 		}
 		else
@@ -183,9 +183,9 @@ public class ScoreScreenController : Singleton<ScoreScreenController>
 				bean.gameObject.SetActive(false);
 			}
 
-			foreach (var kev in Lives)
+			foreach (var life in Lives)
 			{
-				kev.gameObject.SetActive(true);
+				life.gameObject.SetActive(true);
 			}
 		}
 
