@@ -187,7 +187,7 @@ public class GameSequenceController : Singleton<GameSequenceController> {
   public void EndInterstitial() {
     // _GameCount is 0 on the first call, so _FirstGame is what stops a rise before any game has
     // been played. Daily challenges keep their fixed difficulty.
-    if (_GameCount % 3 == 0 && (_DidWin || _GameLoseCount < 3) && (!_FirstGame && _CurrentType != GameType.DailyChallenge)) {
+    if (_GameCount % 3 == 0 && (_DidWin || _GameLoseCount < BASE_LIVES) && (!_FirstGame && _CurrentType != GameType.DailyChallenge)) {
       _CurrentDifficulty = Mathf.Clamp(_CurrentDifficulty + 1, 0, 5);
       if (_CurrentDifficulty <= 4)
       {
