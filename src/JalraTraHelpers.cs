@@ -14,8 +14,7 @@ public static class JalraTraHelpers
     {
         // True whenever any touch exists, even if every touch has ended or been cancelled and the
         // returned array is empty.
-        bool hasTouch = false;
-        hasTouch = Input.touchCount > 0;
+        bool hasTouch = Input.touchCount > 0;
 
         List<Vector3> worldTouchPositions = new List<Vector3>();
         for (int i = 0; i < Input.touchCount; i++)
@@ -44,7 +43,7 @@ public static class JalraTraHelpers
             if (Int32.TryParse(key, out index))
             {
                 // Negative indices are not rejected here.
-                if ((currentJData as JsonData).Count > index)
+                if (currentJData.Count > index)
                 {
                     currentJData = currentJData[index];
                 }
@@ -266,17 +265,17 @@ public static class JalraTraHelpers
     /// </summary>
     public static Texture2D LoadTextureFromFile(string filepath)
     {
-        string mIMGsource = Path.Combine(Application.persistentDataPath, filepath);
-        if (File.Exists(mIMGsource))
+        string fullPath = Path.Combine(Application.persistentDataPath, filepath);
+        if (File.Exists(fullPath))
         {
-            byte[] _bytes;
-            Texture2D _logoFile = null;
-            _bytes = File.ReadAllBytes(mIMGsource);
-            if (_bytes != null && _bytes.Length > 0)
+            byte[] bytes;
+            Texture2D texture = null;
+            bytes = File.ReadAllBytes(fullPath);
+            if (bytes != null && bytes.Length > 0)
             {
-                _logoFile = new Texture2D(4, 4, TextureFormat.ARGB32, false);
-                _logoFile.LoadImage(_bytes);
-                return _logoFile;
+                texture = new Texture2D(4, 4, TextureFormat.ARGB32, false);
+                texture.LoadImage(bytes);
+                return texture;
             }
         }
         return null;
@@ -284,14 +283,14 @@ public static class JalraTraHelpers
 
     public static byte[] LoadBytesFromFile(string filePath)
     {
-        string mIMGsource = Path.Combine(Application.persistentDataPath, filePath);
-        if (File.Exists(mIMGsource))
+        string fullPath = Path.Combine(Application.persistentDataPath, filePath);
+        if (File.Exists(fullPath))
         {
-            byte[] _bytes;
-            _bytes = File.ReadAllBytes(mIMGsource);
-            if (_bytes != null && _bytes.Length > 0)
+            byte[] bytes;
+            bytes = File.ReadAllBytes(fullPath);
+            if (bytes != null && bytes.Length > 0)
             {
-                return _bytes;
+                return bytes;
             }
         }
         return null;
