@@ -57,7 +57,7 @@ public class BuildABeanController : MonoBehaviour
 	public delegate void BasicDelegate();
 	public event BasicDelegate OnSaveComplete;
 
-	private BeanPartData.Type[] pritype;
+	private BeanPartData.Type[] _QueuedPartFilters;
 
 	private void Awake()
 	{
@@ -287,12 +287,12 @@ public class BuildABeanController : MonoBehaviour
 
 		// A type list queued by RefreshElementSpawnerAward overrides the tab's own filter once,
 		// then is cleared so later tab changes use their own types.
-		if (pritype != null)
+		if (_QueuedPartFilters != null)
 		{
-			_PartFilters = pritype;
+			_PartFilters = _QueuedPartFilters;
 			RefreshElementSpawner();
 			RefreshSelection();
-			pritype = null;
+			_QueuedPartFilters = null;
 		}
 
 
@@ -386,7 +386,7 @@ public class BuildABeanController : MonoBehaviour
 	}
 	public void RefreshElementSpawnerAward(BeanPartData.Type[] type)
 	{
-		pritype = type;
+		_QueuedPartFilters = type;
 	}
 	public void AllListCopy()
 	{
