@@ -124,12 +124,12 @@ public class BeanPartData
                     PartType = Type.None;
                 }
 
-                int temp = 0;
+                int price = 0;
                 // Zero, negative or non-numeric prices all become _DefaultPrice, so "0" gives 100,
                 // not free.
-                if (int.TryParse(priceAmount, out temp) && temp > 0)
+                if (int.TryParse(priceAmount, out price) && price > 0)
                 {
-                    this._PriceAmount = temp;
+                    this._PriceAmount = price;
                 }
                 else
                 {

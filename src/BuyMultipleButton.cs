@@ -31,8 +31,8 @@ public class BuyMultipleButton : MonoBehaviour {
 	public void SetData(BeanPartData data) {
 		Data = data;
 		// The prefab path is the bundle name followed by the icon ID.
-		var iconContainer = Resources.Load<GameObject>(data.IconArtBundleName + data.IconID);
-		var iconObject = iconContainer != null ? Object.Instantiate(iconContainer) : null;
+		var iconTemplate = Resources.Load<GameObject>(data.IconArtBundleName + data.IconID);
+		var iconObject = iconTemplate != null ? Object.Instantiate(iconTemplate) : null;
 		if(iconObject != null) {
 			iconObject.transform.SetParent(IconContainer.transform, false);
 			var image = iconObject.GetComponentInChildren<Image>();

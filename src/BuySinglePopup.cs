@@ -84,13 +84,13 @@ public class BuySinglePopup : MonoBehaviour {
 	/// <summary>
 	/// Set to the part shown by Setup; the discount callback changes this object.
 	/// </summary>
-	BeanPartData dataCopy = new BeanPartData();
+	BeanPartData _ShownData = new BeanPartData();
 	public void SDKVideoBackDiscount(){
-		if(dataCopy != null){
+		if(_ShownData != null){
 			// Price drops 12%, rounded to the nearest whole number: 100 becomes 88.
-			dataCopy._PriceAmount = System.Convert.ToInt32(System.Math.Round(0.88f * dataCopy._PriceAmount));
+			_ShownData._PriceAmount = System.Convert.ToInt32(System.Math.Round(0.88f * _ShownData._PriceAmount));
 			// The discounted price is saved under the part's ID.
-			PlayerPrefs.SetInt(dataCopy.ID, dataCopy._PriceAmount);
+			PlayerPrefs.SetInt(_ShownData.ID, _ShownData._PriceAmount);
 			MainController.instance.ShowBuildABean();
 		}
 			
@@ -106,7 +106,7 @@ public class BuySinglePopup : MonoBehaviour {
 	}
 	
 	private void Setup(BeanPartData data) {
-		dataCopy = data;
+		_ShownData = data;
 		SelectedButton = Button.None;
 
 
@@ -119,8 +119,8 @@ public class BuySinglePopup : MonoBehaviour {
 			}
 		}
 		
-		var iconContainer = Resources.Load<GameObject>(data.IconArtBundleName + data.IconID);
-		var iconObject = iconContainer != null ? Object.Instantiate(iconContainer) : null;
+		var iconTemplate = Resources.Load<GameObject>(data.IconArtBundleName + data.IconID);
+		var iconObject = iconTemplate != null ? Object.Instantiate(iconTemplate) : null;
 		if(iconObject != null) {
 			iconObject.transform.SetParent(_IconContainer.transform, false);
 			var image = iconObject.GetComponentInChildren<Image>();

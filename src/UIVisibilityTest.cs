@@ -102,9 +102,9 @@ public class UIVisibilityTest : MonoBehaviour
 
     private void Update()
     {
-        bool wasVisible = TestVisible();
+        bool visibleNow = TestVisible();
 
-        if(!wasVisible)
+        if(!visibleNow)
         {
             if(IsVisible == true)
             {
