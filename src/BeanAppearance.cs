@@ -176,8 +176,7 @@ public class BeanAppearance : MonoBehaviour
         // One tweener moves all four channels from the current colour, so a caller that kills or
         // waits on it affects the whole colour.
         Color startColor = new Color(Animation.Skeleton.R, Animation.Skeleton.G, Animation.Skeleton.B, Animation.Skeleton.A);
-        Tweener t = DOTween.To(() => { return 0f; }, x => { Animation.Skeleton.SetColor(Color.Lerp(startColor, newColor, x)); }, 1f, duration).SetEase(ease);
-        return t;
+        return DOTween.To(() => { return 0f; }, x => { Animation.Skeleton.SetColor(Color.Lerp(startColor, newColor, x)); }, 1f, duration).SetEase(ease);
     }
 
     private void SetSlotsToAtlas(AtlasAsset p_atlas, bool applyColor)

@@ -110,7 +110,7 @@ public class BeanPartDataElementSpawner : MonoBehaviour
 				spawn.transform.SetParent(ContentParent, false);
 
 				//Get the BaseDataContainer component on the spawned
-				BeanPartDataContainer container	= container = spawn.GetComponent<BeanPartDataContainer>();
+				BeanPartDataContainer container	= spawn.GetComponent<BeanPartDataContainer>();
 
 				//Assign the data
 				container.SetData(ownedItems[index]);

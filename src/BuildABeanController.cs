@@ -190,8 +190,7 @@ public class BuildABeanController : MonoBehaviour
 		// The sound is loaded from Resources by bundle name plus "SFX_" plus part ID; a missing
 		// clip is silently skipped.
 		string sfxPath = deathData.ArtAssetBundleName + "SFX_" + deathData.ID;
-		Object audioClip = Resources.Load(sfxPath);
-		AudioClip clip = audioClip as AudioClip;
+		AudioClip clip = Resources.Load(sfxPath) as AudioClip;
 		if (clip != null)
 		{
 			Audio.Stop();

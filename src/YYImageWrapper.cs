@@ -36,7 +36,7 @@ public class YYImageWrapper : MonoBehaviour
 
         jvalue[] jArgs = new jvalue[5];
         // Both builders pass persistentDataPath first and never pass their name argument to Java.
-        jArgs[0].l = (System.IntPtr)AndroidJNI.NewStringUTF(Application.persistentDataPath);
+        jArgs[0].l = AndroidJNI.NewStringUTF(Application.persistentDataPath);
         jArgs[1].i = (int)numFrames;
         jArgs[2].l = pngData;
         jArgs[3].l = byteLengths;
@@ -56,7 +56,7 @@ public class YYImageWrapper : MonoBehaviour
         Debug.Log("[DWTD] JNI initializd");
 
         jvalue[] jArgs = new jvalue[5];
-        jArgs[0].l = (System.IntPtr)AndroidJNI.NewStringUTF(Application.persistentDataPath);
+        jArgs[0].l = AndroidJNI.NewStringUTF(Application.persistentDataPath);
         jArgs[1].i = (int)numFrames;
         jArgs[2].l = pngData;
         jArgs[3].l = byteLengths;
