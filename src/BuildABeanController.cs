@@ -57,7 +57,7 @@ public class BuildABeanController : MonoBehaviour
 	public delegate void BasicDelegate();
 	public event BasicDelegate OnSaveComplete;
 
-	private BeanPartData.Type[] pritype;
+	private BeanPartData.Type[] _QueuedPartFilters;
 
 	private void Awake()
 	{
@@ -190,8 +190,7 @@ public class BuildABeanController : MonoBehaviour
 		// The sound is loaded from Resources by bundle name plus "SFX_" plus part ID; a missing
 		// clip is silently skipped.
 		string sfxPath = deathData.ArtAssetBundleName + "SFX_" + deathData.ID;
-		Object audioClip = Resources.Load(sfxPath);
-		AudioClip clip = audioClip as AudioClip;
+		AudioClip clip = Resources.Load(sfxPath) as AudioClip;
 		if (clip != null)
 		{
 			Audio.Stop();
@@ -287,12 +286,12 @@ public class BuildABeanController : MonoBehaviour
 
 		// A type list queued by RefreshElementSpawnerAward overrides the tab's own filter once,
 		// then is cleared so later tab changes use their own types.
-		if (pritype != null)
+		if (_QueuedPartFilters != null)
 		{
-			_PartFilters = pritype;
+			_PartFilters = _QueuedPartFilters;
 			RefreshElementSpawner();
 			RefreshSelection();
-			pritype = null;
+			_QueuedPartFilters = null;
 		}
 
 
@@ -386,7 +385,7 @@ public class BuildABeanController : MonoBehaviour
 	}
 	public void RefreshElementSpawnerAward(BeanPartData.Type[] type)
 	{
-		pritype = type;
+		_QueuedPartFilters = type;
 	}
 	public void AllListCopy()
 	{
