@@ -4,7 +4,7 @@ using UnityEngine;
 public class MooseBloodSpawner : MonoBehaviour
 {
 	public GameObject Prefab;
-	private float _Phi = 0f;
+	private float _SpawnCountdown = 0f;
     public float SpawnTimer = 0.125f;
 
 	private void Update()
@@ -14,11 +14,11 @@ public class MooseBloodSpawner : MonoBehaviour
 			return;
 		}
 		// One drop every SpawnTimer seconds; the timer stops while the game is paused or over.
-		if (_Phi <= 0f)
+		if (_SpawnCountdown <= 0f)
 		{
-			_Phi = SpawnTimer;
+			_SpawnCountdown = SpawnTimer;
 			Singleton<ObjectPool>.Instance.Spawn(Prefab, transform.position, transform.rotation, transform);
 		}
-		_Phi -= Time.deltaTime;
+		_SpawnCountdown -= Time.deltaTime;
 	}
 }

@@ -29,7 +29,7 @@ public class MooseSceneController : MiniGame
 	/// win.
 	/// </summary>
 	private static int[] Holes = new int[] { 1, 3, 3, 4, 4, 5 };
-	private float _Phi = 0f;
+	private float _SpawnCountdown = 0f;
 	private float _SpawnTime = 0f;
 	private List<MooseHoleBehaviour> _SpawnedHoles = new List<MooseHoleBehaviour>();
 
@@ -48,7 +48,7 @@ public class MooseSceneController : MiniGame
 	{
 		Instance = this;
 		_SpawnTime = SpawnTimeMap[Singleton<GameSequenceController>.Instance.Difficulty];
-		_Phi = _SpawnTime;
+		_SpawnCountdown = _SpawnTime;
 		CutsceneAnimation.gameObject.SetActive(false);
 		yield return base.Start();
 	}
@@ -78,7 +78,7 @@ public class MooseSceneController : MiniGame
 				}
 			}
 		}
-		if(_Phi <= 0f && _SpawnedHoles.Count < Holes[Singleton<GameSequenceController>.Instance.Difficulty])
+		if(_SpawnCountdown <= 0f && _SpawnedHoles.Count < Holes[Singleton<GameSequenceController>.Instance.Difficulty])
 		{
 			Vector3 pos = new Vector3(Random.Range(WorldBounds.min.x, WorldBounds.max.x), Random.Range(WorldBounds.min.y, WorldBounds.max.y), 0f);
 			// Using z = -y puts holes lower on screen in front of higher ones.
@@ -94,9 +94,9 @@ public class MooseSceneController : MiniGame
 				collider = Physics2D.OverlapCircle(pos, 1.25f);
 				i++;
 			}
-			GameObject gon = Instantiate(HolePrefab, pos, Quaternion.identity, GameScene.transform);
-			_Phi = _SpawnTime;
-			_SpawnedHoles.Add(gon.GetComponent<MooseHoleBehaviour>());
+			GameObject holeObject = Instantiate(HolePrefab, pos, Quaternion.identity, GameScene.transform);
+			_SpawnCountdown = _SpawnTime;
+			_SpawnedHoles.Add(holeObject.GetComponent<MooseHoleBehaviour>());
 			Audio.PlayOneShot(GunSFX);
 		}
 		int count = 0;
@@ -114,7 +114,7 @@ public class MooseSceneController : MiniGame
 			Win();
 			return;
 		}
-		_Phi -= Time.deltaTime;
+		_SpawnCountdown -= Time.deltaTime;
 	}
 
 	protected override void HandleFailure()
