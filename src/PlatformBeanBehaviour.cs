@@ -74,9 +74,9 @@ public class PlatformBeanBehaviour : MonoBehaviour
         if (!_TouchDown || _GoalHit || Controller.Paused || Controller.GameOver || ScoreScreenController.Instance.IsVisible) return;
 
         var currentMousePosY = Controller.MainCamera.ScreenToWorldPoint(Input.mousePosition).y;
-        var deltaNound = currentMousePosY - _LastMousePosY;
+        var deltaY = currentMousePosY - _LastMousePosY;
 
-        transform.Translate(new Vector3(0f, deltaNound, 0f));
+        transform.Translate(new Vector3(0f, deltaY, 0f));
 
         // The bean can only be dragged downward: anything above its start height is clamped back.
         if (transform.position.y > _YPosition)

@@ -80,20 +80,20 @@ public class PlatformSceneController : MiniGame {
         {
             // If every active bean already reached its goal when the timer ran out, the round
             // still counts as a win.
-            bool nonPlayed = true;
+            bool allAtGoal = true;
             for (int i = 0; i < Beans.Length; i++)
             {
                 if (!Beans[i].gameObject.activeInHierarchy) continue;
 
                 if (!Beans[i].IsGoal)
                 {
-                    nonPlayed = false;
+                    allAtGoal = false;
                     break;
                 }
             }
             // Win gets past the _GameOver check in HandleVictory only if Win does not itself test
             // _GameOver first.
-            if (nonPlayed) 
+            if (allAtGoal) 
             {
                 Win();
                 return;
