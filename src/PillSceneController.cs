@@ -84,7 +84,7 @@ public class PillSceneController : MiniGame {
 		// Unity's int Random.Range excludes its upper bound, so the calendar year is 1950 to 2050
 		// inclusive.
 		_Year = Random.Range (1950, 2051);
-		int diff = BottleMap [Singleton<GameSequenceController>.Instance.Difficulty];
+		int bottleCount = BottleMap [Singleton<GameSequenceController>.Instance.Difficulty];
 		CalendarText.text = _Year.ToString ();
 		// The safe bottle's date is 1 to 10 years after the calendar year; every other bottle is
 		// dated at least 2 years before it, so exactly one bottle is in date.
@@ -99,9 +99,9 @@ public class PillSceneController : MiniGame {
 			PillSlots [i].Controller = this;
 		}
 		// The safe bottle is picked only among the active slots, so it is always visible.
-		int bottle = Random.Range (0, diff);
-		PillSlots [bottle].Text.text = safeDate.ToString ();
-		PillSlots [bottle].IsSafe = true;
+		int safeBottle = Random.Range (0, bottleCount);
+		PillSlots [safeBottle].Text.text = safeDate.ToString ();
+		PillSlots [safeBottle].IsSafe = true;
 		yield return base.Start ();
 	}
 
