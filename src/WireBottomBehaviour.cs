@@ -96,10 +96,9 @@ public class WireBottomBehaviour : MonoBehaviour, IBeginDragHandler, IEndDragHan
 
         if (hit2D != null)
         {
-            // Despite its name, this holds a top (WireBehaviour) hit by the drag.
-            var bottomBehaviour = hit2D.GetComponent<WireBehaviour>();
+            var topBehaviour = hit2D.GetComponent<WireBehaviour>();
 
-            if (bottomBehaviour != null && bottomBehaviour != this.Top && !bottomBehaviour.Caught)
+            if (topBehaviour != null && topBehaviour != this.Top && !topBehaviour.Caught)
             {
                 _Grabbed = false;
                 Line.enabled = false;
@@ -107,7 +106,7 @@ public class WireBottomBehaviour : MonoBehaviour, IBeginDragHandler, IEndDragHan
                 // Touching a wrong top freezes all wires through InvalidWire, then fails after
                 // 0.75 s.
                 Controller.InvalidWire = true;
-                Sparks[(int)bottomBehaviour.Location].SetActive(true);
+                Sparks[(int)topBehaviour.Location].SetActive(true);
                 0.75f.Wait(() =>
                     {
                         Controller.Fail();
@@ -115,18 +114,18 @@ public class WireBottomBehaviour : MonoBehaviour, IBeginDragHandler, IEndDragHan
             }
             else
             {
-                if (bottomBehaviour == null)
+                if (topBehaviour == null)
                 {
                     // Another bottom was touched. That is also a failure, shown with this end's
                     // own sparks at the other bottom's slot.
-                    WireBottomBehaviour topBehaviour = hit2D.GetComponent<WireBottomBehaviour>();
+                    WireBottomBehaviour bottomBehaviour = hit2D.GetComponent<WireBottomBehaviour>();
 
-                    if (topBehaviour != null && topBehaviour != this && !topBehaviour.Caught)
+                    if (bottomBehaviour != null && bottomBehaviour != this && !bottomBehaviour.Caught)
                     {
                         _Grabbed = false;
                         Line.enabled = false;
                         Caught = true;
-                        SelfSparks[(int)topBehaviour.Location].SetActive(true);
+                        SelfSparks[(int)bottomBehaviour.Location].SetActive(true);
                         0.75f.Wait(() =>
                             {
                                 // GameOver is checked because the game may already have ended

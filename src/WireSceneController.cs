@@ -135,13 +135,13 @@ public class WireSceneController : MiniGame
             WireTops[randomTopIndex].GetComponent<SpriteRenderer>().color = WireColors[i];
             WireBottoms[randomBtmIndex].GetComponent<SpriteRenderer>().color = WireColors[i];
             WireBottoms[randomBtmIndex].GetComponent<WireBottomBehaviour>().HighlightColor = WireHighlightColors[i];
-            WireBehaviour wireAnim = WireTops[randomTopIndex].GetComponent<WireBehaviour>();
-            wireAnim.Bottom = WireBottoms[randomBtmIndex];
-            wireAnim.Indexes[0] = randomTopIndex;
-            wireAnim.Indexes[1] = randomBtmIndex;
+            WireBehaviour wire = WireTops[randomTopIndex].GetComponent<WireBehaviour>();
+            wire.Bottom = WireBottoms[randomBtmIndex];
+            wire.Indexes[0] = randomTopIndex;
+            wire.Indexes[1] = randomBtmIndex;
             // Indexes must be set before UpdateActiveSpine, which reads them.
-            wireAnim.UpdateActiveSpine();
-            WireBottoms[randomBtmIndex].GetComponent<WireBottomBehaviour>().Top = wireAnim;
+            wire.UpdateActiveSpine();
+            WireBottoms[randomBtmIndex].GetComponent<WireBottomBehaviour>().Top = wire;
             idxBtmList.Add(randomBtmIndex);
         }
 
