@@ -152,11 +152,11 @@ public class WaspBehaviour : MonoBehaviour, IPointerDownHandler, IPointerEnterHa
         Kill();
 
         // Other wasps within 0.25 units of the press point die from the same tap.
-        var cast = Physics2D.OverlapCircleAll(eventData.pointerPressRaycast.worldPosition, 0.25f);
+        var hits = Physics2D.OverlapCircleAll(eventData.pointerPressRaycast.worldPosition, 0.25f);
 
-        for (int i = 0; i < cast.Length; ++i)
+        for (int i = 0; i < hits.Length; ++i)
         {
-            var wasp = cast[i].GetComponent<WaspBehaviour>();
+            var wasp = hits[i].GetComponent<WaspBehaviour>();
 
             if (wasp != null && wasp != this)
             {

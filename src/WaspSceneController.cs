@@ -59,12 +59,12 @@ public class WaspSceneController : MiniGame
     {
         for (int i = 0; i < WaspCount; i++)
         {
-            var temp = Instantiate<GameObject>(WaspPrefab);
+            var waspObject = Instantiate<GameObject>(WaspPrefab);
             // Each wasp starts at a random point inside WorldBounds, at z = 0.
-            temp.transform.position = new Vector3(UnityEngine.Random.Range(WorldBounds.min.x, WorldBounds.max.x), UnityEngine.Random.Range(WorldBounds.min.y, WorldBounds.max.y), 0.0f);
-            temp.transform.parent = GameScene.transform;
+            waspObject.transform.position = new Vector3(UnityEngine.Random.Range(WorldBounds.min.x, WorldBounds.max.x), UnityEngine.Random.Range(WorldBounds.min.y, WorldBounds.max.y), 0.0f);
+            waspObject.transform.parent = GameScene.transform;
 
-            var wasp = temp.GetComponent<WaspBehaviour>();
+            var wasp = waspObject.GetComponent<WaspBehaviour>();
             wasp.Controller = this;
             _Wasps.Add(wasp);
         }
@@ -80,11 +80,11 @@ public class WaspSceneController : MiniGame
             return;
         }
 
-        // canComplete needs every wasp to have fallen below the screen (IsDead). isFail only needs
+        // canComplete needs every wasp to have fallen below the screen (IsDead). allSwatted only needs
         // every wasp to be swatted. This lets the timer stop while the last wasps are still
         // falling.
         bool canComplete = true;
-        bool isFail = true;
+        bool allSwatted = true;
 
         for (int i = 0; i < _Wasps.Count; i++)
         {
@@ -95,16 +95,16 @@ public class WaspSceneController : MiniGame
 
             if (_Wasps[i].State != WaspBehaviour.STATE_DEAD)
             {
-                isFail = false;
+                allSwatted = false;
             }
         }
 
         // Once all wasps are swatted, the timer is stopped so it cannot expire while they fall.
-        if (isFail)
+        if (allSwatted)
         {
             Singleton<TimerBarController>.Instance.Stop();
             Singleton<TimerBarController>.Instance.Hide();
-            isFail = false;
+            allSwatted = false;
         }
 
         // With zero wasps, the loop leaves canComplete true and the game wins on the first
