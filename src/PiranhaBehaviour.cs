@@ -90,13 +90,13 @@ public class PiranhaBehaviour : MonoBehaviour {
 
 			// Half the visible world width of the orthographic camera; the fish is thrown to 1.2
 			// times that, which is past the screen edge.
-			float screenPos = Controller.MainCamera.orthographicSize * Controller.MainCamera.aspect;
-			transform.DOMove (new Vector3 (flickVector.x < 0f ? - screenPos * 1.2f : screenPos * 1.2f, transform.position.y + flickVector.y * 0.2f, 0f), 0.33f).SetEase (Ease.OutQuad);
+			float halfWidth = Controller.MainCamera.orthographicSize * Controller.MainCamera.aspect;
+			transform.DOMove (new Vector3 (flickVector.x < 0f ? - halfWidth * 1.2f : halfWidth * 1.2f, transform.position.y + flickVector.y * 0.2f, 0f), 0.33f).SetEase (Ease.OutQuad);
 			transform.DORotate (new Vector3 (0f, 0f, flickVector.x < 0f ? -180f : 180f), 0.33f, RotateMode.Fast).SetEase (Ease.OutQuad);
 
 			// The count reaches 0 once the last fish has spawned; the round is won when every fish
 			// then in the water has been flicked.
-			if (Controller.PirahnasRemaining == 0 && Array.TrueForAll (Controller.FishParent.GetComponentsInChildren<PiranhaBehaviour> (), p => p._State == State.Flicked)) {
+			if (Controller.PiranhasRemaining == 0 && Array.TrueForAll (Controller.FishParent.GetComponentsInChildren<PiranhaBehaviour> (), p => p._State == State.Flicked)) {
 				Controller.Win ();
 			}
 		}

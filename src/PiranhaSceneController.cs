@@ -38,7 +38,7 @@ public class PiranhaSceneController : MiniGame {
 			return time * time / PiranhaMap [Singleton<GameSequenceController>.Instance.Difficulty] + 3;
 		}
 	}
-	public int PirahnasRemaining {
+	public int PiranhasRemaining {
 		get {
 			return _PiranhasRemaining;
 		}
