@@ -114,9 +114,8 @@ public class PiranhaSceneController : MiniGame {
 		if (pos.z == 1f) {
 			piranha.transform.localScale = new Vector3 (-piranha.transform.localScale.x, piranha.transform.localScale.y, 1f);
 		}
-		float temp = pos.x - Random.Range (0f, 80f) / SourceResolution.x * Screen.width * Mathf.Sign (piranha.transform.localScale.x);
+		pos.x -= Random.Range (0f, 80f) / SourceResolution.x * Screen.width * Mathf.Sign (piranha.transform.localScale.x);
 		pos.y -= Random.Range(0f, 60f) / SourceResolution.y * Screen.height;
-		pos.x = temp;
 		Vector3 targetPos = MainCamera.ScreenToWorldPoint (pos);
 		targetPos.z = -2f;
 		float destY = (SourceResolution.y - 380f) / SourceResolution.y * Screen.height;
