@@ -78,8 +78,8 @@ public class AirplaneSceneController : MiniGame,IPointerDownHandler
 
 	public void StopAllClouds()
 	{
-		AirplaneClouds[] c = FindObjectsOfType<AirplaneClouds>();
-		foreach (var cloud in c)
+		AirplaneClouds[] clouds = FindObjectsOfType<AirplaneClouds>();
+		foreach (var cloud in clouds)
 		{
 			if (cloud != null)
 				cloud.Speed = 0;

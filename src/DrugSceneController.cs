@@ -356,15 +356,15 @@ public class DrugSceneController : MiniGame, IPointerDownHandler, IPointerUpHand
         }
 
         _MouseDown = false;
-        float distX = eventData.position.x;
+        float releaseX = eventData.position.x;
 
         // Only the horizontal change between press and release counts; the path in between is
         // ignored.
-        if(distX < _OrigXPos - SWIPE_LENGTH)
+        if(releaseX < _OrigXPos - SWIPE_LENGTH)
         {
             SwipeLeft();
         }
-        else if(distX > _OrigXPos + SWIPE_LENGTH)
+        else if(releaseX > _OrigXPos + SWIPE_LENGTH)
         {
             SwipeRight();
         }

@@ -48,8 +48,8 @@ public class SpacePlayer : MonoBehaviour
 
         // Normalised, so the push strength does not depend on how far the device is tilted. Each
         // frame adds an impulse of 2.5 * 0.05 = 0.125 along the tilt.
-        Vector3 _InputVec = GetAccelerometer().normalized;
-        _Rigidbody.AddForce(_InputVec * InputModifier * 0.05f, ForceMode2D.Impulse);
+        Vector3 inputVec = GetAccelerometer().normalized;
+        _Rigidbody.AddForce(inputVec * InputModifier * 0.05f, ForceMode2D.Impulse);
         _Rigidbody.AddTorque(0.0125f);
     }
 
