@@ -74,9 +74,7 @@ public class PukeSceneController : MiniGame, IPointerDownHandler, IPointerUpHand
         0.700f.Wait(() => {
             Audio.PlayOneShot(FallOverSFX);
         });
-        // GOAL_THRESHOLD is used here as a delay of 0.95 s, between the two other sound timings.
-        // Changing the threshold also moves this sound.
-        GOAL_THRESHOLD.Wait(() => {
+        0.950f.Wait(() => {
             Audio.PlayOneShot(HitGroundSFX);
         });
         1.375f.Wait(() => {
