@@ -153,7 +153,7 @@ public class PukeSceneController : MiniGame, IPointerDownHandler, IPointerUpHand
         {
             // After normalize the length is 0 or 1, so this test only skips a pointer that has not
             // moved since the last blob.
-            var deltaMousePos = (Vector3)(eventData.position - _LastMousePos).normalized;
+            var deltaMousePos = (eventData.position - _LastMousePos).normalized;
 
             if (deltaMousePos.sqrMagnitude > 0.1f)
             {
