@@ -150,9 +150,9 @@ public class DippyBehaviour : MonoBehaviour, IPointerDownHandler, IDragHandler, 
 
 		// Set the row animation but effectively make it paused since the SkeletonAnimation
 		// will pull the drag input to determine the row speed.
-		TrackEntry a = _Skeleton.state.SetAnimation(0, "Dippy_Boat_Row_Start", false);
-        a.TimeScale = 0.0f;
-        a.Time = 0.0f;
+		TrackEntry entry = _Skeleton.state.SetAnimation(0, "Dippy_Boat_Row_Start", false);
+        entry.TimeScale = 0.0f;
+        entry.Time = 0.0f;
         _StrokeCompletion = 0f;
         _DidDrag = false;
     }
@@ -170,10 +170,10 @@ public class DippyBehaviour : MonoBehaviour, IPointerDownHandler, IDragHandler, 
 		_PointerDown = false;
 
         // End the row animation and let the SkeletonAnimation do the rest.
-        TrackEntry a = _Skeleton.state.SetAnimation(0, "Dippy_Boat_Row_End", false);
-        if (a != null)
+        TrackEntry entry = _Skeleton.state.SetAnimation(0, "Dippy_Boat_Row_End", false);
+        if (entry != null)
         {
-            a.TimeScale = 1f;
+            entry.TimeScale = 1f;
         }
         _StrokeCompletion = 0f;
         _DidDrag = false;

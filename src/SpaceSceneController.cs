@@ -83,22 +83,22 @@ public class SpaceSceneController : MiniGame
 
         for (var i = 0; i < AsteroidMap[Singleton<GameSequenceController>.Instance.Difficulty]; ++i)
         {
-            var a = Instantiate(AsteroidPrefab);
-            a.transform.parent = GameScene.transform;
+            var asteroid = Instantiate(AsteroidPrefab);
+            asteroid.transform.parent = GameScene.transform;
 
             x = Random.Range(WorldBounds.min.x, WorldBounds.max.x);
             y = Random.Range(WorldBounds.min.y, WorldBounds.max.y);
-            var newA = new Vector3(x, y, 0);
+            var asteroidPos = new Vector3(x, y, 0);
             // Each asteroid must be at least 1.875, half of MinDistance, from both the player and
             // the helmet. Asteroids may overlap each other.
-            while (Vector3.Distance(Player.transform.position, newA) < MinDistance/2 
-                || Vector3.Distance(Helmet.transform.position, newA) < MinDistance/2)
+            while (Vector3.Distance(Player.transform.position, asteroidPos) < MinDistance/2 
+                || Vector3.Distance(Helmet.transform.position, asteroidPos) < MinDistance/2)
             {
                 x = Random.Range(WorldBounds.min.x, WorldBounds.max.x);
                 y = Random.Range(WorldBounds.min.y, WorldBounds.max.y);
-                newA = new Vector3(x, y, 0);
+                asteroidPos = new Vector3(x, y, 0);
             }
-            a.transform.position = newA;
+            asteroid.transform.position = asteroidPos;
         }
 
         yield return base.Start();
