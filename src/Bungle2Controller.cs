@@ -68,10 +68,10 @@ public class Bungle2Controller : MiniGame
 		Singleton<GameSequenceController>.Instance.SetActiveGame(this);
 		// This is the highest active knob index. At difficulty 2 (3 knobs) it is 2, so knobs 0, 1
 		// and 2 stay active.
-		int knobCount = KnobCount[Singleton<GameSequenceController>.Instance.Difficulty] - 1;
+		int lastKnob = KnobCount[Singleton<GameSequenceController>.Instance.Difficulty] - 1;
 		for (int i = 0; i < Knobs.Length; i++)
 		{
-			if (i > knobCount)
+			if (i > lastKnob)
 			{
 				Knobs[i].gameObject.SetActive(value: false);
 				KnobShadows[i].SetActive(value: false);
@@ -131,26 +131,26 @@ public class Bungle2Controller : MiniGame
 		{
 			return;
 		}
-		float num = SpinAccel;
+		float acceleration = SpinAccel;
 		// The speed is capped at SpinMaxSpeed; after that point acceleration stops.
 		if (Mathf.Abs(_CurSpeed) > Mathf.Abs(SpinMaxSpeed))
 		{
 			_CurSpeed = SpinMaxSpeed;
-			num = 0f;
+			acceleration = 0f;
 		}
-		int num2 = 0;
+		int solvedKnobs = 0;
 		for (int i = 0; i < Knobs.Length; i++)
 		{
 			// A knob counts as solved only at exact identity rotation, which the knob sets itself
 			// when it snaps into place.
 			if (Knobs[i].gameObject.activeInHierarchy && Knobs[i].transform.rotation == Quaternion.identity)
 			{
-				num2++;
+				solvedKnobs++;
 			}
 		}
 		// _GameOver is set right away, so the win check does not fire again during the 0.5 s delay
 		// before Win.
-		if (num2 == KnobCount[Singleton<GameSequenceController>.Instance.Difficulty])
+		if (solvedKnobs == KnobCount[Singleton<GameSequenceController>.Instance.Difficulty])
 		{
 			_GameOver = true;
 			Audio.PlayOneShot(Ding);
@@ -160,7 +160,7 @@ public class Bungle2Controller : MiniGame
 			});
 		}
 		DryerAnim.transform.Rotate(0f, 0f, _CurSpeed * Time.deltaTime);
-		_CurSpeed += num * Time.deltaTime;
+		_CurSpeed += acceleration * Time.deltaTime;
 	}
 
 	protected override void HandleFailure()
