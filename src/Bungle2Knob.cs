@@ -49,10 +49,9 @@ public class Bungle2Knob : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
 
 	public void OnSubDrag(PointerEventData eventData, bool isDrivenByParent)
 	{
-		Vector3 vector = WorldCam.ScreenToWorldPoint(eventData.position) - base.transform.position;
+		Vector3 pointerOffset = WorldCam.ScreenToWorldPoint(eventData.position) - base.transform.position;
 		// The rotation is the pointer's angle minus the stored grab offset.
-		Quaternion quaternion = Quaternion.AngleAxis(Mathf.Atan2(vector.y, vector.x) * 57.29578f - _StartAngle, Vector3.forward);
-		base.transform.rotation = quaternion;
+		base.transform.rotation = Quaternion.AngleAxis(Mathf.Atan2(pointerOffset.y, pointerOffset.x) * 57.29578f - _StartAngle, Vector3.forward);
 		// A turning clip starts only when the shared AudioSource is silent. A pointer moving more
 		// than 10 px per event plays the faster clip.
 		if (!Controller.Audio.isPlaying)
