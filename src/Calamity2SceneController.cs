@@ -70,7 +70,7 @@ public class Calamity2SceneController : MiniGame, IPointerDownHandler, IDragHand
 			GlueCap.state.Update(Time.deltaTime);
 			_StrokeCompletion = trackEntry.Time / trackEntry.EndTime;
 			// For example, num 0.01 at difficulty 0 gives 0.01*240/0.85, about 2.82.
-			_Velocity = num * 240f / SpeedMap[Singleton<GameSequenceController>.Instance.Difficulty];
+			_Velocity = num * MAX_DESCEND_SPEED / SpeedMap[Singleton<GameSequenceController>.Instance.Difficulty];
 		}
 		if (!_DidDrag)
 		{
@@ -109,9 +109,9 @@ public class Calamity2SceneController : MiniGame, IPointerDownHandler, IDragHand
 			// Velocity is applied once and then reset, so the cap sinks only during the physics
 			// steps right after a drag event.
 			localPosition -= new Vector3(0f, _Velocity, 0f) * Time.fixedDeltaTime * 0.05f;
-			localPosition.y = Mathf.Clamp(localPosition.y, 6f, 7.31f);
+			localPosition.y = Mathf.Clamp(localPosition.y, LowerBound, UpperBound);
 			GlueCap.transform.localPosition = localPosition;
-			if (localPosition.y <= 6f)
+			if (localPosition.y <= LowerBound)
 			{
 				Win();
 			}
