@@ -64,7 +64,7 @@ public class Calamity2SceneController : MiniGame, IPointerDownHandler, IDragHand
 			}
 			// A drag across 60% of the screen width moves the animation time by 1 second. Leftward
 			// drags move it forward.
-			float num = eventData.delta.x / ((float)Screen.width * 0.6f);
+			float num = eventData.delta.x / (Screen.width * 0.6f);
 			trackEntry.Time += 0f - num;
 			GlueCap.Update();
 			GlueCap.state.Update(Time.deltaTime);

@@ -45,7 +45,7 @@ public class Doofus2Nest : MonoBehaviour {
         float acceleration = (-2 * height) / (timeToHeight * timeToHeight);
         // Horizontal speed is the cosine of the angle times v0; a 100 degree angle gives about
         // -1.16.
-        float vX0 = (float)(v0 * Mathf.Cos(_Angle * (float)(Mathf.PI / 180)));
+        float vX0 = v0 * Mathf.Cos(_Angle * (Mathf.PI / 180));
         float yPos = 0.5f * acceleration * _Time * _Time;
         float vYt = v0 * _Time;
 
