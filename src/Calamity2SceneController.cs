@@ -64,13 +64,13 @@ public class Calamity2SceneController : MiniGame, IPointerDownHandler, IDragHand
 			}
 			// A drag across 60% of the screen width moves the animation time by 1 second. Leftward
 			// drags move it forward.
-			float num = eventData.delta.x / (Screen.width * 0.6f);
-			trackEntry.Time += 0f - num;
+			float dragStep = eventData.delta.x / (Screen.width * 0.6f);
+			trackEntry.Time += 0f - dragStep;
 			GlueCap.Update();
 			GlueCap.state.Update(Time.deltaTime);
 			_StrokeCompletion = trackEntry.Time / trackEntry.EndTime;
-			// For example, num 0.01 at difficulty 0 gives 0.01*240/0.85, about 2.82.
-			_Velocity = num * MAX_DESCEND_SPEED / SpeedMap[Singleton<GameSequenceController>.Instance.Difficulty];
+			// For example, dragStep 0.01 at difficulty 0 gives 0.01*240/0.85, about 2.82.
+			_Velocity = dragStep * MAX_DESCEND_SPEED / SpeedMap[Singleton<GameSequenceController>.Instance.Difficulty];
 		}
 		if (!_DidDrag)
 		{
