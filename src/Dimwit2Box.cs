@@ -27,13 +27,13 @@ public class Dimwit2Box : MonoBehaviour, IPointerClickHandler, IEventSystemHandl
 		{
 			return;
 		}
-		Collider2D collider2D = Physics2D.OverlapCircle(JunctionPoints[0].transform.position, 0.3f);
-		Collider2D collider2D2 = Physics2D.OverlapCircle(JunctionPoints[1].transform.position, 0.3f);
+		Collider2D firstHit = Physics2D.OverlapCircle(JunctionPoints[0].transform.position, 0.3f);
+		Collider2D secondHit = Physics2D.OverlapCircle(JunctionPoints[1].transform.position, 0.3f);
 		// A wire end is hidden on a Goal hit and shown when nothing overlaps. An overlap with
 		// anything else leaves it as it was.
-		if (collider2D != null)
+		if (firstHit != null)
 		{
-			if (collider2D.CompareTag("Goal"))
+			if (firstHit.CompareTag("Goal"))
 			{
 				WireEnds[0].SetActive(value: false);
 			}
@@ -42,9 +42,9 @@ public class Dimwit2Box : MonoBehaviour, IPointerClickHandler, IEventSystemHandl
 		{
 			WireEnds[0].SetActive(value: true);
 		}
-		if (collider2D2 != null)
+		if (secondHit != null)
 		{
-			if (collider2D2.CompareTag("Goal"))
+			if (secondHit.CompareTag("Goal"))
 			{
 				WireEnds[1].SetActive(value: false);
 			}
@@ -53,9 +53,9 @@ public class Dimwit2Box : MonoBehaviour, IPointerClickHandler, IEventSystemHandl
 		{
 			WireEnds[1].SetActive(value: true);
 		}
-		if (collider2D != null && collider2D2 != null)
+		if (firstHit != null && secondHit != null)
 		{
-			if (collider2D.CompareTag("Goal") && collider2D2.CompareTag("Goal"))
+			if (firstHit.CompareTag("Goal") && secondHit.CompareTag("Goal"))
 			{
 				_Connected = true;
 			}
@@ -91,9 +91,9 @@ public class Dimwit2Box : MonoBehaviour, IPointerClickHandler, IEventSystemHandl
 	/// </summary>
 	public bool IsConnected()
 	{
-		Collider2D collider2D = Physics2D.OverlapCircle(JunctionPoints[0].transform.position, 0.3f);
-		Collider2D collider2D2 = Physics2D.OverlapCircle(JunctionPoints[1].transform.position, 0.3f);
-		if (collider2D != null && collider2D2 != null && collider2D.CompareTag("Goal") && collider2D2.CompareTag("Goal"))
+		Collider2D firstHit = Physics2D.OverlapCircle(JunctionPoints[0].transform.position, 0.3f);
+		Collider2D secondHit = Physics2D.OverlapCircle(JunctionPoints[1].transform.position, 0.3f);
+		if (firstHit != null && secondHit != null && firstHit.CompareTag("Goal") && secondHit.CompareTag("Goal"))
 		{
 			return true;
 		}
