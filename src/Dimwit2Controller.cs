@@ -56,12 +56,12 @@ public class Dimwit2Controller : MiniGame
 			_Slots[i].Box.Controller = this;
 			// The rotation is re-rolled until the tile is not already connected. A tile that
 			// connects in every rotation would loop forever.
-			int num = Random.Range(0, 4);
-			_Slots[i].Box.transform.rotation = Quaternion.Euler(0f, 0f, num * 90);
+			int quarterTurns = Random.Range(0, 4);
+			_Slots[i].Box.transform.rotation = Quaternion.Euler(0f, 0f, quarterTurns * 90);
 			while (_Slots[i].Box.IsConnected())
 			{
-				num = Random.Range(0, 4);
-				_Slots[i].Box.transform.rotation = Quaternion.Euler(0f, 0f, num * 90);
+				quarterTurns = Random.Range(0, 4);
+				_Slots[i].Box.transform.rotation = Quaternion.Euler(0f, 0f, quarterTurns * 90);
 			}
 		}
 		yield return base.Start();
@@ -71,17 +71,17 @@ public class Dimwit2Controller : MiniGame
 	{
 		if (!_GameOver && _Slots != null)
 		{
-			int num = 0;
+			int completeSlots = 0;
 			for (int i = 0; i < _Slots.Length; i++)
 			{
 				if (_Slots[i].Complete)
 				{
-					num++;
+					completeSlots++;
 				}
 			}
 			// Win comes after a 0.5 s delay. Setting _GameOver first prevents repeated triggers
 			// during that delay.
-			if (num >= _Slots.Length)
+			if (completeSlots >= _Slots.Length)
 			{
 				_GameOver = true;
 				0.5f.Wait(delegate
