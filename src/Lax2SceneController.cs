@@ -56,15 +56,15 @@ public class Lax2SceneController : MiniGame, IPointerDownHandler
 			
 			// The range is 0 to 5 inclusive. Sprite 5 has no rotten variant, so it can never be
 			// made rotten; it is drawn only while the slots left can still hold the rotten count.
-			int num = Random.Range(0, _ActiveSlots.Slots.Count - j > RottenCount[GameSequenceController.Instance.Difficulty] - rottable ? 6 : 5);
-			if(num < 5)
+			int foodIndex = Random.Range(0, _ActiveSlots.Slots.Count - j > RottenCount[GameSequenceController.Instance.Difficulty] - rottable ? 6 : 5);
+			if(foodIndex < 5)
 				rottable++;
 			
-			item.FoodSprite = FoodImages[num];
+			item.FoodSprite = FoodImages[foodIndex];
 			item.SR.sprite = item.FoodSprite;
 			
-			if(num < 5)
-				item.RottenSprite = RottenImages[num];
+			if(foodIndex < 5)
+				item.RottenSprite = RottenImages[foodIndex];
 			else
 				item.RottenSprite = null;
 		}
@@ -120,7 +120,7 @@ public class Lax2SceneController : MiniGame, IPointerDownHandler
 	{
 		if(_GameOver || _Paused || ScoreScreenController.Instance.IsVisible || GameSequenceController.Instance.FasterShowing) return;
 		
-		float num = Hand.position.x;
+		float handX = Hand.position.x;
 		
 		Lax2FoodItem food = null;
 		for(int i = 0; i < _ActiveSlots.Slots.Count; i++)
@@ -128,9 +128,9 @@ public class Lax2SceneController : MiniGame, IPointerDownHandler
 			var item = _ActiveSlots.Slots[i].GetComponent<Lax2FoodItem>();
 			// The item picked is the first one whose sprite bounds contain the hand's x position.
 			// A tap between items does nothing.
-			if(num >= item.transform.position.x - item.SR.bounds.extents.x)
+			if(handX >= item.transform.position.x - item.SR.bounds.extents.x)
 			{
-				if(num <= item.transform.position.x + item.SR.bounds.extents.x)
+				if(handX <= item.transform.position.x + item.SR.bounds.extents.x)
 				{
 					food = item;
 					break;
