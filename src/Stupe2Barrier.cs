@@ -18,9 +18,9 @@ public class Stupe2Barrier : MonoBehaviour
     {
         // Counts how many barrier periods have been passed, so the barrier jumps ahead by whole
         // periods and looks endless. Truncating toward zero matters for negative values.
-        var comp = (int) ((Controller.DistanceTravelled - (Offset - 7.0f) * Length) /
+        var periodsPassed = (int) ((Controller.DistanceTravelled - (Offset - 7.0f) * Length) /
                           (Length * Controller.BarrierLength));
 
-        transform.localPosition = Vector3.right * (Length * Controller.BarrierLength * comp + Offset * Length);
+        transform.localPosition = Vector3.right * (Length * Controller.BarrierLength * periodsPassed + Offset * Length);
     }
 }
