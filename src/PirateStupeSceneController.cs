@@ -75,7 +75,7 @@ public class PirateStupeSceneController : MiniGame, IPointerDownHandler
     public float Alpha = 15.000f;
 
     int _AlphaDirection = 1;
-    float _ShootAlpha;
+    float _FlightTime;
     Vector3 _StupeInitPos;
     Vector3 _StupePrevPos;
 
@@ -103,19 +103,19 @@ public class PirateStupeSceneController : MiniGame, IPointerDownHandler
 
         // Time of flight t = 2 * V0 * sin(Alpha) / g for a launch back to the same height. With V0
         // = 5 and Alpha = 45 this is about 0.72 s.
-        var far = 2f * V0 * Mathf.Sin(Alpha * Mathf.Deg2Rad) / 9.810f;
+        var flightDuration = 2f * V0 * Mathf.Sin(Alpha * Mathf.Deg2Rad) / 9.810f;
 
         if (_State == State.Aiming)
         {
             for (int i = 0; i < NumberOfDots; i++)
             {
-                // Samples the flight at evenly spaced times from far/25 up to far, so dot i sits
-                // at fraction (i + 1) / 25 of the flight time.
-                var t = far / NumberOfDots * (i + 1);
+                // Samples the flight at evenly spaced times from flightDuration/25 up to
+                // flightDuration, so dot i sits at fraction (i + 1) / 25 of the flight time.
+                var t = flightDuration / NumberOfDots * (i + 1);
 
                 // Dots past the trajectory fraction are hidden instead of destroyed, because the
                 // same 25 dots are reused every frame.
-                if ((t / far) >= TrajectoryPercentage)
+                if ((t / flightDuration) >= TrajectoryPercentage)
                 {
                     _SpawnedDots[i].gameObject.SetActive(false);
                     continue;
@@ -152,15 +152,15 @@ public class PirateStupeSceneController : MiniGame, IPointerDownHandler
 
         if (_State == State.Shooting)
         {
-            // Despite its name, _ShootAlpha is the elapsed flight time in seconds; the same
-            // formula as the dots places the body on the previewed arc.
+            // _FlightTime is the elapsed flight time in seconds; the same formula as the dots
+            // places the body on the previewed arc.
             StupeParent.localPosition = _StupeInitPos + new Vector3(
-                V0 * _ShootAlpha * Mathf.Cos(Alpha * Mathf.Deg2Rad),
-                V0 * _ShootAlpha * Mathf.Sin(Alpha * Mathf.Deg2Rad) + 0.5f * -9.810f * _ShootAlpha * _ShootAlpha,
+                V0 * _FlightTime * Mathf.Cos(Alpha * Mathf.Deg2Rad),
+                V0 * _FlightTime * Mathf.Sin(Alpha * Mathf.Deg2Rad) + 0.5f * -9.810f * _FlightTime * _FlightTime,
                 0f
             );
 
-            _ShootAlpha += Time.deltaTime;
+            _FlightTime += Time.deltaTime;
 
             // Points the body along its direction of travel, using the movement since the last
             // frame.
@@ -195,7 +195,7 @@ public class PirateStupeSceneController : MiniGame, IPointerDownHandler
         _State = State.Shooting;
         StupeParent.gameObject.SetActive(true);
 
-        _ShootAlpha = 0f;
+        _FlightTime = 0f;
         // The launch uses the Alpha of this frame, and since Alpha only changes while Aiming, the
         // arc stays fixed for the whole flight.
         StupeParent.rotation = CannonParent.rotation;
