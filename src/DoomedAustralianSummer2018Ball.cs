@@ -50,12 +50,12 @@ public class DoomedAustralianSummer2018Ball : MonoBehaviour
         // Launch speed that reaches a peak height of targetPoint.y, from v^2 = -2 g h. With
         // gravity -9.81 and y 2, about 6.26.
         float initialYVelocity = Mathf.Sqrt(-2f * Physics2D.gravity.y * targetPoint.y);
-        float distanceSquaredRootComponent = Mathf.Sqrt(-2f * targetPoint.y / Physics2D.gravity.y);
-        float secondsTrip = Mathf.Sqrt(-2f * targetPoint.y / Physics2D.gravity.y);
+        float riseTime = Mathf.Sqrt(-2f * targetPoint.y / Physics2D.gravity.y);
+        float fallTime = Mathf.Sqrt(-2f * targetPoint.y / Physics2D.gravity.y);
         // Both terms are the time to fall from height y, so the total time is twice that. With y 2
         // it is about 0.64 s each, 1.28 s in total.
-        float riseTime = distanceSquaredRootComponent + secondsTrip;
-        float xVelocity = horizontalDistance / riseTime;
+        float flightTime = riseTime + fallTime;
+        float xVelocity = horizontalDistance / flightTime;
 
         ballRigidBody.isKinematic = false;
         ballRigidBody.velocity = (Vector2)new Vector3(xVelocity, initialYVelocity, 0);
