@@ -58,7 +58,7 @@ public class DoomedAustralianSummer2018Ball : MonoBehaviour
         float xVelocity = horizontalDistance / flightTime;
 
         ballRigidBody.isKinematic = false;
-        ballRigidBody.velocity = (Vector2)new Vector3(xVelocity, initialYVelocity, 0);
+        ballRigidBody.velocity = new Vector3(xVelocity, initialYVelocity, 0);
 
         StartCoroutine(WaitForBallToClearHorizontalPosition(targetPoint));
     }

@@ -41,7 +41,7 @@ public class HaplessHalloweenController : MiniGame {
 			else {
 				int spawnLoc = Random.Range(0, Anchors.Length);
 				var parent = Anchors[spawnLoc];
-				GameObject go = (GameObject)Instantiate(CandyPrefab, parent, false);
+				GameObject go = Instantiate(CandyPrefab, parent, false);
 				go.transform.localPosition = Vector3.zero;
 				go.GetComponent<SpriteRenderer>().sprite = CandySprites[Random.Range(0, CandySprites.Length)];
 				// Higher difficulty divides by a smaller number, so candy falls faster: 8.38 / 1.5
