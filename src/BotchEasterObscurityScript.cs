@@ -68,24 +68,24 @@ public class BotchEasterObscurityScript : MonoBehaviour, IPointerDownHandler, IB
 	{
 		// The sound is picked by a substring of the lowercased sprite name. Only "rock1" needs an
 		// exact match, and a name that matches none of these plays no sound.
-		string text = _Renderer.sprite.name.ToLower();
-		if (text == "rock1")
+		string spriteName = _Renderer.sprite.name.ToLower();
+		if (spriteName == "rock1")
 		{
 			_Controller.OneShotAudio.PlayOneShot(_Controller.BoulderSFX);
 		}
-		else if (text.Contains("botch_rock") || text.Contains("rock2") || text.Contains("acorn"))
+		else if (spriteName.Contains("botch_rock") || spriteName.Contains("rock2") || spriteName.Contains("acorn"))
 		{
 			_Controller.OneShotAudio.PlayOneShot(_Controller.StoneAcornSFX);
 		}
-		else if (text.Contains("leaf") || text.Contains("flower") || text.Contains("pinecone"))
+		else if (spriteName.Contains("leaf") || spriteName.Contains("flower") || spriteName.Contains("pinecone"))
 		{
 			_Controller.OneShotAudio.PlayOneShot(_Controller.LeafFlowerPineconeSFX);
 		}
-		else if (text.Contains("log"))
+		else if (spriteName.Contains("log"))
 		{
 			_Controller.OneShotAudio.PlayOneShot(_Controller.LogSFX);
 		}
-		else if (text.Contains("stick"))
+		else if (spriteName.Contains("stick"))
 		{
 			_Controller.OneShotAudio.PlayOneShot(_Controller.StickSFX);
 		}
@@ -100,9 +100,9 @@ public class BotchEasterObscurityScript : MonoBehaviour, IPointerDownHandler, IB
 	{
 		if (_PointerDown)
 		{
-			Vector3 vector = _Controller.SceneCamera.ScreenToWorldPoint(eventData.position);
-			vector.z = base.transform.position.z;
-			base.transform.position = vector - _GrabOffset;
+			Vector3 pointerPos = _Controller.SceneCamera.ScreenToWorldPoint(eventData.position);
+			pointerPos.z = base.transform.position.z;
+			base.transform.position = pointerPos - _GrabOffset;
 		}
 	}
 }

@@ -47,15 +47,15 @@ public class LaxEasterBasketScript : MonoBehaviour
 
     public void OnTriggerStay2D(Collider2D collision)
     {
-        LaxEasterEggScript component = collision.GetComponent<LaxEasterEggScript>();
+        LaxEasterEggScript egg = collision.GetComponent<LaxEasterEggScript>();
         // The egg counts only when its center is inside the basket. _IsProcessing stops the
         // repeated stay callbacks from counting it again.
-        if (component != null && _coll.OverlapPoint(collision.bounds.center) && !component._IsProcessing)
+        if (egg != null && _coll.OverlapPoint(collision.bounds.center) && !egg._IsProcessing)
         {
             Vector3 storePos = _RestPos;
             Quaternion storeRot = _RestRot;
 
-            component._IsProcessing = true;
+            egg._IsProcessing = true;
 
             var shakeSequence = DOTween.Sequence();
 
@@ -88,14 +88,14 @@ public class LaxEasterBasketScript : MonoBehaviour
             shakeSequence.OnComplete(()=> _coll.enabled = true);
             shakeSequence.Play();
 
-            component.HandleDestroy();
+            egg.HandleDestroy();
 
-            if(component.Type == LaxEasterEggScript.EggType.Good)
+            if(egg.Type == LaxEasterEggScript.EggType.Good)
             {
                 _Controller.OneShotAudio.PlayOneShot(_Controller.GoodEggSFX);
                 _EggsCollected++;
             }
-            else if (component.Type == LaxEasterEggScript.EggType.Bad)
+            else if (egg.Type == LaxEasterEggScript.EggType.Bad)
             {
                 _Controller.OneShotAudio.PlayOneShot(_Controller.BadEggSFX);
                 // One bad egg marks the basket for good, and nothing here ever resets it.
