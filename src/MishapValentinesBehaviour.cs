@@ -54,7 +54,7 @@ public class MishapValentinesBehaviour : MonoBehaviour
     {
         var lowerLeft = Controller.SceneCamera.ViewportToWorldPoint(Vector3.zero);
         var upperRight = Controller.SceneCamera.ViewportToWorldPoint(new Vector3(1f, 1f, 0f));
-        var random = Controller.SpawnMap;
+        var spawnMap = Controller.SpawnMap;
 
         // Spawn points already used this round, so no two chocolates share one.
         var locOffCooldown = new List<int>();
@@ -70,7 +70,7 @@ public class MishapValentinesBehaviour : MonoBehaviour
             var spawnLocation = Controller.SpawnLoc[indexLocation];
             // i % MaxChocolateTypes wraps past six chocolates; with quantity 6 each category
             // appears exactly once.
-            var chocolate = Controller.SpawnChocolate((MishapValentinesTypes.ChocolateCategory)random[i % Controller.MaxChocolateTypes], spawnLocation.position);
+            var chocolate = Controller.SpawnChocolate((MishapValentinesTypes.ChocolateCategory)spawnMap[i % Controller.MaxChocolateTypes], spawnLocation.position);
             MishapChocolates.Add(chocolate);
         }
     }

@@ -160,8 +160,8 @@ public class MishapValentinesChocolate : MonoBehaviour, IPointerDownHandler, IPo
         // contacts should be limited to holders.
         var holder = collision.GetComponent<MishapValentinesHolder>();
 
-        var otherCol                    = GetComponent<Collider2D>();
-        var chocolateHoldingCenter      = chocolate.transform.position + new Vector3(otherCol.offset.x, otherCol.offset.y);
+        var chocolateCol                = GetComponent<Collider2D>();
+        var chocolateHoldingCenter      = chocolate.transform.position + new Vector3(chocolateCol.offset.x, chocolateCol.offset.y);
         var holderCenter                = collision.transform.position + new Vector3(collision.offset.x, collision.offset.y);
         var overlapCheckPassed          = collision.OverlapPoint(chocolateHoldingCenter)     &&
                                           Vector3.Distance(holderCenter, chocolateHoldingCenter) <= Controller.ChocolateSnapRadius;

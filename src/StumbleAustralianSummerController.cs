@@ -151,19 +151,19 @@ public class StumbleAustralianSummerController : MiniGame
 
     private void CalibrateAccelerometer()
     {
-        var accellWithoutGravity = Input.acceleration;
+        var acceleration = Input.acceleration;
 
         // A zero reading means there is no accelerometer data, so the previous calibration is
         // kept.
-        if (accellWithoutGravity == Vector3.zero)
+        if (acceleration == Vector3.zero)
         {
             return;
         }
 
         // Builds the rotation that maps the current resting tilt to a flat device facing up, so
         // later readings are relative to it.
-        var cqt = Quaternion.FromToRotation(new Vector3(0, 0, -1), accellWithoutGravity);
-        var trsMatrix = Matrix4x4.TRS(Vector3.zero, cqt, Vector3.one);
+        var calibrationRotation = Quaternion.FromToRotation(new Vector3(0, 0, -1), acceleration);
+        var trsMatrix = Matrix4x4.TRS(Vector3.zero, calibrationRotation, Vector3.one);
         calibrationMatrix = trsMatrix.inverse;
     }
 
