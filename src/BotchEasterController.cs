@@ -410,10 +410,9 @@ public class BotchEasterController : MiniGame
             BotchEasterObscurityScript script = obs.GetComponent<BotchEasterObscurityScript>();
             if (script != null)
             {
-                Vector3 destPos = originalPos;
                 // The tween moves each object back to its layout spot, clamped onto the screen; it
                 // is rewound so it stays at the start until SetData starts it.
-                Tweener dragTween = obs.transform.DOMove(ClampToCameraBounds(destPos), ObscuritySpawnTweenDelay).SetEase(ObscurityStartDragTween);
+                Tweener dragTween = obs.transform.DOMove(ClampToCameraBounds(originalPos), ObscuritySpawnTweenDelay).SetEase(ObscurityStartDragTween);
                 dragTween.Rewind();
                 script.SetData(this, _ObscuritySprites[idx], dragTween);
                 _Obscurities.Add(script);

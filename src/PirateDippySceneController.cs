@@ -162,8 +162,6 @@ public class PirateDippySceneController : MiniGame {
 	}
 
 	private Vector3 GetAccelerometer() {
-		Vector3 vector = Input.acceleration;
-		vector = _CalibrationMatrix.MultiplyVector (vector.normalized);
-		return vector;
+		return _CalibrationMatrix.MultiplyVector (Input.acceleration.normalized);
 	}
 }
