@@ -24,9 +24,8 @@ public class Bungle2Knob : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
 		if (!_Locked && !Controller.GameOver)
 		{
 			_StartDragPos = WorldCam.ScreenToWorldPoint(eventData.position) - base.transform.position;
-			// 57.29578 converts radians to degrees.
-			_StartAngle = Mathf.Atan2(_StartDragPos.y, _StartDragPos.x) * 57.29578f;
-			_StartAngle -= Mathf.Atan2(base.transform.right.y, base.transform.right.x) * 57.29578f;
+			_StartAngle = Mathf.Atan2(_StartDragPos.y, _StartDragPos.x) * Mathf.Rad2Deg;
+			_StartAngle -= Mathf.Atan2(base.transform.right.y, base.transform.right.x) * Mathf.Rad2Deg;
 			if (LinkedKnob != null)
 			{
 				// The linked knob records its own grab angle from the same pointer position.
@@ -51,7 +50,7 @@ public class Bungle2Knob : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
 	{
 		Vector3 pointerOffset = WorldCam.ScreenToWorldPoint(eventData.position) - base.transform.position;
 		// The rotation is the pointer's angle minus the stored grab offset.
-		base.transform.rotation = Quaternion.AngleAxis(Mathf.Atan2(pointerOffset.y, pointerOffset.x) * 57.29578f - _StartAngle, Vector3.forward);
+		base.transform.rotation = Quaternion.AngleAxis(Mathf.Atan2(pointerOffset.y, pointerOffset.x) * Mathf.Rad2Deg - _StartAngle, Vector3.forward);
 		// A turning clip starts only when the shared AudioSource is silent. A pointer moving more
 		// than 10 px per event plays the faster clip.
 		if (!Controller.Audio.isPlaying)
