@@ -60,7 +60,7 @@ public class BotchEasterObscurityScript : MonoBehaviour, IPointerDownHandler, IB
 		_PointerDown = true;
 		// The offset is taken in world space and its z is dropped, so dragging never changes the
 		// sprite's depth.
-		_GrabOffset = _Controller.SceneCamera.ScreenToWorldPoint(eventData.position) - base.transform.position;
+		_GrabOffset = _Controller.SceneCamera.ScreenToWorldPoint(eventData.position) - transform.position;
 		_GrabOffset.z = 0f;
 	}
 
@@ -101,8 +101,8 @@ public class BotchEasterObscurityScript : MonoBehaviour, IPointerDownHandler, IB
 		if (_PointerDown)
 		{
 			Vector3 pointerPos = _Controller.SceneCamera.ScreenToWorldPoint(eventData.position);
-			pointerPos.z = base.transform.position.z;
-			base.transform.position = pointerPos - _GrabOffset;
+			pointerPos.z = transform.position.z;
+			transform.position = pointerPos - _GrabOffset;
 		}
 	}
 }

@@ -23,9 +23,9 @@ public class Bungle2Knob : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
 	{
 		if (!_Locked && !Controller.GameOver)
 		{
-			_StartDragPos = WorldCam.ScreenToWorldPoint(eventData.position) - base.transform.position;
+			_StartDragPos = WorldCam.ScreenToWorldPoint(eventData.position) - transform.position;
 			_StartAngle = Mathf.Atan2(_StartDragPos.y, _StartDragPos.x) * Mathf.Rad2Deg;
-			_StartAngle -= Mathf.Atan2(base.transform.right.y, base.transform.right.x) * Mathf.Rad2Deg;
+			_StartAngle -= Mathf.Atan2(transform.right.y, transform.right.x) * Mathf.Rad2Deg;
 			if (LinkedKnob != null)
 			{
 				// The linked knob records its own grab angle from the same pointer position.
@@ -48,9 +48,9 @@ public class Bungle2Knob : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
 
 	public void OnSubDrag(PointerEventData eventData, bool isDrivenByParent)
 	{
-		Vector3 pointerOffset = WorldCam.ScreenToWorldPoint(eventData.position) - base.transform.position;
+		Vector3 pointerOffset = WorldCam.ScreenToWorldPoint(eventData.position) - transform.position;
 		// The rotation is the pointer's angle minus the stored grab offset.
-		base.transform.rotation = Quaternion.AngleAxis(Mathf.Atan2(pointerOffset.y, pointerOffset.x) * Mathf.Rad2Deg - _StartAngle, Vector3.forward);
+		transform.rotation = Quaternion.AngleAxis(Mathf.Atan2(pointerOffset.y, pointerOffset.x) * Mathf.Rad2Deg - _StartAngle, Vector3.forward);
 		// A turning clip starts only when the shared AudioSource is silent. A pointer moving more
 		// than 10 px per event plays the faster clip.
 		if (!Controller.Audio.isPlaying)
@@ -72,9 +72,9 @@ public class Bungle2Knob : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
 		// there. A linked knob that is being driven never snaps by itself.
 		if (!isDrivenByParent)
 		{
-			if (base.transform.rotation.eulerAngles.z >= 350f || base.transform.rotation.eulerAngles.z <= 10f)
+			if (transform.rotation.eulerAngles.z >= 350f || transform.rotation.eulerAngles.z <= 10f)
 			{
-				base.transform.rotation = Quaternion.identity;
+				transform.rotation = Quaternion.identity;
 				_Locked = true;
 				Controller.Audio.PlayOneShot(Controller.DialCorrect);
 			}

@@ -38,7 +38,7 @@ public class Clod2Spotlight : MiniGame
 
 	protected override IEnumerator Start()
 	{
-		base.transform.localScale = new Vector3(SizeArray[Singleton<GameSequenceController>.Instance.Difficulty], SizeArray[Singleton<GameSequenceController>.Instance.Difficulty], 1f);
+		transform.localScale = new Vector3(SizeArray[Singleton<GameSequenceController>.Instance.Difficulty], SizeArray[Singleton<GameSequenceController>.Instance.Difficulty], 1f);
 		// The extents are the world point at the screen's top-right corner. This assumes the
 		// camera is centred on the origin.
 		_WorldBounds.extents = MainCamera.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 1f));
@@ -47,7 +47,7 @@ public class Clod2Spotlight : MiniGame
 		float x = UnityEngine.Random.Range(_WorldBounds.min.x + 0.85f, _WorldBounds.max.x - 0.85f);
 		float y = UnityEngine.Random.Range(_WorldBounds.min.y + 0.85f, _WorldBounds.max.y - 0.85f);
 		Vector3 newPos = new Vector3(x, y, 0f);
-		while (Vector3.Distance(newPos, base.transform.position) < 2f)
+		while (Vector3.Distance(newPos, transform.position) < 2f)
 		{
 			x = UnityEngine.Random.Range(_WorldBounds.min.x + 0.85f, _WorldBounds.max.x - 0.85f);
 			y = UnityEngine.Random.Range(_WorldBounds.min.y + 0.85f, _WorldBounds.max.y - 0.85f);
@@ -89,7 +89,7 @@ public class Clod2Spotlight : MiniGame
 		{
 			_TargetPos = MainCamera.ScreenToWorldPoint(Input.mousePosition);
 			_TargetPos.z = 0f;
-			base.transform.position += (_TargetPos - base.transform.position).normalized * SpeedArray[Singleton<GameSequenceController>.Instance.Difficulty] * Time.deltaTime;
+			transform.position += (_TargetPos - transform.position).normalized * SpeedArray[Singleton<GameSequenceController>.Instance.Difficulty] * Time.deltaTime;
 		}
 	}
 
@@ -106,7 +106,7 @@ public class Clod2Spotlight : MiniGame
 				Singleton<TimerBarController>.Instance.Hide();
 				Audio.PlayOneShot(PsychoSpottedSFX);
 				// The light centres on Clod over 0.3 s, then waits 0.75 s before Win.
-				base.transform.DOMove(new Vector3(collision.transform.position.x, collision.transform.position.y, 0f), 0.3f).OnComplete(delegate
+				transform.DOMove(new Vector3(collision.transform.position.x, collision.transform.position.y, 0f), 0.3f).OnComplete(delegate
 				{
 					0.75f.Wait(delegate
 					{

@@ -77,7 +77,7 @@ public class Dimwit2Box : MonoBehaviour, IPointerClickHandler, IEventSystemHandl
 			// Clicks during the 0.125 s quarter turn are ignored, so rotations stay on 90-degree
 			// steps.
 			_Rotating = true;
-			base.transform.DORotate(base.transform.rotation.eulerAngles + new Vector3(0f, 0f, -90f), 0.125f).SetEase(Ease.OutCubic).OnComplete(delegate
+			transform.DORotate(transform.rotation.eulerAngles + new Vector3(0f, 0f, -90f), 0.125f).SetEase(Ease.OutCubic).OnComplete(delegate
 			{
 				_Rotating = false;
 			});
