@@ -65,7 +65,7 @@ public class Calamity2SceneController : MiniGame, IPointerDownHandler, IDragHand
 			// A drag across 60% of the screen width moves the animation time by 1 second. Leftward
 			// drags move it forward.
 			float dragStep = eventData.delta.x / (Screen.width * 0.6f);
-			trackEntry.Time += 0f - dragStep;
+			trackEntry.Time -= dragStep;
 			GlueCap.Update();
 			GlueCap.state.Update(Time.deltaTime);
 			_StrokeCompletion = trackEntry.Time / trackEntry.EndTime;
